@@ -1,0 +1,207 @@
+using System;
+using System.Windows.Forms;
+using System.Data;
+using System.Globalization;
+using System.Collections.Generic;
+
+
+namespace DataAccess.Adapter
+{
+    public class TKChiPhiDieuTriAdapter : PgFunctions
+    {
+        private string strThang ;
+        private clsTableName oTableName;
+        private CheckLoginAdapter oCheckLogIn;
+
+        private static string EscapeSqlLiteral(string value)
+        {
+            return value == null ? "" : value.Replace("'", "''");
+        }
+
+        private static string BuildNumericInList(string value)
+        {
+            string s = (value ?? "").Trim();
+            if (s.StartsWith("(") && s.EndsWith(")")) s = s.Substring(1, s.Length - 2);
+            List<string> items = new List<string>();
+            foreach (string part in s.Split(','))
+            {
+                string item = part.Trim().Trim('\'').Trim();
+                decimal number;
+                if (!decimal.TryParse(item, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out number))
+                    throw new ArgumentException("Invalid value list.", "pChiPhiNT");
+                items.Add(number.ToString(CultureInfo.InvariantCulture));
+            }
+            return "(" + string.Join(",", items) + ")";
+        }
+
+        public DataTable GetCanLamSang_Mau02(string pMaBN, string pMaBA, string pMaDV, int pToaCon, string pMaCon, string pChiPhiNT) {
+            string m_SQL = "";
+           
+            string sWhere = "";
+            string sTable, sTable_r, sTable_dt;
+            string sGiaDV = "";
+            if (pToaCon == 1) sWhere = " AND coalesce(macon,'') = '" + EscapeSqlLiteral(pMaCon) + "'";
+            string sChiPhiNT = BuildNumericInList(pChiPhiNT);
+            int lResult = Convert.ToInt16("0" + LibraryApp.ClsThamSo.GetThamSo("phieu02.giagoc"));
+            int lTD37 = Convert.ToInt16("0" + LibraryApp.ClsThamSo.GetThamSo("maubhyt.matd37"));
+            if (lResult == 1)
+                sGiaDV = " CASE WHEN coalesce(ls.thanhtien,0) = 0 THEN 0 WHEN coalesce(ls.giabhdm,0) = 0 THEN ls.giabh ELSE ls.giabhdm END ";
+            else
+                sGiaDV = " CASE WHEN coalesce(ls.thanhtien,0) = 0 THEN 0 ELSE ls.giabh END ";         
+            if (!oCheckLogIn.CheckKetChuyen(strThang)) sTable = oTableName.tbl_c_chidinhcls; else sTable = oTableName.tbl_s_chidinhcls;
+            sTable_r = oTableName.tbl_dmcls;
+            sTable_dt = oTableName.tbl_dmdoituong;
+
+            if (lTD37 == 1)
+            {
+                m_SQL = " SELECT ls.macls as mahh, case when coalesce(dm.macls_td37,'') !='' then dm.macls_td37 || '-' || dm.tenhh else dm.tenhh end as tenhh, dm.tenhc, dm.dvt, 0::numeric as stent, 0::numeric as tyle_tt, 0 as thuock, " +
+                        " dm.phan, dm.tenphan , dm.muc , dm.tenmuc , dm.kho, ls.bhyt as bhthanhtoan , dt.bhyt , " +
+                        " dm.maloai, " +
+                        " CASE WHEN coalesce(ls.thanhtien,0) = 0 THEN 0 ELSE ls.dongia END as giavat , " +
+                        " CASE WHEN coalesce(ls.thanhtien,0) = 0 THEN 0 ELSE ls.dongia END as dongia , " +
+                        " " + sGiaDV + " as giabh, " +
+                        " '' as handung, ls.madt, ls.mathe, " +
+                        " cast(to_char(ls.ngaykcb, 'yyyyMMdd') as numeric) as ngayhd, " +
+                        " cast(to_char(ls.ngaykcb, 'yyyyMMdd') as numeric) as ngaylap, " +
+                        " cast(to_char(ls.ngaykcb, 'yyyyMMdd') as numeric) as ngayhd1, " +
+                        " cast(to_char(ls.ngaykcb, 'dd/MM/yyyy') as varchar) as ngayhien, " +
+                        " cast(0 as numeric) as slxuat, cast(0 as numeric) as sltra, coalesce(ls.soluong,0) as soluong, " +
+                        " cast(0 as numeric) as tienxuat, cast(0 as numeric) as tientra, coalesce(ls.thanhtien,0) as thanhtien, cast(0 as numeric) as tienxuatbh,  cast(0 as numeric) as tientrabh, " +
+                        " ls.soluong* CASE WHEN coalesce(ls.thanhtien,0) = 0 THEN 0 ELSE ls.giabh END as thanhtienbh, " +
+                        " coalesce(ls.chenhlech,0) as chenhlech , coalesce(ls.chenhlech,0)* ls.soluong as thanhtiencl, coalesce(ls.pttraituyen,0) as pttraituyen, coalesce(ls.miengiam,0) as miengiam, " +
+                        " coalesce(ls.ptmiengiam,0.00) as ptmiengiam , coalesce(ls.dichvu,0) as dichvu , " +
+                        "  coalesce(ls.thanhtienmg,0) as thanhtienmg, " +
+                        " cast(0 as numeric) as tongbhyt, cast(0 as numeric) as quybhyt, cast(0 as numeric) as khac, cast(0 as numeric) as nguoibenh, cast(0 as numeric) as tutra, coalesce(ls.ktcao,0) as ktcao " +
+                        " FROM (SELECT DISTINCT * " +
+	                    "       FROM " + sTable + " as cls " +
+                        "       WHERE COALESCE(chiphint,0) IN " + sChiPhiNT + ") as ls " +
+                        " LEFT JOIN " + sTable_dt + " dt ON ls.madt = dt.madt " +
+                        " LEFT JOIN " +
+                        "      (select ha.maloai, ha.macls as mahh, ha.macha, ha.macls_td37, ha.tencls as tenhh, '' as tenhc, ha.dvt, ha.bhyt as bhthanhtoan, ha.kho, " +
+                        "             CASE WHEN (ha.kho = 'GB' OR ha.kho = 'KB') and coalesce(ha.ktcao,0) = 0 THEN '01' " +
+                        "                  WHEN ha.kho = 'XN' and coalesce(ha.ktcao,0) = 0 THEN '02' " +
+                        "                  WHEN ha.kho = 'HA' AND (ha.maloai ='XQ' OR ha.maloai ='SA' OR ha.maloai ='CCT'  OR ha.maloai ='MRI'  OR ha.maloai ='XQKTS') and coalesce(ha.ktcao,0) = 0 THEN '03' " +
+                        "                  WHEN (ha.kho = 'HA' AND ha.maloai !='XQ' AND ha.maloai !='SA' and ha.maloai !='CCT' and ha.maloai !='MRI' AND ha.maloai !='XQKTS' and coalesce(ha.ktcao,0) = 0) OR ha.kho = 'CN' THEN '04' " +
+                        "                  WHEN (ha.kho = 'PT' OR ha.kho ='TT') and coalesce(ha.ktcao,0) = 0 THEN '05' " +
+                        "                  WHEN ha.kho = 'DV' OR ha.kho ='OX' OR coalesce(ha.ktcao,0) = 1 THEN '06' " +
+                        "                  WHEN ha.kho = 'MU' and coalesce(ha.ktcao,0) = 0 THEN '07' " +
+                        "                  WHEN ha.kho = 'CV2' and coalesce(ha.ktcao,0) = 0 THEN '10' " +
+                        "             END  as phan , " +
+                        "             CASE WHEN (ha.kho = 'GB' OR ha.kho = 'KB') and coalesce(ha.ktcao,0) = 0 THEN '1. Ngày giường chuyên khoa:' " +
+                        "                  WHEN ha.kho = 'XN' and coalesce(ha.ktcao,0) = 0 THEN '2. Xét nghiệm:' " +
+                        "                  WHEN ha.kho = 'HA' AND (ha.maloai ='XQ' OR ha.maloai ='SA' OR ha.maloai ='CCT'  OR ha.maloai ='MRI'  OR ha.maloai ='XQKTS') and coalesce(ha.ktcao,0) = 0 THEN '3. Chẩn đoán hình ảnh:' " +
+                        "                  WHEN (ha.kho = 'HA' AND ha.maloai !='XQ' AND ha.maloai !='SA' and ha.maloai !='CCT' and ha.maloai !='MRI' AND ha.maloai !='XQKTS' and coalesce(ha.ktcao,0) = 0) OR ha.kho = 'CN' THEN '4. Thăm dò chức năng:' " +
+                        "                  WHEN (ha.kho = 'PT' OR ha.kho ='TT') and coalesce(ha.ktcao,0) = 0 THEN '5. Thủ thuật, phẫu thuật:' " +
+                        "                  WHEN ha.kho = 'DV' OR ha.kho ='OX' OR coalesce(ha.ktcao,0) = 1 THEN '6. Dịch vụ kỹ thuật cao chi phí lớn:' " +
+                        "                  WHEN ha.kho = 'MU' and coalesce(ha.ktcao,0) = 0 THEN '7. Máu và chế phẩm máu:' " +
+                        "                  WHEN ha.kho = 'CV2' and coalesce(ha.ktcao,0) = 0 THEN '10. Vận chuyển:' " +
+                        "             END  as tenphan, " +
+                        "             CASE WHEN (ha.kho = 'GB' OR ha.kho = 'KB') and coalesce(ha.ktcao,0) = 0 THEN '01' " +
+                        "                  WHEN ha.kho = 'XN' and coalesce(ha.ktcao,0)= 0 THEN '02' " +
+                        "                  WHEN ha.kho = 'HA' AND (ha.maloai ='XQ' OR ha.maloai ='SA' OR ha.maloai ='CCT'  OR ha.maloai ='MRI'  OR ha.maloai ='XQKTS') and coalesce(ha.ktcao,0) = 0 THEN '03' " +
+                        "                  WHEN (ha.kho = 'HA' AND ha.maloai !='XQ' AND ha.maloai !='SA' and ha.maloai !='CCT' and ha.maloai !='MRI' AND ha.maloai !='XQKTS' and coalesce(ha.ktcao,0) = 0) OR ha.kho = 'CN' THEN '04' " +
+                        "                  WHEN (ha.kho = 'PT' OR ha.kho ='TT') and coalesce(ha.ktcao,0) = 0 THEN '05' " +
+                        "                  WHEN ha.kho = 'DV' OR ha.kho ='OX' OR coalesce(ha.ktcao,0) = 1 THEN '06' " +
+                        "                  WHEN ha.kho = 'MU' and coalesce(ha.ktcao,0) = 0 THEN '07' " +
+                        "                  WHEN ha.kho = 'CV2' and coalesce(ha.ktcao,0) = 0 THEN '13' " +
+                        "             END  as muc , " +
+                        "             CASE WHEN (ha.kho = 'GB' OR ha.kho = 'KB') and coalesce(ha.ktcao,0) = 0 THEN '' " +
+                        "                  WHEN ha.kho = 'XN' and coalesce(ha.ktcao,0) = 0 THEN '' " +
+                        "                  WHEN ha.kho = 'HA' AND (ha.maloai ='XQ' OR ha.maloai ='SA' OR ha.maloai ='CCT'  OR ha.maloai ='MRI'  OR ha.maloai ='XQKTS') and coalesce(ha.ktcao,0) = 0 THEN '' " +
+                        "                  WHEN (ha.kho = 'HA' AND ha.maloai !='XQ' AND ha.maloai !='SA' and ha.maloai !='CCT' and ha.maloai !='MRI' AND ha.maloai !='XQKTS' and coalesce(ha.ktcao,0) = 0) OR ha.kho = 'CN' THEN '' " +
+                        "                  WHEN (ha.kho = 'PT' OR ha.kho ='TT') and coalesce(ha.ktcao,0) = 0 THEN '' " +
+                        "                  WHEN ha.kho = 'DV' OR ha.kho ='OX' OR coalesce(ha.ktcao,0) = 1 THEN '' " +
+                        "                  WHEN ha.kho = 'MU' and coalesce(ha.ktcao,0) = 0 THEN '' " +
+                        "                  WHEN ha.kho = 'CV2' and coalesce(ha.ktcao,0) = 0 THEN '' " +
+                        "             END  as tenmuc " +
+                        "       from " + sTable_r + " ha " +
+                        "      ) as dm ON ls.macls = dm.mahh " +
+
+                        " WHERE ls.mabn = '" + EscapeSqlLiteral(pMaBN) + "' " +
+	                    "      AND ls.maba ='" + EscapeSqlLiteral(pMaBA) + "' " +
+	                    "      AND ls.madv = '" + EscapeSqlLiteral(pMaDV) + "' " +
+	                    "      AND COALESCE(dm.macha,'') = '' " +
+	                    "      AND ls.xoa != 1 " +
+	                    "      AND ls.noitru = 1 " +
+                        "      AND dm.kho != 'CV' " +
+	                    "      AND coalesce(toacon,0) = " + pToaCon + sWhere + " ";
+            }
+            else
+            {
+                m_SQL = " SELECT ls.macls as mahh, dm.tenhh, dm.tenhc, dm.dvt, 0::numeric as stent, 0::numeric as tyle_tt, 0 as thuock, " +
+                        " dm.phan, dm.tenphan , dm.muc , dm.tenmuc , dm.kho, ls.bhyt as bhthanhtoan , dt.bhyt , " +
+                        " dm.maloai, " +
+                        " CASE WHEN coalesce(ls.thanhtien,0) = 0 THEN 0 ELSE ls.dongia END as giavat , " +
+                        " CASE WHEN coalesce(ls.thanhtien,0) = 0 THEN 0 ELSE ls.dongia END as dongia , " +
+                        " " + sGiaDV + " as giabh, " +
+                        " '' as handung, ls.madt, ls.mathe, " +
+                        " cast(to_char(ls.ngaykcb, 'yyyyMMdd') as numeric) as ngayhd, " +
+                        " cast(to_char(ls.ngaykcb, 'yyyyMMdd') as numeric) as ngaylap, " +
+                        " cast(to_char(ls.ngaykcb, 'yyyyMMdd') as numeric) as ngayhd1, " +
+                        " cast(to_char(ls.ngaykcb, 'dd/MM/yyyy') as varchar) as ngayhien, " +
+                        " cast(0 as numeric) as slxuat, cast(0 as numeric) as sltra, coalesce(ls.soluong,0) as soluong, " +
+                        " cast(0 as numeric) as tienxuat, cast(0 as numeric) as tientra, coalesce(ls.thanhtien,0) as thanhtien, cast(0 as numeric) as tienxuatbh,  cast(0 as numeric) as tientrabh, " +
+                        " ls.soluong* CASE WHEN coalesce(ls.thanhtien,0) = 0 THEN 0 ELSE ls.giabh END as thanhtienbh, " +
+                        " coalesce(ls.chenhlech,0) as chenhlech , coalesce(ls.chenhlech,0)* ls.soluong as thanhtiencl, coalesce(ls.pttraituyen,0) as pttraituyen, coalesce(ls.miengiam,0) as miengiam, " +
+                        " coalesce(ls.ptmiengiam,0.00) as ptmiengiam , coalesce(ls.dichvu,0) as dichvu , " +
+                        "  coalesce(ls.thanhtienmg,0) as thanhtienmg, " +
+                        " cast(0 as numeric) as tongbhyt, cast(0 as numeric) as quybhyt, cast(0 as numeric) as khac, cast(0 as numeric) as nguoibenh, coalesce(ls.ktcao,0) as ktcao " +
+                        " FROM (SELECT DISTINCT * " +
+                        "       FROM " + sTable + " as cls " +
+                        "       WHERE COALESCE(chiphint,0) IN " + sChiPhiNT + ") as ls " +
+                        " LEFT JOIN " + sTable_dt + " dt ON ls.madt = dt.madt " +
+                        " LEFT JOIN " +
+                        "      (select ha.maloai, ha.macls as mahh, ha.macha, ha.tencls as tenhh, '' as tenhc, ha.dvt, ha.bhyt as bhthanhtoan, ha.kho, " +
+                        "             CASE WHEN (ha.kho = 'GB' OR ha.kho = 'KB') and coalesce(ha.ktcao,0) = 0 THEN '01' " +
+                        "                  WHEN ha.kho = 'XN' and coalesce(ha.ktcao,0) = 0 THEN '02' " +
+                        "                  WHEN ha.kho = 'HA' AND (ha.maloai ='XQ' OR ha.maloai ='SA' OR ha.maloai ='CCT' OR ha.maloai ='MRI' OR ha.maloai ='XQKTS') and coalesce(ha.ktcao,0) = 0 THEN '03' " +
+                        "                  WHEN (ha.kho = 'HA' AND ha.maloai !='XQ' AND ha.maloai !='SA' AND ha.maloai !='CCT' AND ha.maloai !='MRI' AND ha.maloai !='XQKTS' and coalesce(ha.ktcao,0) = 0) OR ha.kho = 'CN' THEN '04' " +
+                        "                  WHEN (ha.kho = 'PT' OR ha.kho ='TT') and coalesce(ha.ktcao,0) = 0 THEN '05' " +
+                        "                  WHEN ha.kho = 'DV' OR ha.kho ='OX' OR coalesce(ha.ktcao,0) = 1 THEN '06' " +
+                        "                  WHEN ha.kho = 'MU' and coalesce(ha.ktcao,0) = 0 THEN '07' " +
+                        "                  WHEN ha.kho = 'CV2' and coalesce(ha.ktcao,0) = 0 THEN '10' " +
+                        "             END  as phan , " +
+                        "             CASE WHEN (ha.kho = 'GB' OR ha.kho = 'KB') and coalesce(ha.ktcao,0) = 0 THEN '1. Ngày giường chuyên khoa:' " +
+                        "                  WHEN ha.kho = 'XN' and coalesce(ha.ktcao,0) = 0 THEN '2. Xét nghiệm:' " +
+                        "                  WHEN ha.kho = 'HA' AND (ha.maloai ='XQ' OR ha.maloai ='SA' OR ha.maloai ='CCT' OR ha.maloai ='MRI' OR ha.maloai ='XQKTS') and coalesce(ha.ktcao,0) = 0 THEN '3. Chẩn đoán hình ảnh:' " +
+                        "                  WHEN (ha.kho = 'HA' AND ha.maloai !='XQ' AND ha.maloai !='SA' AND ha.maloai !='CCT' AND ha.maloai !='MRI' AND ha.maloai !='XQKTS' and coalesce(ha.ktcao,0) = 0) OR ha.kho = 'CN' THEN '4. Thăm dò chức năng:' " +
+                        "                  WHEN (ha.kho = 'PT' OR ha.kho ='TT') and coalesce(ha.ktcao,0) = 0 THEN '5. Thủ thuật, phẫu thuật:' " +
+                        "                  WHEN ha.kho = 'DV' OR ha.kho ='OX' OR coalesce(ha.ktcao,0) = 1 THEN '6. Dịch vụ kỹ thuật cao chi phí lớn:' " +
+                        "                  WHEN ha.kho = 'MU' and coalesce(ha.ktcao,0) = 0 THEN '7. Máu và chế phẩm máu:' " +
+                        "                  WHEN ha.kho = 'CV2' and coalesce(ha.ktcao,0) = 0 THEN '10. Vận chuyển:' " +
+                        "             END  as tenphan, " +
+                        "             CASE WHEN (ha.kho = 'GB' OR ha.kho = 'KB') and coalesce(ha.ktcao,0) = 0 THEN '01' " +
+                        "                  WHEN ha.kho = 'XN' and coalesce(ha.ktcao,0)= 0 THEN '02' " +
+                        "                  WHEN ha.kho = 'HA' AND (ha.maloai ='XQ' OR ha.maloai ='SA' OR ha.maloai ='CCT' OR ha.maloai ='MRI' OR ha.maloai ='XQKTS') and coalesce(ha.ktcao,0) = 0 THEN '03' " +
+                        "                  WHEN (ha.kho = 'HA' AND ha.maloai !='XQ' AND ha.maloai !='SA' AND ha.maloai !='CCT' AND ha.maloai !='MRI' AND ha.maloai !='XQKTS' and coalesce(ha.ktcao,0) = 0) OR ha.kho = 'CN' THEN '04' " +
+                        "                  WHEN (ha.kho = 'PT' OR ha.kho ='TT') and coalesce(ha.ktcao,0) = 0 THEN '05' " +
+                        "                  WHEN ha.kho = 'DV' OR ha.kho ='OX' OR coalesce(ha.ktcao,0) = 1 THEN '06' " +
+                        "                  WHEN ha.kho = 'MU' and coalesce(ha.ktcao,0) = 0 THEN '07' " +
+                        "                  WHEN ha.kho = 'CV2' and coalesce(ha.ktcao,0) = 0 THEN '13' " +
+                        "             END  as muc , " +
+                        "             CASE WHEN (ha.kho = 'GB' OR ha.kho = 'KB') and coalesce(ha.ktcao,0) = 0 THEN '' " +
+                        "                  WHEN ha.kho = 'XN' and coalesce(ha.ktcao,0) = 0 THEN '' " +
+                        "                  WHEN ha.kho = 'HA' AND (ha.maloai ='XQ' OR ha.maloai ='SA' OR ha.maloai ='CCT' OR ha.maloai ='MRI' OR ha.maloai ='XQKTS') and coalesce(ha.ktcao,0) = 0 THEN '' " +
+                        "                  WHEN (ha.kho = 'HA' AND ha.maloai !='XQ' AND ha.maloai !='SA' AND ha.maloai !='CCT' AND ha.maloai !='MRI' AND ha.maloai !='XQKTS' and coalesce(ha.ktcao,0) = 0) OR ha.kho = 'CN' THEN '' " +
+                        "                  WHEN (ha.kho = 'PT' OR ha.kho ='TT') and coalesce(ha.ktcao,0) = 0 THEN '' " +
+                        "                  WHEN ha.kho = 'DV' OR ha.kho ='OX' OR coalesce(ha.ktcao,0) = 1 THEN '' " +
+                        "                  WHEN ha.kho = 'MU' and coalesce(ha.ktcao,0) = 0 THEN '' " +
+                        "                  WHEN ha.kho = 'CV2' and coalesce(ha.ktcao,0) = 0 THEN '' " +
+                        "             END  as tenmuc " +
+                        "       from " + sTable_r + " ha " +
+                        "      ) as dm ON ls.macls = dm.mahh " +
+
+                        " WHERE ls.mabn = '" + EscapeSqlLiteral(pMaBN) + "' " +
+                        "      AND ls.maba ='" + EscapeSqlLiteral(pMaBA) + "' " +
+                        "      AND ls.madv = '" + EscapeSqlLiteral(pMaDV) + "' " +
+                        "      AND COALESCE(dm.macha,'') = '' " +
+                        "      AND ls.xoa != 1 " +
+                        "      AND ls.noitru = 1 " +
+                        "      AND dm.kho != 'CV' " +
+                        "      AND coalesce(toacon,0) = " + pToaCon + sWhere + " ";
+            }
+          DataTable dtt = GetTable(m_SQL);
+      	  return dtt;
+        }
+    }
+}
