@@ -5,10 +5,7 @@ using System.Collections;
 using Npgsql;
 using NpgsqlTypes;
 using LibraryApp;
-using DataRuleForNPgSql.Adapter;
 using OTH;
-using OTH.Object;
-using OTH.Object.TKBenhAn;
 
 namespace DataAccess.Adapter
 {

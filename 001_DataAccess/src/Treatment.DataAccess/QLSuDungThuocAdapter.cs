@@ -1,4 +1,3 @@
-using DH.Common;
 using LibraryApp;
 using Npgsql;
 using System;

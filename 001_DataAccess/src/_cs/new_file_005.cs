@@ -8,7 +8,7 @@ using DataAccess.Entity;
 
 namespace DataAccess.Adapters
 {
-    public class ToaPhacDoAdapter : DataAccess.PgFunctions.PgFunctions
+    public class ToaPhacDoAdapter : PgFunctions
     {
         private NpgsqlTransaction trans;
         private NpgsqlDataAdapter da;

@@ -5,8 +5,6 @@ using System.Collections;
 using Npgsql;
 using NpgsqlTypes;
 using DataAccess.Entity;
-using DH.Common.Referral;
-using DH.Common.XML;
 using System.Data.Common;
 
 namespace DataAccess.Adapter

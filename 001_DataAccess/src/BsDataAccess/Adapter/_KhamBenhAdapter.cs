@@ -1,17 +1,9 @@
 using System;
 using Npgsql;
 using System.Windows.Forms;
-using Library;
-using Object;
-using DH.Common.Classes;
-using DH.Common;
-using DataInfo;
 using System.Net.Sockets;
-using Technical.Libraries.DbLibrary;
 using System.Data.SqlClient;
 using System.Security.Cryptography;
-using MessageBoxAdv;
-using OTH.Common;
 namespace DataAccess.Adapter
 {
     public partial class _KhamBenhAdapter : PgFunctions

@@ -5,26 +5,15 @@ using Npgsql;
 using NpgsqlTypes;
 using System.Security.Cryptography;
 using System.Xml.Serialization;
-using Treatment.DTO.Common;
-using DataAccess.DTO;
 using LibraryApp;
 using OTH;
 using System.Data.SqlTypes;
-using Modules.BusinessLogicLayer;
 using System.Data.SqlClient;
-using ManagementDataAccess.BussinessLogicLayer;
-using Treatment.GFunctions;
-using DH.Common;
 
 namespace DataAccess.Adapter
 {
     public partial class TKChiPhiDieuTriAdapter : PgFunctions
     {
-        private static string QuoteSqlText(string pValue)
-        {
-            return pValue == null ? null : pValue.Replace("'", "''");
-        }
-
         private DataTable GetYLenh(string pMaBN, string pMaBA, string pMaDV, int pBH, int pToaCon, string pMaCon)
         {
             pMaBN = QuoteSqlText(pMaBN);

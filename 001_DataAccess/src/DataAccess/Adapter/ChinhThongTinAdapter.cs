@@ -524,8 +524,8 @@ namespace DataAccess.Adapter
                        + " ) ";
                 }
                 NpgsqlCommand cmd = new NpgsqlCommand(strSQL, bsConn);
-                cmd.Parameters.Add("mabn", pMaBN);
-                cmd.Parameters.Add("maba", pMaBA);
+                cmd.Parameters.AddWithValue("mabn", pMaBN);
+                cmd.Parameters.AddWithValue("maba", pMaBA);
                 bResult = Convert.ToBoolean(cmd.ExecuteScalar());
             }
             catch (NpgsqlException rErr)

@@ -3,20 +3,8 @@ using System.Data;
 
 namespace DataAccess.Adapter
 {
-    public class QLSuDungThuocAdapter : PgFunctions
+    public partial class QLSuDungThuocAdapter : PgFunctions
     {
-        private string strTuTruc;
-        private clsTableName oTableName;
-        private CheckLoginAdapter oCheckLogIn;
-        private string strThangLV;
-        private string strThang;
-        private string strNam;
-        private string strMaKhoa;
-
-        private static string EscapeSql(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
 
         //Sử dụng thuốc  - Báo cáo bệnh nhân
         public DataTable GetBaoCaoBenhNhanTraSanPham(int ptonghop, string pLoaiToa)

@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.Data;
 using LibraryApp;
 using System.Data.Common;
-using MessageBoxAdv;
 using System.IO.Ports;
 using System.Windows.Forms;
 using OTH;
 
-using DH.Common;
 
-using DH2.Xml;
 
 namespace DataAccess.Adapter
 {

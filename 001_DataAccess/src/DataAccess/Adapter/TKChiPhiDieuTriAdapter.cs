@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using DataAccess.CSDL;
 using LibraryApp;
 
 namespace DataAccess.Adapter

@@ -5,16 +5,12 @@ using Npgsql;
 using System.Data;
 using System.Windows.Forms;
 
-using Globals;
-using DH.DataAccess;
 
 
 
 using LibraryApp;
 
 
-using LibraryApp.Common;
-using LibraryApp.DataAccess;
 
 
 namespace DataAccess.Adapter

@@ -3,7 +3,6 @@ using System.Data;
 using Npgsql;
 using LibraryApp;
 using System.Windows.Forms;
-using MessageBoxAdv;
 
 namespace DataAccess.Adapter
 {

@@ -5,7 +5,6 @@ using System.Data;
 using Npgsql;
 using NpgsqlTypes;
 using LibraryApp;
-using MessageBoxAdv;
 using System.Data.Common;
 
 namespace DataAccess.Adapter

@@ -538,7 +538,7 @@ namespace DataAccess.Adapter
             catch (Exception ex)
             {
                 trans.Rollback();
-                LibraryApp.MsgBoxAdv.Error("Lỗi thêm thuốc, VTTH.", ex);
+                MsgBoxAdv.Error("Lỗi thêm thuốc, VTTH.", ex);
             }
         }
 
@@ -974,7 +974,7 @@ namespace DataAccess.Adapter
 
                 NpgsqlCommand command = new NpgsqlCommand(strSql, bsConn);
 
-                command.Parameters.Add("sohd", pSoHD);
+                command.Parameters.AddWithValue("sohd", pSoHD);
                 bDaNhan = Convert.ToBoolean(command.ExecuteScalar());
             }
             catch (NpgsqlException ex)

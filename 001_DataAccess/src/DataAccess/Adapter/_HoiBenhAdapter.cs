@@ -3,7 +3,6 @@ using System.Collections;
 using System.Data;
 using Npgsql;
 using LibraryApp;
-using Library;
 using DataAccess.Adapter;
 using System.Windows.Forms;
 

@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
 using Npgsql;
-using MessageBoxAdv;
 using LibraryApp;
-using Library;
 using System.Data;
 
 

@@ -8,7 +8,7 @@ using DataAccess.Entity;
 
 namespace DataAccess.Adapters
 {
-    public class DmNhanVienAdapter : DataAccess.PgFunctions.PgFunctions, IAdapter
+    public class DmNhanVienAdapter : PgFunctions, IAdapter
     {
         private NpgsqlTransaction trans;
         private NpgsqlDataAdapter ad;

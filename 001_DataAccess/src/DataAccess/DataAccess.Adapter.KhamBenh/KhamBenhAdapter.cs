@@ -293,9 +293,9 @@ namespace DataAccess.Adapter
                         " WHERE mabn =:mabn AND maba =:maba "
              ;
          cmd = new NpgsqlCommand(Sql, bsConn);
-         cmd.Parameters.Add("mabn", pMaBN);
-         cmd.Parameters.Add("maba", pMaBA);
-         cmd.Parameters.Add("socv", pSoCV);
+         cmd.Parameters.AddWithValue("mabn", pMaBN);
+         cmd.Parameters.AddWithValue("maba", pMaBA);
+         cmd.Parameters.AddWithValue("socv", pSoCV);
          cmd.ExecuteNonQuery();
      }
 

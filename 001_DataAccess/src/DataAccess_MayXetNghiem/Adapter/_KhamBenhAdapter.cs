@@ -1,7 +1,5 @@
 using System;
-using LORDELIX.Common.Function; 
 using Npgsql;
-using MessageBoxAdv;
 namespace DataAccess.Adapter
 {
     public partial class _KhamBenhAdapter : PgFunctions

@@ -3,9 +3,6 @@ using Npgsql;
 using DataAccess;
 using NpgsqlTypes;
 using OTH;
-using BaseSupportApplication;
-using JALRIRA.CoSo.Notifier.Class;
-using DH;
 using LibraryApp;
 
 namespace DataAccess.Adapter

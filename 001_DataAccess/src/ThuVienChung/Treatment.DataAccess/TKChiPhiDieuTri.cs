@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using DataAccess.Class;
 
 using System.Data.SqlClient;
 using LibraryApp;

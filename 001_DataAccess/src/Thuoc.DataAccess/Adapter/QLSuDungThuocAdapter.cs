@@ -2,13 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using DH5Reports;
-using DataAccess.Map;
 using Npgsql;
-using DH.Common;
 using System.Windows.Forms;
 using LibraryApp;
-using MessageBoxAdv;
 
 namespace DataAccess.Adapter
 {

@@ -1,7 +1,6 @@
 using System.Data;
 using Npgsql;
 using LibraryApp;
-using MessageBoxAdv;
 
 namespace DataAccess.Adapter
 {

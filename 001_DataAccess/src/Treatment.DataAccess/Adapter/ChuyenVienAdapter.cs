@@ -5,7 +5,6 @@ namespace DataAccess.Adapter
     using System.Collections;
     using System.Data;
     using LibraryApp;
-    using MessageBoxAdv;
     using NpgsqlTypes;
     using System.Data.Common;
 

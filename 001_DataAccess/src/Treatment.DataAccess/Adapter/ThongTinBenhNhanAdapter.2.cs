@@ -1,4 +1,3 @@
-using DataAccess.DataProvider;
 using LibraryApp;
 using Npgsql;
 using NpgsqlTypes;
@@ -10,12 +9,8 @@ using System.Windows.Forms;
 
 namespace DataAccess.Adapter
 {
-    public class ThongTinBenhNhanAdapter : PgFunctions
+    public partial class ThongTinBenhNhanAdapter : PgFunctions
     {
-        private string strThang;
-        private NpgsqlTransaction trans;
-        private CheckLoginAdapter oCheckLogIn;
-        private clsTableName oTableName;
 
         // Update mabac cho ma con
         public bool UpdateThongTinMe(string pMaBNMe, string pMaBAMe, string pMaKBMe, string pMaBaCon)

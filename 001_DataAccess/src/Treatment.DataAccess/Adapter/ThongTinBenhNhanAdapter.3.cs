@@ -34,10 +34,10 @@ namespace DataAccess.Adapter
 
             NpgsqlCommand cm = new NpgsqlCommand(strSQL, bsConn);
 
-            cm.Parameters.Add("tam", pTam);
-            cm.Parameters.Add("dacap", pDaCap);
-            cm.Parameters.Add("stt", pStt);
-            cm.Parameters.Add("nam", pNamKT);
+            cm.Parameters.AddWithValue("tam", pTam);
+            cm.Parameters.AddWithValue("dacap", pDaCap);
+            cm.Parameters.AddWithValue("stt", pStt);
+            cm.Parameters.AddWithValue("nam", pNamKT);
 
             cm.ExecuteNonQuery();
 

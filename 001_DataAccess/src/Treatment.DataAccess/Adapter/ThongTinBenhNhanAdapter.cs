@@ -8,12 +8,9 @@ using Npgsql;
 using System.Windows.Forms ;
 
 using DataAccess;
-using Common.ConClientsLib.ThreadProcess;
 using LibraryApp;
-using MessageBoxAdv ; // MsgBoxAdv.Error()
 using NpgsqlTypes;
 using System.Data.Common;
-using DH.Common;
 
 namespace DataAccess.Adapter
 {

@@ -1,5 +1,3 @@
-using Common;
-using LibraryApp.Common;
 using Npgsql;
 using NpgsqlTypes;
 using System;

@@ -2,9 +2,7 @@ using System;
 using System.Collections;
 using Npgsql;
 using LibraryApp;
-using MessageBoxAdv;
 using System.Windows.Forms;
-using DataAccess.Gateway;
 
 namespace DataAccess.Adapter
 {

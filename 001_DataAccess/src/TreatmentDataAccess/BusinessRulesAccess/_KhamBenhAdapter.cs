@@ -6,8 +6,6 @@ using System.Windows.Forms;
 using Npgsql;
 using NpgsqlTypes;
 #endregion
-using DH.Common;
-using MessageBoxAdv;
 namespace DataAccess.Adapter
 {
     public partial class _KhamBenhAdapter : PgFunctions

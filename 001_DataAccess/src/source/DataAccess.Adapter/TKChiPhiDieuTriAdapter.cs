@@ -2,13 +2,12 @@ using System;
 using System.Data;
 using System.Linq;
 using DataAccess;
-using LibraryApp.DataAccess;
 using Npgsql;
 using System.Windows.Forms;
 
 namespace DataAccess.Adapter
 {
-    public class TKChiPhiDieuTriAdapter : PgFunctions
+    public partial class TKChiPhiDieuTriAdapter : PgFunctions
     {
         public DataTable GetChungTuChiTietTrongNgay(string pMaBN, string pMaBA, string pMaDV, int pNgay, int pNgayKT, int pBH, int pPhieuIn, int pTheoKhoa, int pToaCon)
         {
@@ -379,9 +378,5 @@ namespace DataAccess.Adapter
             return tbl;
         }
 
-        private static string EscapeSqlLiteral(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
     }
 }

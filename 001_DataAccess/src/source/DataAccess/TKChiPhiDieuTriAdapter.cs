@@ -5,10 +5,6 @@ namespace DataAccess.Adapter
 {
     public partial class TKChiPhiDieuTriAdapter : DataAccess.PgFunctions
     {
-        private static string SqlText(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
         /// <summary>
         /// Hàm dùng để lấy bãng kê chi phí Cận lâm sàng sử dụng chung cho cả phương án điều trị và rút trích bảng kê
         /// Lấy theo khoa được gọi ( mã khoa),  Phương án điều trị hay rút trích bảng kê đều truyền mã khoa vào tham số này

@@ -1,8 +1,6 @@
 using System;
 using System.Data;
 using Npgsql;
-using MessageBoxAdv;
-using DH.Common;
 
 namespace DataAccess.Adapter
 {

@@ -2,8 +2,6 @@ using System;
 using System.Data;
 using Npgsql;
 using LibraryApp;
-using MessageBoxAdv;
-using DataTransfer;
 
 namespace DataAccess.Adapter
 {

@@ -2,8 +2,6 @@ using System;
 using Npgsql;
 using System.Data;
 using LibraryApp;
-using DataTransfer;
-using MessageBoxAdv;
 
 namespace DataAccess.Adapter
 {

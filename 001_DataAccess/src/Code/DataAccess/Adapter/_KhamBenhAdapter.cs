@@ -3,9 +3,7 @@ using Npgsql;
 using DataAccess;
 using NpgsqlTypes;
 using System.Windows.Forms;
-using DH.Common;
 using OTH;
-using DH2.Xml;
 using LibraryApp;
 
 namespace DataAccess.Adapter

@@ -7,16 +7,8 @@ using System.Collections.Generic;
 
 namespace DataAccess.Adapter
 {
-    public class TKChiPhiDieuTriAdapter : PgFunctions
+    public partial class TKChiPhiDieuTriAdapter : PgFunctions
     {
-        private string strThang ;
-        private clsTableName oTableName;
-        private CheckLoginAdapter oCheckLogIn;
-
-        private static string EscapeSqlLiteral(string value)
-        {
-            return value == null ? "" : value.Replace("'", "''");
-        }
 
         private static string BuildNumericInList(string value)
         {

@@ -6,7 +6,6 @@ using System.Net;
 using Npgsql;
 using NpgsqlTypes;
 using LibraryApp;
-using MessageBoxAdv;
 
 namespace DataAccess.Adapter
 {

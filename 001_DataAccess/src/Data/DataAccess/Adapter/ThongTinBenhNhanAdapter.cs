@@ -9,11 +9,6 @@ namespace DataAccess.Adapter
 {
     public partial class ThongTinBenhNhanAdapter : PgFunctions
     {
-        private static string EscapeSqlLiteral(string pValue)
-        {
-            return (pValue ?? "").Replace("'", "''");
-        }
-
         public bool deletePHCN(string pID, string pMaBN, string pMaBA, string pMaKB, string pMaCLS, DateTime pNgayXoa, string pTaiKhoan, string pTenMay)
         {
             try

@@ -8,10 +8,7 @@ using LibraryApp;
 using System.Data.SqlClient;
 using System.Data.Common;
 using System.Windows.Forms;
-using DH;
-using DH.Common.CommonADODB;
 using DataAccess;
-using MessageBoxAdv;
 
 namespace DataAccess.Adapter
 {

@@ -6,7 +6,6 @@ using Npgsql;
 using NpgsqlTypes;
 using System.Windows.Forms;
 using LibraryApp;
-using MessageBoxAdv;
 using DataAccess.Adapter;
 
 namespace DataAccess.Adapter
@@ -112,8 +111,8 @@ namespace DataAccess.Adapter
 
                 NpgsqlCommand bsCmd = new NpgsqlCommand(strSql, this.bsConn);
 
-                bsCmd.Parameters.Add("madv", pMaDV);
-                bsCmd.Parameters.Add("loaidt", pLoaidt);
+                bsCmd.Parameters.AddWithValue("madv", pMaDV);
+                bsCmd.Parameters.AddWithValue("loaidt", pLoaidt);
                 bStatus = Convert.ToBoolean(bsCmd.ExecuteScalar());
             }
             catch (NpgsqlException ex)

@@ -2,9 +2,6 @@ using System;
 using Npgsql;
 using NpgsqlTypes;
 using System.Windows.Forms;
-using OTHTwains;
-using OT_TaoMa;
-using PMTChamSocNguoiBenh;
 using LibraryApp;
 
 namespace DataAccess.Adapter

@@ -4,8 +4,6 @@ using System.Data;
 using Npgsql;
 using NpgsqlTypes;
 using LibraryApp;
-using MessageBoxAdv;
-using LORDELIX.Common;
 namespace DataAccess.Adapter
 {
     public class GiayChungSinhAdapter : PgFunctions

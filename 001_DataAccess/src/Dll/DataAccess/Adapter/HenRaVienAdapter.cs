@@ -1,8 +1,6 @@
 using System;
 using System.Data;
-using MessageBoxAdv;
 using Npgsql;
-using LORDELIX.Common;
 
 namespace DataAccess.Adapter
 {

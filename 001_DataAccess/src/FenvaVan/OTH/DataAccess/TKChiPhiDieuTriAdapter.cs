@@ -1,7 +1,7 @@
 using System;
 namespace DataAccess.Adapter
 {
-    public class TKChiPhiDieuTriAdapter : PgFunctions
+    public partial class TKChiPhiDieuTriAdapter : PgFunctions
     {
         public System.Data.DataTable getPhieuCongKhai_TT50(int pSoNgayDT, string pMaDV, string pMaBN, string pMaBA, DateTime pNgayNV, int pToaCon, string pMaCon, 
                                                           int pNgayBD, int pNgayKT, int pTaiKhoa)

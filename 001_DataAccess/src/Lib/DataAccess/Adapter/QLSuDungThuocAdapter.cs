@@ -4,18 +4,12 @@ using System.Data.OleDb;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Windows.Forms;
-using Library;
 using LibraryApp;
 
 namespace DataAccess.Adapter
 {
     public partial class QLSuDungThuocAdapter : PgFunctions
     {
-        private static string EscapeSql(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-
         public DataTable GetKhoaNhanTongHop(string pMaDV)
         {
             string strQuery, Pshdxn, DMDV, DMNV;

@@ -2,7 +2,6 @@ using System;
 using LibraryApp;
 using System.Data;
 using Npgsql;
-using MessageBoxAdv;
 using System.Windows.Forms;
 
 namespace DataAccess.Adapter
@@ -457,8 +456,8 @@ namespace DataAccess.Adapter
                               "      AND date_part('year', ngayth_khoa)= " + pNgayTH.Year + " ) ";
 
                 NpgsqlCommand command = new NpgsqlCommand(pSQL, bsConn);
-                command.Parameters.Add("soctnb", soctnb);
-                command.Parameters.Add("noitru", noitru);
+                command.Parameters.AddWithValue("soctnb", soctnb);
+                command.Parameters.AddWithValue("noitru", noitru);
                 command.Parameters.AddWithValue("madv", pMaKhoa);
                 command.Parameters.AddWithValue("loaixn", SplitInList(pLoaiXN));
                 r = Convert.ToBoolean(command.ExecuteScalar());
@@ -489,10 +488,10 @@ namespace DataAccess.Adapter
                               "  ) ";
 
                 NpgsqlCommand command = new NpgsqlCommand(pSQL, bsConn);
-                command.Parameters.Add("sohd", pSoHD);
-                command.Parameters.Add("ttchinhtoa", pTTChinhToa);
-                command.Parameters.Add("noitru", pNoiTru);
-                command.Parameters.Add("namkt", pNamKT);
+                command.Parameters.AddWithValue("sohd", pSoHD);
+                command.Parameters.AddWithValue("ttchinhtoa", pTTChinhToa);
+                command.Parameters.AddWithValue("noitru", pNoiTru);
+                command.Parameters.AddWithValue("namkt", pNamKT);
                 r = Convert.ToBoolean(command.ExecuteScalar());
             }
             catch (NpgsqlException ex)

@@ -5,7 +5,6 @@ using System.Data;
 using Npgsql;
 using System.Data.Common;
 using DataAccess;
-using MELDEREX.Tools;
 
 namespace DataAccess.Adapter
 {

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using DataAccess.Entity;
 using Npgsql;
 using System.Collections;
-using DH.Common.Utility;
 
 namespace DataAccess.Adapter
 {

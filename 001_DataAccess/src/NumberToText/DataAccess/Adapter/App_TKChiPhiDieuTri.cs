@@ -1,5 +1,4 @@
 #region Using
-using DH2.Common;
 using System;
 using System.Data;
 #endregion
@@ -8,11 +7,6 @@ namespace DataAccess.Adapter
 {
     public partial class TKChiPhiDieuTriAdapter : PgFunctions
     {
-        private static string EscapeSqlLiteral(string value)
-        {
-            return value == null ? "" : value.Replace("'", "''");
-        }
-
         public System.Data.DataTable GetChungTuChiTiet_Mau02_2023_02_10(string pMaBN, string pMaBA, int pToaCon, string pMaCon, int pLoaiThuocK)
         {
             string strDKToaCon_V_Toc = "";

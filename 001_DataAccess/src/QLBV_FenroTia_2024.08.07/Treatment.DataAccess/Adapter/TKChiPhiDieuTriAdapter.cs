@@ -6,18 +6,12 @@ using Npgsql;
 using LibraryApp;
 using System.Collections;
 using System.Data.OleDb;
-using DALManageror;
 using System.Windows.Forms;
 
 namespace DataAccess.Adapter
 {
     public partial class TKChiPhiDieuTriAdapter : PgFunctions
     {
-        private static string SqlText(string value)
-        {
-            return (value ?? "").Replace("'", "''");
-        }
-
         #region Gets
         public DataTable GetCLS_ChiPhiNT(string pMaBN, string pMaBA, string pMaDV, int pToaCon, string pMaCon, string pChiPhiNT, int pTuNgay, int pDenNgay)
         {

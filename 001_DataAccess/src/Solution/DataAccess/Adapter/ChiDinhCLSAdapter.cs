@@ -7,7 +7,6 @@ using System.Collections;
 
 using Npgsql;
 using NpgsqlTypes;
-using MessageBoxAdv;
 using LibraryApp;
 using OTH;
 using DataAccess.Entity;

@@ -4,9 +4,6 @@ using Npgsql;
 using NpgsqlTypes;
 using System.Collections;
 using LibraryApp;
-using MessageBoxAdv;
-using DH2.Xml;
-using DH.Common;
 
 namespace DataAccess.Adapter
 {
@@ -15,11 +12,6 @@ namespace DataAccess.Adapter
     /// </summary>
 	public partial class ThongTinBenhNhanAdapter: PgFunctions 
 	{
-
-        private static String EscapeSqlLiteral(String value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
 
         #region " cap nhat thong tin "
 

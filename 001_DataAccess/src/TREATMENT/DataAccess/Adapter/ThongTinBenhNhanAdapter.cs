@@ -660,9 +660,5 @@ namespace DataAccess.Adapter
         }
         #endregion
 
-        private static string EscapeSqlLiteral(string pValue)
-        {
-            return (pValue ?? "").Replace("'", "''");
-        }
     }
 }

@@ -2,12 +2,9 @@ using System;
 using System.Data;
 using System.Windows.Forms;
 using Npgsql;
-using MessageBoxAdv;
 using NpgsqlTypes;
-using DH.Common;
 using DataAccess.Entity;
 using DataAccess.Adapter;
-using DataAccess.Resources;
 
 namespace DataAccess.Adapter
 {

@@ -1,11 +1,9 @@
 using System;
 using System.Collections;
 using Npgsql;
-using DH.Common;
 using NpgsqlTypes;
 using DataAccess.Entity;
 using DataAccess.Adapter;
-using DataAccess.Resources;
 
 namespace DataAccess.Adapter
 {

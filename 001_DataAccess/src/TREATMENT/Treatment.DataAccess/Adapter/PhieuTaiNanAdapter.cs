@@ -2,11 +2,8 @@ using System;
 using System.Data;
 using System.Windows.Forms;
 using DataAccess.Entity;
-using DataAccess.Resources;
-using MessageBoxAdv;
 using Npgsql;
 using NpgsqlTypes;
-using DH.Common;
 using DataAccess.Adapter;
 
 namespace DataAccess.Adapter

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using Npgsql;
 using NpgsqlTypes;
-using DH.Common;
 
 namespace DataAccess.Adapter
 {

@@ -339,11 +339,6 @@ namespace DataAccess.Adapter
            return data;
        }
 
-       private static string EscapeSqlText(string value)
-       {
-           return (value ?? "").Replace("'", "''");
-       }
-
        private static string BuildNumberList(string value)
        {
            string text = (value ?? "").Trim();

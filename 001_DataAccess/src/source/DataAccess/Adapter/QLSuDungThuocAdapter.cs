@@ -5,7 +5,6 @@ using System.Linq;
 using LibraryApp;
 using System.Windows.Forms;
 using NpgsqlTypes;
-using DH.Common.Data;
 using System.Data.SqlClient;
 
 namespace DataAccess.Adapter
@@ -179,9 +178,5 @@ namespace DataAccess.Adapter
             return rs;
         }
 
-        private static string EscapeSqlText(string pValue)
-        {
-            return pValue == null ? null : pValue.Replace("'", "''");
-        }
     }
 }

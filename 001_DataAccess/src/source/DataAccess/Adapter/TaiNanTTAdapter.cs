@@ -5,7 +5,6 @@ using LibraryApp;
 using System.Collections;
 using System.Windows.Forms;
 using NpgsqlTypes;
-using DH.Common.Data;
 
 namespace DataAccess.Adapter
 {
@@ -207,9 +206,9 @@ namespace DataAccess.Adapter
                                         "   tngt = :tngt " +
                                         " WHERE mabn=:mabn and maba =:maba ";
                 NpgsqlCommand zNpgSqlcomm = new NpgsqlCommand(zSqlCmd, this.bsConn);
-                zNpgSqlcomm.Parameters.Add("tngt", pTNGT);
-                zNpgSqlcomm.Parameters.Add("mabn", pMaBN);
-                zNpgSqlcomm.Parameters.Add("maba", pMaBA);
+                zNpgSqlcomm.Parameters.AddWithValue("tngt", pTNGT);
+                zNpgSqlcomm.Parameters.AddWithValue("mabn", pMaBN);
+                zNpgSqlcomm.Parameters.AddWithValue("maba", pMaBA);
                 zNpgSqlcomm.ExecuteNonQuery();
             }
             catch (Exception ex)
@@ -228,8 +227,8 @@ namespace DataAccess.Adapter
                                         " WHERE mabn=:mabn" +
                                         " and maba =:maba";
                 NpgsqlCommand zNpgSqlcomm = new NpgsqlCommand(zSqlCmd, this.bsConn);
-                zNpgSqlcomm.Parameters.Add("mabn", pMaBN ?? "");
-                zNpgSqlcomm.Parameters.Add("maba", pMaBA ?? "");
+                zNpgSqlcomm.Parameters.AddWithValue("mabn", pMaBN ?? "");
+                zNpgSqlcomm.Parameters.AddWithValue("maba", pMaBA ?? "");
                 zNpgSqlcomm.ExecuteNonQuery();
             }
             catch (Exception ex)
@@ -249,9 +248,9 @@ namespace DataAccess.Adapter
                                         " WHERE mabn=:mabn" +
                                         " and maba =:maba";
                 NpgsqlCommand zNpgSqlcomm = new NpgsqlCommand(zSqlCmd, this.bsConn);
-                zNpgSqlcomm.Parameters.Add("mabv", pMaBV ?? "");
-                zNpgSqlcomm.Parameters.Add("mabn", pMaBN ?? "");
-                zNpgSqlcomm.Parameters.Add("maba", pMaBA ?? "");
+                zNpgSqlcomm.Parameters.AddWithValue("mabv", pMaBV ?? "");
+                zNpgSqlcomm.Parameters.AddWithValue("mabn", pMaBN ?? "");
+                zNpgSqlcomm.Parameters.AddWithValue("maba", pMaBA ?? "");
                 zNpgSqlcomm.ExecuteNonQuery();
             }
             catch (Exception ex)

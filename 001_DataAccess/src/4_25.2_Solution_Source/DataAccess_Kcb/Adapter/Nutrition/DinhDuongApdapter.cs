@@ -6,7 +6,6 @@ using Npgsql;
 using NpgsqlTypes;
 using System.Data.Common;
 using LibraryApp;
-using LORDELIX.Common;
 
 namespace DataAccess.Adapter
 {
@@ -210,7 +209,7 @@ namespace DataAccess.Adapter
             catch (Exception ex)
             {
                 trans.Rollback();
-                LORDELIX.Common.MsgBoxAdv.Error(ex.ToString());
+                MsgBoxAdv.Error(ex.ToString());
             }
             return ret;
 
@@ -229,7 +228,7 @@ namespace DataAccess.Adapter
             }
             catch (Exception err)
             {
-                LORDELIX.Common.MsgBoxAdv.Error(err.ToString());
+                MsgBoxAdv.Error(err.ToString());
             }
             return dt;
         }
@@ -321,7 +320,7 @@ namespace DataAccess.Adapter
             }
             catch (Exception err)
             {
-                LORDELIX.Common.MsgBoxAdv.Error(err.ToString());
+                MsgBoxAdv.Error(err.ToString());
             }
             return dt;
         }
@@ -394,7 +393,7 @@ namespace DataAccess.Adapter
             }
             catch (Exception err)
             {
-                LORDELIX.Common.MsgBoxAdv.Error(err.ToString());
+                MsgBoxAdv.Error(err.ToString());
             }
             return dt;
         }
@@ -549,7 +548,7 @@ namespace DataAccess.Adapter
             }
             catch (Exception err)
             {
-                LORDELIX.Common.MsgBoxAdv.Error(err.ToString());
+                MsgBoxAdv.Error(err.ToString());
             }
             return dt;
         }
@@ -665,7 +664,7 @@ namespace DataAccess.Adapter
             }
             catch (Exception err)
             {
-                LORDELIX.Common.MsgBoxAdv.Error(err.ToString());
+                MsgBoxAdv.Error(err.ToString());
             }
             return dt;
         }

@@ -4,8 +4,6 @@ using Npgsql;
 using System.Data;
 using DataAccess;
 using LibraryApp;
-using MessageBoxAdv;
-using DH.Common.Logs;
 
 namespace DataAccess.Adapter
 {

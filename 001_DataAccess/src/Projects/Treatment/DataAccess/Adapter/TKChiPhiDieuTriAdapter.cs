@@ -3,8 +3,6 @@ using System.Data;
 using DataAccess;
 using LibraryApp;
 using Npgsql;
-using DataAdapter;
-using DataAdapter.Base;
 
 namespace DataAccess.Adapter
 {

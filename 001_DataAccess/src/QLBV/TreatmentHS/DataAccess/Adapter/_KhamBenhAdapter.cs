@@ -1,8 +1,4 @@
-using DataAccess._DataTable;
 using DataAccess.Entity;
-using DataAccess.Procedure;
-using DH.Common;
-using MessageBoxAdv;
 using Npgsql;
 using NpgsqlTypes;
 using System;

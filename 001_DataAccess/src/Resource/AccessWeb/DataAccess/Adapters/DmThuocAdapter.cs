@@ -3,7 +3,6 @@ using System.Data;
 using System.Collections;
 using Npgsql;
 using LibraryApp;
-using DH.Common.Infrastructure.Adapter;
 
 namespace DataAccess.Adapters
 {

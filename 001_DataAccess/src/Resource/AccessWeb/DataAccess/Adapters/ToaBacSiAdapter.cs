@@ -3,7 +3,6 @@ using System.Linq;
 using System.Data;
 using Npgsql;
 using LibraryApp;
-using DH.Common.Infrastructure.Adapter;
 
 namespace DataAccess.Adapters
 {

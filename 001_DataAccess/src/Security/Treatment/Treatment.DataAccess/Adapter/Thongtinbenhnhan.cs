@@ -6,14 +6,9 @@ namespace DataAccess.Adapter
     using Npgsql;
     using NpgsqlTypes;
     using System.Windows.Forms;
-    using MessageBoxAdv;
     using LibraryApp;
     public partial class ThongTinBenhNhanAdapter : PgFunctions
     {
-        private static string EscapeSql(string value)
-        {
-            return (value ?? "").Replace("'", "''");
-        }
         public void UpdateBHYT2(string pMaBNMe, string pMaBAMe, string pMaKBMe, string pMaBaCon, string pHoTen, DateTime pNgaySinh, string pTaiKhoan, string pTenMay, string pMaThe, string pMaBVKB, string pMaBVDK, string pTenBVDK, string pManocap, string pTennoicap, string pMaCC, decimal pTuyen, string pDiaChi, decimal pPTThu, DateTime pNgayBD, DateTime pNgayKT, int pVanChuyen, double pTienAn, double pTienThuKTC, string pMaHoNgheo, double pPTNganSach, double pMienChiTra, string pDTSS, int pNamSinh, decimal pGioiTinh,object ngaytach, object ngaymien, double pCannang, int pThongTuyen7312, decimal pDVTuoi, int pTuyenXML, int pSDNguonKhac, object ngaymien_ketthuc, object ngay5nam)
         {
             string cmdText;

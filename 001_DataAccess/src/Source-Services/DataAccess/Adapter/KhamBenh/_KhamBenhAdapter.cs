@@ -2,10 +2,6 @@ using System;
 using System.Windows.Forms;
 using Npgsql;
 using NpgsqlTypes;
-using DataAccess.Resource;
-using Resources;
-using DataAccess.Utilities;
-using MessageBoxAdv;
 namespace DataAccess.Adapter
 {
     public partial class _KhamBenhAdapter : PgFunctions

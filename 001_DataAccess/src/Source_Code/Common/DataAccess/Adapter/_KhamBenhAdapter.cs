@@ -1,5 +1,4 @@
 using System;
-using DH.Common;
 using Npgsql;
 namespace DataAccess.Adapter
 {

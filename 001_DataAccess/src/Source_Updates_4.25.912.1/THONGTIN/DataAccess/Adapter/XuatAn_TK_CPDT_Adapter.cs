@@ -1,4 +1,3 @@
-using DataAccess.DataObject;
 using System;
 using System.Data;
 using System.Linq;

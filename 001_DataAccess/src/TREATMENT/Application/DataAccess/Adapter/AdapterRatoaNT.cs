@@ -5,8 +5,6 @@ using System.Net;
 using Npgsql;
 using NpgsqlTypes;
 using LibraryApp;
-using Common.XML;
-using MessageBoxAdv;
 
 namespace DataAccess.Adapter
 { 

@@ -92,9 +92,5 @@ namespace DataAccess.Adapter
             return oDataTable;
         }
 
-        private static string SqlText(string pValue)
-        {
-            return pValue == null ? null : pValue.Replace("'", "''");
-        }
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using Npgsql;
 using DataAccess;
-using Connection;
-using MessageBoxAdv;
 using System.Windows.Forms;
 using NpgsqlTypes;
 

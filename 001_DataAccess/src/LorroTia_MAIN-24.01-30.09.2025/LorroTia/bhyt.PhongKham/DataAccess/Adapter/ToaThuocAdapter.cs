@@ -3,11 +3,8 @@ using System.Collections;
 using System.Data;
 using System.Data.OleDb;
 using DataAccess;
-using DataAccess.Logic;
-using DH.Common;
 using Npgsql;
 using OTH;
-using OTH.KeThuoc;
 
 namespace DataAccess.Adapter
 {

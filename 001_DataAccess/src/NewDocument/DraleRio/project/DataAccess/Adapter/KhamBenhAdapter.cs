@@ -4,7 +4,6 @@ using System.Linq;
 using System.Data;
 using System.Data.Common;
 using Npgsql;  
-using DV2.Connection;
 using LibraryApp;
 using System.Windows.Forms;
 
