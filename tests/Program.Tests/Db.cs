@@ -1,4 +1,4 @@
-using System.Data;
+using System.Windows.Forms;
 using LibraryApp;
 using Npgsql;
 using Xunit;
@@ -20,6 +20,25 @@ namespace Program.Tests
         {
             using (var cmd = new NpgsqlCommand(sql, ClsConnection.conn))
                 return cmd.ExecuteScalar();
+        }
+
+        /// <summary>Answers the next message box that opens (OK, Yes or No) and counts it.</summary>
+        public static int Boxes;
+
+        public static void Answer(DialogResult answer)
+        {
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms)
+                {
+                    timer.Stop();
+                    Boxes++;
+                    f.DialogResult = answer;
+                    return;
+                }
+            };
+            timer.Start();
         }
     }
 }

@@ -40,7 +40,7 @@ namespace Program.Tests
             Assert.True(systems.checkTableName("nhatky"));
             Assert.False(systems.checkTableName("khongco"));
             Assert.Equal("giatri", systems.checkColumName("system", "giatri")["column_name"]);
-            Assert.Equal(0, systems.checkColumName("system", "khongco").Count);
+            Assert.Empty(systems.checkColumName("system", "khongco"));
             Assert.True(systems.checkColunm("tents", "system", ClsConnection.DataBase));
             Assert.False(systems.checkColunm("tents", "system", "khac"));
             var now = (DateTime)Db.Scalar("select localtimestamp");
