@@ -68,3 +68,173 @@ CREATE TABLE current.pshdxn (
     ngayxoa timestamp,
     taikhoan varchar(50)
 );
+
+-- issue 10: ChuyenVien, DsChuyenVien, ChuyenKhoa, XuatDieuVe, TronVien, TuVong, HenRaVien, GiayChungSinh
+-- thang holds 'MM/yyyy' where adapters pass the working month as thang/nam (CheckKetChuyen(strThangLV))
+ALTER TABLE current.thangkt ALTER COLUMN thang TYPE varchar(7);
+
+CREATE TABLE IF NOT EXISTS current.bnnoitru ();
+ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS mabn varchar(20), ADD COLUMN IF NOT EXISTS maba varchar(20), ADD COLUMN IF NOT EXISTS makb varchar(20),
+    ADD COLUMN IF NOT EXISTS madv varchar(20), ADD COLUMN IF NOT EXISTS maphong varchar(20), ADD COLUMN IF NOT EXISTS sogiuong varchar(20), ADD COLUMN IF NOT EXISTS buong varchar(20),
+    ADD COLUMN IF NOT EXISTS madt varchar(20), ADD COLUMN IF NOT EXISTS mathe varchar(30), ADD COLUMN IF NOT EXISTS manv varchar(20), ADD COLUMN IF NOT EXISTS mahsba varchar(30),
+    ADD COLUMN IF NOT EXISTS ngayvv timestamp, ADD COLUMN IF NOT EXISTS ngayrv timestamp, ADD COLUMN IF NOT EXISTS ngayvao date, ADD COLUMN IF NOT EXISTS ngaykcb timestamp,
+    ADD COLUMN IF NOT EXISTS namvien integer, ADD COLUMN IF NOT EXISTS ravien integer, ADD COLUMN IF NOT EXISTS thangrv varchar(2), ADD COLUMN IF NOT EXISTS namrv varchar(4),
+    ADD COLUMN IF NOT EXISTS xoa integer DEFAULT 0, ADD COLUMN IF NOT EXISTS dagui integer, ADD COLUMN IF NOT EXISTS iddienbien varchar(30), ADD COLUMN IF NOT EXISTS namsinh integer,
+    ADD COLUMN IF NOT EXISTS maicd varchar(20), ADD COLUMN IF NOT EXISTS kqcdoan varchar(500), ADD COLUMN IF NOT EXISTS maicdp varchar(200), ADD COLUMN IF NOT EXISTS kqcdoanp varchar(1000),
+    ADD COLUMN IF NOT EXISTS madvvv varchar(20), ADD COLUMN IF NOT EXISTS noigt varchar(200), ADD COLUMN IF NOT EXISTS cdoantd varchar(500), ADD COLUMN IF NOT EXISTS manvvv varchar(20),
+    ADD COLUMN IF NOT EXISTS lydovv varchar(500), ADD COLUMN IF NOT EXISTS maicdvv varchar(20), ADD COLUMN IF NOT EXISTS kqcdoanvv varchar(500), ADD COLUMN IF NOT EXISTS maicdpvv varchar(200),
+    ADD COLUMN IF NOT EXISTS kqcdoanpvv varchar(1000), ADD COLUMN IF NOT EXISTS tinhtrangvv varchar(500), ADD COLUMN IF NOT EXISTS loidan varchar(1000),
+    ADD COLUMN IF NOT EXISTS mach numeric, ADD COLUMN IF NOT EXISTS huyetap varchar(20), ADD COLUMN IF NOT EXISTS nhietdo numeric, ADD COLUMN IF NOT EXISTS nhiptho numeric,
+    ADD COLUMN IF NOT EXISTS cannang numeric, ADD COLUMN IF NOT EXISTS chieucao numeric, ADD COLUMN IF NOT EXISTS vongdau numeric, ADD COLUMN IF NOT EXISTS vongnguc numeric,
+    ADD COLUMN IF NOT EXISTS bansao_cccd integer, ADD COLUMN IF NOT EXISTS the_bhyt integer, ADD COLUMN IF NOT EXISTS giay_cv integer, ADD COLUMN IF NOT EXISTS giay_to_khac varchar(500),
+    ADD COLUMN IF NOT EXISTS mappdt varchar(20), ADD COLUMN IF NOT EXISTS tinhtrang varchar(1000), ADD COLUMN IF NOT EXISTS ghichu varchar(1000), ADD COLUMN IF NOT EXISTS ketluan varchar(1000),
+    ADD COLUMN IF NOT EXISTS ngaytv timestamp, ADD COLUMN IF NOT EXISTS matttv varchar(20), ADD COLUMN IF NOT EXISTS matgtv varchar(20), ADD COLUMN IF NOT EXISTS maicdtv varchar(20),
+    ADD COLUMN IF NOT EXISTS nguyennhantv varchar(500), ADD COLUMN IF NOT EXISTS khamnghiemtt numeric, ADD COLUMN IF NOT EXISTS maicdgp varchar(20), ADD COLUMN IF NOT EXISTS kqcdoangp varchar(500),
+    ADD COLUMN IF NOT EXISTS tvtruoc24h varchar(10), ADD COLUMN IF NOT EXISTS quyen varchar(20), ADD COLUMN IF NOT EXISTS so varchar(20), ADD COLUMN IF NOT EXISTS tvtdcapcuu integer,
+    ADD COLUMN IF NOT EXISTS ngayhen timestamp, ADD COLUMN IF NOT EXISTS henrv numeric, ADD COLUMN IF NOT EXISTS madvhen varchar(20), ADD COLUMN IF NOT EXISTS manvhen varchar(20),
+    ADD COLUMN IF NOT EXISTS ngaylap timestamp, ADD COLUMN IF NOT EXISTS travedieutri integer, ADD COLUMN IF NOT EXISTS ngaytrave timestamp;
+
+ALTER TABLE current.dmbenhnhan ADD COLUMN IF NOT EXISTS gioitinh integer, ADD COLUMN IF NOT EXISTS ngaysinh timestamp, ADD COLUMN IF NOT EXISTS diachi varchar(500),
+    ADD COLUMN IF NOT EXISTS noict varchar(500), ADD COLUMN IF NOT EXISTS diachinoict varchar(500), ADD COLUMN IF NOT EXISTS cmnd varchar(20), ADD COLUMN IF NOT EXISTS ngaycap date,
+    ADD COLUMN IF NOT EXISTS noicap varchar(200), ADD COLUMN IF NOT EXISTS dienthoai varchar(20), ADD COLUMN IF NOT EXISTS madt varchar(20), ADD COLUMN IF NOT EXISTS manghe varchar(20),
+    ADD COLUMN IF NOT EXISTS maxa varchar(20), ADD COLUMN IF NOT EXISTS maqg varchar(20);
+
+CREATE TABLE IF NOT EXISTS current.psdangky ();
+ALTER TABLE current.psdangky ADD COLUMN IF NOT EXISTS mabn varchar(20), ADD COLUMN IF NOT EXISTS maba varchar(20), ADD COLUMN IF NOT EXISTS makb varchar(20),
+    ADD COLUMN IF NOT EXISTS tuoi integer, ADD COLUMN IF NOT EXISTS dvttuoi integer, ADD COLUMN IF NOT EXISTS tiepnhan varchar(20), ADD COLUMN IF NOT EXISTS mathe varchar(30),
+    ADD COLUMN IF NOT EXISTS loaiqh varchar(50), ADD COLUMN IF NOT EXISTS hotenqh varchar(200), ADD COLUMN IF NOT EXISTS diachiqh varchar(500), ADD COLUMN IF NOT EXISTS namsinhqh varchar(10),
+    ADD COLUMN IF NOT EXISTS tuoiqh varchar(10), ADD COLUMN IF NOT EXISTS dienthoaiqh varchar(20), ADD COLUMN IF NOT EXISTS cmndqh varchar(20);
+
+CREATE TABLE IF NOT EXISTS current.khambenh ();
+ALTER TABLE current.khambenh ADD COLUMN IF NOT EXISTS mabn varchar(20), ADD COLUMN IF NOT EXISTS maba varchar(20), ADD COLUMN IF NOT EXISTS makb varchar(20),
+    ADD COLUMN IF NOT EXISTS dakham integer, ADD COLUMN IF NOT EXISTS mach numeric, ADD COLUMN IF NOT EXISTS huyetap varchar(20), ADD COLUMN IF NOT EXISTS nhietdo numeric,
+    ADD COLUMN IF NOT EXISTS nhiptho numeric, ADD COLUMN IF NOT EXISTS cannang numeric, ADD COLUMN IF NOT EXISTS chieucao numeric, ADD COLUMN IF NOT EXISTS vongdau numeric;
+
+CREATE TABLE IF NOT EXISTS current.dmdoituong ();
+ALTER TABLE current.dmdoituong ADD COLUMN IF NOT EXISTS madt varchar(20), ADD COLUMN IF NOT EXISTS tendt varchar(200), ADD COLUMN IF NOT EXISTS bhyt integer;
+CREATE TABLE IF NOT EXISTS current.dmdonvi ();
+ALTER TABLE current.dmdonvi ADD COLUMN IF NOT EXISTS madv varchar(20), ADD COLUMN IF NOT EXISTS tendv varchar(200), ADD COLUMN IF NOT EXISTS loaidv integer,
+    ADD COLUMN IF NOT EXISTS dieutri varchar(1), ADD COLUMN IF NOT EXISTS khoaduoc integer, ADD COLUMN IF NOT EXISTS xoa integer DEFAULT 0, ADD COLUMN IF NOT EXISTS ma_khoa_cv2348 varchar(20);
+CREATE TABLE IF NOT EXISTS current.dmnhanvien ();
+ALTER TABLE current.dmnhanvien ADD COLUMN IF NOT EXISTS manv varchar(20), ADD COLUMN IF NOT EXISTS holot varchar(100), ADD COLUMN IF NOT EXISTS ten varchar(50),
+    ADD COLUMN IF NOT EXISTS holot_thuan varchar(100), ADD COLUMN IF NOT EXISTS madv varchar(20), ADD COLUMN IF NOT EXISTS trangthai varchar(1), ADD COLUMN IF NOT EXISTS macc_hanhnghe_cv2348 varchar(30);
+CREATE TABLE IF NOT EXISTS current.dmbenhvien ();
+ALTER TABLE current.dmbenhvien ADD COLUMN IF NOT EXISTS mabv varchar(20), ADD COLUMN IF NOT EXISTS tenbv varchar(200), ADD COLUMN IF NOT EXISTS tuyencmkt integer,
+    ADD COLUMN IF NOT EXISTS chuyenvien integer, ADD COLUMN IF NOT EXISTS xoa integer DEFAULT 0;
+CREATE TABLE IF NOT EXISTS current.dmlydocv (malydocv varchar(20), diengiai varchar(200));
+CREATE TABLE IF NOT EXISTS current.dmdantoc ();
+ALTER TABLE current.dmdantoc ADD COLUMN IF NOT EXISTS madt varchar(20), ADD COLUMN IF NOT EXISTS tendt varchar(100);
+CREATE TABLE IF NOT EXISTS current.dmnghe ();
+ALTER TABLE current.dmnghe ADD COLUMN IF NOT EXISTS manghe varchar(20), ADD COLUMN IF NOT EXISTS tennghe varchar(200);
+CREATE TABLE IF NOT EXISTS current.dmquocgia ();
+ALTER TABLE current.dmquocgia ADD COLUMN IF NOT EXISTS maqg varchar(20), ADD COLUMN IF NOT EXISTS tenqg varchar(100);
+CREATE TABLE IF NOT EXISTS current.dmppdt ();
+ALTER TABLE current.dmppdt ADD COLUMN IF NOT EXISTS mappdt varchar(20), ADD COLUMN IF NOT EXISTS diengiai varchar(200);
+CREATE TABLE IF NOT EXISTS current.dmcls ();
+ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS macls varchar(20), ADD COLUMN IF NOT EXISTS tencls varchar(300), ADD COLUMN IF NOT EXISTS dvt varchar(20), ADD COLUMN IF NOT EXISTS kho varchar(10);
+CREATE TABLE IF NOT EXISTS current.chidinhcls ();
+ALTER TABLE current.chidinhcls ADD COLUMN IF NOT EXISTS mabn varchar(20), ADD COLUMN IF NOT EXISTS maba varchar(20), ADD COLUMN IF NOT EXISTS makb varchar(20),
+    ADD COLUMN IF NOT EXISTS idchidinh varchar(30), ADD COLUMN IF NOT EXISTS macls varchar(20), ADD COLUMN IF NOT EXISTS madv varchar(20), ADD COLUMN IF NOT EXISTS soluong numeric,
+    ADD COLUMN IF NOT EXISTS dongia numeric, ADD COLUMN IF NOT EXISTS xoa integer DEFAULT 0, ADD COLUMN IF NOT EXISTS ngaykcb timestamp, ADD COLUMN IF NOT EXISTS ngaykq timestamp,
+    ADD COLUMN IF NOT EXISTS ma_giuong varchar(20);
+CREATE TABLE IF NOT EXISTS current.phauthuat ();
+ALTER TABLE current.phauthuat ADD COLUMN IF NOT EXISTS id varchar(30), ADD COLUMN IF NOT EXISTS mabn varchar(20), ADD COLUMN IF NOT EXISTS maba varchar(20),
+    ADD COLUMN IF NOT EXISTS makb varchar(20), ADD COLUMN IF NOT EXISTS macls varchar(20), ADD COLUMN IF NOT EXISTS ngaygiobd timestamp, ADD COLUMN IF NOT EXISTS ngaygiokt timestamp,
+    ADD COLUMN IF NOT EXISTS maicdt varchar(20), ADD COLUMN IF NOT EXISTS kqcdoant varchar(500), ADD COLUMN IF NOT EXISTS kqcdoanpt varchar(1000),
+    ADD COLUMN IF NOT EXISTS manv_bspt varchar(20), ADD COLUMN IF NOT EXISTS manv_bsgm varchar(20), ADD COLUMN IF NOT EXISTS tinhhinhpt integer,
+    ADD COLUMN IF NOT EXISTS vande_lienquan varchar(1000), ADD COLUMN IF NOT EXISTS ketqua_sau_phauthuat varchar(1000), ADD COLUMN IF NOT EXISTS phuongphap_phauthuat integer,
+    ADD COLUMN IF NOT EXISTS phuongphap_gayme varchar(200), ADD COLUMN IF NOT EXISTS dieutri_ngoai_phauthuat integer, ADD COLUMN IF NOT EXISTS dieutri_ngoaipt_cuthe varchar(1000),
+    ADD COLUMN IF NOT EXISTS taibien_phauthuat varchar(1000), ADD COLUMN IF NOT EXISTS taibien_khac varchar(1000), ADD COLUMN IF NOT EXISTS noidung_danghe varchar(1000);
+
+-- Transfers: chuyenvien (noitru 0 outpatient, 1 inpatient, 2 draft), chuyenvienlao (tuberculosis), their numbers, HIV follow-on care
+CREATE TABLE IF NOT EXISTS current.chuyenvien ();
+ALTER TABLE current.chuyenvien ADD COLUMN IF NOT EXISTS mabn varchar(20), ADD COLUMN IF NOT EXISTS maba varchar(20), ADD COLUMN IF NOT EXISTS makb varchar(20),
+    ADD COLUMN IF NOT EXISTS noitru integer, ADD COLUMN IF NOT EXISTS maicd varchar(20), ADD COLUMN IF NOT EXISTS kqcdoan varchar(500), ADD COLUMN IF NOT EXISTS maicdp varchar(200),
+    ADD COLUMN IF NOT EXISTS kqcdoanp varchar(1000), ADD COLUMN IF NOT EXISTS ngaycv timestamp, ADD COLUMN IF NOT EXISTS mabv varchar(20), ADD COLUMN IF NOT EXISTS lydo varchar(500),
+    ADD COLUMN IF NOT EXISTS malydocv varchar(20), ADD COLUMN IF NOT EXISTS phuongtien varchar(200), ADD COLUMN IF NOT EXISTS manvc varchar(20), ADD COLUMN IF NOT EXISTS dauhieuls varchar(1000),
+    ADD COLUMN IF NOT EXISTS tinhtrang varchar(1000), ADD COLUMN IF NOT EXISTS manv varchar(20), ADD COLUMN IF NOT EXISTS taikhoan varchar(50), ADD COLUMN IF NOT EXISTS tenmay varchar(100),
+    ADD COLUMN IF NOT EXISTS thangkt varchar(2), ADD COLUMN IF NOT EXISTS namkt varchar(4), ADD COLUMN IF NOT EXISTS madv varchar(20), ADD COLUMN IF NOT EXISTS maphong varchar(20),
+    ADD COLUMN IF NOT EXISTS sogiuong varchar(20), ADD COLUMN IF NOT EXISTS noigioithieu numeric, ADD COLUMN IF NOT EXISTS xetnghiem varchar(1000), ADD COLUMN IF NOT EXISTS thuoc varchar(1000),
+    ADD COLUMN IF NOT EXISTS socv varchar(20), ADD COLUMN IF NOT EXISTS lydoct numeric, ADD COLUMN IF NOT EXISTS htchuyen numeric, ADD COLUMN IF NOT EXISTS kqdieutri numeric,
+    ADD COLUMN IF NOT EXISTS huongdt varchar(1000), ADD COLUMN IF NOT EXISTS tuyencmkt numeric, ADD COLUMN IF NOT EXISTS dudk numeric, ADD COLUMN IF NOT EXISTS giatri1nam numeric,
+    ADD COLUMN IF NOT EXISTS phuongphaptt varchar(1000), ADD COLUMN IF NOT EXISTS la_nguoi_benh integer, ADD COLUMN IF NOT EXISTS xoa integer DEFAULT 0, ADD COLUMN IF NOT EXISTS ngayxoa timestamp;
+CREATE TABLE IF NOT EXISTS current.chuyenvienlao (LIKE current.chuyenvien INCLUDING DEFAULTS);
+CREATE TABLE IF NOT EXISTS current.socv (socv varchar(20), tam boolean, dacap boolean);
+CREATE TABLE IF NOT EXISTS current.chuyentiep (
+    mabn varchar(20), makb varchar(20), manv varchar(20), tinhtrang varchar(1000), lydo varchar(1000), noinhan varchar(500),
+    ngaychuyen timestamp, ngaychamsoc timestamp, arv numeric, arvls varchar(200), arvcd4 varchar(50), arvlym varchar(50), arvcn varchar(50),
+    pdbd varchar(200), pdbdtu timestamp, cottu timestamp, cotden timestamp, chandoan varchar(1000), bk varchar(200), pdsd varchar(200),
+    pdsdtu timestamp, pdsdden timestamp, gdls numeric, benhly varchar(1000), luuy varchar(1000), cd4 varchar(50), lym varchar(50),
+    hb varchar(50), alt varchar(50), arvtu timestamp, arvden timestamp, thuoc1 varchar(200), soluong1 numeric, thuoc2 varchar(200),
+    soluong2 numeric, thuoc3 varchar(200), soluong3 numeric, thuoc4 varchar(200), soluong4 numeric, xoa integer DEFAULT 0, ngayxoa timestamp
+);
+
+-- Department moves
+CREATE TABLE IF NOT EXISTS current.chuyenphong (
+    mabn varchar(20), maba varchar(20), makb varchar(20), ngaychuyen date, madvc varchar(20), mapc varchar(20), madvn varchar(20), mapn varchar(20),
+    taikhoan varchar(50), tenmay varchar(100), thangkt varchar(2), namkt varchar(4), ngayvao date
+);
+
+-- Ward cabinet returns (loaixn 'ntt'): documents, lines, stock, work table, document numbering
+ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS kyhieu varchar(20), ADD COLUMN IF NOT EXISTS ngaylap date, ADD COLUMN IF NOT EXISTS giolap timestamp,
+    ADD COLUMN IF NOT EXISTS noitru numeric, ADD COLUMN IF NOT EXISTS khochan varchar(20), ADD COLUMN IF NOT EXISTS khole varchar(20), ADD COLUMN IF NOT EXISTS tutruc varchar(20),
+    ADD COLUMN IF NOT EXISTS thanhtien numeric, ADD COLUMN IF NOT EXISTS taikhoan varchar(50), ADD COLUMN IF NOT EXISTS tenmay varchar(100), ADD COLUMN IF NOT EXISTS thangkt varchar(2),
+    ADD COLUMN IF NOT EXISTS namkt varchar(4), ADD COLUMN IF NOT EXISTS ghichu varchar(1000), ADD COLUMN IF NOT EXISTS ngayxoa timestamp, ADD COLUMN IF NOT EXISTS dain integer,
+    ADD COLUMN IF NOT EXISTS nhanct integer;
+ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS kyhieu varchar(20), ADD COLUMN IF NOT EXISTS ngayhd date, ADD COLUMN IF NOT EXISTS ngaylap date,
+    ADD COLUMN IF NOT EXISTS giolap timestamp, ADD COLUMN IF NOT EXISTS madt varchar(20), ADD COLUMN IF NOT EXISTS noitru numeric, ADD COLUMN IF NOT EXISTS madv varchar(20),
+    ADD COLUMN IF NOT EXISTS khochan varchar(20), ADD COLUMN IF NOT EXISTS khole varchar(20), ADD COLUMN IF NOT EXISTS tutruc varchar(20), ADD COLUMN IF NOT EXISTS solo varchar(50),
+    ADD COLUMN IF NOT EXISTS visa varchar(50), ADD COLUMN IF NOT EXISTS theodon numeric, ADD COLUMN IF NOT EXISTS sang numeric, ADD COLUMN IF NOT EXISTS trua numeric,
+    ADD COLUMN IF NOT EXISTS chieu numeric, ADD COLUMN IF NOT EXISTS toi numeric, ADD COLUMN IF NOT EXISTS iddienbien varchar(30), ADD COLUMN IF NOT EXISTS tenmay varchar(100),
+    ADD COLUMN IF NOT EXISTS thangkt varchar(2), ADD COLUMN IF NOT EXISTS namkt varchar(4);
+ALTER TABLE current.dmthuoc ADD COLUMN IF NOT EXISTS maloai varchar(20), ADD COLUMN IF NOT EXISTS madd varchar(20), ADD COLUMN IF NOT EXISTS tyle_tt numeric;
+CREATE TABLE IF NOT EXISTS current.dmduongdung ();
+ALTER TABLE current.dmduongdung ADD COLUMN IF NOT EXISTS madd varchar(20), ADD COLUMN IF NOT EXISTS duongdung varchar(100);
+CREATE TABLE IF NOT EXISTS current.dmkho ();
+ALTER TABLE current.dmkho ADD COLUMN IF NOT EXISTS makho varchar(20), ADD COLUMN IF NOT EXISTS mahh varchar(20);
+CREATE TABLE IF NOT EXISTS current.dmkhocp ();
+ALTER TABLE current.dmkhocp ADD COLUMN IF NOT EXISTS khocp varchar(20), ADD COLUMN IF NOT EXISTS diengiai varchar(200);
+CREATE TABLE IF NOT EXISTS current.pstonkho ();
+ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS oid serial, ADD COLUMN IF NOT EXISTS madv varchar(20), ADD COLUMN IF NOT EXISTS mahh varchar(20),
+    ADD COLUMN IF NOT EXISTS giavat numeric, ADD COLUMN IF NOT EXISTS giaxuat numeric, ADD COLUMN IF NOT EXISTS giabhyt numeric, ADD COLUMN IF NOT EXISTS giakc numeric,
+    ADD COLUMN IF NOT EXISTS handung varchar(20), ADD COLUMN IF NOT EXISTS solo varchar(50), ADD COLUMN IF NOT EXISTS visa varchar(50), ADD COLUMN IF NOT EXISTS thangkt varchar(2),
+    ADD COLUMN IF NOT EXISTS namkt varchar(4), ADD COLUMN IF NOT EXISTS tondau numeric DEFAULT 0, ADD COLUMN IF NOT EXISTS nhap numeric DEFAULT 0, ADD COLUMN IF NOT EXISTS xuat numeric DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS toncuoi numeric DEFAULT 0, ADD COLUMN IF NOT EXISTS uutien varchar(1), ADD COLUMN IF NOT EXISTS xoa integer DEFAULT 0;
+CREATE TABLE IF NOT EXISTS current.tkdatatemp ();
+ALTER TABLE current.tkdatatemp ADD COLUMN IF NOT EXISTS formstatus varchar(10), ADD COLUMN IF NOT EXISTS mahh varchar(20), ADD COLUMN IF NOT EXISTS giavat numeric,
+    ADD COLUMN IF NOT EXISTS giaxuat numeric, ADD COLUMN IF NOT EXISTS handung varchar(20), ADD COLUMN IF NOT EXISTS visa varchar(50), ADD COLUMN IF NOT EXISTS solo varchar(50),
+    ADD COLUMN IF NOT EXISTS soluong numeric, ADD COLUMN IF NOT EXISTS sohd varchar(20), ADD COLUMN IF NOT EXISTS ngaylv date, ADD COLUMN IF NOT EXISTS loaixn varchar(10),
+    ADD COLUMN IF NOT EXISTS trangthai varchar(1), ADD COLUMN IF NOT EXISTS change varchar(1), ADD COLUMN IF NOT EXISTS module varchar(100), ADD COLUMN IF NOT EXISTS tenmay varchar(100),
+    ADD COLUMN IF NOT EXISTS tenmaywin varchar(100), ADD COLUMN IF NOT EXISTS khocp varchar(20), ADD COLUMN IF NOT EXISTS tutruc varchar(20), ADD COLUMN IF NOT EXISTS thangkt varchar(2),
+    ADD COLUMN IF NOT EXISTS namkt varchar(4), ADD COLUMN IF NOT EXISTS madv varchar(20), ADD COLUMN IF NOT EXISTS da_can_kho integer;
+CREATE TABLE IF NOT EXISTS current.capsoct ();
+ALTER TABLE current.capsoct ADD COLUMN IF NOT EXISTS thangkt varchar(2), ADD COLUMN IF NOT EXISTS namkt varchar(4), ADD COLUMN IF NOT EXISTS loaixn varchar(10),
+    ADD COLUMN IF NOT EXISTS tenmay varchar(100), ADD COLUMN IF NOT EXISTS stt numeric, ADD COLUMN IF NOT EXISTS maloai varchar(10);
+
+-- Next document number of a month, machine and kind: the stt kept in capsoct plus one
+CREATE OR REPLACE FUNCTION current.generatesohd(p_thangkt text, p_namkt text, p_tenmay text, p_loaixn text, p_maloai text) RETURNS text AS $$
+    SELECT (COALESCE(max(stt), 0) + 1)::text FROM current.capsoct
+     WHERE thangkt = p_thangkt AND namkt = p_namkt AND upper(tenmay) = upper(p_tenmay) AND upper(loaixn) = upper(p_loaixn)
+       AND COALESCE(maloai, '') = COALESCE(p_maloai, '');
+$$ LANGUAGE sql;
+CREATE OR REPLACE FUNCTION current.reverse(text) RETURNS text AS 'SELECT pg_catalog.reverse($1)' LANGUAGE sql IMMUTABLE;
+
+-- Birth and death certificate books; newborns
+CREATE TABLE IF NOT EXISTS current.dmquyencs (quyen varchar(20), kyhieu varchar(20), tuso varchar(6), denso varchar(6), sohientai varchar(6), sudung integer);
+CREATE TABLE IF NOT EXISTS current.dmquyentv (LIKE current.dmquyencs);
+CREATE TABLE IF NOT EXISTS current.ttcon ();
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS mabame varchar(20), ADD COLUMN IF NOT EXISTS maba varchar(20), ADD COLUMN IF NOT EXISTS quyen varchar(20),
+    ADD COLUMN IF NOT EXISTS so varchar(20), ADD COLUMN IF NOT EXISTS xoa integer DEFAULT 0;
+
+-- Closed months: store tables hold the same columns as their current twins
+DO $$
+DECLARE t text; c record;
+BEGIN
+    FOREACH t IN ARRAY ARRAY['bnnoitru', 'psdangky', 'chuyenvien', 'chuyenvienlao', 'chuyenphong', 'chungtu', 'pshdxn'] LOOP
+        EXECUTE format('CREATE TABLE IF NOT EXISTS store.%I ()', t);
+        FOR c IN SELECT attname, format_type(atttypid, atttypmod) AS typ FROM pg_attribute
+                  WHERE attrelid = ('current.' || t)::regclass AND attnum > 0 AND NOT attisdropped LOOP
+            EXECUTE format('ALTER TABLE store.%I ADD COLUMN IF NOT EXISTS %I %s', t, c.attname, c.typ);
+        END LOOP;
+    END LOOP;
+END $$;

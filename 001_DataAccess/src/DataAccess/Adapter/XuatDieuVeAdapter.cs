@@ -634,7 +634,7 @@ namespace DataAccess.Adapter
                     }
                     else
                     {
-                        var oValueHD = new object[] { strThang, strNam, strLoaixn, strTenMay, pSTT, strLoaixnSTT };
+                        var oValueHD = new object[] { strThang, strNam, strLoaixn, strTenMay, Convert.ToInt32(pSTT), strLoaixnSTT };
                         PgInsert(aFieldHD, aFieldTypeHD, clsTableName.T_capsoct, oValueHD, pTrans);
                     }
                 }
