@@ -20,7 +20,7 @@ pg_ctlcluster 15 main start 2>/dev/null || pg_ctlcluster 15 main status >/dev/nu
 for i in $(seq 1 30); do su postgres -c "pg_isready -q" && break; sleep 1; done
 su postgres -c "psql -q -c \"ALTER USER postgres PASSWORD 'postgres'\""
 su postgres -c "dropdb --if-exists dbhospital && createdb dbhospital"
-su postgres -c "psql -q -v ON_ERROR_STOP=1 -d dbhospital" < db/schema.sql
+su postgres -c "PGOPTIONS='-c client_min_messages=warning' psql -q -v ON_ERROR_STOP=1 -d dbhospital" < db/schema.sql
 
 dotnet build Program.sln -nologo -v q
 xvfb-run -a dotnet test tests/Program.Tests/Program.Tests.csproj --no-build -nologo
