@@ -159,7 +159,7 @@ namespace DataAccess
             cmd.CommandType = CommandType.StoredProcedure;
             for (int i = 0; i < pTS.Length; i++)
             {
-                cmd.Parameters.AddWithValue("$" + (1).ToString() + i.ToString(), pTS[i]);
+                cmd.Parameters.AddWithValue(pTS[i]);
             }
             object temp = cmd.ExecuteScalar();
             return temp;

@@ -534,7 +534,7 @@ namespace DataAccess.Adapter
                     }
                     else
                     {
-                        object[] dataHD = { this.strThang, this.strNam, pLoaiDT, this.strTenMay, pSTT, "" };
+                        object[] dataHD = { this.strThang, this.strNam, pLoaiDT, this.strTenMay, Convert.ToInt32(pSTT), "" };
 
                         this.PgInsert(aFieldHD, aFieldTypeHD, clsTableName.T_capsoct, dataHD, pTrans);
                     }
@@ -710,7 +710,7 @@ namespace DataAccess.Adapter
                    + "      AND hd.thangkt = '" + strThang + "'"
                    + "     AND hd.namkt = '" + strNam + "' "
                    + "     AND hd.madv = '" + strMaKhoa + "' " + strWhere
-                   + "GROUP BY hd.mahh, hh.tenhh, hh.tenhc, hh.dvt, hh.manhom, nh.tennhom, "
+                   + " GROUP BY hd.mahh, hh.tenhh, hh.tenhc, hh.dvt, hh.manhom, nh.tennhom, "
                    + "      hh.kho, hh.khoql, khoql.diengiai , hd.loaidt "
                    + " ORDER BY hh.khoql, nh.tennhom, hh.tenhh ";
 
