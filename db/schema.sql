@@ -261,6 +261,7 @@ ALTER TABLE current.tkdatatemp ADD COLUMN IF NOT EXISTS khocp varchar(20);
 ALTER TABLE current.tkdatatemp ADD COLUMN IF NOT EXISTS thangkt varchar(2);
 ALTER TABLE current.tkdatatemp ADD COLUMN IF NOT EXISTS namkt varchar(4);
 ALTER TABLE current.tkdatatemp ADD COLUMN IF NOT EXISTS madv varchar(20);
+ALTER TABLE current.tkdatatemp ADD COLUMN IF NOT EXISTS da_can_kho integer;
 
 -- Drug requisitions (DuTru) and their lines; store holds closed months
 CREATE TABLE IF NOT EXISTS current.dutru (

@@ -156,6 +156,9 @@ namespace Program.Tests
             Assert.Equal("3may1000001", soHD);
             Assert.Single(tmo.GetDsChungTu("BN1", "BA1", 0, "").Rows);
             Assert.Equal("TMO", Db.Scalar("select kyhieu from current.pshdxn where sohd = '" + soHD + "'"));
+            var xuatTra = tmo.getThuocTMO_Xuat_Tra("BN1", "BA1", "KCP1", "DT1", 0, "", "", "", "");
+            Assert.Equal(8m, xuatTra.Item1.Rows[0]["xuat"]);
+            Assert.Equal(3m, xuatTra.Item2.Rows[0]["tra"]);
             Assert.Equal(3m, Db.Scalar("select tamnhap from current.pstonkho where khocp = 'KCP1' and mahh = 'T2'"));
             Assert.False(tmo.CheckKhoaThang());
             Db.Exec("insert into current.thangkt (thangkt, namkt, dakhoa) values ('12', '2026', true)");

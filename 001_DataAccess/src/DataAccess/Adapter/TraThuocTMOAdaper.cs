@@ -1063,7 +1063,7 @@ namespace DataAccess.Adapter
                 strSQL1 += "           AND COALESCE(ct.macls,'') = :macls ";
                 strSQL1 += "           AND COALESCE(ct.idchidinh,'') = :idchidinh ";
                 strSQL1 += "     AND COALESCE(hd.toacon, 0) = " + itoacon + macon + theokhoa;
-                strSQL1 += "GROUP BY  hd.mahh, hd.loaixn, hd.khole, hd.bhyt, hd.sohd, hd.sohdx, b.tenhh, b.tenhc, b.hamluong, b.ghichu, b.dvt, hd.soctvp ";
+                strSQL1 += " GROUP BY  hd.mahh, hd.loaixn, hd.khole, hd.bhyt, hd.sohd, hd.sohdx, b.tenhh, b.tenhc, b.hamluong, b.ghichu, b.dvt, hd.soctvp ";
                 strSQL1 += "ORDER BY hd.mahh";
                 strSQL1 = strSQL1 ?? "";
                 NpgsqlCommand cmd1 = new NpgsqlCommand(strSQL1, bsConn);
