@@ -121,7 +121,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void KhamBenh_specialty_sheet_is_written_once_then_updated()
+        public void _KhamBenh_specialty_sheet_is_written_once_then_updated()
         {
             Patient();
             Db.Exec("delete from current.kbphukhoa; delete from current.kbtongquat;"
