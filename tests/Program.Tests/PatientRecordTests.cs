@@ -1,0 +1,251 @@
+using System;
+using System.Windows.Forms;
+using BusinessLogic.Classes;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class PatientRecordTests
+    {
+        const string The1 = "DN4797900000001", The2 = "HC4797900000002";
+        static readonly DateTime D1 = new DateTime(2026, 1, 1), D2 = new DateTime(2026, 12, 31);
+
+        /// <summary>Two inpatients of December 2026: BN1 (insured, Khoa Nội) and BN2 (paying, Khoa Ngoại).</summary>
+        static void Patients()
+        {
+            Db.Exec("delete from current.dmbenhnhan; delete from current.bnnoitru; delete from current.psdangky; delete from current.dmdoituong;"
+                + "delete from current.dmdonvi; delete from current.dmgioitinh; delete from current.dmthebhyt; delete from current.chinhdoituong;"
+                + "delete from current.nhatky; delete from current.chungtu;"
+                + "insert into current.dmbenhnhan (mabn, holot, ten, ngaysinh, gioitinh, diachi) values"
+                + " ('BN1', 'Nguyễn Văn', 'An', '1980-05-01', 1, 'Q1'), ('BN2', 'Trần Thị', 'Bình', '1990-02-03', 0, 'Q3');"
+                + "insert into current.bnnoitru (mabn, maba, makb, ngayvv, madv, madt, mathe) values"
+                + " ('BN1', 'BA1', 'KB1', '2026-12-01 08:00', 'K01', 'BH', '" + The1 + "'), ('BN2', 'BA2', 'KB2', '2026-12-03 09:00', 'K02', 'TP', '');"
+                + "insert into current.psdangky (mabn, maba, makb, tuoi, dvttuoi, madt, mathe, loaiqh, hotenqh) values"
+                + " ('BN1', 'BA1', 'KB1', 46, 1, 'BH', '" + The1 + "', 'Vợ', 'Lê Thị Cúc'), ('BN2', 'BA2', 'KB2', 36, 1, 'TP', '', 'Chồng', 'Phạm Văn Dũng');"
+                + "insert into current.dmdoituong (madt, tendt, bhyt) values ('BH', 'Bảo hiểm', 1), ('TP', 'Thu phí', 0);"
+                + "insert into current.dmdonvi (madv, tendv) values ('K01', 'Khoa Nội'), ('K02', 'Khoa Ngoại');"
+                + "insert into current.dmgioitinh values (0, 'Nữ'), (1, 'Nam')");
+        }
+
+        [Fact]
+        public void ThongTinBenhNhan_reads_and_corrects_the_admission_record()
+        {
+            Patients();
+            var ttbn = new ThongTinBenhNhan("12/2026", "BN1", "BA1", "KB1");
+
+            var ht = ttbn.GetThongTinBenhNhan("BN1", "BA1", "KB1");
+            Assert.Equal("An", ht["ten"]);
+            Assert.Equal("Nam", ht["tengioitinh"]);
+            Assert.Equal("Bảo hiểm", ht["tendt"]);
+            Assert.Equal("Năm", ht["tendvtuoi"]);
+            Assert.Empty(ttbn.GetThongTinBenhNhan("BN1", "BA2", "KB1"));
+
+            ttbn.UpdateThongTinBenhNhan("BN1", "BA1", "KB1", "Nguyễn Văn", "Anh", 1, new DateTime(1980, 5, 1), 46, 1, "VN", "Q5", "0909", "", "", "01",
+                "", "", "", "", "BH", The1, D1, D2, "79001", "Con", "Nguyễn Văn Bé", "Q5", "0908", "", 1, new DateTime(2010, 1, 1), 16);
+
+            ht = ttbn.GetThongTinBenhNhan("BN1", "BA1", "KB1");
+            Assert.Equal("Anh", ht["ten"]);
+            Assert.Equal("Q5", ht["diachi"]);
+            Assert.Equal(1, ht["loaigoi"]);
+            Assert.Equal("Nguyễn Văn Bé", ttbn.getThongTinNguoiThan("BN1", "BA1", "KB1")["hotenqh"]);
+            Assert.Equal("Phạm Văn Dũng", ttbn.getThongTinNguoiThan("BN2", "BA2", "KB2")["hotenqh"]);
+        }
+
+        [Fact]
+        public void ThongTinBenhNhan_checks_and_changes_the_insurance_card()
+        {
+            Patients();
+            var ttbn = new ThongTinBenhNhan("12/2026", "BN2", "BA2", "KB2");
+
+            Assert.True(ttbn.ktTrungMaThe(The1, "BN2", "KB2", "BA2"));
+            Assert.False(ttbn.ktTrungMaThe(The1, "BN1", "KB1", "BA1"));
+            Assert.Equal("Bệnh nhân: Nguyễn Văn An. Khoa Nội", ttbn.GetBN(The1));
+
+            ttbn.UpdateChinhDoiTuong("BN2", "BA2", "KB2", "BH", The2, D1, D2, "79001", "79001", "79", "Chồng", "Phạm Văn Dũng", "Q3", "HC", 1,
+                "TP", "", D1, D1, "", DateTime.Now, "bs01", "may1", "có thẻ", "K02", "79", "", 0, 1, 3, 80m, "", "", "", "bs01", "Treatment",
+                DBNull.Value, DBNull.Value, DBNull.Value);
+
+            Assert.Equal("BH" + The2, Db.Scalar("select madt || mathe from current.bnnoitru where mabn = 'BN2'"));
+            Assert.Equal("Bệnh nhân: Trần Thị Bình", ttbn.GetBNTheBHYT(The2));
+            Assert.True(ttbn.ktTrungDMTheBHYT("BN1", The2));
+            Assert.False(ttbn.ktTrungDMTheBHYT("BN2", The2));
+            Assert.Equal("TP>BH", Db.Scalar("select madt_bd || '>' || madt from current.chinhdoituong"));
+            Assert.Equal(1L, Db.Scalar("select count(*) from current.nhatky where tacvu = 'Chỉnh đối tượng'"));
+
+            Db.Answer(DialogResult.OK);
+            ttbn.UpdateChinhDoiTuong("BN2", "BA2", "KB2", "XX", The2, D1, D2, "79001", "79001", "79", "", "", "", "HC", 1,
+                "BH", The2, D1, D2, "", DateTime.Now, "bs01", "may1", "sai", "K02", "79", "", 0, 1, 3, 80m, "", "", "", "bs01", "Treatment",
+                DBNull.Value, DBNull.Value, DBNull.Value);
+            Assert.Equal(1L, Db.Scalar("select count(*) from current.chinhdoituong"));
+            Assert.Equal("BH", Db.Scalar("select madt from current.bnnoitru where mabn = 'BN2'"));
+        }
+
+        [Fact]
+        public void BenhNhan_lists_visits_and_stays_of_the_month_or_from_the_month_on()
+        {
+            Patients();
+            Db.Exec("delete from current.khambenh; delete from current.dmketqua;"
+                + "update current.bnnoitru set ravien = 1, ngayrv = '2026-12-06', thangrv = '12', namrv = '2026', makq = '1' where mabn = 'BN1';"
+                + "insert into current.dmketqua (makq, tenkq) values ('1', 'Khỏi');"
+                + "insert into current.psdangky (mabn, maba, makb, ttkham) values ('BN1', '', 'KB0', 1);"
+                + "insert into current.khambenh (mabn, makb, maba, ngaykcb, maicd, thangkt, namkt) values ('BN1', 'KB0', '', '2026-12-10', 'J00', '12', '2026')");
+            var bn = new BenhNhan("12", "2026", "11", "2026", "K01", "", "bs01", "may1");
+
+            var month = bn.GetLichSuBenh("BN1", "12", "2026", false, "");
+            Assert.Equal(2, month.Rows.Count);
+            Assert.Contains(month.Select(), r => (string)r["noitru"] == "X" && (string)r["tenkq"] == "Khỏi" && (int)r["songay"] == 5);
+            Assert.Equal(0, bn.GetLichSuBenh("BN1", "11", "2026", false, "").Rows.Count);
+            Assert.Equal(2, bn.GetLichSuBenh("BN1", "11", "2026", true, "").Rows.Count);
+            Assert.Single(bn.GetLichSuBenh("", "12", "2026", false, The1).Rows);
+        }
+
+        [Fact]
+        public void ChinhThongTin_deletes_and_restores_a_record_and_sees_its_costs()
+        {
+            Patients();
+            var ctt = new ChinhThongTin("12/2026", "12", "2026", "bs01", "may1");
+
+            ctt.XoaHoSoBenhAn("BN1", "BA1", "Nguyễn Văn An", "bs01", "may1", "Treatment");
+            Assert.Equal(2, Db.Scalar("select namvien from current.bnnoitru where mabn = 'BN1'"));
+            Assert.Equal(1, Db.Scalar("select namvien from current.bnnoitru where mabn = 'BN2'"));
+            ctt.PhucHoiHoSoBenhAn("BN1", "BA1", "Nguyễn Văn An", "bs01", "may1", "Treatment");
+            Assert.Equal(1, Db.Scalar("select namvien from current.bnnoitru where mabn = 'BN1'"));
+            ctt.UpdateNgayVV("BN1", "BA1", new DateTime(2026, 11, 30, 7, 0, 0), "Nguyễn Văn An", "01/12/2026", "Treatment");
+            Assert.Equal(new DateTime(2026, 11, 30, 7, 0, 0), Db.Scalar("select ngayvv from current.bnnoitru where mabn = 'BN1'"));
+            Assert.Equal(3L, Db.Scalar("select count(*) from current.nhatky where taikhoan = 'bs01'"));
+
+            Assert.False(ctt.KiemTraCoChiPhiPhatSinh("BN1", "BA1"));
+            Db.Exec("insert into current.chungtu (sohd, makh, mabn, xoa, noitru) values ('HD1', 'BA1', 'BN1', 0, 1)");
+            Assert.True(ctt.KiemTraCoChiPhiPhatSinh("BN1", "BA1"));
+            Assert.False(ctt.KiemTraCoChiPhiPhatSinh("BN2", "BA2"));
+        }
+
+        [Fact]
+        public void HSBA_signs_in_and_checks_rights()
+        {
+            Db.Exec("delete from current.dmnhanvien; insert into current.dmnhanvien (manv, holot, ten, taikhoan, matkhau, trangthai, duockham) values"
+                + " ('NV1', 'Lê', 'Hoa', 'bs01', '123', '1', '1'), ('NV2', 'Võ', 'Nam', 'bs02', '456', '1', '0'), ('NV3', 'Đỗ', 'Lan', 'bs03', '789', '0', '1')");
+            var hsba = new HSBA();
+
+            Assert.Equal(1, hsba.CheckTaiKhoan("BS01", "123"));
+            Assert.Equal(0, hsba.CheckTaiKhoan("bs01", "456"));
+            Assert.Equal(0, hsba.CheckTaiKhoan("bs03", "789"));
+            Assert.Equal("NV2", hsba.checkUser("bs02", "456"));
+            Assert.Equal("", hsba.checkUser("bs02", "123"));
+            Assert.Equal(1, hsba.CheckDuocKham("bs01"));
+            Assert.Equal(0, hsba.CheckDuocKham("bs02"));
+        }
+
+        [Fact]
+        public void HSBA_saves_the_record_section_by_section()
+        {
+            Patients();
+            Db.Exec("delete from current.hsba");
+            var hsba = new HSBA();
+
+            hsba.InsertChung("BN1", "BA1", "KB1", "YHCT", 2, 1, 1, "Yêu thống", "Lý hư hàn", "", "Thận", "", "", "Phong hàn", "bs01");
+            hsba.InsertTongKet("BN1", "BA1", "KB1", "YHCT", "", "Ổn định", "Đỡ", "Tái khám", 1, 0, 2, 3, 0, "", "Châm cứu", "bs02");
+            hsba.InsertChung("BN2", "BA2", "KB2", "YHCT", 1, 2, 1, "Tý chứng", "", "", "", "", "", "", "bs02");
+
+            var ba = hsba.getBenhAn("BN1", "BA1", "KB1", "YHCT");
+            Assert.Equal("Yêu thống", ba["benhdanh"]);
+            Assert.Equal("Châm cứu", ba["ppdieutri_yhct"]);
+            Assert.Equal(3, ba["numxetnghiem"]);
+            Assert.Equal(2L, Db.Scalar("select count(*) from current.hsba"));
+            Assert.True(hsba.checkUSER("BN1", "BA1", "KB1", "bs02"));
+            Assert.False(hsba.checkUSER("BN1", "BA1", "KB1", "bs01"));
+            Assert.False(hsba.checkNhapBenhAn("BN1", "BA2", "KB1", "bs01"));
+            Assert.Empty(hsba.getBenhAn("BN1", "BA1", "KB1", "KHAC"));
+            Assert.Equal("Nguyễn Văn An", hsba.getPhanChung("BN1", "BA1", "KB1")["hoten"]);
+            Assert.Equal(5, hsba.TinhNgay(new DateTime(2026, 12, 1, 22, 0, 0), new DateTime(2026, 12, 5, 6, 0, 0)));
+        }
+
+        [Fact]
+        public void BL2163_gives_the_patient_and_relative_of_one_stay()
+        {
+            Patients();
+            var bl = new BL2163();
+
+            Assert.Equal("Bình", bl.getThongTin("BN2", "BA2", "KB2")["ten"]);
+            Assert.Equal("Chồng", bl.getNguoiThan("BN2", "BA2", "KB2")["loaiqh"]);
+            Assert.Equal("Vợ", bl.getNguoiThan("BN1", "BA1", "KB1")["loaiqh"]);
+            Assert.Empty(bl.getNguoiThan("BN2", "BA1", "KB2"));
+            Assert.Equal(3, bl.getGioiTinh().Rows.Count);
+        }
+
+        [Fact]
+        public void BLCapSoCT_keeps_one_counter_per_month_type_and_machine()
+        {
+            Db.Exec("delete from current.capsoct");
+            var cap = new BLCapSoCT();
+            cap.capsoct = new DataAccess.Entity.CapSoCT("12", "2026", "xbb", "may1", 5, "T");
+
+            Assert.Null(cap.GetSott());
+            Assert.True(cap.Update());
+            cap.capsoct.Stt = 6;
+            Assert.True(cap.Update());
+
+            Assert.Equal(6m, cap.GetSott());
+            Assert.Equal(1L, Db.Scalar("select count(*) from current.capsoct"));
+            cap.capsoct.Tenmay = "may2";
+            Assert.Null(cap.GetSott());
+        }
+
+        [Fact]
+        public void InBenhAn_gives_the_inpatient_record_to_print()
+        {
+            Patients();
+            Db.Exec("update current.bnnoitru set ngayrv = '2026-12-05 10:00', madvvv = 'K02' where mabn = 'BN1'");
+            var inBA = new _InBenhAn("12", "2026", "K01", "bs01", "may1");
+
+            var ba = inBA.GetBenhAnNoi("BN1", "BA1");
+            Assert.Equal(5, ba["ngaydt"]);
+            Assert.Equal("Khoa Nội", ba["tendv"]);
+            Assert.Equal("Vợ Lê Thị Cúc", ba["quanhe"]);
+            Assert.Equal(0m, ba["noigioithieu"]);
+            var rv = inBA.GetThongTinRaVien("BN1", "BA1");
+            Assert.Equal("Khoa Ngoại", rv["tendv"]);
+            Assert.Equal("05/12/2026 10:00:00", rv["ngayrv"]);
+            Assert.Empty(inBA.GetThongTinRaVien("BN1", "BA2"));
+        }
+
+        [Fact]
+        public void TomTatBA_adds_changes_and_deletes_the_summary()
+        {
+            Db.Exec("delete from current.tomtatba");
+            var tt = new TomTatBA();
+
+            tt.InsertTomTatBA("BN1", "BA1", "Viêm phổi", "Kháng sinh", "Khỏi", "Tái khám", 1, D2, "NV1");
+            tt.InsertTomTatBA("BN2", "BA2", "Gãy xương", "Bó bột", "Đỡ", "", 1, D2, "NV1");
+            tt.UpdateTomTatBA("BN1", "BA1", "Viêm phổi phải", "Kháng sinh", "Khỏi", "Tái khám", 1, D2, "NV2");
+
+            Assert.Equal("Viêm phổi phải", tt.GetTomTatBA("BN1", "BA1")["qtcdoan"]);
+            Assert.Equal("Gãy xương", tt.GetTomTatBA("BN2", "BA2")["qtcdoan"]);
+            Assert.True(tt.checkEXIST_BN("BN1", "BA1"));
+            tt.DeleteTomTatBA("BN1", "BA1", 1);
+            Assert.Empty(tt.GetTomTatBA("BN1", "BA1"));
+            Assert.False(tt.checkEXIST_BN("BN1", "BA1"));
+        }
+
+        [Fact]
+        public void TongKetBenhAn_saves_once_per_record_and_lists_the_patients_history()
+        {
+            Db.Exec("delete from current.tongketba; delete from current.dmcachdt; delete from current.dmnhanvien;"
+                + "insert into current.dmcachdt values (1, 'Phẫu thuật'); insert into current.dmnhanvien (manv, holot, ten) values ('NV1', 'Lê', 'Hoa');"
+                + "insert into current.tongketba (mabn, makb, maba, qtbenhly) values ('BN1', 'KB0', 'BA0', 'lần trước')");
+            var tk = new _TongKetBenhAn("12", "2026", "K01", "bs01", "may1");
+
+            tk.Insert_TongKetBA("BN1", "KB1", "BA1", "Đau bụng", "", "", 1, "", "", "", "", "", "", "", "", 0, 0, "", "Khỏi", "", "", "", "NV1", D2, "A");
+            tk.Insert_TongKetBA("BN1", "KB1", "BA1", "Đau bụng cấp", "", "", 1, "", "", "", "", "", "", "", "", 0, 0, "", "Khỏi", "", "", "", "NV1", D2, "A");
+
+            var ba = tk.GetTongKetBA("BN1", "BA1");
+            Assert.Equal("Đau bụng cấp", ba["qtbenhly"]);
+            Assert.Equal("Phẫu thuật", ba["cachdtdg"]);
+            Assert.Equal("Lê Hoa", ba["tennv"]);
+            Assert.Equal("12", ba["thangkt"]);
+            var ls = tk.GetLichSuTongKetBA("BN1", "BA1");
+            Assert.Equal(2, ls.Rows.Count);
+            Assert.Single(ls.Select("hientai = 1"));
+        }
+    }
+}
