@@ -159,6 +159,15 @@ ALTER TABLE current.dmthebhyt ADD COLUMN IF NOT EXISTS mabn varchar, ADD COLUMN 
     ADD COLUMN IF NOT EXISTS ngaybd date, ADD COLUMN IF NOT EXISTS ngaykt date, ADD COLUMN IF NOT EXISTS mabvdk varchar,
     ADD COLUMN IF NOT EXISTS mabvkb varchar, ADD COLUMN IF NOT EXISTS manoicap varchar, ADD COLUMN IF NOT EXISTS macc varchar,
     ADD COLUMN IF NOT EXISTS themoi integer;
+CREATE TABLE IF NOT EXISTS current.dmchucai ();
+ALTER TABLE current.dmchucai ADD COLUMN IF NOT EXISTS macc varchar, ADD COLUMN IF NOT EXISTS maql varchar,
+    ADD COLUMN IF NOT EXISTS moi integer, ADD COLUMN IF NOT EXISTS ptthu numeric, ADD COLUMN IF NOT EXISTS ptngansach numeric,
+    ADD COLUMN IF NOT EXISTS vanchuyen integer;
+ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS vanchuyen integer, ADD COLUMN IF NOT EXISTS nkho integer,
+    ADD COLUMN IF NOT EXISTS tienthu_ktc numeric, ADD COLUMN IF NOT EXISTS tienhotro numeric, ADD COLUMN IF NOT EXISTS mahongheo varchar,
+    ADD COLUMN IF NOT EXISTS ptngansach numeric, ADD COLUMN IF NOT EXISTS mienchitra numeric, ADD COLUMN IF NOT EXISTS thetam integer,
+    ADD COLUMN IF NOT EXISTS tuyenxml integer, ADD COLUMN IF NOT EXISTS sdnguonkhac integer;
+ALTER TABLE current.psdangky ADD COLUMN IF NOT EXISTS luongtt numeric;
 CREATE TABLE IF NOT EXISTS current.chinhdoituong ();
 ALTER TABLE current.chinhdoituong ADD COLUMN IF NOT EXISTS mabn varchar, ADD COLUMN IF NOT EXISTS makb varchar,
     ADD COLUMN IF NOT EXISTS maba varchar, ADD COLUMN IF NOT EXISTS madt_bd varchar, ADD COLUMN IF NOT EXISTS mathe_bd varchar,

@@ -60,6 +60,11 @@ namespace Program.Tests
             Assert.True(ttbn.ktTrungMaThe(The1, "BN2", "KB2", "BA2"));
             Assert.False(ttbn.ktTrungMaThe(The1, "BN1", "KB1", "BA1"));
             Assert.Equal("Bệnh nhân: Nguyễn Văn An. Khoa Nội", ttbn.GetBN(The1));
+            Db.Exec("delete from current.dmchucai; insert into current.dmchucai values ('DN', '4', 1, 80, 0, 0), ('HC', '4', 1, 95, 5, 1)");
+            Assert.Equal(80m, ttbn.GetPTThu("DN", "4", 1));
+            Assert.Equal(1, ttbn.KTQLVanChuyen("hc", "4"));
+            Assert.Equal(0, ttbn.KTQLVanChuyen("DN", "4"));
+            Assert.False(ttbn.KTChuCai("ZZ"));
 
             ttbn.UpdateChinhDoiTuong("BN2", "BA2", "KB2", "BH", The2, D1, D2, "79001", "79001", "79", "Chồng", "Phạm Văn Dũng", "Q3", "HC", 1,
                 "TP", "", D1, D1, "", DateTime.Now, "bs01", "may1", "có thẻ", "K02", "79", "", 0, 1, 3, 80m, "", "", "", "bs01", "Treatment",
