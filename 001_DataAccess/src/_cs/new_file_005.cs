@@ -227,7 +227,7 @@ namespace DataAccess.Adapters
                         toaphacdo.Ghichu }, trans);
 
                 TableName = clsTableName.tbl_c_ctthuoc;
-                PgDelete(TableName, "matoa", toaphacdo.Matoa, trans);
+                PgDelete("matoa", TableName, toaphacdo.Matoa, trans);
 
                 string[] arrField1 = new string[] {  "mahh", "soluong", "chidinh", "matoa" };
                 NpgsqlDbType[] arrType1 = new NpgsqlDbType[] { 
@@ -262,8 +262,8 @@ namespace DataAccess.Adapters
             try
             {
                 trans = bsConn.BeginTransaction();
-                PgDelete(clsTableName.tbl_c_ctthuoc, "matoa", toaphacdo.Matoa, trans);
-                PgDelete(clsTableName.tbl_c_toaphacdo, "matoa", toaphacdo.Matoa, trans);
+                PgDelete("matoa", clsTableName.tbl_c_ctthuoc, toaphacdo.Matoa, trans);
+                PgDelete("matoa", clsTableName.tbl_c_toaphacdo, toaphacdo.Matoa, trans);
 
                 trans.Commit();
                 result = true;

@@ -236,7 +236,6 @@ namespace DataAccess.Adapter
             sql += " SELECT nv.manv, nv.holot || ' ' || nv.ten as hoten, cv.tencv ";
             sql += "   FROM current.dmnhanvien nv ";
             sql += "      LEFT OUTER JOIN current.dmchucvu cv ON nv.macv = cv.macv ";
-            sql += "  ORDER BY nv.manv ";
             return GetOneRowH(sql, "manv", pMa, pDieuKien);
         }
 

@@ -180,7 +180,7 @@ namespace DataAccess.Adapters
 
                  trans = bsConn.BeginTransaction();
                  TableName = clsTableName.tbl_c_ctthuocbs;
-                 PgDelete(TableName, "idtoabs", pIdToaBS.ToString(), trans);
+                 PgDelete("idtoabs", TableName, pIdToaBS.ToString(), trans);
                  string[] arrField2 = new string[] { "mahh", "soluong", "chidinh", "idtoabs" };
                  NpgsqlTypes.NpgsqlDbType[] arrType2 = new NpgsqlTypes.NpgsqlDbType[]{
                                                  NpgsqlTypes.NpgsqlDbType.Varchar,  

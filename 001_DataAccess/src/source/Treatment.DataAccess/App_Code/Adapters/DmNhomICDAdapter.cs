@@ -19,7 +19,7 @@ namespace DataAccess.Adapters
             try
             {
                 dt = new DataTable("dmnhomicd");
-                dt = this.GetTable(ClsTableName.tbl_dmnhomicd, "");
+                dt = this.GetTable("SELECT * FROM " + ClsTableName.tbl_dmnhomicd);
             }
             catch
             {

@@ -1,0 +1,9 @@
+namespace DataAccess.Entity
+{
+    public class DmNhomICD : IEntity
+    {
+        public DmNhomICD()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace DataAccess.Entity
+{
+    public class DmThuoc : IEntity
+    {
+        public DmThuoc()
+        {
+        }
+    }
+}
