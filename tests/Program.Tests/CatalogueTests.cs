@@ -290,5 +290,78 @@ namespace Program.Tests
             Assert.True(bv.Insert());
             Assert.Equal(1L, Db.Scalar("select count(*) from current.dmbenhvien where mabv = '79002' and xoa = 2"));
         }
+
+        static DataTable Lines(params object[] mahhSoluongChidinh)
+        {
+            var dt = new DataTable();
+            dt.Columns.Add("mahh"); dt.Columns.Add("soluong", typeof(decimal)); dt.Columns.Add("chidinh");
+            for (int i = 0; i < mahhSoluongChidinh.Length; i += 3)
+                dt.Rows.Add(mahhSoluongChidinh[i], mahhSoluongChidinh[i + 1], mahhSoluongChidinh[i + 2]);
+            return dt;
+        }
+
+        [Fact]
+        public void ToaPhacDo_numbers_saves_changes_and_deletes_a_protocol_with_its_drugs()
+        {
+            Drugs();
+            Db.Exec("delete from current.toaphacdo; delete from current.ctthuoc; delete from current.toabacsi;"
+                + "insert into current.toaphacdo (matoa, tentoa) values ('PD0007', 'Cũ'), ('X1', 'Khác')");
+            var pd = new ToaPhacDo();
+            pd.toaphacdo.Matoa = pd.GetMaToa("PD", 4);
+            pd.toaphacdo.Tentoa = "Sốt";
+            pd.toaphacdo.Ngayuong = 3;
+            pd.toaphacdo.Chedoan = pd.toaphacdo.Sinhhoat = pd.toaphacdo.Ghichu = "";
+            pd.toaphacdo.Toathuoc = Lines("T1", 6m, "ngày 2 lần", "T2", 1m, "tối");
+
+            Assert.Equal("PD0008", pd.toaphacdo.Matoa);
+            Assert.True(pd.Insert());
+            Assert.Equal(new[] { "PD0007", "PD0008", "X1" }, Col(pd.GetPhacDo(), "matoa"));
+            Assert.Equal(new[] { "Paracetamol", "Cao ích mẫu" }, Col(pd.GetThuocToaPhatDo("PD0008"), "tenhh"));
+            Assert.Equal(2, new CTThuoc().GetThuoc("PD0008").Rows.Count);
+            pd.toaphacdo.Toathuoc = Lines("T1", 4m, "sáng");
+            pd.toaphacdo.Tentoa = "Sốt cao";
+            Assert.True(pd.Update());
+            Assert.Equal(4m, new CTThuoc().GetThuoc("PD0008").Rows.Cast<DataRow>().Single()["soluong"]);
+            Assert.Equal("Sốt cao", pd.GetPhacDoView().Select("matoa = 'PD0008'")[0]["tentoa"]);
+            Assert.True(pd.Delete());
+            Assert.Equal(0L, Db.Scalar("select count(*) from current.ctthuoc where matoa = 'PD0008'"));
+            Assert.Equal(new[] { "PD0007", "X1" }, Col(pd.GetPhacDo(), "matoa"));
+            Assert.Empty(new CTThuoc().GetThuoc("").Rows);
+        }
+
+        [Fact]
+        public void ToaBacSi_keeps_a_doctors_templates_in_order_with_their_drugs()
+        {
+            Drugs();
+            Db.Exec("delete from current.toaphacdo; delete from current.ctthuoc; delete from current.toabacsi; delete from current.ctthuocbs;"
+                + "insert into current.toaphacdo (matoa, tentoa) values ('PD0001', 'Sốt'), ('PD0002', 'Ho')");
+            var bs = new ToaBacSi();
+            bs.toabacsi = new DataAccess.Entity.ToaBacSi { Manv = "BS1", Matoa = "M1", Diengiai = "Mẫu 1", Ngayuong = 2, Toabacsi = Lines("T1", 4m, "sáng") };
+            Assert.True(bs.InsertToaMau());
+            bs.toabacsi = new DataAccess.Entity.ToaBacSi { Manv = "BS1", Matoa = "PD0001", Ngayuong = 5, Toabacsi = Lines("T2", 1m, "tối") };
+            Assert.True(bs.Insert(true));
+            bs.toabacsi.Toabacsi = Lines("T2", 2m, "tối", "T1", 1m, "trưa");
+            Assert.True(bs.Update());
+
+            DataTable mau = bs.GetToaMau("BS1", 1, 1, 1);
+            Assert.Equal(new[] { "M1" }, Col(mau, "matoa"));
+            Assert.Equal(new[] { "M1", "PD0001" }, Col(new ToaPhacDo().GetToaMauBacSi("BS1"), "matoa"));
+            Assert.Equal(new[] { "PD0001" }, Col(bs.GetToaPhacDo("BS1"), "matoa"));
+            Assert.Equal(2, new CTThuocBS().GetThuocToaBs("BS1", "PD0001").Rows.Count);
+            int id = Convert.ToInt32(mau.Rows[0]["idtoabs"]);
+            Assert.Equal("sáng", new CTThuocBS().GetThuocToaMauBs("BS1", id).Rows[0]["chidinh"]);
+            Assert.Equal("BS1", new ToaPhacDo().GetPhacDoBacSi("BS1").Select("matoa = 'PD0001'")[0]["manv"]);
+
+            Assert.True(bs.moveUpDown("BS1", "PD0001", 2, "M1", 1));
+            Assert.Equal(new[] { "PD0001", "M1" }, Col(new ToaPhacDo().GetToaMauBacSi("BS1"), "matoa"));
+            bs.toabacsi = new DataAccess.Entity.ToaBacSi { Manv = "BS1", Idtoabs = id, Matoa = "M1", Diengiai = "Mẫu sửa", Toabacsi = Lines("T2", 9m, "x") };
+            Assert.True(bs.UpdateToaMau());
+            Assert.Equal(9m, new CTThuocBS().GetThuocToaMauBs("BS1", id).Rows.Cast<DataRow>().Single()["soluong"]);
+            Assert.True(bs.DeleteToaMau());
+            bs.toabacsi.Matoa = "PD0001";
+            Assert.True(bs.Delete());
+            Assert.Equal(0L, Db.Scalar("select count(*) from current.toabacsi"));
+            Assert.Equal(0L, Db.Scalar("select count(*) from current.ctthuocbs"));
+        }
     }
 }

@@ -66,7 +66,7 @@ namespace DataAccess.Adapters
             dt = new DataTable();
             try
             {
-                string strSQL = " select pd.matoa, tentoa, diengiai, bs.ngayuong, bs.chedoan, bs.sinhhoat, bs.ghichu, bs.idtoabs, bs.stt"
+                string strSQL = " select pd.matoa, tentoa, pd.diengiai, bs.ngayuong, bs.chedoan, bs.sinhhoat, bs.ghichu, bs.idtoabs, bs.stt"
                               + " from " + clsTableName.tbl_c_toaphacdo + " as pd "
                               + " inner join " + clsTableName.tbl_c_toabacsi + " as bs on pd.matoa = bs.matoa and bs.manv=:manv "
                               + " order by bs.stt";

@@ -33,7 +33,7 @@ namespace DataAccess.Adapters
                         " from " + clsTableName.tbl_c_toaphacdo + " as pd" +
                         " left join " + clsTableName.tbl_c_ctthuoc + " as ct on pd.matoa = ct.matoa" +
                         " left join " + oTableName.tbl_dmthuoc + " as th on ct.mahh = th.mahh" +
-                        " where  pd.matoa = 1";
+                        " where  pd.matoa = '1'";
                     cmd = new NpgsqlCommand(sql, this.bsConn);
                     da = new NpgsqlDataAdapter(cmd);
                     da.Fill(dt);
