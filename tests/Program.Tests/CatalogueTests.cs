@@ -363,5 +363,60 @@ namespace Program.Tests
             Assert.Equal(0L, Db.Scalar("select count(*) from current.toabacsi"));
             Assert.Equal(0L, Db.Scalar("select count(*) from current.ctthuocbs"));
         }
+
+        [Fact]
+        public void GetDM_reads_one_row_of_each_general_catalogue_by_its_code()
+        {
+            Staff();
+            Db.Exec("delete from current.dmdantoc; delete from current.dmdoituong; delete from current.dmicd; delete from current.dmkhocp; delete from current.dmdonvi;"
+                + " delete from current.dmchucvu; delete from current.dmchidinh;"
+                + "insert into current.dmdantoc values ('01', 'Kinh'), ('02', 'Tày');"
+                + "insert into current.dmdoituong values ('1', 'BHYT', 1, 1, 0), ('2', 'Thu phí', 0, 0, 0);"
+                + "insert into current.dmicd (maicd, tenviet, xoa) values ('A00', 'Tả', 0), ('Z99', 'Đã xóa', 1);"
+                + "insert into current.dmchucvu values ('CV1', 'Trưởng khoa');"
+                + "insert into current.dmkhocp values ('KL1', 'Kho lẻ', 2, 1, 1, 'KC1'), ('KC1', 'Kho chẵn', 1, 0, 1, null), ('KC2', 'Kho chẵn 2', 1, 0, 1, null);"
+                + "insert into current.dmdonvi values ('TT01', 'Tủ trực', 'KL1', 0)");
+            var dm = new GetDM();
+
+            Assert.Equal("Tày", dm.GetDanToc("02")["tendt"]);
+            Assert.Equal("", dm.GetDanToc("09")["tendt"]);
+            Assert.Equal(0m, dm.GetDoiTuong("2")["bhyt"]);
+            Assert.Empty(dm.GetDoiTuongTreEmBH("2"));
+            Assert.Equal(2, dm.GetDMDoiTuong().Rows.Count);
+            Assert.Equal("Tả", dm.GetICD10("A00")["tenviet"]);
+            Assert.Equal("", dm.GetICD10("Z99")["tenviet"]);
+            Assert.Equal("Nguyễn Văn An", dm.GetNhanVien("BS1")["hoten"]);
+            Assert.Empty(dm.GetNhanVien("BS2"));
+            Assert.Equal("Trưởng khoa", dm.GetNhanVien("BS1", "nv.madv = 'K01'")["tencv"]);
+            Assert.Equal("BS1", dm.GetMaNV("an"));
+            Assert.Equal(new[] { "KC1", "KC2" }, Col(dm.GetDMKhoChan(), "madv"));
+            Assert.Equal("KC1", dm.GetKhoTuTruc("79001", "", "TT01", 1)["khocpc"]);
+            dm.insertLieuDung("1 viên", "K01");
+            dm.insertLieuDung("2 viên", "K01");
+            decimal id = Convert.ToDecimal(dm.getLieuDung("K01").Rows[0]["id"]);
+            dm.updateLieuDung(id, "3 viên", "K01");
+            dm.deleteLieuDung(id + 1);
+            Assert.Equal(new[] { "3 viên" }, Col(dm.getLieuDung("K01"), "lieudung"));
+        }
+
+        [Fact]
+        public void GetDM_moves_a_patient_to_another_bed_and_sees_who_holds_one()
+        {
+            Db.Exec("delete from current.dmgiuongbenh; delete from current.bnnoitru; delete from current.dmbenhnhan;"
+                + "insert into current.dmgiuongbenh values ('G1', 'Giường 1', '1', 'K01', 'BN1', 'BA1', null), ('G2', 'Giường 2', '1', 'K01', '', '', null);"
+                + "insert into current.bnnoitru (mabn, maba, makb, madv, sogiuong, ngayvv, ravien, namvien) values"
+                + " ('BN1', 'BA1', 'KB1', 'K01', 'G1', '2026-01-02', 0, 1), ('BN2', 'BA2', 'KB2', 'K01', 'G1', '2026-01-03', 0, 1);"
+                + "insert into current.dmbenhnhan (mabn, holot, ten) values ('BN2', 'Lê', 'Hai')");
+            var dm = new GetDM();
+
+            Assert.True(dm.checkGiuongBenh("G1", "K01", "BN9", "BA9"));
+            Assert.False(dm.checkGiuongBenh("G1", "K01", "BN1", "BA1"));
+            dm.setMaGiuong("K01", "G2", "BN1", "BA1", 0, "G1", 1, null);
+
+            Assert.Equal("G1:BN2/BA2 G2:BN1/BA1", Db.Scalar("select string_agg(ma_giuong || ':' || mabn || '/' || maba, ' ' order by ma_giuong) from current.dmgiuongbenh"));
+            Tuple<bool, DataTable> nt = dm.getDMGiuongBenhNT("K01", "G1", "BN1", "BA1", "KB1");
+            Assert.True(nt.Item1);
+            Assert.Equal("Hai", nt.Item2.Rows[0]["ten"]);
+        }
     }
 }
