@@ -71,13 +71,17 @@ CREATE TABLE current.pshdxn (
 
 -- issue 3: DmBo, DmCLS, DmLoaiCLS, DmICD, DmNhomICD, ChonICD, DmNhanVien, DmThuoc, DMDoiTuong, BLBenhVien, GetDM, PhacDo, ToaPhacDo, ToaBacSi, CTThuoc, CTThuocBS
 -- coalesce under the name the SQL calls (current.isnull(ls.macha,''), current.isnull(thuoc.xoa, 0))
-CREATE OR REPLACE FUNCTION current.isnull(anycompatible, anycompatible) RETURNS anycompatible AS 'SELECT COALESCE($1, $2)' LANGUAGE sql IMMUTABLE;
+CREATE OR REPLACE FUNCTION current.isnull(anycompatible, anycompatible) RETURNS anycompatible
+    AS 'SELECT COALESCE($1, $2)' LANGUAGE sql IMMUTABLE;
 
 -- next number of a code made of a prefix and a fixed count of digits (ToaPhacDoAdapter.GetMaToa)
 CREATE OR REPLACE FUNCTION current.getmax(pfield varchar, ptable varchar, ptiento varchar, plength numeric) RETURNS numeric AS $$
 DECLARE r numeric;
 BEGIN
-    EXECUTE format('SELECT COALESCE(MAX(CASE WHEN substr(%1$I, length($1) + 1) ~ ''^[0-9]+$'' THEN substr(%1$I, length($1) + 1)::numeric END), 0) + 1' || ' FROM %2$s WHERE %1$I LIKE $1 || ''%%'' AND length(%1$I) = length($1) + $2', pfield, ptable) INTO r USING ptiento, plength;
+    EXECUTE format('SELECT COALESCE(MAX(CASE WHEN substr(%1$I, length($1) + 1) ~ ''^[0-9]+$'''
+        || ' THEN substr(%1$I, length($1) + 1)::numeric END), 0) + 1'
+        || ' FROM %2$s WHERE %1$I LIKE $1 || ''%%'' AND length(%1$I) = length($1) + $2', pfield, ptable)
+        INTO r USING ptiento, plength;
     RETURN r;
 END $$ LANGUAGE plpgsql;
 
