@@ -877,7 +877,7 @@ namespace DataAccess.Adapter
             try
             {
                 string strSQL = " SELECT mabn, maba, makb, madt, madv, maphong, manv, ls.macls, "
-                + "   tencls, soluong, (dm.dichvu :: int :: boolean) as dichvu,(coalesce(thuphi,0) :: int :: boolean) as thuphi,  "
+                + "   tencls, soluong, (ls.dichvu :: int :: boolean) as dichvu,(coalesce(thuphi,0) :: int :: boolean) as thuphi,  "
                 + "   case when tinhtrang = 0 then true else false end as tinhtrang,"
                 + "   (miengiam :: int :: boolean) as miengiam, ls.ptmiengiam, chenhlech,  "
                 + "   dongia, dm.giadan as giadan, dm.giadv as giadv, ls.giabh, thanhtien, thanhtienmg, ls.dongiausd as giausd, ls.thanhtienusd, tygia, "
@@ -1307,7 +1307,7 @@ namespace DataAccess.Adapter
                         if ( capNhat == 1 && this.checkEXISTS_CLS(row["macls"].ToString(), "'GB','GB1','GB2'") )
                             ngayKQ = new DateTime(ngayKCB.Year, ngayKCB.Month, ngayKCB.Day,23,59,59);
                         else
-                            ngayKQ = null;
+                            ngayKQ = DBNull.Value;
 
                         
                         aValues = new object[] {
@@ -1634,7 +1634,7 @@ namespace DataAccess.Adapter
                         if ( capNhat == 1 && this.checkEXISTS_CLS(row["macls"].ToString(), "'GB','GB1','GB2'") )
                             ngayKQ = new DateTime(ngayKCB.Year, ngayKCB.Month, ngayKCB.Day,23,59,59);
                         else
-                            ngayKQ = null;
+                            ngayKQ = DBNull.Value;
 
                         object[] ColValue = new object[]{row["stt_led"], chidinhcls.Ngaykcb, row["maphong"]};
                         if (row["trangthai"].ToString() == "1") //add
