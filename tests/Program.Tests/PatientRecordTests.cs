@@ -15,7 +15,7 @@ namespace Program.Tests
         {
             Db.Exec("delete from current.dmbenhnhan; delete from current.bnnoitru; delete from current.psdangky; delete from current.dmdoituong;"
                 + "delete from current.dmdonvi; delete from current.dmgioitinh; delete from current.dmthebhyt; delete from current.chinhdoituong;"
-                + "delete from current.nhatky; delete from current.chungtu; delete from current.thangkt;"
+                + "delete from current.nhatky; delete from current.chungtu; delete from current.thangkt; delete from current.chidinhcls;"
                 + "insert into current.dmbenhnhan (mabn, holot, ten, ngaysinh, gioitinh, diachi) values"
                 + " ('BN1', 'Nguyễn Văn', 'An', '1980-05-01', 1, 'Q1'), ('BN2', 'Trần Thị', 'Bình', '1990-02-03', 0, 'Q3');"
                 + "insert into current.bnnoitru (mabn, maba, makb, ngayvv, madv, madt, mathe) values"
