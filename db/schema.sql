@@ -429,8 +429,8 @@ ALTER TABLE current.dmbenhnhan ADD COLUMN IF NOT EXISTS gioitinh integer, ADD CO
 CREATE TABLE IF NOT EXISTS current.psdangky ();
 ALTER TABLE current.psdangky ADD COLUMN IF NOT EXISTS mabn varchar(20), ADD COLUMN IF NOT EXISTS maba varchar(20), ADD COLUMN IF NOT EXISTS makb varchar(20),
     ADD COLUMN IF NOT EXISTS tuoi integer, ADD COLUMN IF NOT EXISTS dvttuoi integer, ADD COLUMN IF NOT EXISTS tiepnhan varchar(20), ADD COLUMN IF NOT EXISTS mathe varchar(30),
-    ADD COLUMN IF NOT EXISTS loaiqh varchar(50), ADD COLUMN IF NOT EXISTS hotenqh varchar(200), ADD COLUMN IF NOT EXISTS diachiqh varchar(500), ADD COLUMN IF NOT EXISTS namsinhqh varchar(10),
-    ADD COLUMN IF NOT EXISTS tuoiqh varchar(10), ADD COLUMN IF NOT EXISTS dienthoaiqh varchar(20), ADD COLUMN IF NOT EXISTS cmndqh varchar(20);
+    ADD COLUMN IF NOT EXISTS loaiqh varchar(50), ADD COLUMN IF NOT EXISTS hotenqh varchar(200), ADD COLUMN IF NOT EXISTS diachiqh varchar(500), ADD COLUMN IF NOT EXISTS namsinhqh date,
+    ADD COLUMN IF NOT EXISTS tuoiqh integer, ADD COLUMN IF NOT EXISTS dienthoaiqh varchar(20), ADD COLUMN IF NOT EXISTS cmndqh varchar(20);
 
 CREATE TABLE IF NOT EXISTS current.khambenh ();
 ALTER TABLE current.khambenh ADD COLUMN IF NOT EXISTS mabn varchar(20), ADD COLUMN IF NOT EXISTS maba varchar(20), ADD COLUMN IF NOT EXISTS makb varchar(20),
@@ -612,7 +612,6 @@ ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS chieu numeric;
 ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS toi numeric;
 ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS theodon numeric;
 ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS oid serial;
-CREATE OR REPLACE FUNCTION current.reverse(text) RETURNS text AS 'SELECT reverse($1)' LANGUAGE sql IMMUTABLE;
 ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS ngayth_khoa timestamp;
 
 -- issue 5: KhamBenh, _KhamBenh, _HoiBenh, HoiChanBussinessLogic, DinhDuong, Nutrion_NV, PPCham
@@ -647,7 +646,7 @@ ALTER TABLE current.bnnoitru
     ADD COLUMN IF NOT EXISTS mappdt varchar, ADD COLUMN IF NOT EXISTS ghichu varchar, ADD COLUMN IF NOT EXISTS loidan varchar,
     ADD COLUMN IF NOT EXISTS tomtat_kq varchar, ADD COLUMN IF NOT EXISTS thangrv varchar, ADD COLUMN IF NOT EXISTS namrv varchar,
     ADD COLUMN IF NOT EXISTS tuyen integer, ADD COLUMN IF NOT EXISTS tuyenxml integer, ADD COLUMN IF NOT EXISTS mabvdk varchar,
-    ADD COLUMN IF NOT EXISTS mabvkb varchar, ADD COLUMN IF NOT EXISTS manoigt varchar, ADD COLUMN IF NOT EXISTS thetam varchar,
+    ADD COLUMN IF NOT EXISTS mabvkb varchar, ADD COLUMN IF NOT EXISTS manoigt varchar, ADD COLUMN IF NOT EXISTS thetam integer,
     ADD COLUMN IF NOT EXISTS dtss varchar, ADD COLUMN IF NOT EXISTS tinhtrangvv varchar;
 CREATE TABLE IF NOT EXISTS current.ttcon ();
 ALTER TABLE current.ttcon
@@ -685,7 +684,7 @@ ALTER TABLE store.bnnoitru
     ADD COLUMN IF NOT EXISTS mappdt varchar, ADD COLUMN IF NOT EXISTS ghichu varchar, ADD COLUMN IF NOT EXISTS loidan varchar,
     ADD COLUMN IF NOT EXISTS tomtat_kq varchar, ADD COLUMN IF NOT EXISTS thangrv varchar, ADD COLUMN IF NOT EXISTS namrv varchar,
     ADD COLUMN IF NOT EXISTS tuyen integer, ADD COLUMN IF NOT EXISTS tuyenxml integer, ADD COLUMN IF NOT EXISTS mabvdk varchar,
-    ADD COLUMN IF NOT EXISTS mabvkb varchar, ADD COLUMN IF NOT EXISTS manoigt varchar, ADD COLUMN IF NOT EXISTS thetam varchar,
+    ADD COLUMN IF NOT EXISTS mabvkb varchar, ADD COLUMN IF NOT EXISTS manoigt varchar, ADD COLUMN IF NOT EXISTS thetam integer,
     ADD COLUMN IF NOT EXISTS dtss varchar, ADD COLUMN IF NOT EXISTS tinhtrangvv varchar;
 CREATE TABLE IF NOT EXISTS store.ttcon ();
 ALTER TABLE store.ttcon
@@ -721,7 +720,7 @@ ALTER TABLE current.dmcls
     ADD COLUMN IF NOT EXISTS dvt varchar, ADD COLUMN IF NOT EXISTS bhyt numeric, ADD COLUMN IF NOT EXISTS giabh numeric,
     ADD COLUMN IF NOT EXISTS giadan numeric, ADD COLUMN IF NOT EXISTS giadv numeric, ADD COLUMN IF NOT EXISTS giausd numeric,
     ADD COLUMN IF NOT EXISTS stt numeric, ADD COLUMN IF NOT EXISTS mau varchar, ADD COLUMN IF NOT EXISTS mabl varchar, ADD COLUMN IF NOT EXISTS maloai varchar,
-    ADD COLUMN IF NOT EXISTS kho varchar, ADD COLUMN IF NOT EXISTS trisobt numeric, ADD COLUMN IF NOT EXISTS ketqua varchar,
+    ADD COLUMN IF NOT EXISTS kho varchar, ADD COLUMN IF NOT EXISTS trisobt varchar, ADD COLUMN IF NOT EXISTS ketqua varchar,
     ADD COLUMN IF NOT EXISTS min varchar, ADD COLUMN IF NOT EXISTS max varchar, ADD COLUMN IF NOT EXISTS gioitinh numeric,
     ADD COLUMN IF NOT EXISTS laybo numeric, ADD COLUMN IF NOT EXISTS sttxn numeric, ADD COLUMN IF NOT EXISTS ktcao numeric,
     ADD COLUMN IF NOT EXISTS slmau numeric, ADD COLUMN IF NOT EXISTS giavon numeric, ADD COLUMN IF NOT EXISTS sudung numeric,
@@ -746,7 +745,7 @@ ALTER TABLE current.dmnutrition
     ADD COLUMN IF NOT EXISTS dvt varchar, ADD COLUMN IF NOT EXISTS bhyt numeric, ADD COLUMN IF NOT EXISTS giabh numeric,
     ADD COLUMN IF NOT EXISTS giadan numeric, ADD COLUMN IF NOT EXISTS giadv numeric, ADD COLUMN IF NOT EXISTS giausd numeric,
     ADD COLUMN IF NOT EXISTS stt numeric, ADD COLUMN IF NOT EXISTS mau varchar, ADD COLUMN IF NOT EXISTS mabl varchar, ADD COLUMN IF NOT EXISTS maloai varchar,
-    ADD COLUMN IF NOT EXISTS kho varchar, ADD COLUMN IF NOT EXISTS trisobt numeric, ADD COLUMN IF NOT EXISTS ketqua varchar,
+    ADD COLUMN IF NOT EXISTS kho varchar, ADD COLUMN IF NOT EXISTS trisobt varchar, ADD COLUMN IF NOT EXISTS ketqua varchar,
     ADD COLUMN IF NOT EXISTS min varchar, ADD COLUMN IF NOT EXISTS max varchar, ADD COLUMN IF NOT EXISTS gioitinh numeric,
     ADD COLUMN IF NOT EXISTS laybo numeric, ADD COLUMN IF NOT EXISTS sttxn numeric, ADD COLUMN IF NOT EXISTS ktcao numeric,
     ADD COLUMN IF NOT EXISTS slmau numeric, ADD COLUMN IF NOT EXISTS giavon numeric, ADD COLUMN IF NOT EXISTS sudung numeric,
@@ -993,12 +992,7 @@ CREATE TABLE IF NOT EXISTS current.hsba (
     PRIMARY KEY (mabn, maba, makb, mahsba)
 );
 
--- current.isnull(value, default), as the SQL calls it
-
 -- issue 3: DmBo, DmCLS, DmLoaiCLS, DmICD, DmNhomICD, ChonICD, DmNhanVien, DmThuoc, DMDoiTuong, BLBenhVien, GetDM, PhacDo, ToaPhacDo, ToaBacSi, CTThuoc, CTThuocBS
--- coalesce under the name the SQL calls (current.isnull(ls.macha,''), current.isnull(thuoc.xoa, 0))
-CREATE OR REPLACE FUNCTION current.isnull(anycompatible, anycompatible) RETURNS anycompatible
-    AS 'SELECT COALESCE($1, $2)' LANGUAGE sql IMMUTABLE;
 
 -- next number of a code made of a prefix and a fixed count of digits (ToaPhacDoAdapter.GetMaToa)
 CREATE OR REPLACE FUNCTION current.getmax(pfield varchar, ptable varchar, ptiento varchar, plength numeric) RETURNS numeric AS $$
@@ -1381,7 +1375,6 @@ ALTER TABLE current.dmxa4750 ADD COLUMN IF NOT EXISTS tentinh varchar(200);
 
 -- issue 6: ChiDinhCLS, CLs_TMO, HDXN, BLShowPT, PhauThuat (jobs 36-40)
 -- Orders of services, ward service documents, surgery lists and records; store.* are the closed-month twins.
-CREATE OR REPLACE FUNCTION current.isnull(anycompatible, anycompatible) RETURNS anycompatible AS 'SELECT COALESCE($1, $2)' LANGUAGE sql IMMUTABLE;
 CREATE TABLE IF NOT EXISTS current.bnnoitru ();
 ALTER TABLE current.bnnoitru
     ADD COLUMN IF NOT EXISTS mabn varchar,
