@@ -348,7 +348,8 @@ ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS api integer, ADD COLUMN IF 
     ADD COLUMN IF NOT EXISTS macon varchar, ADD COLUMN IF NOT EXISTS madt varchar, ADD COLUMN IF NOT EXISTS mathe varchar,
     ADD COLUMN IF NOT EXISTS tamin integer, ADD COLUMN IF NOT EXISTS thanhtoan varchar;
 CREATE TABLE IF NOT EXISTS current.congno ();
-ALTER TABLE current.congno ADD COLUMN IF NOT EXISTS maba varchar, ADD COLUMN IF NOT EXISTS mabn varchar, ADD COLUMN IF NOT EXISTS tamung numeric,
+ALTER TABLE current.congno ADD COLUMN IF NOT EXISTS chi numeric, ADD COLUMN IF NOT EXISTS maba varchar, ADD COLUMN IF NOT EXISTS mabn varchar,
+    ADD COLUMN IF NOT EXISTS miengiam numeric, ADD COLUMN IF NOT EXISTS tamung numeric, ADD COLUMN IF NOT EXISTS thu numeric,
     ADD COLUMN IF NOT EXISTS xoa integer;
 ALTER TABLE current.dmbenhnhan ADD COLUMN IF NOT EXISTS giayks varchar;
 CREATE TABLE IF NOT EXISTS current.dmchucai ();
@@ -384,7 +385,7 @@ ALTER TABLE current.dmplbenh ADD COLUMN IF NOT EXISTS mapl varchar, ADD COLUMN I
 CREATE TABLE IF NOT EXISTS current.dmppvc ();
 ALTER TABLE current.dmppvc ADD COLUMN IF NOT EXISTS diengiai varchar, ADD COLUMN IF NOT EXISTS mappvc varchar;
 ALTER TABLE current.dmthuoc ADD COLUMN IF NOT EXISTS dachat integer, ADD COLUMN IF NOT EXISTS hamluong varchar, ADD COLUMN IF NOT EXISTS kho varchar,
-    ADD COLUMN IF NOT EXISTS khoql varchar, ADD COLUMN IF NOT EXISTS manhom varchar, ADD COLUMN IF NOT EXISTS stent integer,
+    ADD COLUMN IF NOT EXISTS khoql varchar, ADD COLUMN IF NOT EXISTS manhom varchar, ADD COLUMN IF NOT EXISTS stent numeric,
     ADD COLUMN IF NOT EXISTS t_trantt numeric, ADD COLUMN IF NOT EXISTS tenhc varchar, ADD COLUMN IF NOT EXISTS thuock integer,
     ADD COLUMN IF NOT EXISTS thuocsd integer;
 CREATE TABLE IF NOT EXISTS current.dmtinh ();
@@ -401,7 +402,7 @@ ALTER TABLE current.phauthuat ADD COLUMN IF NOT EXISTS ghichu varchar, ADD COLUM
     ADD COLUMN IF NOT EXISTS mappvc varchar, ADD COLUMN IF NOT EXISTS namkt varchar, ADD COLUMN IF NOT EXISTS thangkt varchar;
 CREATE TABLE IF NOT EXISTS current.plbenhkhoa ();
 ALTER TABLE current.plbenhkhoa ADD COLUMN IF NOT EXISTS madv varchar, ADD COLUMN IF NOT EXISTS maicd varchar, ADD COLUMN IF NOT EXISTS mapl varchar;
-ALTER TABLE current.psdangky ADD COLUMN IF NOT EXISTS mabvdk varchar, ADD COLUMN IF NOT EXISTS madt varchar;
+ALTER TABLE current.psdangky ADD COLUMN IF NOT EXISTS mabvdk varchar, ADD COLUMN IF NOT EXISTS madt varchar, ADD COLUMN IF NOT EXISTS tienthu numeric;
 ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS bhyt integer, ADD COLUMN IF NOT EXISTS giabhyt numeric, ADD COLUMN IF NOT EXISTS intoadieutri integer,
     ADD COLUMN IF NOT EXISTS khoaso integer, ADD COLUMN IF NOT EXISTS macon varchar, ADD COLUMN IF NOT EXISTS maphong varchar,
     ADD COLUMN IF NOT EXISTS mathe varchar, ADD COLUMN IF NOT EXISTS soctvp varchar, ADD COLUMN IF NOT EXISTS tamin integer,
@@ -413,7 +414,7 @@ ALTER TABLE current.thuchi ADD COLUMN IF NOT EXISTS khct integer, ADD COLUMN IF 
     ADD COLUMN IF NOT EXISTS mabn varchar, ADD COLUMN IF NOT EXISTS makb varchar, ADD COLUMN IF NOT EXISTS ngayct timestamp,
     ADD COLUMN IF NOT EXISTS nguoigiao varchar, ADD COLUMN IF NOT EXISTS quyen varchar, ADD COLUMN IF NOT EXISTS soct varchar,
     ADD COLUMN IF NOT EXISTS taikhoan varchar, ADD COLUMN IF NOT EXISTS thucthu numeric, ADD COLUMN IF NOT EXISTS xoa integer;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS diachi varchar, ADD COLUMN IF NOT EXISTS dvtuoi varchar, ADD COLUMN IF NOT EXISTS giayks varchar,
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS diachi varchar, ADD COLUMN IF NOT EXISTS dvtuoi integer, ADD COLUMN IF NOT EXISTS giayks varchar,
     ADD COLUMN IF NOT EXISTS gioitinh integer, ADD COLUMN IF NOT EXISTS hoten varchar, ADD COLUMN IF NOT EXISTS loaitt integer,
     ADD COLUMN IF NOT EXISTS mabnme varchar, ADD COLUMN IF NOT EXISTS mabvdk varchar, ADD COLUMN IF NOT EXISTS makbme varchar,
     ADD COLUMN IF NOT EXISTS ngaysinh timestamp, ADD COLUMN IF NOT EXISTS ptthu numeric, ADD COLUMN IF NOT EXISTS tuoi integer,

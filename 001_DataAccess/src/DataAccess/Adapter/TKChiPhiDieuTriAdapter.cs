@@ -91,7 +91,7 @@ namespace DataAccess.Adapter
                 cast(0 as numeric) as miengiam, cast(0 as numeric) as ptmiengiam, cast(0 as numeric) as dichvu, cast(0 as numeric) as thanhtienmg, 
                 cast(0 as numeric) as tongbhyt, cast(0 as numeric) as quybhyt, cast(0 as numeric) as khac, cast(0 as numeric) as nguoibenh, cast(0 as numeric) as tutra, 0 as ktcao, substr(hd.mathe,1,2) as mathe1, 0 as tienthu_ktc, 0 as ptthu, t_trantt 
             FROM 
-                ( SELECT ct.mahh, dm.tenhh, dm.tenhc, dm.hamluong, dm.dvt, " + subdachat + @" coalesce(dm.stent,0) as stent, coalesce(dm.tyle_tt,0) as tyle_tt, dm.kho, ct.thuock, ct.giavat, ct.giaban as dongia, coalesce(ct.giabhyt,0) as giabh, (ct.giaban - coalesce(ct.giabhyt,0)) as chenhlech, 
+                ( SELECT ct.mahh, dm.tenhh, dm.tenhc, dm.hamluong, dm.dvt, " + subdachat + @" coalesce(dm.stent,0) as stent, coalesce(dm.tyle_tt,0) as tyle_tt, coalesce(dm.t_trantt,0) as t_trantt, dm.kho, ct.thuock, ct.giavat, ct.giaban as dongia, coalesce(ct.giabhyt,0) as giabh, (ct.giaban - coalesce(ct.giabhyt,0)) as chenhlech, 
                        ct.handung, ct.madt, ct.mathe, dt.bhyt, 
                       case when coalesce(thuocsd,0) = 0 then ct.bhyt 
                             when coalesce(thuocsd,0) = 1 and dt.bhyt = 2 then ct.bhyt 
@@ -121,7 +121,7 @@ namespace DataAccess.Adapter
                       AND ct.mabn = '" + SqlText(pMaBN) + @"' 
                       AND ct.makh = '" + SqlText(pMaBA) + @"' AND coalesce(kyhieu,'') = 'TMO' 
                       AND coalesce(toacon,0) = " + pToaCon.ToString() + strMaCon + @"
-                 GROUP BY ct.mahh, ct.giavat, ct.giaban, ct.giabhyt, ct.handung, ct.madt, ct.mathe,dt.bhyt, ct.bhyt,dm.thuocsd, ct.ngayhd, dm.tenhh, dm.tenhc, dm.hamluong, dm.dvt, dm.stent, dm.tyle_tt, dm.tyle_tt, dm.kho, ct.thuock " + subdachatGroup + @") as hd 
+                 GROUP BY ct.mahh, ct.giavat, ct.giaban, ct.giabhyt, ct.handung, ct.madt, ct.mathe,dt.bhyt, ct.bhyt,dm.thuocsd, ct.ngayhd, dm.tenhh, dm.tenhc, dm.hamluong, dm.dvt, dm.stent, dm.tyle_tt, dm.tyle_tt, dm.t_trantt, dm.kho, ct.thuock " + subdachatGroup + @") as hd 
             ORDER BY hd.kho";
             DataTable table = GetTable(mySQL);
             if (table.Rows.Count > 0)

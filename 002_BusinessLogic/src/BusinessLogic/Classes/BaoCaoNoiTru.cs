@@ -136,12 +136,12 @@ namespace BusinessLogic.Classes{
 		public DataTable GetBaoCaoTongHopChiPhi_ChiTiet(String pMaBN, String pMaBA, String pMaDV, String pThangKT, String pNamKT, Int32 pTuNgay, Int32 pDenNgay,
 			String pTatCa, String pTinhPhi)
 		{
-			return objBaoCaoNoiTruAdapter.GetBaoCaoTongHopChiPhi_ChiTiet(pMaBN,pMaBA, pMaDV, pThangKT, pNamKT, pTuNgay,pDenNgay,pTatCa,pTinhPhi);
+			return objBaoCaoNoiTruAdapter.GetBaoCaoTongHopChiPhi_ChiTiet(pMaBA,pMaBN, pMaDV, pThangKT, pNamKT, pTuNgay,pDenNgay,pTatCa,pTinhPhi);
 		}
 		public DataTable GetBaoCaoTongHopChiPhiQTDT_ChiTiet(String pMaBN, String pMaBA, String pMaDV, String pThangKT, String pNamKT, Int32 pTuNgay, Int32 pDenNgay,
 			String pTatCa, String pTinhPhi)
 		{
-			return objBaoCaoNoiTruAdapter.GetBaoCaoTongHopChiPhiQTDT_ChiTiet(pMaBN,pMaBA, pMaDV, pThangKT, pNamKT, pTuNgay,pDenNgay,pTatCa,pTinhPhi);
+			return objBaoCaoNoiTruAdapter.GetBaoCaoTongHopChiPhiQTDT_ChiTiet(pMaBA,pMaBN, pMaDV, pThangKT, pNamKT, pTuNgay,pDenNgay,pTatCa,pTinhPhi);
 		}
 		public DataTable GetBaoCaoTamUng(String pMaBN, String pMaBA, String pMaKB, String pMaDV, Int32 pThangHT, Int32 pLui03Thang)
 		{

@@ -12,6 +12,7 @@ namespace DataAccess.Adapter{
 
         public TongKetChiPhiAdapter()
         {
+            bsConn = ClsConnection.conn;
         }
 
         #region Medthods - Trinh in tong ket chi phi - Mau 02
@@ -35,11 +36,13 @@ namespace DataAccess.Adapter{
             try
             {
                 dtThuoc = getThuoc(pMaBN, pMaBA, pToaCon, pMaCon, pLoaiThuocK, pTinhToaMo);
+                dtThuoc.TableName = "dtThuoc";
                 dt.Tables.Add(dtTong);
                 dt.Tables.Add(dtTongTH);
                 dt.Tables.Add(dtBH);
                 dt.Tables.Add(dtTP);
                 dt.Tables.Add(dtMP);
+                dt.Tables.Add(dtThuoc);
                 return dt;
             }
             catch (Exception ex) {

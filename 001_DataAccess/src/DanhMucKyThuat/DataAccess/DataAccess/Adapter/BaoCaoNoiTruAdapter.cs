@@ -2999,7 +2999,7 @@ namespace DataAccess.Adapter
       strSQL += "\tAND pt.madv = '" + strMaKhoa + "' " + strWhereCls;
       strSQL += "\tAND cast(to_char(pt.ngaygiobd, 'yyyyMMdd') as numeric) >=" + Convert.ToString(pTuNgay);
       strSQL += "\tAND cast(to_char(pt.ngaygiobd, 'yyyyMMdd') as numeric) <= " + Convert.ToString(pDenNgay);
-      strSQL += "ORDER BY pt.id ";
+      strSQL += " ORDER BY pt.id ";
       strSQL += ") as pt ";
       strSQL += " LEFT JOIN ( ";
       strSQL += "         SELECT * ";

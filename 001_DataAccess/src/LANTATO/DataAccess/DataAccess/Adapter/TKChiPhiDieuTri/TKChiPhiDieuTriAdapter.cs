@@ -46,7 +46,7 @@ namespace DataAccess.Adapter
 
             if(matd37 == 1)
             {
-                sSql = " SELECT ls.macls as mahh, case when coalesce(dm.macls_td37,'') !='' then dm.macls_td37 || '-' || dm.tenhh else dm.tenhh end as tenhh, dm.tenhc, dm.dvt, 0 as stent, 0 as tyle_tt, 0 as thuock, "
+                sSql = " SELECT ls.macls as mahh, case when coalesce(dm.macls_td37,'') !='' then dm.macls_td37 || '-' || dm.tenhh else dm.tenhh end as tenhh, dm.tenhc, dm.dvt, 0::numeric as stent, 0::numeric as tyle_tt, 0 as thuock, "
                 + "     dm.phan, dm.tenphan , dm.muc , dm.tenmuc , dm.kho, ls.bhyt as bhthanhtoan , dt.bhyt , "
                 + "     dm.maloai, "
                 + "     CASE WHEN coalesce(ls.thanhtien,0) = 0 THEN 0 ELSE ls.dongia END as giavat , "
@@ -121,7 +121,7 @@ namespace DataAccess.Adapter
             }
             else
             {
-                sSql = " SELECT ls.macls as mahh, dm.tenhh, dm.tenhc, dm.dvt, 0 as stent, 0 as tyle_tt, 0 as thuock, "
+                sSql = " SELECT ls.macls as mahh, dm.tenhh, dm.tenhc, dm.dvt, 0::numeric as stent, 0::numeric as tyle_tt, 0 as thuock, "
                 + "      dm.phan, dm.tenphan , dm.muc , dm.tenmuc , dm.kho, ls.bhyt as bhthanhtoan , dt.bhyt , "
                 + "      dm.maloai, "
                 + "      CASE WHEN coalesce(ls.thanhtien,0) = 0 THEN 0 ELSE ls.dongia END as giavat , "
