@@ -324,26 +324,30 @@ CREATE OR REPLACE FUNCTION current.isnull(anyelement, anyelement) RETURNS anyele
     AS 'SELECT coalesce($1, $2)' LANGUAGE sql IMMUTABLE;
 CREATE OR REPLACE FUNCTION current.isnull(numeric, integer) RETURNS numeric
     AS 'SELECT coalesce($1, $2)' LANGUAGE sql IMMUTABLE;
+-- current.sumtext(text): the texts of a group joined (each already ends with its separator)
+CREATE OR REPLACE FUNCTION current.sumtext_concat(text, text) RETURNS text
+    AS 'SELECT coalesce($1, '''') || coalesce($2, '''')' LANGUAGE sql IMMUTABLE;
+CREATE OR REPLACE AGGREGATE current.sumtext(text) (SFUNC = current.sumtext_concat, STYPE = text);
 ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS cv2384 integer, ADD COLUMN IF NOT EXISTS luongtt numeric, ADD COLUMN IF NOT EXISTS mabvdk varchar,
     ADD COLUMN IF NOT EXISTS macc varchar, ADD COLUMN IF NOT EXISTS makq varchar, ADD COLUMN IF NOT EXISTS manoicap varchar,
     ADD COLUMN IF NOT EXISTS mattdt varchar, ADD COLUMN IF NOT EXISTS maxt varchar, ADD COLUMN IF NOT EXISTS mayhct varchar,
     ADD COLUMN IF NOT EXISTS mienchitra numeric, ADD COLUMN IF NOT EXISTS namkt varchar, ADD COLUMN IF NOT EXISTS ngaybd timestamp,
     ADD COLUMN IF NOT EXISTS ngaykt timestamp, ADD COLUMN IF NOT EXISTS ngaytachthe timestamp, ADD COLUMN IF NOT EXISTS ptngansach numeric,
-    ADD COLUMN IF NOT EXISTS ptthu numeric, ADD COLUMN IF NOT EXISTS soluu integer, ADD COLUMN IF NOT EXISTS tenyhct varchar,
+    ADD COLUMN IF NOT EXISTS ptthu integer, ADD COLUMN IF NOT EXISTS soluu integer, ADD COLUMN IF NOT EXISTS tenyhct varchar,
     ADD COLUMN IF NOT EXISTS thangkt varchar, ADD COLUMN IF NOT EXISTS themoi integer, ADD COLUMN IF NOT EXISTS tienhotro numeric,
-    ADD COLUMN IF NOT EXISTS tienthu numeric, ADD COLUMN IF NOT EXISTS tienthu_ktc numeric, ADD COLUMN IF NOT EXISTS tuyen integer,
+    ADD COLUMN IF NOT EXISTS tienthu numeric, ADD COLUMN IF NOT EXISTS tienthu_ktc integer, ADD COLUMN IF NOT EXISTS tuyen integer,
     ADD COLUMN IF NOT EXISTS tuyenbv integer, ADD COLUMN IF NOT EXISTS vanchuyen integer;
 ALTER TABLE current.chidinhcls ADD COLUMN IF NOT EXISTS bhyt integer, ADD COLUMN IF NOT EXISTS chenhlech numeric, ADD COLUMN IF NOT EXISTS chiphint numeric,
     ADD COLUMN IF NOT EXISTS dain integer, ADD COLUMN IF NOT EXISTS dath integer, ADD COLUMN IF NOT EXISTS dathu integer,
     ADD COLUMN IF NOT EXISTS dichvu numeric, ADD COLUMN IF NOT EXISTS giabh numeric, ADD COLUMN IF NOT EXISTS giabhdm numeric,
-    ADD COLUMN IF NOT EXISTS iddienbien varchar, ADD COLUMN IF NOT EXISTS intoadieutri integer, ADD COLUMN IF NOT EXISTS ktcao integer,
-    ADD COLUMN IF NOT EXISTS macon varchar, ADD COLUMN IF NOT EXISTS madt varchar, ADD COLUMN IF NOT EXISTS manv varchar,
-    ADD COLUMN IF NOT EXISTS maphong varchar, ADD COLUMN IF NOT EXISTS mathe varchar, ADD COLUMN IF NOT EXISTS miengiam numeric,
-    ADD COLUMN IF NOT EXISTS namkt varchar, ADD COLUMN IF NOT EXISTS noitru integer, ADD COLUMN IF NOT EXISTS ptmiengiam numeric,
-    ADD COLUMN IF NOT EXISTS pttraituyen numeric, ADD COLUMN IF NOT EXISTS soct varchar, ADD COLUMN IF NOT EXISTS taikhoan varchar,
-    ADD COLUMN IF NOT EXISTS tamin integer, ADD COLUMN IF NOT EXISTS thangkt varchar, ADD COLUMN IF NOT EXISTS thanhtien numeric,
-    ADD COLUMN IF NOT EXISTS thanhtienmg numeric, ADD COLUMN IF NOT EXISTS thuphi integer, ADD COLUMN IF NOT EXISTS tile numeric,
-    ADD COLUMN IF NOT EXISTS toacon integer;
+    ADD COLUMN IF NOT EXISTS id varchar, ADD COLUMN IF NOT EXISTS iddienbien varchar, ADD COLUMN IF NOT EXISTS intoadieutri integer,
+    ADD COLUMN IF NOT EXISTS ktcao integer, ADD COLUMN IF NOT EXISTS macon varchar, ADD COLUMN IF NOT EXISTS madt varchar,
+    ADD COLUMN IF NOT EXISTS manv varchar, ADD COLUMN IF NOT EXISTS maphong varchar, ADD COLUMN IF NOT EXISTS mathe varchar,
+    ADD COLUMN IF NOT EXISTS miengiam numeric, ADD COLUMN IF NOT EXISTS namkt varchar, ADD COLUMN IF NOT EXISTS noitru integer,
+    ADD COLUMN IF NOT EXISTS ptmiengiam numeric, ADD COLUMN IF NOT EXISTS pttraituyen numeric, ADD COLUMN IF NOT EXISTS soct varchar,
+    ADD COLUMN IF NOT EXISTS taikhoan varchar, ADD COLUMN IF NOT EXISTS tamin integer, ADD COLUMN IF NOT EXISTS thangkt varchar,
+    ADD COLUMN IF NOT EXISTS thanhtien numeric, ADD COLUMN IF NOT EXISTS thanhtienmg numeric, ADD COLUMN IF NOT EXISTS thuphi integer,
+    ADD COLUMN IF NOT EXISTS tile numeric, ADD COLUMN IF NOT EXISTS toacon integer;
 ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS api integer, ADD COLUMN IF NOT EXISTS dathu integer, ADD COLUMN IF NOT EXISTS intoadieutri integer,
     ADD COLUMN IF NOT EXISTS macon varchar, ADD COLUMN IF NOT EXISTS madt varchar, ADD COLUMN IF NOT EXISTS mathe varchar,
     ADD COLUMN IF NOT EXISTS tamin integer, ADD COLUMN IF NOT EXISTS thanhtoan varchar;
@@ -358,7 +362,7 @@ ALTER TABLE current.dmchucai ADD COLUMN IF NOT EXISTS macc varchar, ADD COLUMN I
 ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS bhyt integer, ADD COLUMN IF NOT EXISTS giabh numeric, ADD COLUMN IF NOT EXISTS giabh03 numeric,
     ADD COLUMN IF NOT EXISTS giadan numeric, ADD COLUMN IF NOT EXISTS giadan03 numeric, ADD COLUMN IF NOT EXISTS giadv numeric,
     ADD COLUMN IF NOT EXISTS giadv03 numeric, ADD COLUMN IF NOT EXISTS ktcao integer, ADD COLUMN IF NOT EXISTS laybo integer,
-    ADD COLUMN IF NOT EXISTS macha varchar, ADD COLUMN IF NOT EXISTS maloai varchar;
+    ADD COLUMN IF NOT EXISTS macha varchar, ADD COLUMN IF NOT EXISTS maloai varchar, ADD COLUMN IF NOT EXISTS maloaipt varchar;
 CREATE TABLE IF NOT EXISTS current.dmgioitinh ();
 ALTER TABLE current.dmgioitinh ADD COLUMN IF NOT EXISTS gioitinh varchar, ADD COLUMN IF NOT EXISTS id integer;
 CREATE TABLE IF NOT EXISTS current.dmhsba ();
@@ -386,7 +390,7 @@ CREATE TABLE IF NOT EXISTS current.dmppvc ();
 ALTER TABLE current.dmppvc ADD COLUMN IF NOT EXISTS diengiai varchar, ADD COLUMN IF NOT EXISTS mappvc varchar;
 ALTER TABLE current.dmthuoc ADD COLUMN IF NOT EXISTS dachat integer, ADD COLUMN IF NOT EXISTS hamluong varchar, ADD COLUMN IF NOT EXISTS kho varchar,
     ADD COLUMN IF NOT EXISTS khoql varchar, ADD COLUMN IF NOT EXISTS manhom varchar, ADD COLUMN IF NOT EXISTS stent numeric,
-    ADD COLUMN IF NOT EXISTS t_trantt numeric, ADD COLUMN IF NOT EXISTS tenhc varchar, ADD COLUMN IF NOT EXISTS thuock integer,
+    ADD COLUMN IF NOT EXISTS t_trantt integer, ADD COLUMN IF NOT EXISTS tenhc varchar, ADD COLUMN IF NOT EXISTS thuock integer,
     ADD COLUMN IF NOT EXISTS thuocsd integer;
 CREATE TABLE IF NOT EXISTS current.dmtinh ();
 ALTER TABLE current.dmtinh ADD COLUMN IF NOT EXISTS matinh varchar, ADD COLUMN IF NOT EXISTS tentinh varchar;
@@ -396,13 +400,16 @@ CREATE TABLE IF NOT EXISTS current.dmxa ();
 ALTER TABLE current.dmxa ADD COLUMN IF NOT EXISTS mahuyen varchar, ADD COLUMN IF NOT EXISTS maxa varchar, ADD COLUMN IF NOT EXISTS tenxa varchar;
 ALTER TABLE current.dmxutri ADD COLUMN IF NOT EXISTS cong integer;
 CREATE TABLE IF NOT EXISTS current.ekippt ();
-ALTER TABLE current.ekippt ADD COLUMN IF NOT EXISTS id varchar, ADD COLUMN IF NOT EXISTS manv varchar, ADD COLUMN IF NOT EXISTS phauthuat integer;
-ALTER TABLE current.phauthuat ADD COLUMN IF NOT EXISTS ghichu varchar, ADD COLUMN IF NOT EXISTS kqcdoans varchar, ADD COLUMN IF NOT EXISTS madv varchar,
-    ADD COLUMN IF NOT EXISTS maicds varchar, ADD COLUMN IF NOT EXISTS maloai varchar, ADD COLUMN IF NOT EXISTS manv1 varchar,
-    ADD COLUMN IF NOT EXISTS mappvc varchar, ADD COLUMN IF NOT EXISTS namkt varchar, ADD COLUMN IF NOT EXISTS thangkt varchar;
+ALTER TABLE current.ekippt ADD COLUMN IF NOT EXISTS id varchar, ADD COLUMN IF NOT EXISTS manv varchar, ADD COLUMN IF NOT EXISTS namkt varchar,
+    ADD COLUMN IF NOT EXISTS oid serial, ADD COLUMN IF NOT EXISTS phauthuat integer, ADD COLUMN IF NOT EXISTS thangkt varchar;
+ALTER TABLE current.phauthuat ADD COLUMN IF NOT EXISTS ghichu varchar, ADD COLUMN IF NOT EXISTS kqcdoanps varchar, ADD COLUMN IF NOT EXISTS kqcdoans varchar,
+    ADD COLUMN IF NOT EXISTS madv varchar, ADD COLUMN IF NOT EXISTS maicds varchar, ADD COLUMN IF NOT EXISTS maloai varchar,
+    ADD COLUMN IF NOT EXISTS manv1 varchar, ADD COLUMN IF NOT EXISTS mappvc varchar, ADD COLUMN IF NOT EXISTS namkt varchar,
+    ADD COLUMN IF NOT EXISTS thangkt varchar;
 CREATE TABLE IF NOT EXISTS current.plbenhkhoa ();
 ALTER TABLE current.plbenhkhoa ADD COLUMN IF NOT EXISTS madv varchar, ADD COLUMN IF NOT EXISTS maicd varchar, ADD COLUMN IF NOT EXISTS mapl varchar;
-ALTER TABLE current.psdangky ADD COLUMN IF NOT EXISTS mabvdk varchar, ADD COLUMN IF NOT EXISTS madt varchar, ADD COLUMN IF NOT EXISTS tienthu numeric;
+ALTER TABLE current.psdangky ADD COLUMN IF NOT EXISTS luongtt numeric, ADD COLUMN IF NOT EXISTS mabvdk varchar, ADD COLUMN IF NOT EXISTS madt varchar,
+    ADD COLUMN IF NOT EXISTS tienthu numeric;
 ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS bhyt integer, ADD COLUMN IF NOT EXISTS giabhyt numeric, ADD COLUMN IF NOT EXISTS intoadieutri integer,
     ADD COLUMN IF NOT EXISTS khoaso integer, ADD COLUMN IF NOT EXISTS macon varchar, ADD COLUMN IF NOT EXISTS maphong varchar,
     ADD COLUMN IF NOT EXISTS mathe varchar, ADD COLUMN IF NOT EXISTS soctvp varchar, ADD COLUMN IF NOT EXISTS tamin integer,
@@ -415,9 +422,14 @@ ALTER TABLE current.thuchi ADD COLUMN IF NOT EXISTS khct integer, ADD COLUMN IF 
     ADD COLUMN IF NOT EXISTS nguoigiao varchar, ADD COLUMN IF NOT EXISTS quyen varchar, ADD COLUMN IF NOT EXISTS soct varchar,
     ADD COLUMN IF NOT EXISTS taikhoan varchar, ADD COLUMN IF NOT EXISTS thucthu numeric, ADD COLUMN IF NOT EXISTS xoa integer;
 ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS diachi varchar, ADD COLUMN IF NOT EXISTS dvtuoi integer, ADD COLUMN IF NOT EXISTS giayks varchar,
-    ADD COLUMN IF NOT EXISTS gioitinh integer, ADD COLUMN IF NOT EXISTS hoten varchar, ADD COLUMN IF NOT EXISTS loaitt integer,
-    ADD COLUMN IF NOT EXISTS mabnme varchar, ADD COLUMN IF NOT EXISTS mabvdk varchar, ADD COLUMN IF NOT EXISTS makbme varchar,
-    ADD COLUMN IF NOT EXISTS ngaysinh timestamp, ADD COLUMN IF NOT EXISTS ptthu numeric, ADD COLUMN IF NOT EXISTS tuoi integer,
+    ADD COLUMN IF NOT EXISTS gioitinh integer, ADD COLUMN IF NOT EXISTS hoten varchar, ADD COLUMN IF NOT EXISTS kqcdoan varchar,
+    ADD COLUMN IF NOT EXISTS kqcdoanp varchar, ADD COLUMN IF NOT EXISTS loaitt integer, ADD COLUMN IF NOT EXISTS mabnme varchar,
+    ADD COLUMN IF NOT EXISTS mabvdk varchar, ADD COLUMN IF NOT EXISTS macc varchar, ADD COLUMN IF NOT EXISTS madt varchar,
+    ADD COLUMN IF NOT EXISTS maicd varchar, ADD COLUMN IF NOT EXISTS maicdp varchar, ADD COLUMN IF NOT EXISTS makbme varchar,
+    ADD COLUMN IF NOT EXISTS manv varchar, ADD COLUMN IF NOT EXISTS mathe varchar, ADD COLUMN IF NOT EXISTS mayhct varchar,
+    ADD COLUMN IF NOT EXISTS mienchitra numeric, ADD COLUMN IF NOT EXISTS namsinh integer, ADD COLUMN IF NOT EXISTS ngaybd timestamp,
+    ADD COLUMN IF NOT EXISTS ngaykt timestamp, ADD COLUMN IF NOT EXISTS ngaysinh timestamp, ADD COLUMN IF NOT EXISTS ptngansach numeric,
+    ADD COLUMN IF NOT EXISTS ptthu integer, ADD COLUMN IF NOT EXISTS tenyhct varchar, ADD COLUMN IF NOT EXISTS tuoi integer,
     ADD COLUMN IF NOT EXISTS tuyen integer, ADD COLUMN IF NOT EXISTS vanchuyen integer;
 -- Closed months: store twins of the tables these jobs read by CheckKetChuyen, with the columns above
 DO $$
