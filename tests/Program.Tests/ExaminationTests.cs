@@ -21,7 +21,7 @@ namespace Program.Tests
 
         static void Patient()
         {
-            Db.Exec("delete from current.thangkt; delete from current.qtdieutri; delete from store.qtdieutri; delete from current.bnnoitru;"
+            Db.Exec("delete from current.thangkt; delete from current.qtdieutri; delete from store.qtdieutri; delete from current.bnnoitru; delete from store.bnnoitru;"
                 + "delete from current.dmbenhnhan; delete from current.dmnhanvien; delete from current.nhatky; delete from current.psdangky;"
                 + "insert into current.dmbenhnhan (mabn, holot, ten) values ('BN1', 'Trần Thị', 'Bình');"
                 + "insert into current.dmnhanvien (manv, holot, ten, madv, trangthai) values ('NV1', 'Lê Văn', 'Cường', 'K01', '1'), ('NV2', 'Phạm', 'Dung', 'K01', '0');"

@@ -85,7 +85,7 @@ namespace Program.Tests
         public void DsChuyenVien_lists_the_patients_a_department_transferred_in_the_month()
         {
             Db.Exec(BenhNhan + "delete from current.chuyenvien; delete from current.dmbenhvien; delete from current.dmdoituong;"
-                + "insert into current.dmbenhvien (mabv, tenbv) values ('BV1', 'BV Chợ Rẫy'); insert into current.dmdoituong values ('BH', 'BHYT', 1);"
+                + "insert into current.dmbenhvien (mabv, tenbv) values ('BV1', 'BV Chợ Rẫy'); insert into current.dmdoituong (madt, tendt, bhyt) values ('BH', 'BHYT', 1);"
                 + "insert into current.bnnoitru (mabn, maba, makb, madv, madt, mathe, namvien, ravien, thangrv, namrv, ngayvv, ngayrv) values"
                 + " ('BN1', 'BA1', 'KB1', 'K01', 'BH', 'DN1', 1, 4, '12', '2026', '2026-12-01', '2026-12-05'), ('BN2', 'BA2', 'KB2', 'K01', 'DV', 'DN2', 1, 4, '12', '2026', '2026-12-02', '2026-12-04'),"
                 + " ('BN3', 'BA3', 'KB3', 'K01', 'BH', '', 1, 1, '12', '2026', '2026-12-01', '2026-12-03');"
