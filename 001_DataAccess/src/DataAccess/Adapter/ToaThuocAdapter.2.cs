@@ -76,6 +76,14 @@ namespace DataAccess.Adapter
 				#region fill
 				PgInsert(aField, aFieldType, oTableName.tbl_c_chungtu, obj1,pTrans);
 				#endregion
+				if (pStatus)
+				{
+					if (SelectCapsoCT(pTrans))
+						PgUpdate("update " + clsTableName.T_capsoct + " set stt = " + Convert.ToInt32(pSTT) + " where thangkt = '" + strThang + "' and namkt = '" + strNam
+							+ "' and upper(loaixn) = '" + strLoaixn.ToUpper() + "' and upper(tenmay) = '" + strTenMay.ToUpper() + "' and maloai = '" + strLoaixnSTT + "'", pTrans);
+					else
+						PgInsert(aFieldHD, aFieldTypeHD, clsTableName.T_capsoct, new object[] { strThang, strNam, strLoaixn, strTenMay, Convert.ToInt32(pSTT), strLoaixnSTT }, pTrans);
+				}
 				foreach (DataRow dr in pDtChiTiet.Rows)
 				{
 
@@ -172,7 +180,6 @@ namespace DataAccess.Adapter
 			    DeleteTemp(pSoHD, pTrans);
             }catch(Exception ex)
 			{
-                pTrans.Rollback();
 				throw ex;
 			}
 		}

@@ -2065,7 +2065,7 @@ namespace DataAccess
             dbCommand.CommandType = CommandType.StoredProcedure;
             for (int i = 0; i < pTS.Length; i++)
             {
-                dbCommand.Parameters.AddWithValue("$" + i + 1, pTS[i]);
+                dbCommand.Parameters.AddWithValue(pTS[i]);
             }
 
             object obj = dbCommand.ExecuteScalar();
