@@ -55,5 +55,149 @@ namespace Program.Tests
             Assert.Equal(5m, detail.Select().Sum(r => (decimal)r["soluong"]));
             Assert.Equal("Paracetamol", detail.Rows[0]["tenhh"]);
         }
+    
+
+        // A saved inpatient prescription SO1 of BN1: 3 of lot L1 and 2 of lot L2, both held in stock
+        static void SavedPrescription()
+        {
+            Stock();
+            Db.Exec("update current.pstonkho set tamxuat = case solo when 'L1' then 3 when 'L2' then 2 else 0 end;"
+                + "insert into current.chungtu (sohd, makh, mabn, madv, loaixn, ngayhd, ngaylap, noitru, khole, thanhtien, thangkt, namkt, xoa, kyhieu, toaxv)"
+                + " values ('SO1', 'BA1', 'BN1', 'K01', 'xbb', '2026-12-05', '2026-12-05', 1, 'KC1', 620, '12', '2026', 0, 'TMN', 1);"
+                + "insert into current.pshdxn (sohd, makh, mabn, madv, loaixn, ngayhd, ngaylap, noitru, stt, mahh, giavat, giaban, handung, soluong, thanhtien, thangkt, namkt, xoa)"
+                + " values ('SO1', 'BA1', 'BN1', 'K01', 'xbb', '2026-12-05', '2026-12-05', 1, 1, 'T1', 100, 120, '01/2027', 3, 360, '12', '2026', 0),"
+                + " ('SO1', 'BA1', 'BN1', 'K01', 'xbb', '2026-12-05', '2026-12-05', 1, 1, 'T1', 100, 130, '06/2027', 2, 260, '12', '2026', 0)");
+        }
+
+        [Fact]
+        public void ToaThuoc_deleting_a_prescription_gives_its_held_stock_back()
+        {
+            SavedPrescription();
+            var toa = new ToaThuoc("12", "2026", "K01", "", "bs01", "MAY1", "KC1", "KCC", "K01");
+
+            toa.Delete("SO1", Ngay, Ngay, toa.GetChungTuDetail("SO1", "BN1", "BA1", 1), 1, 0, "", "KC1", "KCC");
+
+            Assert.Equal(0m, TamXuat("L1"));
+            Assert.Equal(0m, TamXuat("L2"));
+            Assert.Equal(1, Db.Scalar("select xoa from current.chungtu where sohd = 'SO1'"));
+            Assert.Equal(0L, Db.Scalar("select count(*) from current.pshdxn where xoa = 0"));
+            Assert.Empty(toa.GetDsChungTu("BN1", "BA1", 1, 0, "").Rows);
+        }
+
+        [Fact]
+        public void ToaThuoc_update_warns_of_a_line_whose_lot_is_not_in_stock_and_saves_the_new_lines()
+        {
+            SavedPrescription();
+            var toa = new ToaThuoc("12", "2026", "K01", "", "bs01", "MAY1", "KC1", "KCC", "K01");
+            DataTable ct = toa.GetChungTuDetail("SO1", "BN1", "BA1", 1, 0, "");
+            ct.Select("giaban = 130")[0]["giaban"] = 999m;
+            int boxes = Db.Boxes;
+
+            Db.Answer(DialogResult.OK);
+            toa.Update(0, "", "SO1", Ngay, Ngay, "BN1", "BA1", "BH", "", "bs01", 1, "J00", "Viêm", "", "", 620m, 0m, 5, "", "", 0,
+                ct, "KC1", "KCC", "", Ngay, "", Ngay, 0, 0, 0, "", 0m, "", "", "", "", 0, 0, 0, 0, 0, 0, "", "", "", 0, "", 0, false, "", "");
+
+            Assert.Equal(boxes + 1, Db.Boxes);
+            Assert.Equal(1L, Db.Scalar("select count(*) from current.chungtu where sohd = 'SO1' and xoa = 0"));
+            Assert.Equal(new[] { 120m, 999m }, toa.GetChungTuDetail("SO1", "BN1", "BA1", 1).Select().Select(r => (decimal)r["giaban"]).OrderBy(x => x));
+            Assert.Equal(3m, TamXuat("L1"));
+            Assert.Equal(0m, TamXuat("L2"));
+        }
+
+        [Fact]
+        public void RaToaNT_saves_a_discharge_prescription_from_the_lots_and_lists_it()
+        {
+            Stock();
+            var ra = new RaToaNT("12", "2026", "K01", "MAY2", "xbb", "KC1", "KCC", "K01", "bs01");
+
+            string so = ra.GenerateSoHD("12", "2026", "MAY2", "xbb").ToString();
+            DataTable ct = ra.getChungTuDetails("", "BN1", "BA1", 1);
+            ra.AddHangHoaSoNgayUong(false, "", Ngay, so, "BA1", "", 0, "T1", 4, "uống", ra.GetCacLoHangHoa("12", "2026", "T1", "KC1"), ct, "KC1", 1);
+            ra.Insert(so, 1, "", so, Ngay, Ngay, "BN1", "BA1", "BH", "", "bs01", 1, "J00", "Viêm", "", "", 490m, 0m, 2, "", "", 0,
+                ct, "KC1", "KCC", "", Ngay, "TMN", Ngay, 0, 1, 0, "", 0m, "", "", "", "", 0, 0, 0, 0, 0, 0, "", "", "", 0);
+            ra.UpdateChinhToa("BN1", "BA1", so, 1);
+
+            Assert.Equal("1", so);
+            Assert.Equal("2", ra.GenerateSoHD("12", "2026", "MAY2", "xbb").ToString());
+            DataTable ds = ra.getChungTu("BN1", "BA1", 1);
+            Assert.Single(ds.Rows);
+            Assert.Equal(1, ds.Rows[0]["ttchinhtoa"]);
+            Assert.Equal(new[] { 3m, 1m }, ra.getChungTuDetails(so, "BN1", "BA1", 1).Select().Select(r => (decimal)r["soluong"]));
+            Assert.Equal(3m, TamXuat("L1"));
+            Assert.Equal(1m, TamXuat("L2"));
+            Assert.Equal(0d, ra.GetHangHoaTonCuoi("12", "2026", "T2", "KC1"));
+        }
+
+        [Fact]
+        public void TongHopToaNT_gathers_the_wards_prescriptions_into_a_numbered_summary_sheet()
+        {
+            Db.Exec("delete from current.chungtu; delete from current.pshdxn; delete from current.dmthuoc; delete from current.dmbenhnhan;"
+                + "insert into current.dmbenhnhan values ('BN1', 'Nguyễn Văn', 'An'), ('BN2', 'Trần Thị', 'Bình');"
+                + "insert into current.dmthuoc (mahh, tenhh, dvt, khoql) values ('T1', 'Paracetamol', 'viên', '01'), ('V1', 'Bơm tiêm', 'cái', '03');"
+                + "insert into current.chungtu (sohd, makh, mabn, madv, loaixn, ngayhd, noitru, thangkt, namkt, xoa, soctnb, dain, ttchinhtoa, ngayth_khoa) values"
+                + " ('HD1', 'BA1', 'BN1', 'K01', 'xbb', '2026-12-05', 1, '12', '2026', 0, '', 0, 0, null),"
+                + " ('HD2', 'BA2', 'BN2', 'K01', 'xbb', '2026-12-05', 1, '12', '2026', 0, '', 0, 0, null),"
+                + " ('HD3', 'BA3', 'BN1', 'K01', 'xbb', '2026-12-05', 0, '12', '2026', 0, '', 0, 0, null),"
+                + " ('HD0', 'BA1', 'BN1', 'K01', 'xbb', '2026-12-01', 1, '12', '2026', 0, '000041', 1, 1, '2026-12-01');"
+                + "insert into current.pshdxn (sohd, makh, mabn, madv, loaixn, ngayhd, noitru, mahh, soluong, thangkt, namkt, xoa) values"
+                + " ('HD1', 'BA1', 'BN1', 'K01', 'xbb', '2026-12-05', 1, 'T1', 3, '12', '2026', 0), ('HD1', 'BA1', 'BN1', 'K01', 'xbb', '2026-12-05', 1, 'V1', 1.5, '12', '2026', 0),"
+                + " ('HD2', 'BA2', 'BN2', 'K01', 'xbb', '2026-12-05', 1, 'T1', 2, '12', '2026', 0)");
+            var th = new TongHopToaNTAdapter("12", "2026", "KC1", "KCC");
+
+            DataTable chua = th.GetChungTu("", "0", "K01", Ngay, 0, 0);
+            th.UpdateChinhToa("'HD1','HD2'", 4, "2026", "MAY1");
+            bool dangTH = th.KTChungTuDangTH(4, "HD1", 1, "2026");
+            int boxes = Db.Boxes;
+            Db.Answer(DialogResult.OK);
+            th.UpdSoTH("MAY1", "12", "2026", "K01");
+            DataTable phieu = th.GetPhieuLinhRutGon("000042");
+
+            Assert.Equal(new[] { "HD1", "HD2" }, chua.Select().Select(r => (string)r["sohd"]));
+            Assert.True(dangTH);
+            Assert.False(th.KTChungTuDangTH(4, "HD3", 1, "2026"));
+            Assert.Equal(boxes + 1, Db.Boxes);
+            Assert.Equal(2L, Db.Scalar("select count(*) from current.chungtu where soctnb = '000042' and ttchinhtoa = 4"));
+            Assert.Equal(2, phieu.Rows.Count);
+            Assert.Equal("Paracetamol (3), ", phieu.Rows[0]["thuoc"]);
+            Assert.Equal("Bơm tiêm (1.50), ", phieu.Rows[0]["vtth"]);
+            Assert.False(th.KTSoTHDaIn("000042", Ngay, 1, "K01", "'xbb'"));
+
+            th.XoaCTLinh("'000042'", 0, "K01", "'xbb'");
+            Assert.Equal(2, th.GetChungTu("", "0", "K01", Ngay, 0, 0).Rows.Count);
+        }
+
+        // Lines of ward K01 in 12/2026: T1 out 5 and back 1, T2 out 2; a closed month reads the store tables
+        [Fact]
+        public void QLSuDungThuoc_sums_the_drugs_a_ward_gave_out_less_returns_by_drug_and_group()
+        {
+            Db.Exec("delete from current.pshdxn; delete from store.pshdxn; delete from current.bnnoitru; delete from current.dmthuoc; delete from current.dmnhomsp; delete from current.thangkt;"
+                + "insert into current.dmthuoc (mahh, tenhh, dvt, manhom) values ('T1', 'Paracetamol', 'viên', 'N1'), ('T2', 'Vitamin C', 'viên', 'N2');"
+                + "insert into current.dmnhomsp values ('N1', 'Giảm đau'), ('N2', 'Vitamin');"
+                + "insert into current.bnnoitru (mabn, maba, madv, ravien) values ('BN1', 'BA1', 'K01', 0);"
+                + "insert into current.pshdxn (sohd, makh, mabn, madv, loaixn, ngayhd, noitru, mahh, giaban, soluong, thanhtien, thangkt, namkt, xoa) values"
+                + " ('HD1', 'BA1', 'BN1', 'K01', 'xbb', '2026-12-05', 1, 'T1', 120, 5, 600, '12', '2026', 0),"
+                + " ('HD1', 'BA1', 'BN1', 'K01', 'xbb', '2026-12-05', 1, 'T2', 60, 2, 120, '12', '2026', 0),"
+                + " ('TR1', 'BA1', 'BN1', 'K01', 'nkt', '2026-12-07', 1, 'T1', 120, 1, 120, '12', '2026', 0),"
+                + " ('HD9', 'BA1', 'BN1', 'K02', 'xbb', '2026-12-05', 1, 'T1', 120, 9, 1080, '12', '2026', 0);"
+                + "insert into store.pshdxn (sohd, makh, mabn, madv, loaixn, ngayhd, noitru, mahh, giaban, soluong, thanhtien, thangkt, namkt, xoa)"
+                + " values ('HD5', 'BA1', 'BN1', 'K01', 'xbb', '2026-12-02', 1, 'T2', 60, 7, 420, '12', '2026', 0)");
+            var ql = new QLSuDungThuoc("12", "2026", "12", "2026", "K01", "0", "bs01", "MAY1");
+
+            DataTable all = ql.GetTongHopThuocVTTH(0, 1, 1);
+            DataTable n1 = ql.GetBaoCaoNhom("('N1')", 0, 1, 1);
+
+            Assert.Equal(2, all.Rows.Count);
+            DataRow t1 = all.Select("mahh = 'T1'")[0];
+            Assert.Equal(4m, t1["soluong"]);
+            Assert.Equal(480m, t1["thanhtien"]);
+            Assert.Equal(2m, all.Select("mahh = 'T2'")[0]["soluong"]);
+            Assert.Single(n1.Rows);
+            Assert.Equal("Giảm đau", n1.Rows[0]["tennhom"]);
+            Assert.Equal(4m, n1.Rows[0]["soluong"]);
+
+            Db.Exec("insert into current.thangkt values ('12/2026', '2026', true)");
+            DataTable closed = new QLSuDungThuoc("12", "2026", "12", "2026", "K01", "0", "bs01", "MAY1").GetTongHopThuocVTTH(3, 1, 1);
+            Assert.Equal(7m, ((DataRow)Assert.Single(closed.Rows))["soluong"]);
+        }
     }
 }

@@ -653,7 +653,7 @@ namespace DataAccess.Adapter
             try
             {
                 pSql = " ";
-                pSql += " select distinct RIGHT(substr('00000' || max(soctnb)::numeric + 1,3,8),6) ";
+                pSql += " select distinct lpad((max(soctnb)::numeric + 1)::text, 6, '0') ";
                 pSql += " from " + clsTableName.T_chungtu + " a ";
                 pSql += " where COALESCE(loaixn,'') IN ('xbb','nkt') ";
                 pSql += " and coalesce(xoa,0) = 0 ";

@@ -399,7 +399,7 @@ namespace DataAccess.Adapter
                             "     a.chieu, a.toi, a.thanhtien, a.tienvat, a.thanhtienbhyt, " + dkTen + " as tenhh, b.dvt, a.cachuong, a.iddienbien, " +
                             "       cast(0 as varchar) as trangthai, cast(0 as varchar) as change, coalesce(a.bhyt,0) as bhyt, " +
                             "     coalesce(a.thuock,0) as thuock, coalesce(c.dongy,0) as dongy, COALESCE(maloai,'') as maloai, a.khole , " +
-                            "     a.soluong::text as slchu, a.soluong::text as sltext, COALESCE(b.theodon,'0') as mypham, b.ghichu, a.sdnguonkhac, " +
+                            "     a.soluong::text as slchu, a.soluong::text as sltext, COALESCE(b.theodon,'0') as mypham, b.ghichu, a.sdnguonkhac, a.lieu_dung, " +
                             "   CASE WHEN COALESCE(a.sang,0) > 0 THEN 1 ELSE 0 END + CASE WHEN COALESCE(a.trua,0) > 0 THEN 1 ELSE 0 END + CASE WHEN COALESCE(a.chieu,0) > 0 THEN 1 ELSE 0 END + CASE WHEN COALESCE(a.toi,0) > 0 THEN 1 ELSE 0 END AS sllan, " +
                             "   COALESCE(dd.duongdung,'') as duongdung, a.madt, COALESCE(a.soctvp,'') as soctvp " +
                     "    from " + this.oTableName.tbl_c_pshdxn + " a " +

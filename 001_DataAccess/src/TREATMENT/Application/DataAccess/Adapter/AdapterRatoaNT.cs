@@ -606,7 +606,7 @@ namespace DataAccess.Adapter
                     }
                     else
                     {
-                        object[] obj = { thangkt, namkt, strLoaixn, tenmay, pSTT, strLoaixnSTT };
+                        object[] obj = { thangkt, namkt, strLoaixn, tenmay, Convert.ToInt32(pSTT), strLoaixnSTT };
                         PgInsert(aFieldHD, aFieldTypeHD, clsTableName.T_capsoct, obj, pTrans);
                     }
                 }
