@@ -113,6 +113,8 @@ namespace Program.Tests
             string so = ra.GenerateSoHD("12", "2026", "MAY2", "xbb").ToString();
             DataTable ct = ra.getChungTuDetails("", "BN1", "BA1", 1);
             ra.AddHangHoaSoNgayUong(false, "", Ngay, so, "BA1", "", 0, "T1", 4, "uống", ra.GetCacLoHangHoa("12", "2026", "T1", "KC1"), ct, "KC1", 1);
+            ra.AddHangHoaSoNgayUong(false, "", Ngay, so, "BA1", "", 0, "T2", 1, "uống", ra.GetCacLoHangHoa("12", "2026", "T2", "KC1"), ct, "KC1", 2);
+            Assert.Equal(2, ct.Rows.Count);
             ra.Insert(so, 1, "", so, Ngay, Ngay, "BN1", "BA1", "BH", "", "bs01", 1, "J00", "Viêm", "", "", 490m, 0m, 2, "", "", 0,
                 ct, "KC1", "KCC", "", Ngay, "TMN", Ngay, 0, 1, 0, "", 0m, "", "", "", "", 0, 0, 0, 0, 0, 0, "", "", "", 0);
             ra.UpdateChinhToa("BN1", "BA1", so, 1);
