@@ -1,50 +1,309 @@
--- Schema of dbhospital that the built jobs run on.
--- current: this year's data; store: closed months.
+-- Schema of dbhospital that the built jobs run on: each table, column and function that
+-- their adapters name, typed as the code binds and reads them. Sample rows belong to tests.
+-- current: this year's data; store: closed months (the store twins hold the columns of
+-- their current tables).
 CREATE SCHEMA IF NOT EXISTS current;
 CREATE SCHEMA IF NOT EXISTS store;
 
--- System parameters (ClsThamSo.GetThamSo, HeThongAdapter.GetSystem)
-CREATE TABLE current.system (
-    tents varchar(100) PRIMARY KEY,
-    giatri varchar(500)
-);
-
--- Accounting months: ketchuyen = true once a month is closed into store
-CREATE TABLE current.thangkt (
-    thang varchar(10),
-    thangkt varchar(2),
-    namkt varchar(4),
+CREATE TABLE current.bnnoitru (
+    mabn varchar(20),
+    maba varchar(20),
+    tngt integer,
+    makb varchar(20),
+    madv varchar(20),
+    maphong varchar(20),
+    sogiuong varchar(20),
+    buong varchar(20),
+    madt varchar(20),
+    mathe varchar(30),
+    manv varchar(20),
+    mahsba varchar(30),
+    ngayvv timestamp,
+    ngayrv timestamp,
+    ngayvao timestamp,
+    ngaykcb timestamp,
+    namvien integer DEFAULT 1,
+    ravien integer DEFAULT 0,
+    thangrv varchar(2),
+    namrv varchar(4),
+    xoa integer DEFAULT 0,
+    dagui integer,
+    iddienbien varchar(30),
+    namsinh integer,
+    maicd varchar(20),
+    kqcdoan varchar(500),
+    maicdp varchar(200),
+    kqcdoanp varchar(1000),
+    madvvv varchar(20),
+    noigt varchar(200),
+    cdoantd varchar(500),
+    manvvv varchar(20),
+    lydovv varchar(500),
+    maicdvv varchar(20),
+    kqcdoanvv varchar(500),
+    maicdpvv varchar(200),
+    kqcdoanpvv varchar(1000),
+    tinhtrangvv varchar(500),
+    loidan varchar(1000),
+    mach numeric,
+    huyetap varchar(20),
+    nhietdo numeric,
+    nhiptho numeric,
+    cannang numeric,
+    chieucao numeric,
+    vongdau numeric,
+    vongnguc numeric,
+    bansao_cccd integer,
+    the_bhyt integer,
+    giay_cv integer,
+    giay_to_khac varchar(500),
+    mappdt varchar(20),
+    tinhtrang varchar(1000),
+    ghichu varchar(1000),
+    ketluan varchar(1000),
+    ngaytv timestamp,
+    matttv varchar(20),
+    matgtv varchar(20),
+    maicdtv varchar(20),
+    nguyennhantv varchar(500),
+    khamnghiemtt numeric,
+    maicdgp varchar(20),
+    kqcdoangp varchar(500),
+    tvtruoc24h varchar(10),
+    quyen varchar(20),
+    so varchar(20),
+    tvtdcapcuu integer,
+    ngayhen timestamp,
+    henrv numeric,
+    madvhen varchar(20),
+    manvhen varchar(20),
+    ngaylap timestamp,
+    travedieutri integer,
+    ngaytrave timestamp,
+    maxt varchar,
+    dienbien varchar,
+    mayhct varchar,
+    tenyhct varchar,
+    chamsoc varchar,
+    lt_covid integer,
+    soluu varchar,
+    makq varchar,
+    mattdt varchar,
+    taibien integer,
+    matb varchar,
+    bienchung integer,
+    giaiphau integer,
+    magp varchar,
+    tomtat_kq varchar,
+    tuyen integer,
+    tuyenxml integer,
+    mabvdk varchar,
+    mabvkb varchar,
+    manoigt varchar,
+    thetam integer,
+    dtss varchar,
     ngaybd date,
     ngaykt date,
-    dakhoa boolean DEFAULT false,
-    ketchuyen boolean DEFAULT false
+    manoicap varchar,
+    macc varchar,
+    themoi integer,
+    ptthu numeric,
+    hangbv integer,
+    loaigoi integer,
+    bangay integer,
+    ngaymienct date,
+    ngaymienct_ketthuc date,
+    ngay5nam date,
+    vanchuyen integer,
+    nkho integer,
+    tienthu_ktc numeric,
+    tienhotro numeric,
+    mahongheo varchar,
+    ptngansach numeric,
+    mienchitra numeric,
+    sdnguonkhac integer,
+    ngaydkchuyen timestamp,
+    magiuong_tb varchar,
+    makhoaden varchar,
+    tinhtrangbn varchar,
+    thongbao varchar,
+    cv2384 integer,
+    luongtt numeric,
+    namkt varchar,
+    ngaytachthe timestamp,
+    thangkt varchar,
+    tienthu numeric,
+    tuyenbv integer
 );
 
--- Activity log (ClsOtherMethods.GhiNhatKy, NhatKyAdapter)
-CREATE TABLE current.nhatky (
-    id serial PRIMARY KEY,
-    taikhoan varchar(50),
-    tenmay varchar(100),
-    tacvu varchar(200),
-    chungtu varchar(100),
+CREATE TABLE current.bocls (
+    mabo varchar(20),
+    macls varchar(20),
+    thutu numeric,
+    soluong numeric
+);
+
+CREATE TABLE current.capsoct (
+    thangkt varchar(2),
+    namkt varchar(4),
+    loaixn varchar(10),
+    tenmay varchar(50),
+    stt numeric,
+    maloai varchar(10)
+);
+
+CREATE TABLE current.cauhinh_cls_icd (
+    macls varchar,
+    maicd varchar
+);
+
+CREATE TABLE current.cauhinh_phong_cls (
+    maphong varchar,
+    macls varchar
+);
+
+CREATE TABLE current.cauhinhmay (
+    tenmayw varchar(100),
+    madv varchar(20),
     module varchar(100),
-    noidung text,
-    ngaygio timestamp DEFAULT localtimestamp
+    khott varchar(20),
+    tenkhott varchar(200),
+    khottnhathuoc varchar(20),
+    tenkhottnhathuoc varchar(200)
 );
 
-CREATE TABLE current.dmbenhnhan (
-    mabn varchar(20) PRIMARY KEY,
-    holot varchar(100),
-    ten varchar(50)
+CREATE TABLE current.cauhinhvattu (
+    mahh varchar,
+    chidinh numeric,
+    soluong numeric,
+    macls varchar
 );
 
-CREATE TABLE current.dmthuoc (
-    mahh varchar(20) PRIMARY KEY,
-    tenhh varchar(200),
-    dvt varchar(20)
+CREATE TABLE current.cauhinhxn (
+    maloai varchar,
+    thutu varchar,
+    macls varchar,
+    macls37 varchar
 );
 
--- Documents and their lines
+CREATE TABLE current.chidinhcls (
+    mabn varchar(20),
+    maba varchar(20),
+    makb varchar(20),
+    idchidinh varchar(30),
+    macls varchar(20),
+    madv varchar(20),
+    soluong numeric,
+    dongia numeric,
+    xoa integer DEFAULT 0,
+    ngaykcb timestamp,
+    ngaykq timestamp,
+    ma_giuong varchar(20),
+    madt varchar(20),
+    ngaycd timestamp,
+    noitru numeric,
+    dath numeric,
+    dalappttt numeric,
+    ngayxoa timestamp,
+    giabh numeric,
+    thanhtien numeric,
+    thangkt varchar,
+    namkt varchar,
+    soth varchar,
+    ppcham varchar,
+    iddienbien varchar,
+    id varchar(50),
+    toacon numeric,
+    dichvu numeric,
+    bhyt numeric,
+    manv varchar,
+    mathe varchar,
+    chenhlech numeric,
+    thuphi numeric,
+    taikhoan varchar,
+    tile numeric,
+    giabhdm numeric,
+    tenmay varchar,
+    maicd varchar,
+    dathu numeric,
+    kqcdoan varchar,
+    dain numeric,
+    maphong varchar,
+    madv_dichvu varchar,
+    miengiam numeric,
+    ptmiengiam numeric,
+    thanhtienmg numeric,
+    tinhtrang numeric,
+    travedieutri numeric,
+    buong varchar,
+    sogiuong varchar,
+    macon varchar,
+    dongiausd numeric,
+    thanhtienusd numeric,
+    tygia numeric,
+    ktcao numeric,
+    ldanh numeric,
+    pttraituyen numeric,
+    chiphint numeric,
+    tenclsphu varchar,
+    maicdp varchar,
+    sophong varchar,
+    stt_led numeric,
+    dinhsuat numeric,
+    sdnguonkhac numeric,
+    mayhct varchar,
+    tenyhct varchar,
+    kqcdoanp varchar,
+    idpacs varchar,
+    intoadieutri integer,
+    soct varchar,
+    tamin integer
+);
+
+CREATE TABLE current.chidinhnutrition (
+    id varchar,
+    manv varchar,
+    thangkt varchar,
+    namkt varchar,
+    ngaycd timestamp,
+    macls varchar,
+    madv varchar,
+    giabh numeric,
+    giadan numeric,
+    giadv numeric,
+    thanhtien numeric,
+    soluong numeric,
+    xoa integer DEFAULT 0,
+    ngayxoa timestamp,
+    dath integer,
+    soth varchar,
+    ngayth timestamp
+);
+
+CREATE TABLE current.chinhdoituong (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    madt_bd varchar,
+    mathe_bd varchar,
+    ngaybd_bd date,
+    ngaykt_bd date,
+    mabvdk_bd varchar,
+    madt varchar,
+    mathe varchar,
+    ngaybd date,
+    ngaykt date,
+    mabvdk varchar,
+    ngaychinh timestamp,
+    taikhoan varchar,
+    tenmay varchar,
+    lydo varchar,
+    madv varchar,
+    thangkt varchar,
+    namkt varchar,
+    noitru numeric
+);
+
 CREATE TABLE current.chungtu (
     sohd varchar(20),
     makh varchar(20),
@@ -52,238 +311,845 @@ CREATE TABLE current.chungtu (
     madv varchar(20),
     loaixn varchar(10),
     ngayhd timestamp,
+    xoa integer DEFAULT 0,
+    soctnb varchar(20),
+    namkt varchar(4),
+    tutruc varchar(20),
+    kyhieu varchar(10),
+    loaitoa numeric,
+    iddienbien varchar(20),
+    ngaylap date,
+    giolap timestamp,
+    madt varchar(20),
+    mathe varchar(30),
+    noitru numeric,
+    khochan varchar(20),
+    khole varchar(20),
+    thanhtien numeric,
+    ghichu varchar(500),
+    taikhoan varchar(50),
+    tenmay varchar(50),
+    thangkt varchar(2),
+    travedieutri numeric,
+    thanhtienbhyt numeric,
+    sohdx varchar(20),
+    tratoa numeric,
+    toacon numeric,
+    macon varchar(20),
+    toaxv integer,
+    thanhtoan varchar(10),
+    manv varchar(20),
+    macls varchar(20),
+    idchidinh varchar(20),
+    dain integer,
+    dathu integer,
+    ttchinhtoa integer,
+    toatutruc integer,
+    nhanct integer,
+    userin varchar(50),
+    tenkhbl varchar(100),
+    maicd varchar(20),
+    kqcdoan varchar(500),
+    ngayuong varchar(20),
+    taikham varchar(20),
+    chedoan varchar(200),
+    sinhhoat varchar(200),
+    ngayxoa timestamp,
+    maicdp varchar(200),
+    kqcdoanp varchar(1000),
+    tienvat numeric,
+    boan numeric,
+    benhnang numeric,
+    tresot numeric,
+    thobt numeric,
+    phancm numeric,
+    trekhat numeric,
+    maphong varchar(20),
+    madonthuoc varchar(30),
+    loaitoatt numeric,
+    mayhct varchar(50),
+    tenyhct varchar(200),
+    ngayth timestamp,
+    ngayth_khoa timestamp,
+    tamin integer,
+    solanin integer,
+    tamkhoa integer,
+    api integer,
+    intoadieutri integer
+);
+
+CREATE TABLE current.chuyenphong (
+    mabn varchar(20),
+    maba varchar(20),
+    makb varchar(20),
+    ngaychuyen date,
+    madvc varchar(20),
+    mapc varchar(20),
+    madvn varchar(20),
+    mapn varchar(20),
+    taikhoan varchar(50),
+    tenmay varchar(100),
+    thangkt varchar(2),
+    namkt varchar(4),
+    ngayvao date
+);
+
+CREATE TABLE current.chuyentiep (
+    mabn varchar(20),
+    makb varchar(20),
+    manv varchar(20),
+    tinhtrang varchar(1000),
+    lydo varchar(1000),
+    noinhan varchar(500),
+    ngaychuyen timestamp,
+    ngaychamsoc timestamp,
+    arv numeric,
+    arvls varchar(200),
+    arvcd4 varchar(50),
+    arvlym varchar(50),
+    arvcn varchar(50),
+    pdbd varchar(200),
+    pdbdtu timestamp,
+    cottu timestamp,
+    cotden timestamp,
+    chandoan varchar(1000),
+    bk varchar(200),
+    pdsd varchar(200),
+    pdsdtu timestamp,
+    pdsdden timestamp,
+    gdls numeric,
+    benhly varchar(1000),
+    luuy varchar(1000),
+    cd4 varchar(50),
+    lym varchar(50),
+    hb varchar(50),
+    alt varchar(50),
+    arvtu timestamp,
+    arvden timestamp,
+    thuoc1 varchar(200),
+    soluong1 numeric,
+    thuoc2 varchar(200),
+    soluong2 numeric,
+    thuoc3 varchar(200),
+    soluong3 numeric,
+    thuoc4 varchar(200),
+    soluong4 numeric,
+    xoa integer DEFAULT 0,
+    ngayxoa timestamp
+);
+
+CREATE TABLE current.chuyenvien (
+    mabn varchar(20),
+    maba varchar(20),
+    makb varchar(20),
+    noitru integer,
+    maicd varchar(20),
+    kqcdoan varchar(500),
+    maicdp varchar(200),
+    kqcdoanp varchar(1000),
+    ngaycv timestamp,
+    mabv varchar(20),
+    lydo varchar(500),
+    malydocv varchar(20),
+    phuongtien varchar(200),
+    manvc varchar(20),
+    dauhieuls varchar(1000),
+    tinhtrang varchar(1000),
+    manv varchar(20),
+    taikhoan varchar(50),
+    tenmay varchar(100),
+    thangkt varchar(2),
+    namkt varchar(4),
+    madv varchar(20),
+    maphong varchar(20),
+    sogiuong varchar(20),
+    noigioithieu numeric,
+    xetnghiem varchar(1000),
+    thuoc varchar(1000),
+    socv varchar(20),
+    lydoct numeric,
+    htchuyen numeric,
+    kqdieutri numeric,
+    huongdt varchar(1000),
+    tuyencmkt numeric,
+    dudk numeric,
+    giatri1nam numeric,
+    phuongphaptt varchar(1000),
+    la_nguoi_benh integer,
+    xoa integer DEFAULT 0,
+    ngayxoa timestamp
+);
+
+CREATE TABLE current.chuyenvienlao (
+    mabn varchar(20),
+    maba varchar(20),
+    makb varchar(20),
+    noitru integer,
+    maicd varchar(20),
+    kqcdoan varchar(500),
+    maicdp varchar(200),
+    kqcdoanp varchar(1000),
+    ngaycv timestamp,
+    mabv varchar(20),
+    lydo varchar(500),
+    malydocv varchar(20),
+    phuongtien varchar(200),
+    manvc varchar(20),
+    dauhieuls varchar(1000),
+    tinhtrang varchar(1000),
+    manv varchar(20),
+    taikhoan varchar(50),
+    tenmay varchar(100),
+    thangkt varchar(2),
+    namkt varchar(4),
+    madv varchar(20),
+    maphong varchar(20),
+    sogiuong varchar(20),
+    noigioithieu numeric,
+    xetnghiem varchar(1000),
+    thuoc varchar(1000),
+    socv varchar(20),
+    lydoct numeric,
+    htchuyen numeric,
+    kqdieutri numeric,
+    huongdt varchar(1000),
+    tuyencmkt numeric,
+    dudk numeric,
+    giatri1nam numeric,
+    phuongphaptt varchar(1000),
+    la_nguoi_benh integer,
+    xoa integer DEFAULT 0,
+    ngayxoa timestamp
+);
+
+CREATE TABLE current.clskhoa (
+    macls varchar(20),
+    madv varchar(20),
+    manv varchar(20)
+);
+
+CREATE TABLE current.congno (
+    chi numeric,
+    maba varchar,
+    mabn varchar,
+    miengiam numeric,
+    tamung numeric,
+    thu numeric,
+    xoa integer
+);
+
+CREATE TABLE current.ctthuoc (
+    matoa varchar(20),
+    mahh varchar(20),
+    soluong numeric(18,2),
+    chidinh varchar(500)
+);
+
+CREATE TABLE current.ctthuocbs (
+    idtoabs integer,
+    mahh varchar(20),
+    soluong numeric(18,2),
+    chidinh varchar(500)
+);
+
+CREATE TABLE current.dmbenhnhan (
+    mabn varchar(20),
+    holot varchar(100),
+    ten varchar(50),
+    gioitinh integer,
+    ngaysinh timestamp,
+    diachi varchar(500),
+    noict varchar(500),
+    diachinoict varchar(500),
+    cmnd varchar(20),
+    ngaycap date,
+    noicap varchar(200),
+    dienthoai varchar(20),
+    madt varchar(20),
+    manghe varchar(20),
+    maxa varchar(20),
+    maqg varchar(20),
+    nhom_mau varchar,
+    hinh bytea,
+    bhxh varchar,
+    iddinhdanh varchar,
+    giayks varchar,
+    matg varchar,
+    macv varchar,
+    ngoaikieu varchar,
+    vienchuc integer,
+    thanhthi integer,
+    madtuong varchar,
+    PRIMARY KEY (mabn)
+);
+
+CREATE TABLE current.dmbenhvien (
+    mabv varchar(20),
+    tenbv varchar(200),
+    tuyencmkt integer,
+    chuyenvien integer,
     xoa integer DEFAULT 0
 );
 
-CREATE TABLE current.pshdxn (
-    sohd varchar(20),
-    makh varchar(20),
-    mabn varchar(20),
-    loaixn varchar(10),
-    stt integer,
-    mahh varchar(20),
-    giavat numeric(18,2),
-    giaban numeric(18,2),
-    handung varchar(20),
-    cachuong varchar(200),
-    soluong numeric(18,2),
-    thanhtien numeric(18,2),
-    xoa integer DEFAULT 0,
-    ngayxoa timestamp,
-    taikhoan varchar(50)
+CREATE TABLE current.dmbo (
+    mabo varchar(20),
+    tenbo varchar(200)
 );
 
--- issue 11: PhieuTaiNan, TaiNanTT, LichTruc
-ALTER TABLE current.system ADD COLUMN IF NOT EXISTS id numeric;
-ALTER TABLE current.system ADD COLUMN IF NOT EXISTS diengiai varchar(500);
-ALTER TABLE current.system ADD COLUMN IF NOT EXISTS loai varchar(10);
-ALTER TABLE current.system ADD COLUMN IF NOT EXISTS module varchar(20);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS soctnb varchar(20);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS namkt varchar(4);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS tutruc varchar(20);
+CREATE TABLE current.dmbophan (
+    mabp varchar(20),
+    tenbp varchar(200)
+);
 
-CREATE TABLE IF NOT EXISTS current.psdangky (mabn varchar(20));
-ALTER TABLE current.psdangky ADD COLUMN IF NOT EXISTS makb varchar(20);
+CREATE TABLE current.dmbyt_benhyhct (
+    ma_yhct varchar(20),
+    ten_benh_yhct varchar(500),
+    maicd10 varchar(20)
+);
 
-CREATE TABLE IF NOT EXISTS current.bnnoitru (mabn varchar(20));
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS maba varchar(20);
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS tngt integer;
+CREATE TABLE current.dmcachdt (
+    cachdt numeric,
+    diengiai varchar
+);
 
--- issue 8: DuTru, NhapBuTuTruc, TraThuoc, TraThuocTMO, TraThuocTuTruc
--- Accounting months: thang is 'MM/yyyy' (CheckKetChuyen); thangkt/namkt/dakhoa (CheckKhoaThang)
-ALTER TABLE current.thangkt ADD COLUMN IF NOT EXISTS thangkt varchar(2);
-ALTER TABLE current.thangkt ADD COLUMN IF NOT EXISTS namkt varchar(4);
-ALTER TABLE current.thangkt ADD COLUMN IF NOT EXISTS dakhoa boolean DEFAULT false;
+CREATE TABLE current.dmchamsoc (
+    chamsoc varchar(20),
+    diengiai varchar(200)
+);
 
--- Working days (ClsPublic.CheckKhoaNgay)
-CREATE TABLE IF NOT EXISTS current.ngaylv (thang varchar(7));
-ALTER TABLE current.ngaylv ADD COLUMN IF NOT EXISTS ngay date;
-ALTER TABLE current.ngaylv ADD COLUMN IF NOT EXISTS dakhoa boolean DEFAULT false;
+CREATE TABLE current.dmchidinh (
+    id serial,
+    lieudung varchar(500),
+    madv varchar(20)
+);
 
-CREATE OR REPLACE FUNCTION current.isnull(anycompatible, anycompatible) RETURNS anycompatible
-    AS 'SELECT coalesce($1, $2)' LANGUAGE sql IMMUTABLE;
+CREATE TABLE current.dmchucai (
+    macc varchar,
+    maql varchar,
+    moi integer,
+    ptthu numeric,
+    ptngansach numeric,
+    vanchuyen integer,
+    mathe varchar
+);
 
--- Document numbers: generatesohd(thangkt, namkt, tenmay, loaixn, maloai) takes the next number of
--- (month, year, machine, kind) in capsoct and gives it as text (the callers save it as the document's stt)
-CREATE TABLE IF NOT EXISTS current.capsoct (thangkt varchar(2));
-ALTER TABLE current.capsoct ADD COLUMN IF NOT EXISTS namkt varchar(4);
-ALTER TABLE current.capsoct ADD COLUMN IF NOT EXISTS loaixn varchar(10);
-ALTER TABLE current.capsoct ADD COLUMN IF NOT EXISTS tenmay varchar(50);
-ALTER TABLE current.capsoct ADD COLUMN IF NOT EXISTS stt numeric;
-ALTER TABLE current.capsoct ADD COLUMN IF NOT EXISTS maloai varchar(10);
+CREATE TABLE current.dmchucvu (
+    macv varchar,
+    tencv varchar
+);
 
-CREATE OR REPLACE FUNCTION current.generatesohd(varchar, varchar, varchar, varchar, varchar) RETURNS varchar AS $$
-DECLARE
-    n numeric;
-BEGIN
-    UPDATE current.capsoct SET stt = coalesce(stt, 0) + 1
-     WHERE thangkt = $1 AND namkt = $2 AND upper(tenmay) = upper($3) AND upper(loaixn) = upper($4)
-    RETURNING stt INTO n;
-    IF n IS NULL THEN
-        n := 1;
-        INSERT INTO current.capsoct (thangkt, namkt, loaixn, tenmay, stt, maloai) VALUES ($1, $2, $4, $3, n, coalesce($5, ''));
-    END IF;
-    RETURN n::text;
-END
-$$ LANGUAGE plpgsql;
+CREATE TABLE current.dmcls (
+    macls varchar(20),
+    tencls varchar(300),
+    dvt varchar(20),
+    kho varchar(10),
+    vattu integer,
+    macha varchar,
+    bhyt numeric,
+    giabh numeric,
+    giadan numeric,
+    giadv numeric,
+    giausd numeric,
+    stt numeric,
+    mau varchar,
+    mabl varchar,
+    maloai varchar,
+    trisobt varchar,
+    ketqua varchar,
+    min varchar,
+    max varchar,
+    gioitinh numeric,
+    laybo numeric,
+    sttxn numeric,
+    ktcao numeric,
+    slmau numeric,
+    giavon numeric,
+    sudung numeric,
+    ldanh numeric,
+    pttraituyen numeric,
+    type varchar,
+    mienphi numeric,
+    macls2 varchar,
+    dongy numeric,
+    maloaipt varchar,
+    chiphint numeric,
+    thuchien numeric,
+    guinoikhac numeric,
+    mack varchar(20),
+    diengiaicls varchar(500),
+    giabh03 numeric(18,2),
+    giadan03 numeric(18,2),
+    giadv03 numeric(18,2),
+    giabh07 numeric(18,2),
+    giadan07 numeric(18,2),
+    giadv07 numeric(18,2),
+    tt37 numeric,
+    nguonkhac numeric,
+    songay numeric,
+    chidinh varchar,
+    vocamgayte numeric,
+    dinhsuat numeric,
+    sophutthuchienylenh numeric,
+    sophuttraketqua numeric,
+    batbuoc_mamay numeric
+);
 
--- Documents and their lines: columns of the pharmacy documents
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS kyhieu varchar(10);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS loaitoa numeric;
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS iddienbien varchar(20);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS ngaylap date;
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS giolap timestamp;
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS madt varchar(20);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS mathe varchar(30);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS noitru numeric;
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS khochan varchar(20);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS khole varchar(20);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS thanhtien numeric;
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS ghichu varchar(500);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS taikhoan varchar(50);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS tenmay varchar(50);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS thangkt varchar(2);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS namkt varchar(4);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS travedieutri numeric;
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS thanhtienbhyt numeric;
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS sohdx varchar(20);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS tratoa numeric;
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS toacon numeric;
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS macon varchar(20);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS toaxv integer;
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS thanhtoan varchar(10);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS manv varchar(20);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS macls varchar(20);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS idchidinh varchar(20);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS dain integer;
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS dathu integer;
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS ttchinhtoa integer;
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS toatutruc integer;
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS tutruc varchar(20);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS soctnb varchar(50);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS nhanct integer;
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS userin varchar(50);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS tenkhbl varchar(100);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS maicd varchar(20);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS kqcdoan varchar(500);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS ngayuong varchar(20);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS taikham varchar(20);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS chedoan varchar(200);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS sinhhoat varchar(200);
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS ngayxoa timestamp;
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS kyhieu varchar(10);
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS loaitoa numeric;
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS iddienbien varchar(20);
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS ngayhd date;
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS ngaylap date;
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS giolap timestamp;
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS madt varchar(20);
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS mathe varchar(30);
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS madv varchar(20);
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS noitru numeric;
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS khochan varchar(20);
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS khole varchar(20);
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS giabhyt numeric;
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS giakc numeric;
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS solo varchar(20);
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS visa varchar(20);
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS tenmay varchar(50);
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS thangkt varchar(2);
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS namkt varchar(4);
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS travedieutri numeric;
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS thanhtienbhyt numeric;
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS toacon numeric;
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS macon varchar(20);
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS bhyt numeric;
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS thuock numeric;
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS thanhtoan varchar(10);
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS sdnguonkhac numeric;
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS sohdx varchar(20);
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS soctvp varchar(20);
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS dain integer;
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS toatutruc integer;
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS tutruc varchar(20);
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS soctnb varchar(50);
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS nhanct integer;
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS tienvat numeric;
--- Closed months: the columns that the pharmacy jobs read from store
-CREATE TABLE IF NOT EXISTS store.chungtu (sohd varchar(20));
-ALTER TABLE store.chungtu ADD COLUMN IF NOT EXISTS makh varchar(20);
-ALTER TABLE store.chungtu ADD COLUMN IF NOT EXISTS loaixn varchar(10);
-ALTER TABLE store.chungtu ADD COLUMN IF NOT EXISTS xoa integer DEFAULT 0;
-ALTER TABLE store.chungtu ADD COLUMN IF NOT EXISTS kyhieu varchar(10);
-ALTER TABLE store.chungtu ADD COLUMN IF NOT EXISTS userin varchar(50);
-ALTER TABLE store.chungtu ADD COLUMN IF NOT EXISTS thangkt varchar(2);
-ALTER TABLE store.chungtu ADD COLUMN IF NOT EXISTS namkt varchar(4);
-CREATE TABLE IF NOT EXISTS store.pshdxn (sohd varchar(20));
-ALTER TABLE store.pshdxn ADD COLUMN IF NOT EXISTS makh varchar(20);
-ALTER TABLE store.pshdxn ADD COLUMN IF NOT EXISTS loaixn varchar(10);
-ALTER TABLE store.pshdxn ADD COLUMN IF NOT EXISTS xoa integer DEFAULT 0;
-ALTER TABLE store.pshdxn ADD COLUMN IF NOT EXISTS kyhieu varchar(10);
-ALTER TABLE store.pshdxn ADD COLUMN IF NOT EXISTS mahh varchar(20);
-ALTER TABLE store.pshdxn ADD COLUMN IF NOT EXISTS giavat numeric;
-ALTER TABLE store.pshdxn ADD COLUMN IF NOT EXISTS giaban numeric;
-ALTER TABLE store.pshdxn ADD COLUMN IF NOT EXISTS giabhyt numeric;
-ALTER TABLE store.pshdxn ADD COLUMN IF NOT EXISTS handung varchar(20);
-ALTER TABLE store.pshdxn ADD COLUMN IF NOT EXISTS visa varchar(20);
-ALTER TABLE store.pshdxn ADD COLUMN IF NOT EXISTS solo varchar(20);
-ALTER TABLE store.pshdxn ADD COLUMN IF NOT EXISTS soluong numeric;
-ALTER TABLE store.pshdxn ADD COLUMN IF NOT EXISTS thanhtien numeric;
-ALTER TABLE store.pshdxn ADD COLUMN IF NOT EXISTS tutruc varchar(20);
-ALTER TABLE store.pshdxn ADD COLUMN IF NOT EXISTS toatutruc integer;
-ALTER TABLE store.pshdxn ADD COLUMN IF NOT EXISTS khochan varchar(20);
-ALTER TABLE store.pshdxn ADD COLUMN IF NOT EXISTS khole varchar(20);
-ALTER TABLE store.pshdxn ADD COLUMN IF NOT EXISTS thangkt varchar(2);
-ALTER TABLE store.pshdxn ADD COLUMN IF NOT EXISTS namkt varchar(4);
+CREATE TABLE current.dmcongviecphauthuat (
+    macongviec varchar,
+    diengiai varchar
+);
 
--- Stock by lot: madv = ward cabinet, khocp = store (pstonkho)
-CREATE TABLE IF NOT EXISTS current.pstonkho (mahh varchar(20));
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS giavat numeric;
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS giaxuat numeric;
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS giabhyt numeric;
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS giakc numeric;
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS handung varchar(20);
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS solo varchar(20);
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS visa varchar(20);
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS tondau numeric DEFAULT 0;
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS nhap numeric DEFAULT 0;
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS xuat numeric DEFAULT 0;
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS toncuoi numeric DEFAULT 0;
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS tontt numeric DEFAULT 0;
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS tamnhap numeric DEFAULT 0;
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS tamxuat numeric DEFAULT 0;
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS madv varchar(20);
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS khocp varchar(20);
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS thangkt varchar(2);
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS namkt varchar(4);
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS uutien numeric;
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS xoa integer DEFAULT 0;
+CREATE TABLE current.dmdantoc (
+    madt varchar(20),
+    tendt varchar(100)
+);
 
--- Lines being edited on a machine (tkdatatemp)
-CREATE TABLE IF NOT EXISTS current.tkdatatemp (formstatus varchar(10));
-ALTER TABLE current.tkdatatemp ADD COLUMN IF NOT EXISTS mahh varchar(20);
-ALTER TABLE current.tkdatatemp ADD COLUMN IF NOT EXISTS giavat numeric;
-ALTER TABLE current.tkdatatemp ADD COLUMN IF NOT EXISTS giaxuat numeric;
-ALTER TABLE current.tkdatatemp ADD COLUMN IF NOT EXISTS handung varchar(20);
-ALTER TABLE current.tkdatatemp ADD COLUMN IF NOT EXISTS visa varchar(20);
-ALTER TABLE current.tkdatatemp ADD COLUMN IF NOT EXISTS solo varchar(20);
-ALTER TABLE current.tkdatatemp ADD COLUMN IF NOT EXISTS soluong numeric;
-ALTER TABLE current.tkdatatemp ADD COLUMN IF NOT EXISTS sohd varchar(20);
-ALTER TABLE current.tkdatatemp ADD COLUMN IF NOT EXISTS ngaylv date;
-ALTER TABLE current.tkdatatemp ADD COLUMN IF NOT EXISTS loaixn varchar(10);
-ALTER TABLE current.tkdatatemp ADD COLUMN IF NOT EXISTS trangthai varchar(10);
-ALTER TABLE current.tkdatatemp ADD COLUMN IF NOT EXISTS change varchar(10);
-ALTER TABLE current.tkdatatemp ADD COLUMN IF NOT EXISTS module varchar(50);
-ALTER TABLE current.tkdatatemp ADD COLUMN IF NOT EXISTS tenmay varchar(50);
-ALTER TABLE current.tkdatatemp ADD COLUMN IF NOT EXISTS tenmaywin varchar(100);
-ALTER TABLE current.tkdatatemp ADD COLUMN IF NOT EXISTS khocp varchar(20);
-ALTER TABLE current.tkdatatemp ADD COLUMN IF NOT EXISTS thangkt varchar(2);
-ALTER TABLE current.tkdatatemp ADD COLUMN IF NOT EXISTS namkt varchar(4);
-ALTER TABLE current.tkdatatemp ADD COLUMN IF NOT EXISTS madv varchar(20);
-ALTER TABLE current.tkdatatemp ADD COLUMN IF NOT EXISTS da_can_kho integer;
+CREATE TABLE current.dmdapung (
+    dapung numeric,
+    diengiai varchar
+);
 
--- Drug requisitions (DuTru) and their lines; store holds closed months
-CREATE TABLE IF NOT EXISTS current.dutru (
+CREATE TABLE current.dmdbtn (
+    madb varchar(20),
+    tendb varchar(200)
+);
+
+CREATE TABLE current.dmdiadiem (
+    madd varchar(20),
+    tendd varchar(200)
+);
+
+CREATE TABLE current.dmdoituong (
+    madt varchar(20),
+    tendt varchar(200),
+    bhyt integer,
+    cothe integer
+);
+
+CREATE TABLE current.dmdoituongkhocp (
+    madt varchar(20),
+    khocp varchar(20),
+    noitru integer
+);
+
+CREATE TABLE current.dmdonvi (
+    madv varchar(20),
+    tendv varchar(200),
+    khoaduoc integer,
+    xoa integer,
+    loaidv integer,
+    dieutri varchar(1),
+    ma_khoa_cv2348 varchar(20),
+    cc integer,
+    khocp varchar(20),
+    vietngan varchar(50),
+    dienthoai varchar
+);
+
+CREATE TABLE current.dmduongdung (
+    madd varchar(20),
+    duongdung varchar(100)
+);
+
+CREATE TABLE current.dmgioitinh (
+    id integer,
+    gioitinh varchar
+);
+
+CREATE TABLE current.dmgiuongbenh (
+    ma_giuong varchar(20),
+    diengiai varchar(200),
+    loai varchar(20),
+    madv varchar(20),
+    mabn varchar(20),
+    maba varchar(20),
+    ngayrv timestamp
+);
+
+CREATE TABLE current.dmhsba (
+    mahsba varchar,
+    tenhsba varchar
+);
+
+CREATE TABLE current.dmhspa (
+    mahspa varchar(20),
+    tenhspa varchar(200)
+);
+
+CREATE TABLE current.dmhuyen (
+    mahuyen varchar,
+    tenhuyen varchar,
+    matinh varchar
+);
+
+CREATE TABLE current.dmicd (
+    maicd varchar(20),
+    tenviet varchar(500),
+    capchuyenmon varchar,
+    tenanh varchar(500),
+    tenrieng varchar(500),
+    manhom varchar(20),
+    mapl varchar(20),
+    xoa numeric,
+    giatri1nam numeric
+);
+
+CREATE TABLE current.dmketqua (
+    makq varchar,
+    tenkq varchar,
+    cong integer
+);
+
+CREATE TABLE current.dmkho (
+    makho varchar(20),
+    mahh varchar(20),
+    bhyt numeric,
+    ngayhh date,
+    luuhanh varchar(1),
+    xoa varchar(1)
+);
+
+CREATE TABLE current.dmkhocls (
+    kho varchar(20),
+    diengiai varchar(200)
+);
+
+CREATE TABLE current.dmkhocp (
+    khocp varchar(20),
+    diengiai varchar(200),
+    khocpc varchar(20),
+    khoaduoc integer,
+    dongy integer,
+    loai integer,
+    noitru integer
+);
+
+CREATE TABLE current.dmloaibv (
+    maloai varchar,
+    ptthanhtoan numeric
+);
+
+CREATE TABLE current.dmloaicls (
+    maloai varchar(20),
+    tenloai varchar(200),
+    kho varchar(20),
+    phieuyc numeric,
+    sophutthuchienylenh numeric,
+    sophuttraketqua numeric
+);
+
+CREATE TABLE current.dmloaicvpt (
+    loai varchar(20),
+    tenloai varchar(200),
+    hsphucap numeric
+);
+
+CREATE TABLE current.dmloaikhoql (
+    kho varchar(10),
+    diengiai varchar(200)
+);
+
+CREATE TABLE current.dmloaipt (
+    maloai varchar(20),
+    tenloai varchar(200),
+    loai varchar(20)
+);
+
+CREATE TABLE current.dmloaixn (
+    loaixn varchar(20),
+    diengiai varchar(200)
+);
+
+CREATE TABLE current.dmlydocv (
+    malydocv varchar(20),
+    diengiai varchar(200)
+);
+
+CREATE TABLE current.dmmamay (
+    mamay varchar(20),
+    tenmay varchar(200),
+    mamay_byt varchar(50),
+    khocls varchar(20)
+);
+
+CREATE TABLE current.dmnghe (
+    manghe varchar(20),
+    tennghe varchar(200)
+);
+
+CREATE TABLE current.dmnhanvien (
+    manv varchar(20),
+    holot varchar(100),
+    ten varchar(50),
+    taikhoan varchar(50),
+    madv varchar(20),
+    trangthai varchar(1),
+    duockham varchar(1),
+    holot_thuan varchar(100),
+    macc_hanhnghe_cv2348 varchar(30),
+    matkhau varchar,
+    macv varchar(20),
+    chuky bytea,
+    loai varchar
+);
+
+CREATE TABLE current.dmnhomicd (
+    manhom varchar(20),
+    tennhom varchar(200)
+);
+
+CREATE TABLE current.dmnhomsp (
+    manhom varchar(20),
+    tennhom varchar(200),
+    kho varchar(20)
+);
+
+CREATE TABLE current.dmnntn (
+    mann varchar(20),
+    diengiai varchar(200)
+);
+
+CREATE TABLE current.dmnoicapthe (
+    manoicap varchar(20),
+    tennoicap varchar(200)
+);
+
+CREATE TABLE current.dmnuoiduong (
+    nuoiduong varchar(20),
+    diengiai varchar(200)
+);
+
+CREATE TABLE current.dmnutrition (
+    macls varchar,
+    macha varchar,
+    tencls varchar,
+    dvt varchar,
+    bhyt numeric,
+    giabh numeric,
+    giadan numeric,
+    giadv numeric,
+    giausd numeric,
+    stt numeric,
+    mau varchar,
+    mabl varchar,
+    maloai varchar,
+    kho varchar,
+    trisobt varchar,
+    ketqua varchar,
+    min varchar,
+    max varchar,
+    gioitinh numeric,
+    laybo numeric,
+    sttxn numeric,
+    ktcao numeric,
+    slmau numeric,
+    giavon numeric,
+    sudung numeric,
+    ldanh numeric,
+    pttraituyen numeric,
+    type varchar,
+    mienphi numeric,
+    macls2 varchar,
+    dongy numeric,
+    maloaipt varchar
+);
+
+CREATE TABLE current.dmphieuyc (
+    phieuyc varchar
+);
+
+CREATE TABLE current.dmphong (
+    madv varchar(20),
+    maphong varchar(20),
+    tenphong varchar(200),
+    xoa numeric
+);
+
+CREATE TABLE current.dmphong_cls (
+    maphong varchar,
+    sophong varchar,
+    stt numeric,
+    ngay timestamp
+);
+
+CREATE TABLE current.dmplbenh (
+    mapl varchar(20),
+    tenpl varchar(200)
+);
+
+CREATE TABLE current.dmppdt (
+    mappdt varchar(20),
+    diengiai varchar(200)
+);
+
+CREATE TABLE current.dmppvc (
+    mappvc varchar(20),
+    diengiai varchar(200)
+);
+
+CREATE TABLE current.dmquocgia (
+    maqg varchar(20),
+    tenqg varchar(100)
+);
+
+CREATE TABLE current.dmquyencs (
+    quyen varchar(20),
+    kyhieu varchar(20),
+    tuso varchar(6),
+    denso varchar(6),
+    sohientai varchar(6),
+    sudung integer
+);
+
+CREATE TABLE current.dmquyentv (
+    quyen varchar(20),
+    kyhieu varchar(20),
+    tuso varchar(6),
+    denso varchar(6),
+    sohientai varchar(6),
+    sudung integer
+);
+
+CREATE TABLE current.dmsinhthiet (
+    mast varchar(20),
+    diengiai varchar(200)
+);
+
+CREATE TABLE current.dmtaibien (
+    matb varchar(20),
+    tentb varchar(200)
+);
+
+CREATE TABLE current.dmtgtv (
+    matgtv varchar(20),
+    diengiai varchar(200)
+);
+
+CREATE TABLE current.dmthebhyt (
+    mabn varchar,
+    mathe varchar,
+    ngaybd date,
+    ngaykt date,
+    mabvdk varchar,
+    mabvkb varchar,
+    manoicap varchar,
+    macc varchar,
+    themoi integer
+);
+
+CREATE TABLE current.dmthuoc (
+    mahh varchar(20),
+    tenhh varchar(200),
+    dvt varchar(20),
+    tenhc varchar(200),
+    hamluong varchar(100),
+    dachat integer,
+    kho varchar(20),
+    khoql varchar(20),
+    manhom varchar(20),
+    maloai varchar(20),
+    madd varchar(20),
+    tyle_tt numeric,
+    theodon varchar(1),
+    ghichu varchar(500),
+    thuock numeric,
+    nguonkhac numeric,
+    nhasx varchar(200),
+    nuocsx varchar(200),
+    xoa numeric,
+    stent numeric,
+    t_trantt integer,
+    thuocsd integer,
+    PRIMARY KEY (mahh)
+);
+
+CREATE TABLE current.dmtienthai (
+    tienthai varchar(20),
+    diengiai varchar(200)
+);
+
+CREATE TABLE current.dmtinh (
+    matinh varchar,
+    tentinh varchar
+);
+
+CREATE TABLE current.dmtoathuoc (
+    mahh varchar(20),
+    cachdung text,
+    chongcd text,
+    congthuc text,
+    dangbc text,
+    thantrong text,
+    tinhchat text,
+    ttthuoc text,
+    tacdungkmm text,
+    chidinh text,
+    ktmaicd varchar,
+    ktkqcdoan varchar
+);
+
+CREATE TABLE current.dmtongiao (
+    matg varchar,
+    tentg varchar
+);
+
+CREATE TABLE current.dmttdt (
+    diengiai varchar,
+    mattdt varchar
+);
+
+CREATE TABLE current.dmttkhisinh (
+    ttkhisinh varchar(20),
+    diengiai varchar(200)
+);
+
+CREATE TABLE current.dmtuongtrinhpt (
+    mattpt varchar,
+    tenttpt varchar,
+    noidung varchar
+);
+
+CREATE TABLE current.dmxa (
+    maxa varchar,
+    tenxa varchar,
+    mahuyen varchar,
+    viettat varchar
+);
+
+CREATE TABLE current.dmxa4750 (
+    id varchar(20),
+    tenxa varchar(200),
+    mahuyen varchar(20),
+    tenhuyen varchar(200),
+    matinh varchar(20),
+    tentinh varchar(200)
+);
+
+CREATE TABLE current.dmxutri (
+    maxt varchar(20),
+    tenxt varchar(200),
+    cong integer
+);
+
+CREATE TABLE current.dsphauthuat (
+    mabn varchar,
+    maba varchar,
+    loai integer,
+    mabs varchar,
+    giosinh timestamp,
+    chandoan varchar,
+    cannang varchar,
+    ttsaupt varchar,
+    ngaypt timestamp,
+    hienthi integer,
+    gioitinh varchar,
+    ngaykt timestamp,
+    madv varchar,
+    ttbe varchar,
+    chuyenkhoa varchar
+);
+
+CREATE TABLE current.dutru (
     madv varchar(20),
     sohd varchar(20),
     ngaylap timestamp,
@@ -305,7 +1171,8 @@ CREATE TABLE IF NOT EXISTS current.dutru (
     xoa integer DEFAULT 0,
     ngayxoa timestamp
 );
-CREATE TABLE IF NOT EXISTS current.dutruct (
+
+CREATE TABLE current.dutruct (
     madv varchar(20),
     sohd varchar(20),
     ngaylap timestamp,
@@ -326,740 +1193,1544 @@ CREATE TABLE IF NOT EXISTS current.dutruct (
     xoa integer DEFAULT 0,
     ngayxoa timestamp
 );
-CREATE TABLE IF NOT EXISTS store.dutru (LIKE current.dutru INCLUDING DEFAULTS);
-CREATE TABLE IF NOT EXISTS store.dutruct (LIKE current.dutruct INCLUDING DEFAULTS);
 
--- Catalogues that the pharmacy jobs join
-ALTER TABLE current.dmthuoc ADD COLUMN IF NOT EXISTS tenhc varchar(200);
-ALTER TABLE current.dmthuoc ADD COLUMN IF NOT EXISTS hamluong varchar(100);
-ALTER TABLE current.dmthuoc ADD COLUMN IF NOT EXISTS dachat integer;
-ALTER TABLE current.dmthuoc ADD COLUMN IF NOT EXISTS kho varchar(20);
-ALTER TABLE current.dmthuoc ADD COLUMN IF NOT EXISTS khoql varchar(20);
-ALTER TABLE current.dmthuoc ADD COLUMN IF NOT EXISTS manhom varchar(20);
-CREATE TABLE IF NOT EXISTS current.dmnhanvien (manv varchar(20));
-ALTER TABLE current.dmnhanvien ADD COLUMN IF NOT EXISTS holot varchar(100);
-ALTER TABLE current.dmnhanvien ADD COLUMN IF NOT EXISTS ten varchar(50);
-ALTER TABLE current.dmnhanvien ADD COLUMN IF NOT EXISTS taikhoan varchar(50);
-ALTER TABLE current.dmnhanvien ADD COLUMN IF NOT EXISTS madv varchar(20);
-ALTER TABLE current.dmnhanvien ADD COLUMN IF NOT EXISTS trangthai varchar(1);
-ALTER TABLE current.dmnhanvien ADD COLUMN IF NOT EXISTS duockham varchar(1);
-
-CREATE TABLE IF NOT EXISTS current.dmdonvi (madv varchar(20));
-ALTER TABLE current.dmdonvi ADD COLUMN IF NOT EXISTS tendv varchar(200);
-ALTER TABLE current.dmdonvi ADD COLUMN IF NOT EXISTS khoaduoc integer;
-ALTER TABLE current.dmdonvi ADD COLUMN IF NOT EXISTS xoa integer;
-
-CREATE TABLE IF NOT EXISTS current.cauhinhmay (tenmayw varchar(100));
-ALTER TABLE current.cauhinhmay ADD COLUMN IF NOT EXISTS madv varchar(20);
-ALTER TABLE current.cauhinhmay ADD COLUMN IF NOT EXISTS module varchar(100);
-ALTER TABLE current.cauhinhmay ADD COLUMN IF NOT EXISTS khott varchar(20);
-ALTER TABLE current.cauhinhmay ADD COLUMN IF NOT EXISTS tenkhott varchar(200);
-ALTER TABLE current.cauhinhmay ADD COLUMN IF NOT EXISTS khottnhathuoc varchar(20);
-ALTER TABLE current.cauhinhmay ADD COLUMN IF NOT EXISTS tenkhottnhathuoc varchar(200);
-
-CREATE TABLE IF NOT EXISTS current.dmloaixn (loaixn varchar(20));
-ALTER TABLE current.dmloaixn ADD COLUMN IF NOT EXISTS diengiai varchar(200);
-
-CREATE TABLE IF NOT EXISTS current.capsoct (namkt varchar(4));
-ALTER TABLE current.capsoct ADD COLUMN IF NOT EXISTS thangkt varchar(2);
-ALTER TABLE current.capsoct ADD COLUMN IF NOT EXISTS tenmay varchar(100);
-ALTER TABLE current.capsoct ADD COLUMN IF NOT EXISTS loaixn varchar(20);
-ALTER TABLE current.capsoct ADD COLUMN IF NOT EXISTS stt numeric;
-ALTER TABLE current.capsoct ADD COLUMN IF NOT EXISTS maloai varchar(20);
-
--- accident form
-CREATE TABLE IF NOT EXISTS current.phieutainan (
-    mabn varchar(20), makb varchar(20), maba varchar(20),
-    nghenghiep numeric, diadiem numeric, bophan numeric, nguyennhan numeric, dienbien numeric, xutri numeric,
-    thangkt varchar(2), namkt varchar(4), ngaylap date
+CREATE TABLE current.ekippt (
+    id varchar,
+    manv varchar,
+    loai varchar,
+    mabn varchar,
+    maba varchar,
+    oid serial,
+    phauthuat numeric,
+    makb varchar,
+    maloai varchar,
+    thangkt varchar,
+    namkt varchar,
+    noitru numeric
 );
 
--- accidents and injuries, and their catalogues
-CREATE TABLE IF NOT EXISTS current.tainan (
-    madv varchar(20), mabn varchar(20), maba varchar(20), makb varchar(20), ngaytn timestamp,
-    diachitn varchar(500), mabp varchar(20), mann varchar(20), madb varchar(20), maxt varchar(20), madd varchar(20),
-    manv varchar(20), maicd varchar(20), kqcdoan varchar(500), maicdp varchar(200), kqcdoanp varchar(1000),
-    capcuu integer, noitru integer, tinhtrangvv varchar(500), tinhtrangrv varchar(500),
-    taikhoan varchar(50), tenmay varchar(100), thangkt varchar(2), namkt varchar(4), xacnhan integer,
-    lydotn varchar(500), dieutri varchar(500), ravien integer, chuyenvien integer, mabv varchar(20)
-);
-CREATE TABLE IF NOT EXISTS store.tainan (LIKE current.tainan);
-CREATE TABLE IF NOT EXISTS current.dmbophan (mabp varchar(20), tenbp varchar(200));
-CREATE TABLE IF NOT EXISTS current.dmnntn (mann varchar(20), diengiai varchar(200));
-CREATE TABLE IF NOT EXISTS current.dmdbtn (madb varchar(20), tendb varchar(200));
-CREATE TABLE IF NOT EXISTS current.dmdiadiem (madd varchar(20), tendd varchar(200));
-CREATE TABLE IF NOT EXISTS current.dmxutri (maxt varchar(20), tenxt varchar(200));
-
--- duty roster
-CREATE TABLE IF NOT EXISTS current.lichtruc (
-    id serial, madv varchar(20), maphong varchar(20), manv varchar(20), holot varchar(100), ten varchar(50),
-    ngaytruc timestamp, trangthai numeric, tenmay varchar(100), module varchar(100)
-);
-
--- issue 10: ChuyenVien, DsChuyenVien, ChuyenKhoa, XuatDieuVe, TronVien, TuVong, HenRaVien, GiayChungSinh
--- thang holds 'MM/yyyy' where adapters pass the working month as thang/nam (CheckKetChuyen(strThangLV))
-
-CREATE TABLE IF NOT EXISTS current.bnnoitru ();
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS mabn varchar(20), ADD COLUMN IF NOT EXISTS maba varchar(20), ADD COLUMN IF NOT EXISTS makb varchar(20),
-    ADD COLUMN IF NOT EXISTS madv varchar(20), ADD COLUMN IF NOT EXISTS maphong varchar(20), ADD COLUMN IF NOT EXISTS sogiuong varchar(20), ADD COLUMN IF NOT EXISTS buong varchar(20),
-    ADD COLUMN IF NOT EXISTS madt varchar(20), ADD COLUMN IF NOT EXISTS mathe varchar(30), ADD COLUMN IF NOT EXISTS manv varchar(20), ADD COLUMN IF NOT EXISTS mahsba varchar(30),
-    ADD COLUMN IF NOT EXISTS ngayvv timestamp, ADD COLUMN IF NOT EXISTS ngayrv timestamp, ADD COLUMN IF NOT EXISTS ngayvao timestamp, ADD COLUMN IF NOT EXISTS ngaykcb timestamp,
-    ADD COLUMN IF NOT EXISTS namvien integer DEFAULT 1, ADD COLUMN IF NOT EXISTS ravien integer DEFAULT 0, ADD COLUMN IF NOT EXISTS thangrv varchar(2), ADD COLUMN IF NOT EXISTS namrv varchar(4),
-    ADD COLUMN IF NOT EXISTS xoa integer DEFAULT 0, ADD COLUMN IF NOT EXISTS dagui integer, ADD COLUMN IF NOT EXISTS iddienbien varchar(30), ADD COLUMN IF NOT EXISTS namsinh integer,
-    ADD COLUMN IF NOT EXISTS maicd varchar(20), ADD COLUMN IF NOT EXISTS kqcdoan varchar(500), ADD COLUMN IF NOT EXISTS maicdp varchar(200), ADD COLUMN IF NOT EXISTS kqcdoanp varchar(1000),
-    ADD COLUMN IF NOT EXISTS madvvv varchar(20), ADD COLUMN IF NOT EXISTS noigt varchar(200), ADD COLUMN IF NOT EXISTS cdoantd varchar(500), ADD COLUMN IF NOT EXISTS manvvv varchar(20),
-    ADD COLUMN IF NOT EXISTS lydovv varchar(500), ADD COLUMN IF NOT EXISTS maicdvv varchar(20), ADD COLUMN IF NOT EXISTS kqcdoanvv varchar(500), ADD COLUMN IF NOT EXISTS maicdpvv varchar(200),
-    ADD COLUMN IF NOT EXISTS kqcdoanpvv varchar(1000), ADD COLUMN IF NOT EXISTS tinhtrangvv varchar(500), ADD COLUMN IF NOT EXISTS loidan varchar(1000),
-    ADD COLUMN IF NOT EXISTS mach numeric, ADD COLUMN IF NOT EXISTS huyetap varchar(20), ADD COLUMN IF NOT EXISTS nhietdo numeric, ADD COLUMN IF NOT EXISTS nhiptho numeric,
-    ADD COLUMN IF NOT EXISTS cannang numeric, ADD COLUMN IF NOT EXISTS chieucao numeric, ADD COLUMN IF NOT EXISTS vongdau numeric, ADD COLUMN IF NOT EXISTS vongnguc numeric,
-    ADD COLUMN IF NOT EXISTS bansao_cccd integer, ADD COLUMN IF NOT EXISTS the_bhyt integer, ADD COLUMN IF NOT EXISTS giay_cv integer, ADD COLUMN IF NOT EXISTS giay_to_khac varchar(500),
-    ADD COLUMN IF NOT EXISTS mappdt varchar(20), ADD COLUMN IF NOT EXISTS tinhtrang varchar(1000), ADD COLUMN IF NOT EXISTS ghichu varchar(1000), ADD COLUMN IF NOT EXISTS ketluan varchar(1000),
-    ADD COLUMN IF NOT EXISTS ngaytv timestamp, ADD COLUMN IF NOT EXISTS matttv varchar(20), ADD COLUMN IF NOT EXISTS matgtv varchar(20), ADD COLUMN IF NOT EXISTS maicdtv varchar(20),
-    ADD COLUMN IF NOT EXISTS nguyennhantv varchar(500), ADD COLUMN IF NOT EXISTS khamnghiemtt numeric, ADD COLUMN IF NOT EXISTS maicdgp varchar(20), ADD COLUMN IF NOT EXISTS kqcdoangp varchar(500),
-    ADD COLUMN IF NOT EXISTS tvtruoc24h varchar(10), ADD COLUMN IF NOT EXISTS quyen varchar(20), ADD COLUMN IF NOT EXISTS so varchar(20), ADD COLUMN IF NOT EXISTS tvtdcapcuu integer,
-    ADD COLUMN IF NOT EXISTS ngayhen timestamp, ADD COLUMN IF NOT EXISTS henrv numeric, ADD COLUMN IF NOT EXISTS madvhen varchar(20), ADD COLUMN IF NOT EXISTS manvhen varchar(20),
-    ADD COLUMN IF NOT EXISTS ngaylap timestamp, ADD COLUMN IF NOT EXISTS travedieutri integer, ADD COLUMN IF NOT EXISTS ngaytrave timestamp;
-
-ALTER TABLE current.dmbenhnhan ADD COLUMN IF NOT EXISTS gioitinh integer, ADD COLUMN IF NOT EXISTS ngaysinh timestamp, ADD COLUMN IF NOT EXISTS diachi varchar(500),
-    ADD COLUMN IF NOT EXISTS noict varchar(500), ADD COLUMN IF NOT EXISTS diachinoict varchar(500), ADD COLUMN IF NOT EXISTS cmnd varchar(20), ADD COLUMN IF NOT EXISTS ngaycap date,
-    ADD COLUMN IF NOT EXISTS noicap varchar(200), ADD COLUMN IF NOT EXISTS dienthoai varchar(20), ADD COLUMN IF NOT EXISTS madt varchar(20), ADD COLUMN IF NOT EXISTS manghe varchar(20),
-    ADD COLUMN IF NOT EXISTS maxa varchar(20), ADD COLUMN IF NOT EXISTS maqg varchar(20);
-
-CREATE TABLE IF NOT EXISTS current.psdangky ();
-ALTER TABLE current.psdangky ADD COLUMN IF NOT EXISTS mabn varchar(20), ADD COLUMN IF NOT EXISTS maba varchar(20), ADD COLUMN IF NOT EXISTS makb varchar(20),
-    ADD COLUMN IF NOT EXISTS tuoi integer, ADD COLUMN IF NOT EXISTS dvttuoi integer, ADD COLUMN IF NOT EXISTS tiepnhan varchar(20), ADD COLUMN IF NOT EXISTS mathe varchar(30),
-    ADD COLUMN IF NOT EXISTS loaiqh varchar(50), ADD COLUMN IF NOT EXISTS hotenqh varchar(200), ADD COLUMN IF NOT EXISTS diachiqh varchar(500), ADD COLUMN IF NOT EXISTS namsinhqh date,
-    ADD COLUMN IF NOT EXISTS tuoiqh integer, ADD COLUMN IF NOT EXISTS dienthoaiqh varchar(20), ADD COLUMN IF NOT EXISTS cmndqh varchar(20);
-
-CREATE TABLE IF NOT EXISTS current.khambenh ();
-ALTER TABLE current.khambenh ADD COLUMN IF NOT EXISTS mabn varchar(20), ADD COLUMN IF NOT EXISTS maba varchar(20), ADD COLUMN IF NOT EXISTS makb varchar(20),
-    ADD COLUMN IF NOT EXISTS dakham integer, ADD COLUMN IF NOT EXISTS mach numeric, ADD COLUMN IF NOT EXISTS huyetap varchar(20), ADD COLUMN IF NOT EXISTS nhietdo numeric,
-    ADD COLUMN IF NOT EXISTS nhiptho numeric, ADD COLUMN IF NOT EXISTS cannang numeric, ADD COLUMN IF NOT EXISTS chieucao numeric, ADD COLUMN IF NOT EXISTS vongdau numeric;
-
-CREATE TABLE IF NOT EXISTS current.dmdoituong ();
-ALTER TABLE current.dmdoituong ADD COLUMN IF NOT EXISTS madt varchar(20), ADD COLUMN IF NOT EXISTS tendt varchar(200), ADD COLUMN IF NOT EXISTS bhyt integer;
-CREATE TABLE IF NOT EXISTS current.dmdonvi ();
-ALTER TABLE current.dmdonvi ADD COLUMN IF NOT EXISTS madv varchar(20), ADD COLUMN IF NOT EXISTS tendv varchar(200), ADD COLUMN IF NOT EXISTS loaidv integer,
-    ADD COLUMN IF NOT EXISTS dieutri varchar(1), ADD COLUMN IF NOT EXISTS khoaduoc integer, ADD COLUMN IF NOT EXISTS xoa integer DEFAULT 0, ADD COLUMN IF NOT EXISTS ma_khoa_cv2348 varchar(20);
-CREATE TABLE IF NOT EXISTS current.dmnhanvien ();
-ALTER TABLE current.dmnhanvien ADD COLUMN IF NOT EXISTS manv varchar(20), ADD COLUMN IF NOT EXISTS holot varchar(100), ADD COLUMN IF NOT EXISTS ten varchar(50),
-    ADD COLUMN IF NOT EXISTS holot_thuan varchar(100), ADD COLUMN IF NOT EXISTS madv varchar(20), ADD COLUMN IF NOT EXISTS trangthai varchar(1), ADD COLUMN IF NOT EXISTS macc_hanhnghe_cv2348 varchar(30);
-CREATE TABLE IF NOT EXISTS current.dmbenhvien ();
-ALTER TABLE current.dmbenhvien ADD COLUMN IF NOT EXISTS mabv varchar(20), ADD COLUMN IF NOT EXISTS tenbv varchar(200), ADD COLUMN IF NOT EXISTS tuyencmkt integer,
-    ADD COLUMN IF NOT EXISTS chuyenvien integer, ADD COLUMN IF NOT EXISTS xoa integer DEFAULT 0;
-CREATE TABLE IF NOT EXISTS current.dmlydocv (malydocv varchar(20), diengiai varchar(200));
-CREATE TABLE IF NOT EXISTS current.dmdantoc ();
-ALTER TABLE current.dmdantoc ADD COLUMN IF NOT EXISTS madt varchar(20), ADD COLUMN IF NOT EXISTS tendt varchar(100);
-CREATE TABLE IF NOT EXISTS current.dmnghe ();
-ALTER TABLE current.dmnghe ADD COLUMN IF NOT EXISTS manghe varchar(20), ADD COLUMN IF NOT EXISTS tennghe varchar(200);
-CREATE TABLE IF NOT EXISTS current.dmquocgia ();
-ALTER TABLE current.dmquocgia ADD COLUMN IF NOT EXISTS maqg varchar(20), ADD COLUMN IF NOT EXISTS tenqg varchar(100);
-CREATE TABLE IF NOT EXISTS current.dmppdt ();
-ALTER TABLE current.dmppdt ADD COLUMN IF NOT EXISTS mappdt varchar(20), ADD COLUMN IF NOT EXISTS diengiai varchar(200);
-CREATE TABLE IF NOT EXISTS current.dmcls ();
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS macls varchar(20), ADD COLUMN IF NOT EXISTS tencls varchar(300), ADD COLUMN IF NOT EXISTS dvt varchar(20), ADD COLUMN IF NOT EXISTS kho varchar(10);
-CREATE TABLE IF NOT EXISTS current.chidinhcls ();
-ALTER TABLE current.chidinhcls ADD COLUMN IF NOT EXISTS mabn varchar(20), ADD COLUMN IF NOT EXISTS maba varchar(20), ADD COLUMN IF NOT EXISTS makb varchar(20),
-    ADD COLUMN IF NOT EXISTS idchidinh varchar(30), ADD COLUMN IF NOT EXISTS macls varchar(20), ADD COLUMN IF NOT EXISTS madv varchar(20), ADD COLUMN IF NOT EXISTS soluong numeric,
-    ADD COLUMN IF NOT EXISTS dongia numeric, ADD COLUMN IF NOT EXISTS xoa integer DEFAULT 0, ADD COLUMN IF NOT EXISTS ngaykcb timestamp, ADD COLUMN IF NOT EXISTS ngaykq timestamp,
-    ADD COLUMN IF NOT EXISTS ma_giuong varchar(20);
-CREATE TABLE IF NOT EXISTS current.phauthuat ();
-ALTER TABLE current.phauthuat ADD COLUMN IF NOT EXISTS id varchar(30), ADD COLUMN IF NOT EXISTS mabn varchar(20), ADD COLUMN IF NOT EXISTS maba varchar(20),
-    ADD COLUMN IF NOT EXISTS makb varchar(20), ADD COLUMN IF NOT EXISTS macls varchar(20), ADD COLUMN IF NOT EXISTS ngaygiobd timestamp, ADD COLUMN IF NOT EXISTS ngaygiokt timestamp,
-    ADD COLUMN IF NOT EXISTS maicdt varchar(20), ADD COLUMN IF NOT EXISTS kqcdoant varchar(500), ADD COLUMN IF NOT EXISTS kqcdoanpt varchar(1000),
-    ADD COLUMN IF NOT EXISTS manv_bspt varchar(20), ADD COLUMN IF NOT EXISTS manv_bsgm varchar(20), ADD COLUMN IF NOT EXISTS tinhhinhpt integer,
-    ADD COLUMN IF NOT EXISTS vande_lienquan varchar(1000), ADD COLUMN IF NOT EXISTS ketqua_sau_phauthuat varchar(1000), ADD COLUMN IF NOT EXISTS phuongphap_phauthuat integer,
-    ADD COLUMN IF NOT EXISTS phuongphap_gayme varchar(200), ADD COLUMN IF NOT EXISTS dieutri_ngoai_phauthuat integer, ADD COLUMN IF NOT EXISTS dieutri_ngoaipt_cuthe varchar(1000),
-    ADD COLUMN IF NOT EXISTS taibien_phauthuat varchar(1000), ADD COLUMN IF NOT EXISTS taibien_khac varchar(1000), ADD COLUMN IF NOT EXISTS noidung_danghe varchar(1000);
-
--- Transfers: chuyenvien (noitru 0 outpatient, 1 inpatient, 2 draft), chuyenvienlao (tuberculosis), their numbers, HIV follow-on care
-CREATE TABLE IF NOT EXISTS current.chuyenvien ();
-ALTER TABLE current.chuyenvien ADD COLUMN IF NOT EXISTS mabn varchar(20), ADD COLUMN IF NOT EXISTS maba varchar(20), ADD COLUMN IF NOT EXISTS makb varchar(20),
-    ADD COLUMN IF NOT EXISTS noitru integer, ADD COLUMN IF NOT EXISTS maicd varchar(20), ADD COLUMN IF NOT EXISTS kqcdoan varchar(500), ADD COLUMN IF NOT EXISTS maicdp varchar(200),
-    ADD COLUMN IF NOT EXISTS kqcdoanp varchar(1000), ADD COLUMN IF NOT EXISTS ngaycv timestamp, ADD COLUMN IF NOT EXISTS mabv varchar(20), ADD COLUMN IF NOT EXISTS lydo varchar(500),
-    ADD COLUMN IF NOT EXISTS malydocv varchar(20), ADD COLUMN IF NOT EXISTS phuongtien varchar(200), ADD COLUMN IF NOT EXISTS manvc varchar(20), ADD COLUMN IF NOT EXISTS dauhieuls varchar(1000),
-    ADD COLUMN IF NOT EXISTS tinhtrang varchar(1000), ADD COLUMN IF NOT EXISTS manv varchar(20), ADD COLUMN IF NOT EXISTS taikhoan varchar(50), ADD COLUMN IF NOT EXISTS tenmay varchar(100),
-    ADD COLUMN IF NOT EXISTS thangkt varchar(2), ADD COLUMN IF NOT EXISTS namkt varchar(4), ADD COLUMN IF NOT EXISTS madv varchar(20), ADD COLUMN IF NOT EXISTS maphong varchar(20),
-    ADD COLUMN IF NOT EXISTS sogiuong varchar(20), ADD COLUMN IF NOT EXISTS noigioithieu numeric, ADD COLUMN IF NOT EXISTS xetnghiem varchar(1000), ADD COLUMN IF NOT EXISTS thuoc varchar(1000),
-    ADD COLUMN IF NOT EXISTS socv varchar(20), ADD COLUMN IF NOT EXISTS lydoct numeric, ADD COLUMN IF NOT EXISTS htchuyen numeric, ADD COLUMN IF NOT EXISTS kqdieutri numeric,
-    ADD COLUMN IF NOT EXISTS huongdt varchar(1000), ADD COLUMN IF NOT EXISTS tuyencmkt numeric, ADD COLUMN IF NOT EXISTS dudk numeric, ADD COLUMN IF NOT EXISTS giatri1nam numeric,
-    ADD COLUMN IF NOT EXISTS phuongphaptt varchar(1000), ADD COLUMN IF NOT EXISTS la_nguoi_benh integer, ADD COLUMN IF NOT EXISTS xoa integer DEFAULT 0, ADD COLUMN IF NOT EXISTS ngayxoa timestamp;
-CREATE TABLE IF NOT EXISTS current.chuyenvienlao (LIKE current.chuyenvien INCLUDING DEFAULTS);
-CREATE TABLE IF NOT EXISTS current.socv (socv varchar(20), tam boolean, dacap boolean);
-CREATE TABLE IF NOT EXISTS current.chuyentiep (
-    mabn varchar(20), makb varchar(20), manv varchar(20), tinhtrang varchar(1000), lydo varchar(1000), noinhan varchar(500),
-    ngaychuyen timestamp, ngaychamsoc timestamp, arv numeric, arvls varchar(200), arvcd4 varchar(50), arvlym varchar(50), arvcn varchar(50),
-    pdbd varchar(200), pdbdtu timestamp, cottu timestamp, cotden timestamp, chandoan varchar(1000), bk varchar(200), pdsd varchar(200),
-    pdsdtu timestamp, pdsdden timestamp, gdls numeric, benhly varchar(1000), luuy varchar(1000), cd4 varchar(50), lym varchar(50),
-    hb varchar(50), alt varchar(50), arvtu timestamp, arvden timestamp, thuoc1 varchar(200), soluong1 numeric, thuoc2 varchar(200),
-    soluong2 numeric, thuoc3 varchar(200), soluong3 numeric, thuoc4 varchar(200), soluong4 numeric, xoa integer DEFAULT 0, ngayxoa timestamp
+CREATE TABLE current.hbtsbenh (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    lydovv varchar,
+    ngaybenh numeric,
+    qtbenhly varchar,
+    tsbanthan varchar,
+    dddiung numeric,
+    ddmatuy numeric,
+    ddruoubia numeric,
+    ddthuocla numeric,
+    ddthuoclao numeric,
+    ddkhac numeric,
+    tsgiadinh varchar,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    luuhanh varchar,
+    noict varchar,
+    thoigian date,
+    moisinh varchar,
+    ghichu varchar,
+    thangkt varchar,
+    namkt varchar
 );
 
--- Department moves
-CREATE TABLE IF NOT EXISTS current.chuyenphong (
-    mabn varchar(20), maba varchar(20), makb varchar(20), ngaychuyen date, madvc varchar(20), mapc varchar(20), madvn varchar(20), mapn varchar(20),
-    taikhoan varchar(50), tenmay varchar(100), thangkt varchar(2), namkt varchar(4), ngayvao date
+CREATE TABLE current.hoichan (
+    id varchar,
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    ngay timestamp,
+    buong varchar,
+    giuong varchar,
+    mact varchar,
+    matk varchar,
+    dienbien varchar,
+    ketluan varchar,
+    huongdt varchar,
+    ghichu varchar,
+    thangkt varchar,
+    namkt varchar,
+    noitru integer,
+    madv varchar,
+    taikhoan varchar,
+    tenmay varchar,
+    maicd varchar,
+    kqcdoan varchar,
+    maicdp varchar,
+    kqcdoanp varchar,
+    hoptai varchar,
+    ychoichan varchar,
+    tiensu varchar,
+    tinhtrang varchar,
+    chandoantd varchar,
+    nguyennhan varchar,
+    chamsoc varchar,
+    mabs varchar,
+    tdhoichan varchar,
+    huongdt2 varchar,
+    loaihc integer,
+    xoa integer,
+    para varchar,
+    dusanh date,
+    sanphu varchar,
+    huyetap varchar,
+    mach integer,
+    nhietdo numeric,
+    nhiptho numeric,
+    vongbung numeric,
+    becaotc numeric,
+    timthai numeric,
+    cotucung numeric,
+    cotucungtxt varchar,
+    kinhchot date,
+    tim varchar,
+    phoi varchar,
+    bung varchar,
+    niem varchar,
+    amdao varchar,
+    thantucung varchar,
+    phanphutrai varchar,
+    phanphuphai varchar,
+    tuicung varchar,
+    sieuam varchar,
+    clskhac varchar
 );
 
--- Ward cabinet returns (loaixn 'ntt'): documents, lines, stock, work table, document numbering
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS kyhieu varchar(20), ADD COLUMN IF NOT EXISTS ngaylap date, ADD COLUMN IF NOT EXISTS giolap timestamp,
-    ADD COLUMN IF NOT EXISTS noitru numeric, ADD COLUMN IF NOT EXISTS khochan varchar(20), ADD COLUMN IF NOT EXISTS khole varchar(20), ADD COLUMN IF NOT EXISTS tutruc varchar(20),
-    ADD COLUMN IF NOT EXISTS thanhtien numeric, ADD COLUMN IF NOT EXISTS taikhoan varchar(50), ADD COLUMN IF NOT EXISTS tenmay varchar(100), ADD COLUMN IF NOT EXISTS thangkt varchar(2),
-    ADD COLUMN IF NOT EXISTS namkt varchar(4), ADD COLUMN IF NOT EXISTS ghichu varchar(1000), ADD COLUMN IF NOT EXISTS ngayxoa timestamp, ADD COLUMN IF NOT EXISTS dain integer,
-    ADD COLUMN IF NOT EXISTS nhanct integer;
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS kyhieu varchar(20), ADD COLUMN IF NOT EXISTS ngayhd date, ADD COLUMN IF NOT EXISTS ngaylap date,
-    ADD COLUMN IF NOT EXISTS giolap timestamp, ADD COLUMN IF NOT EXISTS madt varchar(20), ADD COLUMN IF NOT EXISTS noitru numeric, ADD COLUMN IF NOT EXISTS madv varchar(20),
-    ADD COLUMN IF NOT EXISTS khochan varchar(20), ADD COLUMN IF NOT EXISTS khole varchar(20), ADD COLUMN IF NOT EXISTS tutruc varchar(20), ADD COLUMN IF NOT EXISTS solo varchar(50),
-    ADD COLUMN IF NOT EXISTS visa varchar(50), ADD COLUMN IF NOT EXISTS theodon numeric, ADD COLUMN IF NOT EXISTS sang numeric, ADD COLUMN IF NOT EXISTS trua numeric,
-    ADD COLUMN IF NOT EXISTS chieu numeric, ADD COLUMN IF NOT EXISTS toi numeric, ADD COLUMN IF NOT EXISTS iddienbien varchar(30), ADD COLUMN IF NOT EXISTS tenmay varchar(100),
-    ADD COLUMN IF NOT EXISTS thangkt varchar(2), ADD COLUMN IF NOT EXISTS namkt varchar(4);
-ALTER TABLE current.dmthuoc ADD COLUMN IF NOT EXISTS maloai varchar(20), ADD COLUMN IF NOT EXISTS madd varchar(20), ADD COLUMN IF NOT EXISTS tyle_tt numeric;
-CREATE TABLE IF NOT EXISTS current.dmduongdung ();
-ALTER TABLE current.dmduongdung ADD COLUMN IF NOT EXISTS madd varchar(20), ADD COLUMN IF NOT EXISTS duongdung varchar(100);
-CREATE TABLE IF NOT EXISTS current.dmkho ();
-ALTER TABLE current.dmkho ADD COLUMN IF NOT EXISTS makho varchar(20), ADD COLUMN IF NOT EXISTS mahh varchar(20);
-CREATE TABLE IF NOT EXISTS current.dmkhocp ();
-ALTER TABLE current.dmkhocp ADD COLUMN IF NOT EXISTS khocp varchar(20), ADD COLUMN IF NOT EXISTS diengiai varchar(200);
-CREATE TABLE IF NOT EXISTS current.pstonkho ();
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS oid serial, ADD COLUMN IF NOT EXISTS madv varchar(20), ADD COLUMN IF NOT EXISTS mahh varchar(20),
-    ADD COLUMN IF NOT EXISTS giavat numeric, ADD COLUMN IF NOT EXISTS giaxuat numeric, ADD COLUMN IF NOT EXISTS giabhyt numeric, ADD COLUMN IF NOT EXISTS giakc numeric,
-    ADD COLUMN IF NOT EXISTS handung varchar(20), ADD COLUMN IF NOT EXISTS solo varchar(50), ADD COLUMN IF NOT EXISTS visa varchar(50), ADD COLUMN IF NOT EXISTS thangkt varchar(2),
-    ADD COLUMN IF NOT EXISTS namkt varchar(4), ADD COLUMN IF NOT EXISTS tondau numeric DEFAULT 0, ADD COLUMN IF NOT EXISTS nhap numeric DEFAULT 0, ADD COLUMN IF NOT EXISTS xuat numeric DEFAULT 0,
-    ADD COLUMN IF NOT EXISTS toncuoi numeric DEFAULT 0, ADD COLUMN IF NOT EXISTS uutien varchar(1), ADD COLUMN IF NOT EXISTS xoa integer DEFAULT 0;
-
--- issue 7: ToaThuoc, RaToaNT, TongHopToaNTAdapter, QLSuDungThuoc
--- thang holds 'MM/yyyy' (CheckKetChuyen(strThangLV))
-
--- Prescriptions (loaixn 'xbb') and returns ('nkt'): documents and their lines
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS iddienbien varchar(30), ADD COLUMN IF NOT EXISTS ngaylap date, ADD COLUMN IF NOT EXISTS giolap timestamp,
-    ADD COLUMN IF NOT EXISTS madt varchar(20), ADD COLUMN IF NOT EXISTS mathe varchar(30), ADD COLUMN IF NOT EXISTS manv varchar(20), ADD COLUMN IF NOT EXISTS noitru numeric,
-    ADD COLUMN IF NOT EXISTS khochan varchar(20), ADD COLUMN IF NOT EXISTS khole varchar(20), ADD COLUMN IF NOT EXISTS thanhtien numeric, ADD COLUMN IF NOT EXISTS ngayuong numeric,
-    ADD COLUMN IF NOT EXISTS maicd varchar(20), ADD COLUMN IF NOT EXISTS kqcdoan varchar(500), ADD COLUMN IF NOT EXISTS maicdp varchar(200), ADD COLUMN IF NOT EXISTS kqcdoanp varchar(1000),
-    ADD COLUMN IF NOT EXISTS loaitoa numeric, ADD COLUMN IF NOT EXISTS taikhoan varchar(50), ADD COLUMN IF NOT EXISTS tutruc varchar(20), ADD COLUMN IF NOT EXISTS toatutruc numeric,
-    ADD COLUMN IF NOT EXISTS tenmay varchar(100), ADD COLUMN IF NOT EXISTS thangkt varchar(2), ADD COLUMN IF NOT EXISTS namkt varchar(4), ADD COLUMN IF NOT EXISTS ghichu varchar(1000),
-    ADD COLUMN IF NOT EXISTS soctnb varchar(20), ADD COLUMN IF NOT EXISTS kyhieu varchar(20), ADD COLUMN IF NOT EXISTS travedieutri numeric, ADD COLUMN IF NOT EXISTS tienvat numeric,
-    ADD COLUMN IF NOT EXISTS toaxv numeric, ADD COLUMN IF NOT EXISTS toacon numeric, ADD COLUMN IF NOT EXISTS macon varchar(20), ADD COLUMN IF NOT EXISTS thanhtienbhyt numeric,
-    ADD COLUMN IF NOT EXISTS thanhtoan varchar(10), ADD COLUMN IF NOT EXISTS tenkhbl varchar(200), ADD COLUMN IF NOT EXISTS chedoan varchar(500), ADD COLUMN IF NOT EXISTS sinhhoat varchar(500),
-    ADD COLUMN IF NOT EXISTS boan numeric, ADD COLUMN IF NOT EXISTS benhnang numeric, ADD COLUMN IF NOT EXISTS tresot numeric, ADD COLUMN IF NOT EXISTS thobt numeric,
-    ADD COLUMN IF NOT EXISTS phancm numeric, ADD COLUMN IF NOT EXISTS trekhat numeric, ADD COLUMN IF NOT EXISTS maphong varchar(20), ADD COLUMN IF NOT EXISTS macls varchar(20),
-    ADD COLUMN IF NOT EXISTS idchidinh varchar(30), ADD COLUMN IF NOT EXISTS taikham numeric, ADD COLUMN IF NOT EXISTS madonthuoc varchar(30), ADD COLUMN IF NOT EXISTS loaitoatt numeric,
-    ADD COLUMN IF NOT EXISTS mayhct varchar(50), ADD COLUMN IF NOT EXISTS tenyhct varchar(200), ADD COLUMN IF NOT EXISTS ngayth timestamp, ADD COLUMN IF NOT EXISTS ngayth_khoa timestamp,
-    ADD COLUMN IF NOT EXISTS ngayxoa timestamp, ADD COLUMN IF NOT EXISTS dain integer, ADD COLUMN IF NOT EXISTS tamin integer, ADD COLUMN IF NOT EXISTS solanin integer,
-    ADD COLUMN IF NOT EXISTS ttchinhtoa integer, ADD COLUMN IF NOT EXISTS tamkhoa integer;
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS loaitoa numeric, ADD COLUMN IF NOT EXISTS iddienbien varchar(30), ADD COLUMN IF NOT EXISTS ngayhd date,
-    ADD COLUMN IF NOT EXISTS ngaylap date, ADD COLUMN IF NOT EXISTS madt varchar(20), ADD COLUMN IF NOT EXISTS mathe varchar(30), ADD COLUMN IF NOT EXISTS khochan varchar(20),
-    ADD COLUMN IF NOT EXISTS khole varchar(20), ADD COLUMN IF NOT EXISTS noitru numeric, ADD COLUMN IF NOT EXISTS madv varchar(20), ADD COLUMN IF NOT EXISTS solo varchar(50),
-    ADD COLUMN IF NOT EXISTS visa varchar(50), ADD COLUMN IF NOT EXISTS sang numeric, ADD COLUMN IF NOT EXISTS trua numeric, ADD COLUMN IF NOT EXISTS chieu numeric,
-    ADD COLUMN IF NOT EXISTS toi numeric, ADD COLUMN IF NOT EXISTS tutruc varchar(20), ADD COLUMN IF NOT EXISTS toatutruc numeric, ADD COLUMN IF NOT EXISTS tenmay varchar(100),
-    ADD COLUMN IF NOT EXISTS thangkt varchar(2), ADD COLUMN IF NOT EXISTS namkt varchar(4), ADD COLUMN IF NOT EXISTS theodon numeric, ADD COLUMN IF NOT EXISTS kyhieu varchar(20),
-    ADD COLUMN IF NOT EXISTS giolap timestamp, ADD COLUMN IF NOT EXISTS travedieutri numeric, ADD COLUMN IF NOT EXISTS tienvat numeric, ADD COLUMN IF NOT EXISTS toaxv numeric,
-    ADD COLUMN IF NOT EXISTS toacon numeric, ADD COLUMN IF NOT EXISTS macon varchar(20), ADD COLUMN IF NOT EXISTS giabhyt numeric, ADD COLUMN IF NOT EXISTS thanhtienbhyt numeric,
-    ADD COLUMN IF NOT EXISTS giakc numeric, ADD COLUMN IF NOT EXISTS bhyt numeric, ADD COLUMN IF NOT EXISTS thuock numeric, ADD COLUMN IF NOT EXISTS maphong varchar(20),
-    ADD COLUMN IF NOT EXISTS thanhtoan varchar(10), ADD COLUMN IF NOT EXISTS sdnguonkhac numeric, ADD COLUMN IF NOT EXISTS loaitoatt numeric, ADD COLUMN IF NOT EXISTS lieu_dung varchar(500),
-    ADD COLUMN IF NOT EXISTS soctvp varchar(20), ADD COLUMN IF NOT EXISTS soctnb varchar(20), ADD COLUMN IF NOT EXISTS ngayth timestamp, ADD COLUMN IF NOT EXISTS ngayth_khoa timestamp,
-    ADD COLUMN IF NOT EXISTS dain integer, ADD COLUMN IF NOT EXISTS ttchinhtoa integer;
-
--- Catalogues named by the prescription and report queries
-ALTER TABLE current.dmthuoc ADD COLUMN IF NOT EXISTS tenhc varchar(200), ADD COLUMN IF NOT EXISTS hamluong varchar(100), ADD COLUMN IF NOT EXISTS dachat integer,
-    ADD COLUMN IF NOT EXISTS madd varchar(20), ADD COLUMN IF NOT EXISTS theodon varchar(1), ADD COLUMN IF NOT EXISTS ghichu varchar(500), ADD COLUMN IF NOT EXISTS maloai varchar(20),
-    ADD COLUMN IF NOT EXISTS thuock numeric, ADD COLUMN IF NOT EXISTS nguonkhac numeric, ADD COLUMN IF NOT EXISTS tyle_tt numeric, ADD COLUMN IF NOT EXISTS kho varchar(10),
-    ADD COLUMN IF NOT EXISTS khoql varchar(10), ADD COLUMN IF NOT EXISTS manhom varchar(20);
-CREATE TABLE IF NOT EXISTS current.dmduongdung ();
-ALTER TABLE current.dmduongdung ADD COLUMN IF NOT EXISTS madd varchar(20), ADD COLUMN IF NOT EXISTS duongdung varchar(100);
-CREATE TABLE IF NOT EXISTS current.dmkho ();
-ALTER TABLE current.dmkho ADD COLUMN IF NOT EXISTS makho varchar(20), ADD COLUMN IF NOT EXISTS mahh varchar(20), ADD COLUMN IF NOT EXISTS bhyt numeric;
-CREATE TABLE IF NOT EXISTS current.dmkhocp ();
-ALTER TABLE current.dmkhocp ADD COLUMN IF NOT EXISTS khocp varchar(20), ADD COLUMN IF NOT EXISTS khocpc varchar(20), ADD COLUMN IF NOT EXISTS diengiai varchar(200),
-    ADD COLUMN IF NOT EXISTS khoaduoc integer, ADD COLUMN IF NOT EXISTS dongy integer;
-CREATE TABLE IF NOT EXISTS current.dmdoituongkhocp ();
-ALTER TABLE current.dmdoituongkhocp ADD COLUMN IF NOT EXISTS madt varchar(20), ADD COLUMN IF NOT EXISTS khocp varchar(20), ADD COLUMN IF NOT EXISTS noitru integer;
-CREATE TABLE IF NOT EXISTS current.dmdoituong ();
-ALTER TABLE current.dmdoituong ADD COLUMN IF NOT EXISTS madt varchar(20), ADD COLUMN IF NOT EXISTS tendt varchar(200);
-CREATE TABLE IF NOT EXISTS current.dmdonvi ();
-ALTER TABLE current.dmdonvi ADD COLUMN IF NOT EXISTS madv varchar(20), ADD COLUMN IF NOT EXISTS tendv varchar(200), ADD COLUMN IF NOT EXISTS loaidv integer,
-    ADD COLUMN IF NOT EXISTS khoaduoc integer, ADD COLUMN IF NOT EXISTS xoa integer DEFAULT 0, ADD COLUMN IF NOT EXISTS cc integer;
-CREATE TABLE IF NOT EXISTS current.dmnhanvien ();
-ALTER TABLE current.dmnhanvien ADD COLUMN IF NOT EXISTS manv varchar(20), ADD COLUMN IF NOT EXISTS holot varchar(100), ADD COLUMN IF NOT EXISTS ten varchar(50),
-    ADD COLUMN IF NOT EXISTS taikhoan varchar(50);
-CREATE TABLE IF NOT EXISTS current.dmloaikhoql ();
-ALTER TABLE current.dmloaikhoql ADD COLUMN IF NOT EXISTS kho varchar(10), ADD COLUMN IF NOT EXISTS diengiai varchar(200);
-CREATE TABLE IF NOT EXISTS current.dmnhomsp ();
-ALTER TABLE current.dmnhomsp ADD COLUMN IF NOT EXISTS manhom varchar(20), ADD COLUMN IF NOT EXISTS tennhom varchar(200);
-
--- Stock lots of each store (khocp) or ward cabinet (madv); tamxuat is held by prescriptions not yet saved
-CREATE TABLE IF NOT EXISTS current.pstonkho ();
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS oid serial, ADD COLUMN IF NOT EXISTS khocp varchar(20), ADD COLUMN IF NOT EXISTS madv varchar(20),
-    ADD COLUMN IF NOT EXISTS mahh varchar(20), ADD COLUMN IF NOT EXISTS giavat numeric, ADD COLUMN IF NOT EXISTS giaxuat numeric, ADD COLUMN IF NOT EXISTS giabhyt numeric,
-    ADD COLUMN IF NOT EXISTS giakc numeric, ADD COLUMN IF NOT EXISTS handung varchar(20), ADD COLUMN IF NOT EXISTS solo varchar(50), ADD COLUMN IF NOT EXISTS visa varchar(50),
-    ADD COLUMN IF NOT EXISTS thangkt varchar(2), ADD COLUMN IF NOT EXISTS namkt varchar(4), ADD COLUMN IF NOT EXISTS tondau numeric DEFAULT 0, ADD COLUMN IF NOT EXISTS nhap numeric DEFAULT 0,
-    ADD COLUMN IF NOT EXISTS xuat numeric DEFAULT 0, ADD COLUMN IF NOT EXISTS toncuoi numeric DEFAULT 0, ADD COLUMN IF NOT EXISTS tamxuat numeric DEFAULT 0,
-    ADD COLUMN IF NOT EXISTS uutien varchar(1), ADD COLUMN IF NOT EXISTS xoa integer DEFAULT 0;
--- Lines picked on a machine before the document is saved
-CREATE TABLE IF NOT EXISTS current.tkdatatemp ();
-ALTER TABLE current.tkdatatemp ADD COLUMN IF NOT EXISTS formstatus varchar(10), ADD COLUMN IF NOT EXISTS mahh varchar(20), ADD COLUMN IF NOT EXISTS giavat numeric,
-    ADD COLUMN IF NOT EXISTS giaxuat numeric, ADD COLUMN IF NOT EXISTS handung varchar(20), ADD COLUMN IF NOT EXISTS visa varchar(50), ADD COLUMN IF NOT EXISTS solo varchar(50),
-    ADD COLUMN IF NOT EXISTS soluong numeric, ADD COLUMN IF NOT EXISTS sohd varchar(20), ADD COLUMN IF NOT EXISTS ngaylv date, ADD COLUMN IF NOT EXISTS loaixn varchar(10),
-    ADD COLUMN IF NOT EXISTS trangthai varchar(1), ADD COLUMN IF NOT EXISTS change varchar(1), ADD COLUMN IF NOT EXISTS module varchar(100), ADD COLUMN IF NOT EXISTS tenmay varchar(100),
-    ADD COLUMN IF NOT EXISTS tenmaywin varchar(100), ADD COLUMN IF NOT EXISTS khocp varchar(20), ADD COLUMN IF NOT EXISTS tutruc varchar(20), ADD COLUMN IF NOT EXISTS thangkt varchar(2),
-    ADD COLUMN IF NOT EXISTS namkt varchar(4), ADD COLUMN IF NOT EXISTS madv varchar(20), ADD COLUMN IF NOT EXISTS da_can_kho integer;
-CREATE TABLE IF NOT EXISTS current.capsoct ();
-ALTER TABLE current.capsoct ADD COLUMN IF NOT EXISTS thangkt varchar(2), ADD COLUMN IF NOT EXISTS namkt varchar(4), ADD COLUMN IF NOT EXISTS loaixn varchar(10),
-    ADD COLUMN IF NOT EXISTS tenmay varchar(100), ADD COLUMN IF NOT EXISTS stt numeric, ADD COLUMN IF NOT EXISTS maloai varchar(10);
-
-CREATE OR REPLACE FUNCTION current.reverse(text) RETURNS text AS 'SELECT pg_catalog.reverse($1)' LANGUAGE sql IMMUTABLE;
-
--- Birth and death certificate books; newborns
-CREATE TABLE IF NOT EXISTS current.dmquyencs (quyen varchar(20), kyhieu varchar(20), tuso varchar(6), denso varchar(6), sohientai varchar(6), sudung integer);
-CREATE TABLE IF NOT EXISTS current.dmquyentv (LIKE current.dmquyencs);
-CREATE TABLE IF NOT EXISTS current.ttcon ();
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS mabame varchar(20), ADD COLUMN IF NOT EXISTS maba varchar(20), ADD COLUMN IF NOT EXISTS quyen varchar(20),
-    ADD COLUMN IF NOT EXISTS so varchar(20), ADD COLUMN IF NOT EXISTS xoa integer DEFAULT 0;
-
-CREATE TABLE IF NOT EXISTS current.capsoct ();
-ALTER TABLE current.capsoct ADD COLUMN IF NOT EXISTS thangkt varchar(2), ADD COLUMN IF NOT EXISTS namkt varchar(4), ADD COLUMN IF NOT EXISTS loaixn varchar(10),
-    ADD COLUMN IF NOT EXISTS tenmay varchar(100), ADD COLUMN IF NOT EXISTS stt numeric, ADD COLUMN IF NOT EXISTS maloai varchar(10);
-
--- Inpatients and department moves (drug use reports)
-CREATE TABLE IF NOT EXISTS current.bnnoitru ();
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS mabn varchar(20), ADD COLUMN IF NOT EXISTS maba varchar(20), ADD COLUMN IF NOT EXISTS madv varchar(20),
-    ADD COLUMN IF NOT EXISTS ravien integer, ADD COLUMN IF NOT EXISTS thangrv varchar(2), ADD COLUMN IF NOT EXISTS namrv varchar(4);
-CREATE TABLE IF NOT EXISTS current.chuyenphong ();
-ALTER TABLE current.chuyenphong ADD COLUMN IF NOT EXISTS maba varchar(20), ADD COLUMN IF NOT EXISTS madvc varchar(20), ADD COLUMN IF NOT EXISTS madvn varchar(20);
-
-
-CREATE TABLE IF NOT EXISTS current.dmdonvi (madv varchar(20));
-ALTER TABLE current.dmdonvi ADD COLUMN IF NOT EXISTS tendv varchar(200);
-ALTER TABLE current.dmdonvi ADD COLUMN IF NOT EXISTS khocp varchar(20);
-CREATE TABLE IF NOT EXISTS current.dmkhocp (khocp varchar(20));
-ALTER TABLE current.dmkhocp ADD COLUMN IF NOT EXISTS khocpc varchar(20);
-ALTER TABLE current.dmkhocp ADD COLUMN IF NOT EXISTS diengiai varchar(200);
-ALTER TABLE current.dmkhocp ADD COLUMN IF NOT EXISTS dongy integer;
-CREATE TABLE IF NOT EXISTS current.dmloaikhoql (kho varchar(20));
-ALTER TABLE current.dmloaikhoql ADD COLUMN IF NOT EXISTS diengiai varchar(200);
-CREATE TABLE IF NOT EXISTS current.dmnhomsp (manhom varchar(20));
-ALTER TABLE current.dmnhomsp ADD COLUMN IF NOT EXISTS tennhom varchar(200);
-CREATE TABLE IF NOT EXISTS current.dmkho (mahh varchar(20));
-ALTER TABLE current.dmkho ADD COLUMN IF NOT EXISTS makho varchar(20);
-CREATE TABLE IF NOT EXISTS current.dmdoituong (madt varchar(20));
-ALTER TABLE current.dmdoituong ADD COLUMN IF NOT EXISTS tendt varchar(200);
-CREATE TABLE IF NOT EXISTS current.dmicd (maicd varchar(20));
-ALTER TABLE current.dmicd ADD COLUMN IF NOT EXISTS tenviet varchar(500);
-ALTER TABLE current.dmthuoc ADD COLUMN IF NOT EXISTS maloai varchar(20);
-ALTER TABLE current.dmthuoc ADD COLUMN IF NOT EXISTS ghichu varchar(500);
-ALTER TABLE current.dmthuoc ADD COLUMN IF NOT EXISTS tyle_tt numeric;
-ALTER TABLE current.dmthuoc ADD COLUMN IF NOT EXISTS madd varchar(20);
-CREATE TABLE IF NOT EXISTS current.dmduongdung (madd varchar(20));
-ALTER TABLE current.dmduongdung ADD COLUMN IF NOT EXISTS duongdung varchar(200);
-ALTER TABLE current.dmkhocp ADD COLUMN IF NOT EXISTS loai integer;
-ALTER TABLE current.dmkhocp ADD COLUMN IF NOT EXISTS khoaduoc integer;
-ALTER TABLE current.dmkhocp ADD COLUMN IF NOT EXISTS noitru integer;
-ALTER TABLE current.dmdonvi ADD COLUMN IF NOT EXISTS vietngan varchar(50);
-ALTER TABLE current.dmdonvi ADD COLUMN IF NOT EXISTS xoa integer DEFAULT 0;
-ALTER TABLE current.dmkho ADD COLUMN IF NOT EXISTS bhyt integer;
-CREATE TABLE IF NOT EXISTS current.bnnoitru (mabn varchar(20));
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS maba varchar(20);
-CREATE TABLE IF NOT EXISTS current.dmcls (macls varchar(20));
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS tencls varchar(500);
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS vattu integer;
-CREATE TABLE IF NOT EXISTS current.chidinhcls (macls varchar(20));
-ALTER TABLE current.chidinhcls ADD COLUMN IF NOT EXISTS idchidinh varchar(20);
-ALTER TABLE current.chidinhcls ADD COLUMN IF NOT EXISTS mabn varchar(20);
-ALTER TABLE current.chidinhcls ADD COLUMN IF NOT EXISTS maba varchar(20);
-ALTER TABLE current.chidinhcls ADD COLUMN IF NOT EXISTS madt varchar(20);
-ALTER TABLE current.chidinhcls ADD COLUMN IF NOT EXISTS ngaycd timestamp;
-ALTER TABLE current.chidinhcls ADD COLUMN IF NOT EXISTS xoa integer DEFAULT 0;
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS ngayth timestamp;
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS ttchinhtoa integer;
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS ngayth timestamp;
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS ngayth_khoa timestamp;
-
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS sang numeric;
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS trua numeric;
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS chieu numeric;
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS toi numeric;
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS theodon numeric;
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS oid serial;
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS ngayth_khoa timestamp;
-
--- issue 5: KhamBenh, _KhamBenh, _HoiBenh, HoiChanBussinessLogic, DinhDuong, Nutrion_NV, PPCham
--- course of treatment, inpatients, newborns (KhamBenhAdapter: ChinhDienBien, GetQtDieuTri, UpdateXuatVien)
-CREATE TABLE IF NOT EXISTS current.qtdieutri ();
-ALTER TABLE current.qtdieutri
-    ADD COLUMN IF NOT EXISTS mabn varchar, ADD COLUMN IF NOT EXISTS maba varchar, ADD COLUMN IF NOT EXISTS makb varchar,
-    ADD COLUMN IF NOT EXISTS manv varchar, ADD COLUMN IF NOT EXISTS ngaygio timestamp, ADD COLUMN IF NOT EXISTS mach numeric,
-    ADD COLUMN IF NOT EXISTS huyetap varchar, ADD COLUMN IF NOT EXISTS nhietdo numeric, ADD COLUMN IF NOT EXISTS nhiptho numeric,
-    ADD COLUMN IF NOT EXISTS chieucao numeric, ADD COLUMN IF NOT EXISTS cannang numeric, ADD COLUMN IF NOT EXISTS maicd varchar,
-    ADD COLUMN IF NOT EXISTS kqcdoan varchar, ADD COLUMN IF NOT EXISTS maicdp varchar, ADD COLUMN IF NOT EXISTS kqcdoanp varchar,
-    ADD COLUMN IF NOT EXISTS maxt varchar, ADD COLUMN IF NOT EXISTS dienbien varchar, ADD COLUMN IF NOT EXISTS madv varchar,
-    ADD COLUMN IF NOT EXISTS maphong varchar, ADD COLUMN IF NOT EXISTS sogiuong varchar, ADD COLUMN IF NOT EXISTS mahsba varchar,
-    ADD COLUMN IF NOT EXISTS iddienbien varchar, ADD COLUMN IF NOT EXISTS thangkt varchar, ADD COLUMN IF NOT EXISTS namkt varchar,
-    ADD COLUMN IF NOT EXISTS ma_giuong varchar, ADD COLUMN IF NOT EXISTS chamsoc varchar, ADD COLUMN IF NOT EXISTS mayhct varchar,
-    ADD COLUMN IF NOT EXISTS tenyhct varchar, ADD COLUMN IF NOT EXISTS hb varchar, ADD COLUMN IF NOT EXISTS fio2 varchar,
-    ADD COLUMN IF NOT EXISTS giai_doan_benh varchar;
-CREATE TABLE IF NOT EXISTS current.bnnoitru ();
-ALTER TABLE current.bnnoitru
-    ADD COLUMN IF NOT EXISTS mabn varchar, ADD COLUMN IF NOT EXISTS maba varchar, ADD COLUMN IF NOT EXISTS makb varchar,
-    ADD COLUMN IF NOT EXISTS ngayvv timestamp, ADD COLUMN IF NOT EXISTS ngayvao timestamp, ADD COLUMN IF NOT EXISTS ngaykcb timestamp,
-    ADD COLUMN IF NOT EXISTS mach numeric, ADD COLUMN IF NOT EXISTS huyetap varchar, ADD COLUMN IF NOT EXISTS nhiptho numeric,
-    ADD COLUMN IF NOT EXISTS nhietdo numeric, ADD COLUMN IF NOT EXISTS chieucao numeric, ADD COLUMN IF NOT EXISTS cannang numeric,
-    ADD COLUMN IF NOT EXISTS maicd varchar, ADD COLUMN IF NOT EXISTS kqcdoan varchar, ADD COLUMN IF NOT EXISTS maicdp varchar,
-    ADD COLUMN IF NOT EXISTS kqcdoanp varchar, ADD COLUMN IF NOT EXISTS maxt varchar, ADD COLUMN IF NOT EXISTS dienbien varchar,
-    ADD COLUMN IF NOT EXISTS maphong varchar, ADD COLUMN IF NOT EXISTS sogiuong varchar, ADD COLUMN IF NOT EXISTS iddienbien varchar,
-    ADD COLUMN IF NOT EXISTS manv varchar, ADD COLUMN IF NOT EXISTS mayhct varchar, ADD COLUMN IF NOT EXISTS tenyhct varchar,
-    ADD COLUMN IF NOT EXISTS chamsoc varchar, ADD COLUMN IF NOT EXISTS ravien integer, ADD COLUMN IF NOT EXISTS ngayrv timestamp,
-    ADD COLUMN IF NOT EXISTS lt_covid integer, ADD COLUMN IF NOT EXISTS soluu varchar, ADD COLUMN IF NOT EXISTS makq varchar,
-    ADD COLUMN IF NOT EXISTS mattdt varchar, ADD COLUMN IF NOT EXISTS taibien integer, ADD COLUMN IF NOT EXISTS matb varchar,
-    ADD COLUMN IF NOT EXISTS bienchung integer, ADD COLUMN IF NOT EXISTS giaiphau integer, ADD COLUMN IF NOT EXISTS magp varchar,
-    ADD COLUMN IF NOT EXISTS mappdt varchar, ADD COLUMN IF NOT EXISTS ghichu varchar, ADD COLUMN IF NOT EXISTS loidan varchar,
-    ADD COLUMN IF NOT EXISTS tomtat_kq varchar, ADD COLUMN IF NOT EXISTS thangrv varchar, ADD COLUMN IF NOT EXISTS namrv varchar,
-    ADD COLUMN IF NOT EXISTS tuyen integer, ADD COLUMN IF NOT EXISTS tuyenxml integer, ADD COLUMN IF NOT EXISTS mabvdk varchar,
-    ADD COLUMN IF NOT EXISTS mabvkb varchar, ADD COLUMN IF NOT EXISTS manoigt varchar, ADD COLUMN IF NOT EXISTS thetam integer,
-    ADD COLUMN IF NOT EXISTS dtss varchar, ADD COLUMN IF NOT EXISTS tinhtrangvv varchar;
-CREATE TABLE IF NOT EXISTS current.ttcon ();
-ALTER TABLE current.ttcon
-    ADD COLUMN IF NOT EXISTS mabnme varchar, ADD COLUMN IF NOT EXISTS mabame varchar, ADD COLUMN IF NOT EXISTS loaitt integer,
-    ADD COLUMN IF NOT EXISTS maicd varchar, ADD COLUMN IF NOT EXISTS kqcdoan varchar, ADD COLUMN IF NOT EXISTS maicdp varchar,
-    ADD COLUMN IF NOT EXISTS kqcdoanp varchar, ADD COLUMN IF NOT EXISTS mayhct varchar, ADD COLUMN IF NOT EXISTS tenyhct varchar,
-    ADD COLUMN IF NOT EXISTS iddienbien varchar, ADD COLUMN IF NOT EXISTS manv varchar;
-CREATE TABLE IF NOT EXISTS store.qtdieutri ();
-ALTER TABLE store.qtdieutri
-    ADD COLUMN IF NOT EXISTS mabn varchar, ADD COLUMN IF NOT EXISTS maba varchar, ADD COLUMN IF NOT EXISTS makb varchar,
-    ADD COLUMN IF NOT EXISTS manv varchar, ADD COLUMN IF NOT EXISTS ngaygio timestamp, ADD COLUMN IF NOT EXISTS mach numeric,
-    ADD COLUMN IF NOT EXISTS huyetap varchar, ADD COLUMN IF NOT EXISTS nhietdo numeric, ADD COLUMN IF NOT EXISTS nhiptho numeric,
-    ADD COLUMN IF NOT EXISTS chieucao numeric, ADD COLUMN IF NOT EXISTS cannang numeric, ADD COLUMN IF NOT EXISTS maicd varchar,
-    ADD COLUMN IF NOT EXISTS kqcdoan varchar, ADD COLUMN IF NOT EXISTS maicdp varchar, ADD COLUMN IF NOT EXISTS kqcdoanp varchar,
-    ADD COLUMN IF NOT EXISTS maxt varchar, ADD COLUMN IF NOT EXISTS dienbien varchar, ADD COLUMN IF NOT EXISTS madv varchar,
-    ADD COLUMN IF NOT EXISTS maphong varchar, ADD COLUMN IF NOT EXISTS sogiuong varchar, ADD COLUMN IF NOT EXISTS mahsba varchar,
-    ADD COLUMN IF NOT EXISTS iddienbien varchar, ADD COLUMN IF NOT EXISTS thangkt varchar, ADD COLUMN IF NOT EXISTS namkt varchar,
-    ADD COLUMN IF NOT EXISTS ma_giuong varchar, ADD COLUMN IF NOT EXISTS chamsoc varchar, ADD COLUMN IF NOT EXISTS mayhct varchar,
-    ADD COLUMN IF NOT EXISTS tenyhct varchar, ADD COLUMN IF NOT EXISTS hb varchar, ADD COLUMN IF NOT EXISTS fio2 varchar,
-    ADD COLUMN IF NOT EXISTS giai_doan_benh varchar;
-CREATE TABLE IF NOT EXISTS store.bnnoitru ();
-ALTER TABLE store.bnnoitru
-    ADD COLUMN IF NOT EXISTS mabn varchar, ADD COLUMN IF NOT EXISTS maba varchar, ADD COLUMN IF NOT EXISTS makb varchar,
-    ADD COLUMN IF NOT EXISTS ngayvv timestamp, ADD COLUMN IF NOT EXISTS ngayvao timestamp, ADD COLUMN IF NOT EXISTS ngaykcb timestamp,
-    ADD COLUMN IF NOT EXISTS mach numeric, ADD COLUMN IF NOT EXISTS huyetap varchar, ADD COLUMN IF NOT EXISTS nhiptho numeric,
-    ADD COLUMN IF NOT EXISTS nhietdo numeric, ADD COLUMN IF NOT EXISTS chieucao numeric, ADD COLUMN IF NOT EXISTS cannang numeric,
-    ADD COLUMN IF NOT EXISTS maicd varchar, ADD COLUMN IF NOT EXISTS kqcdoan varchar, ADD COLUMN IF NOT EXISTS maicdp varchar,
-    ADD COLUMN IF NOT EXISTS kqcdoanp varchar, ADD COLUMN IF NOT EXISTS maxt varchar, ADD COLUMN IF NOT EXISTS dienbien varchar,
-    ADD COLUMN IF NOT EXISTS maphong varchar, ADD COLUMN IF NOT EXISTS sogiuong varchar, ADD COLUMN IF NOT EXISTS iddienbien varchar,
-    ADD COLUMN IF NOT EXISTS manv varchar, ADD COLUMN IF NOT EXISTS mayhct varchar, ADD COLUMN IF NOT EXISTS tenyhct varchar,
-    ADD COLUMN IF NOT EXISTS chamsoc varchar, ADD COLUMN IF NOT EXISTS ravien integer, ADD COLUMN IF NOT EXISTS ngayrv timestamp,
-    ADD COLUMN IF NOT EXISTS lt_covid integer, ADD COLUMN IF NOT EXISTS soluu varchar, ADD COLUMN IF NOT EXISTS makq varchar,
-    ADD COLUMN IF NOT EXISTS mattdt varchar, ADD COLUMN IF NOT EXISTS taibien integer, ADD COLUMN IF NOT EXISTS matb varchar,
-    ADD COLUMN IF NOT EXISTS bienchung integer, ADD COLUMN IF NOT EXISTS giaiphau integer, ADD COLUMN IF NOT EXISTS magp varchar,
-    ADD COLUMN IF NOT EXISTS mappdt varchar, ADD COLUMN IF NOT EXISTS ghichu varchar, ADD COLUMN IF NOT EXISTS loidan varchar,
-    ADD COLUMN IF NOT EXISTS tomtat_kq varchar, ADD COLUMN IF NOT EXISTS thangrv varchar, ADD COLUMN IF NOT EXISTS namrv varchar,
-    ADD COLUMN IF NOT EXISTS tuyen integer, ADD COLUMN IF NOT EXISTS tuyenxml integer, ADD COLUMN IF NOT EXISTS mabvdk varchar,
-    ADD COLUMN IF NOT EXISTS mabvkb varchar, ADD COLUMN IF NOT EXISTS manoigt varchar, ADD COLUMN IF NOT EXISTS thetam integer,
-    ADD COLUMN IF NOT EXISTS dtss varchar, ADD COLUMN IF NOT EXISTS tinhtrangvv varchar;
-CREATE TABLE IF NOT EXISTS store.ttcon ();
-ALTER TABLE store.ttcon
-    ADD COLUMN IF NOT EXISTS mabnme varchar, ADD COLUMN IF NOT EXISTS mabame varchar, ADD COLUMN IF NOT EXISTS loaitt integer,
-    ADD COLUMN IF NOT EXISTS maicd varchar, ADD COLUMN IF NOT EXISTS kqcdoan varchar, ADD COLUMN IF NOT EXISTS maicdp varchar,
-    ADD COLUMN IF NOT EXISTS kqcdoanp varchar, ADD COLUMN IF NOT EXISTS mayhct varchar, ADD COLUMN IF NOT EXISTS tenyhct varchar,
-    ADD COLUMN IF NOT EXISTS iddienbien varchar, ADD COLUMN IF NOT EXISTS manv varchar;
-ALTER TABLE current.dmbenhnhan
-    ADD COLUMN IF NOT EXISTS nhom_mau varchar;
-CREATE TABLE IF NOT EXISTS current.dmnhanvien ();
-ALTER TABLE current.dmnhanvien
-    ADD COLUMN IF NOT EXISTS manv varchar, ADD COLUMN IF NOT EXISTS holot varchar, ADD COLUMN IF NOT EXISTS ten varchar,
-    ADD COLUMN IF NOT EXISTS madv varchar, ADD COLUMN IF NOT EXISTS trangthai varchar, ADD COLUMN IF NOT EXISTS taikhoan varchar;
-CREATE TABLE IF NOT EXISTS current.dmdonvi ();
-ALTER TABLE current.dmdonvi
-    ADD COLUMN IF NOT EXISTS madv varchar, ADD COLUMN IF NOT EXISTS tendv varchar, ADD COLUMN IF NOT EXISTS dieutri varchar,
-    ADD COLUMN IF NOT EXISTS loaidv integer, ADD COLUMN IF NOT EXISTS khoaduoc integer;
-CREATE TABLE IF NOT EXISTS current.dmxutri ();
-ALTER TABLE current.dmxutri
-    ADD COLUMN IF NOT EXISTS maxt varchar, ADD COLUMN IF NOT EXISTS tenxt varchar;
-CREATE TABLE IF NOT EXISTS current.dmicd ();
-ALTER TABLE current.dmicd
-    ADD COLUMN IF NOT EXISTS maicd varchar, ADD COLUMN IF NOT EXISTS capchuyenmon varchar;
-CREATE TABLE IF NOT EXISTS current.psdangky ();
-ALTER TABLE current.psdangky
-    ADD COLUMN IF NOT EXISTS mabn varchar, ADD COLUMN IF NOT EXISTS maba varchar, ADD COLUMN IF NOT EXISTS makb varchar,
-    ADD COLUMN IF NOT EXISTS ngayrv timestamp, ADD COLUMN IF NOT EXISTS ravien integer, ADD COLUMN IF NOT EXISTS trangthaichuyentuyen integer,
-    ADD COLUMN IF NOT EXISTS giayxacnhancutru integer;
--- services and their orders (KhamBenh checks before discharge, DinhDuong, PPCham)
-CREATE TABLE IF NOT EXISTS current.dmcls ();
-ALTER TABLE current.dmcls
-    ADD COLUMN IF NOT EXISTS macls varchar, ADD COLUMN IF NOT EXISTS macha varchar, ADD COLUMN IF NOT EXISTS tencls varchar,
-    ADD COLUMN IF NOT EXISTS dvt varchar, ADD COLUMN IF NOT EXISTS bhyt numeric, ADD COLUMN IF NOT EXISTS giabh numeric,
-    ADD COLUMN IF NOT EXISTS giadan numeric, ADD COLUMN IF NOT EXISTS giadv numeric, ADD COLUMN IF NOT EXISTS giausd numeric,
-    ADD COLUMN IF NOT EXISTS stt numeric, ADD COLUMN IF NOT EXISTS mau varchar, ADD COLUMN IF NOT EXISTS mabl varchar, ADD COLUMN IF NOT EXISTS maloai varchar,
-    ADD COLUMN IF NOT EXISTS kho varchar, ADD COLUMN IF NOT EXISTS trisobt varchar, ADD COLUMN IF NOT EXISTS ketqua varchar,
-    ADD COLUMN IF NOT EXISTS min varchar, ADD COLUMN IF NOT EXISTS max varchar, ADD COLUMN IF NOT EXISTS gioitinh numeric,
-    ADD COLUMN IF NOT EXISTS laybo numeric, ADD COLUMN IF NOT EXISTS sttxn numeric, ADD COLUMN IF NOT EXISTS ktcao numeric,
-    ADD COLUMN IF NOT EXISTS slmau numeric, ADD COLUMN IF NOT EXISTS giavon numeric, ADD COLUMN IF NOT EXISTS sudung numeric,
-    ADD COLUMN IF NOT EXISTS ldanh numeric, ADD COLUMN IF NOT EXISTS pttraituyen numeric, ADD COLUMN IF NOT EXISTS type varchar,
-    ADD COLUMN IF NOT EXISTS mienphi numeric, ADD COLUMN IF NOT EXISTS macls2 varchar, ADD COLUMN IF NOT EXISTS dongy numeric,
-    ADD COLUMN IF NOT EXISTS maloaipt varchar, ADD COLUMN IF NOT EXISTS chiphint numeric, ADD COLUMN IF NOT EXISTS thuchien numeric,
-    ADD COLUMN IF NOT EXISTS guinoikhac numeric;
-CREATE TABLE IF NOT EXISTS current.chidinhcls ();
-ALTER TABLE current.chidinhcls
-    ADD COLUMN IF NOT EXISTS mabn varchar, ADD COLUMN IF NOT EXISTS maba varchar, ADD COLUMN IF NOT EXISTS makb varchar,
-    ADD COLUMN IF NOT EXISTS macls varchar, ADD COLUMN IF NOT EXISTS idchidinh varchar, ADD COLUMN IF NOT EXISTS madv varchar,
-    ADD COLUMN IF NOT EXISTS madt varchar, ADD COLUMN IF NOT EXISTS noitru numeric, ADD COLUMN IF NOT EXISTS xoa numeric,
-    ADD COLUMN IF NOT EXISTS dath numeric, ADD COLUMN IF NOT EXISTS dalappttt numeric, ADD COLUMN IF NOT EXISTS ngaycd timestamp,
-    ADD COLUMN IF NOT EXISTS ngaykcb timestamp, ADD COLUMN IF NOT EXISTS ngaykq timestamp, ADD COLUMN IF NOT EXISTS ngayxoa timestamp,
-    ADD COLUMN IF NOT EXISTS soluong numeric, ADD COLUMN IF NOT EXISTS dongia numeric, ADD COLUMN IF NOT EXISTS giabh numeric,
-    ADD COLUMN IF NOT EXISTS thanhtien numeric, ADD COLUMN IF NOT EXISTS thangkt varchar, ADD COLUMN IF NOT EXISTS namkt varchar,
-    ADD COLUMN IF NOT EXISTS soth varchar, ADD COLUMN IF NOT EXISTS ppcham varchar;
--- nutrition menu (DinhDuong) and staff meal orders (Nutrion_NV)
-CREATE TABLE IF NOT EXISTS current.dmnutrition ();
-ALTER TABLE current.dmnutrition
-    ADD COLUMN IF NOT EXISTS macls varchar, ADD COLUMN IF NOT EXISTS macha varchar, ADD COLUMN IF NOT EXISTS tencls varchar,
-    ADD COLUMN IF NOT EXISTS dvt varchar, ADD COLUMN IF NOT EXISTS bhyt numeric, ADD COLUMN IF NOT EXISTS giabh numeric,
-    ADD COLUMN IF NOT EXISTS giadan numeric, ADD COLUMN IF NOT EXISTS giadv numeric, ADD COLUMN IF NOT EXISTS giausd numeric,
-    ADD COLUMN IF NOT EXISTS stt numeric, ADD COLUMN IF NOT EXISTS mau varchar, ADD COLUMN IF NOT EXISTS mabl varchar, ADD COLUMN IF NOT EXISTS maloai varchar,
-    ADD COLUMN IF NOT EXISTS kho varchar, ADD COLUMN IF NOT EXISTS trisobt varchar, ADD COLUMN IF NOT EXISTS ketqua varchar,
-    ADD COLUMN IF NOT EXISTS min varchar, ADD COLUMN IF NOT EXISTS max varchar, ADD COLUMN IF NOT EXISTS gioitinh numeric,
-    ADD COLUMN IF NOT EXISTS laybo numeric, ADD COLUMN IF NOT EXISTS sttxn numeric, ADD COLUMN IF NOT EXISTS ktcao numeric,
-    ADD COLUMN IF NOT EXISTS slmau numeric, ADD COLUMN IF NOT EXISTS giavon numeric, ADD COLUMN IF NOT EXISTS sudung numeric,
-    ADD COLUMN IF NOT EXISTS ldanh numeric, ADD COLUMN IF NOT EXISTS pttraituyen numeric, ADD COLUMN IF NOT EXISTS type varchar,
-    ADD COLUMN IF NOT EXISTS mienphi numeric, ADD COLUMN IF NOT EXISTS macls2 varchar, ADD COLUMN IF NOT EXISTS dongy numeric,
-    ADD COLUMN IF NOT EXISTS maloaipt varchar;
-CREATE TABLE IF NOT EXISTS current.chidinhnutrition (id varchar, manv varchar, thangkt varchar, namkt varchar, ngaycd timestamp, macls varchar, madv varchar,
-    giabh numeric, giadan numeric, giadv numeric, thanhtien numeric, soluong numeric, xoa integer DEFAULT 0, ngayxoa timestamp, dath integer, soth varchar, ngayth timestamp);
--- specialty examination sheets (_KhamBenhAdapter)
-CREATE TABLE IF NOT EXISTS current.kbphukhoa ();
-ALTER TABLE current.kbphukhoa
-    ADD COLUMN IF NOT EXISTS mabn varchar, ADD COLUMN IF NOT EXISTS makb varchar, ADD COLUMN IF NOT EXISTS maba varchar,
-    ADD COLUMN IF NOT EXISTS dhthuphat varchar, ADD COLUMN IF NOT EXISTS moilon varchar, ADD COLUMN IF NOT EXISTS moibe varchar,
-    ADD COLUMN IF NOT EXISTS amvat varchar, ADD COLUMN IF NOT EXISTS amho varchar, ADD COLUMN IF NOT EXISTS mangtrinh varchar,
-    ADD COLUMN IF NOT EXISTS tangsm varchar, ADD COLUMN IF NOT EXISTS amdao varchar, ADD COLUMN IF NOT EXISTS cotc varchar,
-    ADD COLUMN IF NOT EXISTS thantc varchar, ADD COLUMN IF NOT EXISTS phanphu varchar, ADD COLUMN IF NOT EXISTS cactc varchar,
-    ADD COLUMN IF NOT EXISTS manv varchar, ADD COLUMN IF NOT EXISTS ngayba date, ADD COLUMN IF NOT EXISTS mahsba varchar;
-CREATE TABLE IF NOT EXISTS current.kbtongquat ();
-ALTER TABLE current.kbtongquat
-    ADD COLUMN IF NOT EXISTS mabn varchar, ADD COLUMN IF NOT EXISTS maba varchar, ADD COLUMN IF NOT EXISTS makb varchar,
-    ADD COLUMN IF NOT EXISTS manv varchar, ADD COLUMN IF NOT EXISTS toanthan varchar, ADD COLUMN IF NOT EXISTS tuanhoan varchar,
-    ADD COLUMN IF NOT EXISTS hohap varchar, ADD COLUMN IF NOT EXISTS tietnieu varchar, ADD COLUMN IF NOT EXISTS bophan varchar,
-    ADD COLUMN IF NOT EXISTS canls varchar;
--- history taking (_HoiBenhAdapter)
-CREATE TABLE IF NOT EXISTS current.hbtsbenh ();
-ALTER TABLE current.hbtsbenh
-    ADD COLUMN IF NOT EXISTS mabn varchar, ADD COLUMN IF NOT EXISTS makb varchar, ADD COLUMN IF NOT EXISTS maba varchar,
-    ADD COLUMN IF NOT EXISTS lydovv varchar, ADD COLUMN IF NOT EXISTS ngaybenh numeric, ADD COLUMN IF NOT EXISTS qtbenhly varchar,
-    ADD COLUMN IF NOT EXISTS tsbanthan varchar, ADD COLUMN IF NOT EXISTS dddiung numeric, ADD COLUMN IF NOT EXISTS ddmatuy numeric,
-    ADD COLUMN IF NOT EXISTS ddruoubia numeric, ADD COLUMN IF NOT EXISTS ddthuocla numeric, ADD COLUMN IF NOT EXISTS ddthuoclao numeric,
-    ADD COLUMN IF NOT EXISTS ddkhac numeric, ADD COLUMN IF NOT EXISTS tsgiadinh varchar, ADD COLUMN IF NOT EXISTS manv varchar,
-    ADD COLUMN IF NOT EXISTS ngayba date, ADD COLUMN IF NOT EXISTS mahsba varchar, ADD COLUMN IF NOT EXISTS luuhanh varchar,
-    ADD COLUMN IF NOT EXISTS noict varchar, ADD COLUMN IF NOT EXISTS thoigian date, ADD COLUMN IF NOT EXISTS moisinh varchar,
-    ADD COLUMN IF NOT EXISTS ghichu varchar, ADD COLUMN IF NOT EXISTS thangkt varchar, ADD COLUMN IF NOT EXISTS namkt varchar;
--- consultations (HoiChanAdapter)
-CREATE TABLE IF NOT EXISTS current.hoichan ();
-ALTER TABLE current.hoichan
-    ADD COLUMN IF NOT EXISTS id varchar, ADD COLUMN IF NOT EXISTS mabn varchar, ADD COLUMN IF NOT EXISTS maba varchar, ADD COLUMN IF NOT EXISTS makb varchar,
-    ADD COLUMN IF NOT EXISTS ngay timestamp, ADD COLUMN IF NOT EXISTS buong varchar, ADD COLUMN IF NOT EXISTS giuong varchar,
-    ADD COLUMN IF NOT EXISTS mact varchar, ADD COLUMN IF NOT EXISTS matk varchar, ADD COLUMN IF NOT EXISTS dienbien varchar,
-    ADD COLUMN IF NOT EXISTS ketluan varchar, ADD COLUMN IF NOT EXISTS huongdt varchar, ADD COLUMN IF NOT EXISTS ghichu varchar,
-    ADD COLUMN IF NOT EXISTS thangkt varchar, ADD COLUMN IF NOT EXISTS namkt varchar, ADD COLUMN IF NOT EXISTS noitru integer,
-    ADD COLUMN IF NOT EXISTS madv varchar, ADD COLUMN IF NOT EXISTS taikhoan varchar, ADD COLUMN IF NOT EXISTS tenmay varchar,
-    ADD COLUMN IF NOT EXISTS maicd varchar, ADD COLUMN IF NOT EXISTS kqcdoan varchar, ADD COLUMN IF NOT EXISTS maicdp varchar,
-    ADD COLUMN IF NOT EXISTS kqcdoanp varchar, ADD COLUMN IF NOT EXISTS hoptai varchar, ADD COLUMN IF NOT EXISTS ychoichan varchar,
-    ADD COLUMN IF NOT EXISTS tiensu varchar, ADD COLUMN IF NOT EXISTS tinhtrang varchar, ADD COLUMN IF NOT EXISTS chandoantd varchar,
-    ADD COLUMN IF NOT EXISTS nguyennhan varchar, ADD COLUMN IF NOT EXISTS chamsoc varchar, ADD COLUMN IF NOT EXISTS mabs varchar,
-    ADD COLUMN IF NOT EXISTS tdhoichan varchar, ADD COLUMN IF NOT EXISTS huongdt2 varchar, ADD COLUMN IF NOT EXISTS loaihc integer,
-    ADD COLUMN IF NOT EXISTS xoa integer, ADD COLUMN IF NOT EXISTS para varchar, ADD COLUMN IF NOT EXISTS dusanh date, ADD COLUMN IF NOT EXISTS sanphu varchar,
-    ADD COLUMN IF NOT EXISTS huyetap varchar, ADD COLUMN IF NOT EXISTS mach integer, ADD COLUMN IF NOT EXISTS nhietdo numeric,
-    ADD COLUMN IF NOT EXISTS nhiptho numeric, ADD COLUMN IF NOT EXISTS vongbung numeric, ADD COLUMN IF NOT EXISTS becaotc numeric,
-    ADD COLUMN IF NOT EXISTS timthai numeric, ADD COLUMN IF NOT EXISTS cotucung numeric, ADD COLUMN IF NOT EXISTS cotucungtxt varchar,
-    ADD COLUMN IF NOT EXISTS kinhchot date, ADD COLUMN IF NOT EXISTS tim varchar, ADD COLUMN IF NOT EXISTS phoi varchar, ADD COLUMN IF NOT EXISTS bung varchar,
-    ADD COLUMN IF NOT EXISTS niem varchar, ADD COLUMN IF NOT EXISTS amdao varchar, ADD COLUMN IF NOT EXISTS thantucung varchar,
-    ADD COLUMN IF NOT EXISTS phanphutrai varchar, ADD COLUMN IF NOT EXISTS phanphuphai varchar, ADD COLUMN IF NOT EXISTS tuicung varchar,
-    ADD COLUMN IF NOT EXISTS sieuam varchar, ADD COLUMN IF NOT EXISTS clskhac varchar;
-
--- issue 4: ThongTinBenhNhan, BenhNhan, ChinhThongTin, HSBA, BL2163, BLCapSoCT, _InBenhAn, TomTatBA, _TongKetBenhAn
-ALTER TABLE current.dmbenhnhan ADD COLUMN IF NOT EXISTS hinh bytea, ADD COLUMN IF NOT EXISTS bhxh varchar,
-    ADD COLUMN IF NOT EXISTS ngaysinh date, ADD COLUMN IF NOT EXISTS gioitinh integer, ADD COLUMN IF NOT EXISTS diachi varchar,
-    ADD COLUMN IF NOT EXISTS diachinoict varchar, ADD COLUMN IF NOT EXISTS dienthoai varchar, ADD COLUMN IF NOT EXISTS cmnd varchar,
-    ADD COLUMN IF NOT EXISTS ngaycap date, ADD COLUMN IF NOT EXISTS noicap varchar, ADD COLUMN IF NOT EXISTS iddinhdanh varchar,
-    ADD COLUMN IF NOT EXISTS giayks varchar, ADD COLUMN IF NOT EXISTS maqg varchar, ADD COLUMN IF NOT EXISTS madt varchar,
-    ADD COLUMN IF NOT EXISTS matg varchar, ADD COLUMN IF NOT EXISTS manghe varchar, ADD COLUMN IF NOT EXISTS macv varchar,
-    ADD COLUMN IF NOT EXISTS noict varchar, ADD COLUMN IF NOT EXISTS ngoaikieu varchar, ADD COLUMN IF NOT EXISTS vienchuc integer,
-    ADD COLUMN IF NOT EXISTS thanhthi integer, ADD COLUMN IF NOT EXISTS maxa varchar, ADD COLUMN IF NOT EXISTS madtuong varchar;
-
-CREATE TABLE IF NOT EXISTS current.bnnoitru ();
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS mabn varchar, ADD COLUMN IF NOT EXISTS maba varchar,
-    ADD COLUMN IF NOT EXISTS makb varchar, ADD COLUMN IF NOT EXISTS ngayvv timestamp, ADD COLUMN IF NOT EXISTS ngayrv timestamp,
-    ADD COLUMN IF NOT EXISTS madv varchar, ADD COLUMN IF NOT EXISTS madvvv varchar, ADD COLUMN IF NOT EXISTS manv varchar,
-    ADD COLUMN IF NOT EXISTS manoigt varchar, ADD COLUMN IF NOT EXISTS noigt varchar, ADD COLUMN IF NOT EXISTS cdoantd varchar,
-    ADD COLUMN IF NOT EXISTS madt varchar, ADD COLUMN IF NOT EXISTS mathe varchar, ADD COLUMN IF NOT EXISTS ngaybd date,
-    ADD COLUMN IF NOT EXISTS ngaykt date, ADD COLUMN IF NOT EXISTS mabvkb varchar, ADD COLUMN IF NOT EXISTS mabvdk varchar,
-    ADD COLUMN IF NOT EXISTS manoicap varchar, ADD COLUMN IF NOT EXISTS macc varchar, ADD COLUMN IF NOT EXISTS themoi integer,
-    ADD COLUMN IF NOT EXISTS tuyen integer, ADD COLUMN IF NOT EXISTS ptthu numeric, ADD COLUMN IF NOT EXISTS hangbv integer,
-    ADD COLUMN IF NOT EXISTS loaigoi integer, ADD COLUMN IF NOT EXISTS bangay integer, ADD COLUMN IF NOT EXISTS namsinh integer,
-    ADD COLUMN IF NOT EXISTS ghichu varchar, ADD COLUMN IF NOT EXISTS tinhtrangvv varchar, ADD COLUMN IF NOT EXISTS dtss varchar,
-    ADD COLUMN IF NOT EXISTS ngaymienct date, ADD COLUMN IF NOT EXISTS ngaymienct_ketthuc date, ADD COLUMN IF NOT EXISTS ngay5nam date,
-    ADD COLUMN IF NOT EXISTS xoa integer DEFAULT 0, ADD COLUMN IF NOT EXISTS namvien integer DEFAULT 1,
-    ADD COLUMN IF NOT EXISTS ravien integer DEFAULT 0, ADD COLUMN IF NOT EXISTS makq varchar, ADD COLUMN IF NOT EXISTS maicd varchar,
-    ADD COLUMN IF NOT EXISTS kqcdoan varchar, ADD COLUMN IF NOT EXISTS maicdp varchar, ADD COLUMN IF NOT EXISTS kqcdoanp varchar,
-    ADD COLUMN IF NOT EXISTS buong varchar, ADD COLUMN IF NOT EXISTS sogiuong varchar, ADD COLUMN IF NOT EXISTS thangrv varchar,
-    ADD COLUMN IF NOT EXISTS namrv varchar, ADD COLUMN IF NOT EXISTS huyetap varchar, ADD COLUMN IF NOT EXISTS mach numeric,
-    ADD COLUMN IF NOT EXISTS nhiptho numeric, ADD COLUMN IF NOT EXISTS chieucao numeric, ADD COLUMN IF NOT EXISTS cannang numeric,
-    ADD COLUMN IF NOT EXISTS nhietdo numeric;
-
-CREATE TABLE IF NOT EXISTS current.psdangky ();
-ALTER TABLE current.psdangky ADD COLUMN IF NOT EXISTS mabn varchar, ADD COLUMN IF NOT EXISTS maba varchar,
-    ADD COLUMN IF NOT EXISTS makb varchar, ADD COLUMN IF NOT EXISTS ngaydk timestamp, ADD COLUMN IF NOT EXISTS tuoi integer,
-    ADD COLUMN IF NOT EXISTS dvttuoi integer, ADD COLUMN IF NOT EXISTS madt varchar, ADD COLUMN IF NOT EXISTS mathe varchar,
-    ADD COLUMN IF NOT EXISTS ngaybd date, ADD COLUMN IF NOT EXISTS ngaykt date, ADD COLUMN IF NOT EXISTS mabvdk varchar,
-    ADD COLUMN IF NOT EXISTS loaiqh varchar, ADD COLUMN IF NOT EXISTS hotenqh varchar, ADD COLUMN IF NOT EXISTS diachiqh varchar,
-    ADD COLUMN IF NOT EXISTS dienthoaiqh varchar, ADD COLUMN IF NOT EXISTS namsinhqh date, ADD COLUMN IF NOT EXISTS tuoiqh integer,
-    ADD COLUMN IF NOT EXISTS cmndqh varchar, ADD COLUMN IF NOT EXISTS giayxacnhan varchar, ADD COLUMN IF NOT EXISTS giaychungsinh varchar,
-    ADD COLUMN IF NOT EXISTS trangthaichuyentuyen integer, ADD COLUMN IF NOT EXISTS ttkham integer, ADD COLUMN IF NOT EXISTS huyetap varchar,
-    ADD COLUMN IF NOT EXISTS mach numeric, ADD COLUMN IF NOT EXISTS nhiptho numeric, ADD COLUMN IF NOT EXISTS chieucao numeric,
-    ADD COLUMN IF NOT EXISTS cannang numeric, ADD COLUMN IF NOT EXISTS nhietdo numeric, ADD COLUMN IF NOT EXISTS xoa integer DEFAULT 0;
-
-CREATE TABLE IF NOT EXISTS current.dmquocgia ();
-ALTER TABLE current.dmquocgia ADD COLUMN IF NOT EXISTS maqg varchar, ADD COLUMN IF NOT EXISTS tenqg varchar;
-CREATE TABLE IF NOT EXISTS current.dmdantoc ();
-ALTER TABLE current.dmdantoc ADD COLUMN IF NOT EXISTS madt varchar, ADD COLUMN IF NOT EXISTS tendt varchar;
-CREATE TABLE IF NOT EXISTS current.dmtongiao ();
-ALTER TABLE current.dmtongiao ADD COLUMN IF NOT EXISTS matg varchar, ADD COLUMN IF NOT EXISTS tentg varchar;
-CREATE TABLE IF NOT EXISTS current.dmnghe ();
-ALTER TABLE current.dmnghe ADD COLUMN IF NOT EXISTS manghe varchar, ADD COLUMN IF NOT EXISTS tennghe varchar;
-CREATE TABLE IF NOT EXISTS current.dmchucvu ();
-ALTER TABLE current.dmchucvu ADD COLUMN IF NOT EXISTS macv varchar, ADD COLUMN IF NOT EXISTS tencv varchar;
-CREATE TABLE IF NOT EXISTS current.dmdoituong ();
-ALTER TABLE current.dmdoituong ADD COLUMN IF NOT EXISTS madt varchar, ADD COLUMN IF NOT EXISTS tendt varchar,
-    ADD COLUMN IF NOT EXISTS bhyt integer, ADD COLUMN IF NOT EXISTS cothe integer;
-CREATE TABLE IF NOT EXISTS current.dmbenhvien ();
-ALTER TABLE current.dmbenhvien ADD COLUMN IF NOT EXISTS mabv varchar, ADD COLUMN IF NOT EXISTS tenbv varchar;
-CREATE TABLE IF NOT EXISTS current.dmgioitinh ();
-ALTER TABLE current.dmgioitinh ADD COLUMN IF NOT EXISTS id integer, ADD COLUMN IF NOT EXISTS gioitinh varchar;
-CREATE TABLE IF NOT EXISTS current.dmxa ();
-ALTER TABLE current.dmxa ADD COLUMN IF NOT EXISTS maxa varchar, ADD COLUMN IF NOT EXISTS tenxa varchar,
-    ADD COLUMN IF NOT EXISTS mahuyen varchar, ADD COLUMN IF NOT EXISTS viettat varchar;
-CREATE TABLE IF NOT EXISTS current.dmhuyen ();
-ALTER TABLE current.dmhuyen ADD COLUMN IF NOT EXISTS mahuyen varchar, ADD COLUMN IF NOT EXISTS tenhuyen varchar,
-    ADD COLUMN IF NOT EXISTS matinh varchar;
-CREATE TABLE IF NOT EXISTS current.dmtinh ();
-ALTER TABLE current.dmtinh ADD COLUMN IF NOT EXISTS matinh varchar, ADD COLUMN IF NOT EXISTS tentinh varchar;
-CREATE TABLE IF NOT EXISTS current.dmdonvi ();
-ALTER TABLE current.dmdonvi ADD COLUMN IF NOT EXISTS madv varchar, ADD COLUMN IF NOT EXISTS tendv varchar;
-CREATE TABLE IF NOT EXISTS current.dmnhanvien ();
-ALTER TABLE current.dmnhanvien ADD COLUMN IF NOT EXISTS manv varchar, ADD COLUMN IF NOT EXISTS holot varchar,
-    ADD COLUMN IF NOT EXISTS ten varchar, ADD COLUMN IF NOT EXISTS taikhoan varchar, ADD COLUMN IF NOT EXISTS matkhau varchar,
-    ADD COLUMN IF NOT EXISTS trangthai varchar, ADD COLUMN IF NOT EXISTS duockham varchar;
-CREATE TABLE IF NOT EXISTS current.dmketqua ();
-ALTER TABLE current.dmketqua ADD COLUMN IF NOT EXISTS makq varchar, ADD COLUMN IF NOT EXISTS tenkq varchar, ADD COLUMN IF NOT EXISTS cong integer;
-CREATE TABLE IF NOT EXISTS current.dmxutri ();
-ALTER TABLE current.dmxutri ADD COLUMN IF NOT EXISTS maxt varchar, ADD COLUMN IF NOT EXISTS tenxt varchar, ADD COLUMN IF NOT EXISTS cong integer;
-CREATE TABLE IF NOT EXISTS current.dmcls ();
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS macls varchar, ADD COLUMN IF NOT EXISTS tencls varchar;
-CREATE TABLE IF NOT EXISTS current.dmcachdt ();
-ALTER TABLE current.dmcachdt ADD COLUMN IF NOT EXISTS cachdt numeric, ADD COLUMN IF NOT EXISTS diengiai varchar;
-CREATE TABLE IF NOT EXISTS current.dmdapung ();
-ALTER TABLE current.dmdapung ADD COLUMN IF NOT EXISTS dapung numeric, ADD COLUMN IF NOT EXISTS diengiai varchar;
-
--- insurance cards and their corrections
-CREATE TABLE IF NOT EXISTS current.dmthebhyt ();
-ALTER TABLE current.dmthebhyt ADD COLUMN IF NOT EXISTS mabn varchar, ADD COLUMN IF NOT EXISTS mathe varchar,
-    ADD COLUMN IF NOT EXISTS ngaybd date, ADD COLUMN IF NOT EXISTS ngaykt date, ADD COLUMN IF NOT EXISTS mabvdk varchar,
-    ADD COLUMN IF NOT EXISTS mabvkb varchar, ADD COLUMN IF NOT EXISTS manoicap varchar, ADD COLUMN IF NOT EXISTS macc varchar,
-    ADD COLUMN IF NOT EXISTS themoi integer;
-CREATE TABLE IF NOT EXISTS current.dmchucai ();
-ALTER TABLE current.dmchucai ADD COLUMN IF NOT EXISTS macc varchar, ADD COLUMN IF NOT EXISTS maql varchar,
-    ADD COLUMN IF NOT EXISTS moi integer, ADD COLUMN IF NOT EXISTS ptthu numeric, ADD COLUMN IF NOT EXISTS ptngansach numeric,
-    ADD COLUMN IF NOT EXISTS vanchuyen integer;
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS vanchuyen integer, ADD COLUMN IF NOT EXISTS nkho integer,
-    ADD COLUMN IF NOT EXISTS tienthu_ktc numeric, ADD COLUMN IF NOT EXISTS tienhotro numeric, ADD COLUMN IF NOT EXISTS mahongheo varchar,
-    ADD COLUMN IF NOT EXISTS ptngansach numeric, ADD COLUMN IF NOT EXISTS mienchitra numeric, ADD COLUMN IF NOT EXISTS thetam integer,
-    ADD COLUMN IF NOT EXISTS tuyenxml integer, ADD COLUMN IF NOT EXISTS sdnguonkhac integer;
-ALTER TABLE current.psdangky ADD COLUMN IF NOT EXISTS luongtt numeric;
-CREATE TABLE IF NOT EXISTS current.chinhdoituong ();
-ALTER TABLE current.chinhdoituong ADD COLUMN IF NOT EXISTS mabn varchar, ADD COLUMN IF NOT EXISTS makb varchar,
-    ADD COLUMN IF NOT EXISTS maba varchar, ADD COLUMN IF NOT EXISTS madt_bd varchar, ADD COLUMN IF NOT EXISTS mathe_bd varchar,
-    ADD COLUMN IF NOT EXISTS ngaybd_bd date, ADD COLUMN IF NOT EXISTS ngaykt_bd date, ADD COLUMN IF NOT EXISTS mabvdk_bd varchar,
-    ADD COLUMN IF NOT EXISTS madt varchar, ADD COLUMN IF NOT EXISTS mathe varchar, ADD COLUMN IF NOT EXISTS ngaybd date,
-    ADD COLUMN IF NOT EXISTS ngaykt date, ADD COLUMN IF NOT EXISTS mabvdk varchar, ADD COLUMN IF NOT EXISTS ngaychinh timestamp,
-    ADD COLUMN IF NOT EXISTS taikhoan varchar, ADD COLUMN IF NOT EXISTS tenmay varchar, ADD COLUMN IF NOT EXISTS lydo varchar,
-    ADD COLUMN IF NOT EXISTS madv varchar, ADD COLUMN IF NOT EXISTS thangkt varchar, ADD COLUMN IF NOT EXISTS namkt varchar,
-    ADD COLUMN IF NOT EXISTS noitru numeric;
-
--- course of treatment, transfers, orders
-CREATE TABLE IF NOT EXISTS current.qtdieutri ();
-ALTER TABLE current.qtdieutri ADD COLUMN IF NOT EXISTS mabn varchar, ADD COLUMN IF NOT EXISTS maba varchar,
-    ADD COLUMN IF NOT EXISTS makb varchar, ADD COLUMN IF NOT EXISTS iddienbien varchar, ADD COLUMN IF NOT EXISTS ngaygio timestamp,
-    ADD COLUMN IF NOT EXISTS manv varchar, ADD COLUMN IF NOT EXISTS madv varchar, ADD COLUMN IF NOT EXISTS maicd varchar,
-    ADD COLUMN IF NOT EXISTS kqcdoan varchar;
-CREATE TABLE IF NOT EXISTS current.chuyenvien ();
-ALTER TABLE current.chuyenvien ADD COLUMN IF NOT EXISTS mabn varchar, ADD COLUMN IF NOT EXISTS maba varchar,
-    ADD COLUMN IF NOT EXISTS makb varchar, ADD COLUMN IF NOT EXISTS mabv varchar, ADD COLUMN IF NOT EXISTS noigioithieu numeric;
-CREATE TABLE IF NOT EXISTS current.chuyenphong ();
-ALTER TABLE current.chuyenphong ADD COLUMN IF NOT EXISTS mabn varchar, ADD COLUMN IF NOT EXISTS maba varchar,
-    ADD COLUMN IF NOT EXISTS makb varchar, ADD COLUMN IF NOT EXISTS ngaychuyen date, ADD COLUMN IF NOT EXISTS madvc varchar,
-    ADD COLUMN IF NOT EXISTS madvn varchar, ADD COLUMN IF NOT EXISTS mapn varchar;
-CREATE TABLE IF NOT EXISTS current.chidinhcls ();
-ALTER TABLE current.chidinhcls ADD COLUMN IF NOT EXISTS mabn varchar, ADD COLUMN IF NOT EXISTS maba varchar,
-    ADD COLUMN IF NOT EXISTS macls varchar, ADD COLUMN IF NOT EXISTS iddienbien varchar, ADD COLUMN IF NOT EXISTS ngaykcb timestamp,
-    ADD COLUMN IF NOT EXISTS noitru integer, ADD COLUMN IF NOT EXISTS xoa integer DEFAULT 0;
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS iddienbien varchar, ADD COLUMN IF NOT EXISTS noitru integer;
-CREATE TABLE IF NOT EXISTS current.khambenh ();
-ALTER TABLE current.khambenh ADD COLUMN IF NOT EXISTS mabn varchar, ADD COLUMN IF NOT EXISTS makb varchar,
-    ADD COLUMN IF NOT EXISTS maba varchar, ADD COLUMN IF NOT EXISTS ngaykcb timestamp, ADD COLUMN IF NOT EXISTS manv varchar,
-    ADD COLUMN IF NOT EXISTS maicd varchar, ADD COLUMN IF NOT EXISTS kqcdoan varchar, ADD COLUMN IF NOT EXISTS maicdp varchar,
-    ADD COLUMN IF NOT EXISTS kqcdoanp varchar, ADD COLUMN IF NOT EXISTS maxt varchar, ADD COLUMN IF NOT EXISTS thangkt varchar,
-    ADD COLUMN IF NOT EXISTS namkt varchar;
-CREATE TABLE IF NOT EXISTS current.phongmo ();
-ALTER TABLE current.phongmo ADD COLUMN IF NOT EXISTS mabn varchar, ADD COLUMN IF NOT EXISTS maba varchar,
-    ADD COLUMN IF NOT EXISTS makb varchar, ADD COLUMN IF NOT EXISTS hoten varchar, ADD COLUMN IF NOT EXISTS namsinh integer,
-    ADD COLUMN IF NOT EXISTS gioitinh integer, ADD COLUMN IF NOT EXISTS tinhtrang integer, ADD COLUMN IF NOT EXISTS ngaymo timestamp;
-
--- document numbering (AdapterCapSoCT)
-CREATE TABLE IF NOT EXISTS current.capsoct ();
-ALTER TABLE current.capsoct ADD COLUMN IF NOT EXISTS thangkt varchar, ADD COLUMN IF NOT EXISTS namkt varchar,
-    ADD COLUMN IF NOT EXISTS loaixn varchar, ADD COLUMN IF NOT EXISTS tenmay varchar, ADD COLUMN IF NOT EXISTS stt numeric,
-    ADD COLUMN IF NOT EXISTS maloai varchar;
-
--- record summaries
-CREATE TABLE IF NOT EXISTS current.tomtatba ();
-ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS id serial, ADD COLUMN IF NOT EXISTS mabn varchar,
-    ADD COLUMN IF NOT EXISTS maba varchar, ADD COLUMN IF NOT EXISTS qtcdoan varchar, ADD COLUMN IF NOT EXISTS qtdtri varchar,
-    ADD COLUMN IF NOT EXISTS tinhtrangrv varchar, ADD COLUMN IF NOT EXISTS huongdt varchar, ADD COLUMN IF NOT EXISTS noitru integer,
-    ADD COLUMN IF NOT EXISTS ngaylap date, ADD COLUMN IF NOT EXISTS manv varchar, ADD COLUMN IF NOT EXISTS makhoa varchar,
-    ADD COLUMN IF NOT EXISTS xoa integer DEFAULT 0;
-CREATE TABLE IF NOT EXISTS current.tongketba ();
-ALTER TABLE current.tongketba ADD COLUMN IF NOT EXISTS mabn varchar, ADD COLUMN IF NOT EXISTS makb varchar,
-    ADD COLUMN IF NOT EXISTS maba varchar, ADD COLUMN IF NOT EXISTS qtbenhly varchar, ADD COLUMN IF NOT EXISTS kqxetnghiem varchar,
-    ADD COLUMN IF NOT EXISTS ppdieutri varchar, ADD COLUMN IF NOT EXISTS cachdt numeric, ADD COLUMN IF NOT EXISTS txtptaiu varchar,
-    ADD COLUMN IF NOT EXISTS txtptaihach varchar, ADD COLUMN IF NOT EXISTS txdttaiu varchar, ADD COLUMN IF NOT EXISTS txdttaihach varchar,
-    ADD COLUMN IF NOT EXISTS phauthuat varchar, ADD COLUMN IF NOT EXISTS txhptaiu varchar, ADD COLUMN IF NOT EXISTS txhptaihach varchar,
-    ADD COLUMN IF NOT EXISTS hoachat varchar, ADD COLUMN IF NOT EXISTS sodot numeric, ADD COLUMN IF NOT EXISTS dapung numeric,
-    ADD COLUMN IF NOT EXISTS dieutrik varchar, ADD COLUMN IF NOT EXISTS ttravien varchar, ADD COLUMN IF NOT EXISTS huongdt varchar,
-    ADD COLUMN IF NOT EXISTS nguoigiao varchar, ADD COLUMN IF NOT EXISTS nguoinhan varchar, ADD COLUMN IF NOT EXISTS manv varchar,
-    ADD COLUMN IF NOT EXISTS ngayba date, ADD COLUMN IF NOT EXISTS mahsba varchar, ADD COLUMN IF NOT EXISTS thangkt varchar,
-    ADD COLUMN IF NOT EXISTS namkt varchar;
-
--- traditional-medicine medical record, one row a record (AdapterHSBA)
-CREATE TABLE IF NOT EXISTS current.hsba (
-    mabn varchar, maba varchar, makb varchar, mahsba varchar, taikhoan varchar,
-    tructiepvao integer, noigioithieu integer, lanthu integer, benhdanh varchar, batcuong varchar, bieu varchar, tangphu varchar,
-    kinhmach varchar, dinhvibenh varchar, nguyennhan varchar,
-    benhsu varchar, tsbanthan varchar, tsgiadinh varchar, ddbenhtat varchar, toanthan varchar, tuanhoan varchar, hohap varchar,
-    tieuhoa varchar, tietnieu varchar, thankinh varchar, coxuongkhop varchar, tmh varchar, rmh varchar, benhlykhac varchar,
-    motabenhly varchar, cls varchar, tomtatbenhan varchar, phanbiet varchar,
-    hinhthai varchar, than varchar, sac varchar, trach varchar, chatluoi varchar, sacluoi varchar, reuluoi varchar, motavongchan varchar,
-    tiengnoi varchar, hoitho varchar, ho varchar, co varchar, khong varchar, holientuc varchar, comui integer, mui varchar,
-    chatthai integer, bl_chatthai varchar, motavanchan varchar, coho integer, khongho integer, o integer, nac integer,
-    hannhiet varchar, bl_hannhiet varchar, mohoi varchar, bl_daumat varchar, bl_lung varchar, bl_bungnguc varchar, bl_an varchar,
-    bl_uong varchar, bl_tieutien varchar, bl_daitien varchar, bl_ngu varchar, bl_kinhnguyet varchar, bl_thongkinh varchar,
-    bl_doiha varchar, bl_sinhducnam varchar, bl_sinhducnu varchar, mota_vanchan varchar, daumat integer, lung integer, bung integer,
-    chantay integer, an integer, uong integer, daitieutien integer, ngu integer, kinhnguyet integer, sinhduc integer, dieukien integer,
-    xc_da varchar, xc_mohoi varchar, xc_coxuongkhop varchar, xc_bung varchar, machchan varchar, tongkhan_phai varchar,
-    tongkhan_trai varchar, vikhantrai_thon varchar, vikhantrai_quan varchar, vikhantrai_xich varchar, vikhanphai_thon varchar,
-    vikhanphai_quan varchar, vikhanphai_xich varchar, mota_thietchan varchar, tomtat_tuchan varchar, bienchung_luantri varchar,
-    tangphu_kinhlac varchar, chandoan_nguyennhan varchar, dtyhct integer, yhct_phapdieutri varchar, yhct_phuongthuoc varchar,
-    yhct_phuonghuyet varchar, yhct_xoabop varchar, yhct_khac varchar, dtyhhd integer, yhhd_dieutri varchar, chedo_dinhduong varchar,
-    chedo_chamsoc varchar, tienluong varchar,
-    dienbiencls varchar, tomtatkq varchar, tinhtrang varchar, huongdt varchar, numxquang integer, numctscanner integer,
-    numsieuam integer, numxetnghiem integer, numkhac integer, ppdieutri_yhhd varchar, ppdieutri_yhct varchar,
+CREATE TABLE current.hsba (
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    mahsba varchar,
+    taikhoan varchar,
+    tructiepvao integer,
+    noigioithieu integer,
+    lanthu integer,
+    benhdanh varchar,
+    batcuong varchar,
+    bieu varchar,
+    tangphu varchar,
+    kinhmach varchar,
+    dinhvibenh varchar,
+    nguyennhan varchar,
+    benhsu varchar,
+    tsbanthan varchar,
+    tsgiadinh varchar,
+    ddbenhtat varchar,
+    toanthan varchar,
+    tuanhoan varchar,
+    hohap varchar,
+    tieuhoa varchar,
+    tietnieu varchar,
+    thankinh varchar,
+    coxuongkhop varchar,
+    tmh varchar,
+    rmh varchar,
+    benhlykhac varchar,
+    motabenhly varchar,
+    cls varchar,
+    tomtatbenhan varchar,
+    phanbiet varchar,
+    hinhthai varchar,
+    than varchar,
+    sac varchar,
+    trach varchar,
+    chatluoi varchar,
+    sacluoi varchar,
+    reuluoi varchar,
+    motavongchan varchar,
+    tiengnoi varchar,
+    hoitho varchar,
+    ho varchar,
+    co varchar,
+    khong varchar,
+    holientuc varchar,
+    comui integer,
+    mui varchar,
+    chatthai integer,
+    bl_chatthai varchar,
+    motavanchan varchar,
+    coho integer,
+    khongho integer,
+    o integer,
+    nac integer,
+    hannhiet varchar,
+    bl_hannhiet varchar,
+    mohoi varchar,
+    bl_daumat varchar,
+    bl_lung varchar,
+    bl_bungnguc varchar,
+    bl_an varchar,
+    bl_uong varchar,
+    bl_tieutien varchar,
+    bl_daitien varchar,
+    bl_ngu varchar,
+    bl_kinhnguyet varchar,
+    bl_thongkinh varchar,
+    bl_doiha varchar,
+    bl_sinhducnam varchar,
+    bl_sinhducnu varchar,
+    mota_vanchan varchar,
+    daumat integer,
+    lung integer,
+    bung integer,
+    chantay integer,
+    an integer,
+    uong integer,
+    daitieutien integer,
+    ngu integer,
+    kinhnguyet integer,
+    sinhduc integer,
+    dieukien integer,
+    xc_da varchar,
+    xc_mohoi varchar,
+    xc_coxuongkhop varchar,
+    xc_bung varchar,
+    machchan varchar,
+    tongkhan_phai varchar,
+    tongkhan_trai varchar,
+    vikhantrai_thon varchar,
+    vikhantrai_quan varchar,
+    vikhantrai_xich varchar,
+    vikhanphai_thon varchar,
+    vikhanphai_quan varchar,
+    vikhanphai_xich varchar,
+    mota_thietchan varchar,
+    tomtat_tuchan varchar,
+    bienchung_luantri varchar,
+    tangphu_kinhlac varchar,
+    chandoan_nguyennhan varchar,
+    dtyhct integer,
+    yhct_phapdieutri varchar,
+    yhct_phuongthuoc varchar,
+    yhct_phuonghuyet varchar,
+    yhct_xoabop varchar,
+    yhct_khac varchar,
+    dtyhhd integer,
+    yhhd_dieutri varchar,
+    chedo_dinhduong varchar,
+    chedo_chamsoc varchar,
+    tienluong varchar,
+    dienbiencls varchar,
+    tomtatkq varchar,
+    tinhtrang varchar,
+    huongdt varchar,
+    numxquang integer,
+    numctscanner integer,
+    numsieuam integer,
+    numxetnghiem integer,
+    numkhac integer,
+    ppdieutri_yhhd varchar,
+    ppdieutri_yhct varchar,
     PRIMARY KEY (mabn, maba, makb, mahsba)
 );
 
--- issue 3: DmBo, DmCLS, DmLoaiCLS, DmICD, DmNhomICD, ChonICD, DmNhanVien, DmThuoc, DMDoiTuong, BLBenhVien, GetDM, PhacDo, ToaPhacDo, ToaBacSi, CTThuoc, CTThuocBS
+CREATE TABLE current.icdbacsi (
+    maicd varchar(20),
+    tenviet varchar(500),
+    tenanh varchar(500),
+    tenrieng varchar(500),
+    mapl varchar(20),
+    manv varchar(20)
+);
+
+CREATE TABLE current.icdchuyenkhoa (
+    maicd varchar(20),
+    tenviet varchar(500),
+    tenanh varchar(500),
+    tenrieng varchar(500),
+    madv varchar(20),
+    mapl varchar(20)
+);
+
+CREATE TABLE current.kbphukhoa (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    dhthuphat varchar,
+    moilon varchar,
+    moibe varchar,
+    amvat varchar,
+    amho varchar,
+    mangtrinh varchar,
+    tangsm varchar,
+    amdao varchar,
+    cotc varchar,
+    thantc varchar,
+    phanphu varchar,
+    cactc varchar,
+    manv varchar,
+    ngayba date,
+    mahsba varchar
+);
+
+CREATE TABLE current.kbtongquat (
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    manv varchar,
+    toanthan varchar,
+    tuanhoan varchar,
+    hohap varchar,
+    tietnieu varchar,
+    bophan varchar,
+    canls varchar
+);
+
+CREATE TABLE current.khambenh (
+    mabn varchar(20),
+    maba varchar(20),
+    makb varchar(20),
+    dakham integer,
+    mach numeric,
+    huyetap varchar(20),
+    nhietdo numeric,
+    nhiptho numeric,
+    cannang numeric,
+    chieucao numeric,
+    vongdau numeric,
+    ngaykcb timestamp,
+    manv varchar,
+    maicd varchar,
+    kqcdoan varchar,
+    maicdp varchar,
+    kqcdoanp varchar,
+    maxt varchar,
+    thangkt varchar,
+    namkt varchar
+);
+
+CREATE TABLE current.lichtruc (
+    id serial,
+    madv varchar(20),
+    maphong varchar(20),
+    manv varchar(20),
+    holot varchar(100),
+    ten varchar(50),
+    ngaytruc timestamp,
+    trangthai numeric,
+    tenmay varchar(100),
+    module varchar(100),
+    taikhoan varchar(50)
+);
+
+CREATE TABLE current.mahoack917 (
+    mack varchar(20),
+    tenck varchar(200)
+);
+
+CREATE TABLE current.ngaylv (
+    thang varchar(7),
+    ngay date,
+    dakhoa boolean DEFAULT false
+);
+
+CREATE TABLE current.nhatky (
+    id serial,
+    taikhoan varchar(50),
+    tenmay varchar(100),
+    tacvu varchar(200),
+    chungtu varchar(100),
+    module varchar(100),
+    noidung text,
+    ngaygio timestamp DEFAULT LOCALTIMESTAMP,
+    PRIMARY KEY (id)
+);
+
+CREATE TABLE current.phacdo (
+    maicd varchar(20),
+    trangthai numeric
+);
+
+CREATE TABLE current.phauthuat (
+    id varchar(30),
+    mabn varchar(20),
+    maba varchar(20),
+    makb varchar(20),
+    macls varchar(20),
+    ngaygiobd timestamp,
+    ngaygiokt timestamp,
+    maicdt varchar(20),
+    kqcdoant varchar(500),
+    kqcdoanpt varchar(1000),
+    manv_bspt varchar(20),
+    manv_bsgm varchar(20),
+    tinhhinhpt integer,
+    vande_lienquan varchar(1000),
+    ketqua_sau_phauthuat varchar(1000),
+    phuongphap_phauthuat integer,
+    phuongphap_gayme varchar(200),
+    dieutri_ngoai_phauthuat integer,
+    dieutri_ngoaipt_cuthe varchar(1000),
+    taibien_phauthuat varchar(1000),
+    taibien_khac varchar(1000),
+    noidung_danghe varchar(1000),
+    madv varchar,
+    maloai varchar,
+    mast varchar,
+    thangkt varchar,
+    namkt varchar,
+    maicd varchar,
+    kqcdoan varchar,
+    maicds varchar,
+    kqcdoans varchar,
+    mappvc varchar,
+    vitri varchar,
+    luocdo varchar,
+    manv1 varchar,
+    danluu varchar,
+    manv2 varchar,
+    bac varchar,
+    ngayrutchi date,
+    ngaycatchi date,
+    matb varchar,
+    mappdt varchar,
+    khac varchar,
+    trinhtu varchar,
+    taikhoan varchar,
+    mahsba varchar,
+    matgtv varchar,
+    tenmay varchar,
+    path varchar,
+    mamay varchar,
+    maicdpt varchar,
+    maicdps varchar,
+    kqcdoanps varchar,
+    nhommau varchar,
+    rh varchar,
+    ghichu varchar
+);
+
+CREATE TABLE current.phieutainan (
+    mabn varchar(20),
+    makb varchar(20),
+    maba varchar(20),
+    nghenghiep numeric,
+    diadiem numeric,
+    bophan numeric,
+    nguyennhan numeric,
+    dienbien numeric,
+    xutri numeric,
+    thangkt varchar(2),
+    namkt varchar(4),
+    ngaylap date
+);
+
+CREATE TABLE current.phongmo (
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    hoten varchar,
+    namsinh integer,
+    gioitinh integer,
+    tinhtrang integer,
+    ngaymo timestamp
+);
+
+CREATE TABLE current.plbenhkhoa (
+    maicd varchar(20),
+    madv varchar(20),
+    mapl varchar(20),
+    taikhoan varchar(50),
+    ngaydc date,
+    tenmay varchar(100)
+);
+
+CREATE TABLE current.psdangky (
+    mabn varchar(20),
+    makb varchar(20),
+    maba varchar(20),
+    tuoi integer,
+    dvttuoi integer,
+    tiepnhan varchar(20),
+    mathe varchar(30),
+    loaiqh varchar(50),
+    hotenqh varchar(200),
+    diachiqh varchar(500),
+    namsinhqh date,
+    tuoiqh integer,
+    dienthoaiqh varchar(20),
+    cmndqh varchar(20),
+    ngayrv timestamp,
+    ravien integer,
+    trangthaichuyentuyen integer,
+    giayxacnhancutru integer,
+    ngaydk timestamp,
+    madt varchar,
+    ngaybd date,
+    ngaykt date,
+    mabvdk varchar,
+    giayxacnhan varchar,
+    giaychungsinh varchar,
+    ttkham integer,
+    huyetap varchar,
+    mach numeric,
+    nhiptho numeric,
+    chieucao numeric,
+    cannang numeric,
+    nhietdo numeric,
+    xoa integer DEFAULT 0,
+    luongtt numeric,
+    tienthu numeric
+);
+
+CREATE TABLE current.pshdxn (
+    sohd varchar(20),
+    makh varchar(20),
+    mabn varchar(20),
+    loaixn varchar(10),
+    stt integer,
+    mahh varchar(20),
+    giavat numeric(18,2),
+    giaban numeric(18,2),
+    handung varchar(20),
+    cachuong varchar(200),
+    soluong numeric(18,2),
+    thanhtien numeric(18,2),
+    xoa integer DEFAULT 0,
+    ngayxoa timestamp,
+    taikhoan varchar(50),
+    kyhieu varchar(10),
+    loaitoa numeric,
+    iddienbien varchar(20),
+    ngayhd date,
+    ngaylap date,
+    giolap timestamp,
+    madt varchar(20),
+    mathe varchar(30),
+    madv varchar(20),
+    noitru numeric,
+    khochan varchar(20),
+    khole varchar(20),
+    giabhyt numeric,
+    giakc numeric,
+    solo varchar(20),
+    visa varchar(20),
+    tenmay varchar(50),
+    thangkt varchar(2),
+    namkt varchar(4),
+    travedieutri numeric,
+    thanhtienbhyt numeric,
+    toacon numeric,
+    macon varchar(20),
+    bhyt numeric,
+    thuock numeric,
+    thanhtoan varchar(10),
+    sdnguonkhac numeric,
+    sohdx varchar(20),
+    soctvp varchar(20),
+    dain integer,
+    toatutruc integer,
+    tutruc varchar(20),
+    soctnb varchar(50),
+    nhanct integer,
+    tienvat numeric,
+    theodon numeric,
+    sang numeric,
+    trua numeric,
+    chieu numeric,
+    toi numeric,
+    toaxv numeric,
+    maphong varchar(20),
+    loaitoatt numeric,
+    lieu_dung varchar(500),
+    ngayth timestamp,
+    ngayth_khoa timestamp,
+    ttchinhtoa integer,
+    intoadieutri integer,
+    khoaso integer,
+    tamin integer
+);
+
+CREATE TABLE current.psspkemtheo (
+    mahh varchar(20),
+    mahhkem varchar(20)
+);
+
+CREATE TABLE current.pstonkho (
+    mahh varchar(20),
+    giavat numeric,
+    giaxuat numeric,
+    giabhyt numeric,
+    giakc numeric,
+    handung varchar(20),
+    solo varchar(20),
+    visa varchar(20),
+    tondau numeric DEFAULT 0,
+    nhap numeric DEFAULT 0,
+    xuat numeric DEFAULT 0,
+    toncuoi numeric DEFAULT 0,
+    tontt numeric DEFAULT 0,
+    tamnhap numeric DEFAULT 0,
+    tamxuat numeric DEFAULT 0,
+    madv varchar(20),
+    khocp varchar(20),
+    thangkt varchar(2),
+    namkt varchar(4),
+    uutien numeric,
+    xoa integer DEFAULT 0,
+    oid serial
+);
+
+CREATE TABLE current.qtdieutri (
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    manv varchar,
+    ngaygio timestamp,
+    mach numeric,
+    huyetap varchar,
+    nhietdo numeric,
+    nhiptho numeric,
+    chieucao numeric,
+    cannang numeric,
+    maicd varchar,
+    kqcdoan varchar,
+    maicdp varchar,
+    kqcdoanp varchar,
+    maxt varchar,
+    dienbien varchar,
+    madv varchar,
+    maphong varchar,
+    sogiuong varchar,
+    mahsba varchar,
+    iddienbien varchar,
+    thangkt varchar,
+    namkt varchar,
+    ma_giuong varchar,
+    chamsoc varchar,
+    mayhct varchar,
+    tenyhct varchar,
+    hb varchar,
+    fio2 varchar,
+    giai_doan_benh varchar
+);
+
+CREATE TABLE current.socv (
+    socv varchar(20),
+    tam boolean,
+    dacap boolean
+);
+
+CREATE TABLE current.system (
+    tents varchar(100),
+    giatri varchar(500),
+    id numeric,
+    diengiai varchar(500),
+    loai varchar(10),
+    module varchar(20),
+    anh bytea,
+    PRIMARY KEY (tents)
+);
+
+CREATE TABLE current.tainan (
+    madv varchar(20),
+    mabn varchar(20),
+    maba varchar(20),
+    makb varchar(20),
+    ngaytn timestamp,
+    diachitn varchar(500),
+    mabp varchar(20),
+    mann varchar(20),
+    madb varchar(20),
+    maxt varchar(20),
+    madd varchar(20),
+    manv varchar(20),
+    maicd varchar(20),
+    kqcdoan varchar(500),
+    maicdp varchar(200),
+    kqcdoanp varchar(1000),
+    capcuu integer,
+    noitru integer,
+    tinhtrangvv varchar(500),
+    tinhtrangrv varchar(500),
+    taikhoan varchar(50),
+    tenmay varchar(100),
+    thangkt varchar(2),
+    namkt varchar(4),
+    xacnhan integer,
+    lydotn varchar(500),
+    dieutri varchar(500),
+    ravien integer,
+    chuyenvien integer,
+    mabv varchar(20),
+    mahsba varchar
+);
+
+CREATE TABLE current.thangkt (
+    thang varchar(10),
+    thangkt varchar(2),
+    namkt varchar(4),
+    ngaybd date,
+    ngaykt date,
+    dakhoa boolean DEFAULT false,
+    ketchuyen boolean DEFAULT false
+);
+
+CREATE TABLE current.thuchi (
+    khct integer,
+    loai integer,
+    lydo varchar,
+    mabn varchar,
+    makb varchar,
+    ngayct timestamp,
+    nguoigiao varchar,
+    quyen varchar,
+    soct varchar,
+    taikhoan varchar,
+    thucthu numeric,
+    xoa integer
+);
+
+CREATE TABLE current.tkdatatemp (
+    formstatus varchar(10),
+    mahh varchar(20),
+    giavat numeric,
+    giaxuat numeric,
+    handung varchar(20),
+    visa varchar(20),
+    solo varchar(20),
+    soluong numeric,
+    sohd varchar(20),
+    ngaylv date,
+    loaixn varchar(10),
+    trangthai varchar(10),
+    change varchar(10),
+    module varchar(50),
+    tenmay varchar(50),
+    tenmaywin varchar(100),
+    khocp varchar(20),
+    thangkt varchar(2),
+    namkt varchar(4),
+    madv varchar(20),
+    da_can_kho integer,
+    tutruc varchar(20)
+);
+
+CREATE TABLE current.toabacsi (
+    idtoabs serial,
+    manv varchar(20),
+    matoa varchar(20),
+    diengiai varchar(500),
+    ngayuong integer,
+    chedoan varchar(500),
+    sinhhoat varchar(500),
+    ghichu varchar(500),
+    stt numeric,
+    noitru numeric,
+    khoaduoc numeric
+);
+
+CREATE TABLE current.toaphacdo (
+    matoa varchar(20),
+    tentoa varchar(200),
+    diengiai varchar(500),
+    ngayuong integer,
+    chedoan varchar(500),
+    sinhhoat varchar(500),
+    ghichu varchar(500)
+);
+
+CREATE TABLE current.tomtatba (
+    id serial,
+    mabn varchar,
+    maba varchar,
+    qtcdoan varchar,
+    qtdtri varchar,
+    tinhtrangrv varchar,
+    huongdt varchar,
+    noitru integer,
+    ngaylap date,
+    manv varchar,
+    makhoa varchar,
+    xoa integer DEFAULT 0
+);
+
+CREATE TABLE current.tongketba (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    qtbenhly varchar,
+    kqxetnghiem varchar,
+    ppdieutri varchar,
+    cachdt numeric,
+    txtptaiu varchar,
+    txtptaihach varchar,
+    txdttaiu varchar,
+    txdttaihach varchar,
+    phauthuat varchar,
+    txhptaiu varchar,
+    txhptaihach varchar,
+    hoachat varchar,
+    sodot numeric,
+    dapung numeric,
+    dieutrik varchar,
+    ttravien varchar,
+    huongdt varchar,
+    nguoigiao varchar,
+    nguoinhan varchar,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+
+CREATE TABLE current.ttcon (
+    mabame varchar(20),
+    maba varchar(20),
+    quyen varchar(20),
+    so varchar(20),
+    xoa integer DEFAULT 0,
+    mabnme varchar,
+    loaitt integer,
+    maicd varchar,
+    kqcdoan varchar,
+    maicdp varchar,
+    kqcdoanp varchar,
+    mayhct varchar,
+    tenyhct varchar,
+    iddienbien varchar,
+    manv varchar,
+    hienthi numeric,
+    sksp varchar,
+    nguoidd varchar,
+    ngaysinh timestamp,
+    cannang numeric,
+    gioitinh numeric,
+    chieucao numeric,
+    suckhoe varchar,
+    conthumay numeric,
+    diachi varchar,
+    dvtuoi integer,
+    giayks varchar,
+    hoten varchar,
+    mabvdk varchar,
+    macc varchar,
+    madt varchar,
+    makbme varchar,
+    mathe varchar,
+    mienchitra numeric,
+    namsinh integer,
+    ngaybd timestamp,
+    ngaykt timestamp,
+    ptngansach numeric,
+    ptthu integer,
+    tuoi integer,
+    tuyen integer,
+    vanchuyen integer
+);
+
+CREATE TABLE store.bnnoitru (
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    ngayvv timestamp,
+    ngayvao timestamp,
+    ngaykcb timestamp,
+    mach numeric,
+    huyetap varchar,
+    nhiptho numeric,
+    nhietdo numeric,
+    chieucao numeric,
+    cannang numeric,
+    maicd varchar,
+    kqcdoan varchar,
+    maicdp varchar,
+    kqcdoanp varchar,
+    maxt varchar,
+    dienbien varchar,
+    maphong varchar,
+    sogiuong varchar,
+    iddienbien varchar,
+    manv varchar,
+    mayhct varchar,
+    tenyhct varchar,
+    chamsoc varchar,
+    ravien integer,
+    ngayrv timestamp,
+    lt_covid integer,
+    soluu varchar,
+    makq varchar,
+    mattdt varchar,
+    taibien integer,
+    matb varchar,
+    bienchung integer,
+    giaiphau integer,
+    magp varchar,
+    mappdt varchar,
+    ghichu varchar,
+    loidan varchar,
+    tomtat_kq varchar,
+    thangrv varchar,
+    namrv varchar,
+    tuyen integer,
+    tuyenxml integer,
+    mabvdk varchar,
+    mabvkb varchar,
+    manoigt varchar,
+    thetam integer,
+    dtss varchar,
+    tinhtrangvv varchar,
+    madv varchar,
+    ngaydkchuyen timestamp,
+    magiuong_tb varchar,
+    makhoaden varchar,
+    tinhtrangbn varchar,
+    thongbao varchar,
+    namsinh numeric,
+    namvien numeric,
+    tngt integer,
+    buong varchar(20),
+    madt varchar(20),
+    mathe varchar(30),
+    mahsba varchar(30),
+    xoa integer,
+    dagui integer,
+    madvvv varchar(20),
+    noigt varchar(200),
+    cdoantd varchar(500),
+    manvvv varchar(20),
+    lydovv varchar(500),
+    maicdvv varchar(20),
+    kqcdoanvv varchar(500),
+    maicdpvv varchar(200),
+    kqcdoanpvv varchar(1000),
+    vongdau numeric,
+    vongnguc numeric,
+    bansao_cccd integer,
+    the_bhyt integer,
+    giay_cv integer,
+    giay_to_khac varchar(500),
+    tinhtrang varchar(1000),
+    ketluan varchar(1000),
+    ngaytv timestamp,
+    matttv varchar(20),
+    matgtv varchar(20),
+    maicdtv varchar(20),
+    nguyennhantv varchar(500),
+    khamnghiemtt numeric,
+    maicdgp varchar(20),
+    kqcdoangp varchar(500),
+    tvtruoc24h varchar(10),
+    quyen varchar(20),
+    so varchar(20),
+    tvtdcapcuu integer,
+    ngayhen timestamp,
+    henrv numeric,
+    madvhen varchar(20),
+    manvhen varchar(20),
+    ngaylap timestamp,
+    travedieutri integer,
+    ngaytrave timestamp,
+    ngaybd date,
+    ngaykt date,
+    manoicap varchar,
+    macc varchar,
+    themoi integer,
+    ptthu numeric,
+    hangbv integer,
+    loaigoi integer,
+    bangay integer,
+    ngaymienct date,
+    ngaymienct_ketthuc date,
+    ngay5nam date,
+    vanchuyen integer,
+    nkho integer,
+    tienthu_ktc numeric,
+    tienhotro numeric,
+    mahongheo varchar,
+    ptngansach numeric,
+    mienchitra numeric,
+    sdnguonkhac integer,
+    cv2384 integer,
+    luongtt numeric,
+    namkt varchar,
+    ngaytachthe timestamp,
+    thangkt varchar,
+    tienthu numeric,
+    tuyenbv integer
+);
+
+CREATE TABLE store.chidinhcls (
+    macls varchar,
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    ngaykcb timestamp,
+    madt varchar,
+    id varchar,
+    dalappttt numeric,
+    dath numeric,
+    manv varchar,
+    soluong numeric,
+    dongia numeric,
+    thanhtien numeric,
+    thangkt varchar,
+    namkt varchar,
+    noitru numeric,
+    xoa numeric,
+    dathu numeric,
+    dain numeric,
+    dichvu numeric,
+    bhyt numeric,
+    giabh numeric,
+    mathe varchar,
+    madv varchar,
+    ngayxoa timestamp,
+    ngaycd timestamp,
+    chenhlech numeric,
+    thuphi numeric,
+    iddienbien varchar,
+    idchidinh varchar,
+    taikhoan varchar,
+    tile numeric,
+    giabhdm numeric,
+    ngaykq timestamp,
+    ma_giuong varchar,
+    tenmay varchar,
+    maicd varchar,
+    kqcdoan varchar,
+    maphong varchar,
+    madv_dichvu varchar,
+    miengiam numeric,
+    ptmiengiam numeric,
+    thanhtienmg numeric,
+    tinhtrang numeric,
+    travedieutri numeric,
+    buong varchar,
+    sogiuong varchar,
+    toacon numeric,
+    macon varchar,
+    dongiausd numeric,
+    thanhtienusd numeric,
+    tygia numeric,
+    ktcao numeric,
+    ldanh numeric,
+    pttraituyen numeric,
+    chiphint numeric,
+    tenclsphu varchar,
+    maicdp varchar,
+    sophong varchar,
+    stt_led numeric,
+    dinhsuat numeric,
+    sdnguonkhac numeric,
+    mayhct varchar,
+    tenyhct varchar,
+    kqcdoanp varchar,
+    idpacs varchar,
+    soth varchar,
+    ppcham varchar,
+    intoadieutri integer,
+    soct varchar,
+    tamin integer
+);
+
+CREATE TABLE store.chungtu (
+    sohd varchar(20),
+    makh varchar(20),
+    loaixn varchar(10),
+    xoa integer DEFAULT 0,
+    kyhieu varchar(10),
+    userin varchar(50),
+    thangkt varchar(2),
+    namkt varchar(4),
+    mabn varchar(20),
+    madv varchar(20),
+    ngayhd timestamp,
+    soctnb varchar(20),
+    tutruc varchar(20),
+    loaitoa numeric,
+    iddienbien varchar(20),
+    ngaylap date,
+    giolap timestamp,
+    madt varchar(20),
+    mathe varchar(30),
+    noitru numeric,
+    khochan varchar(20),
+    khole varchar(20),
+    thanhtien numeric,
+    ghichu varchar(500),
+    taikhoan varchar(50),
+    tenmay varchar(50),
+    travedieutri numeric,
+    thanhtienbhyt numeric,
+    sohdx varchar(20),
+    tratoa numeric,
+    toacon numeric,
+    macon varchar(20),
+    toaxv integer,
+    thanhtoan varchar(10),
+    manv varchar(20),
+    macls varchar(20),
+    idchidinh varchar(20),
+    dain integer,
+    dathu integer,
+    ttchinhtoa integer,
+    toatutruc integer,
+    nhanct integer,
+    tenkhbl varchar(100),
+    maicd varchar(20),
+    kqcdoan varchar(500),
+    ngayuong varchar(20),
+    taikham varchar(20),
+    chedoan varchar(200),
+    sinhhoat varchar(200),
+    ngayxoa timestamp,
+    maicdp varchar(200),
+    kqcdoanp varchar(1000),
+    tienvat numeric,
+    boan numeric,
+    benhnang numeric,
+    tresot numeric,
+    thobt numeric,
+    phancm numeric,
+    trekhat numeric,
+    maphong varchar(20),
+    madonthuoc varchar(30),
+    loaitoatt numeric,
+    mayhct varchar(50),
+    tenyhct varchar(200),
+    ngayth timestamp,
+    ngayth_khoa timestamp,
+    tamin integer,
+    solanin integer,
+    tamkhoa integer,
+    api integer,
+    intoadieutri integer
+);
+
+CREATE TABLE store.chuyenphong (
+    mabn varchar(20),
+    maba varchar(20),
+    makb varchar(20),
+    ngaychuyen date,
+    madvc varchar(20),
+    mapc varchar(20),
+    madvn varchar(20),
+    mapn varchar(20),
+    taikhoan varchar(50),
+    tenmay varchar(100),
+    thangkt varchar(2),
+    namkt varchar(4),
+    ngayvao date
+);
+
+CREATE TABLE store.chuyenvien (
+    mabn varchar(20),
+    maba varchar(20),
+    makb varchar(20),
+    noitru integer,
+    maicd varchar(20),
+    kqcdoan varchar(500),
+    maicdp varchar(200),
+    kqcdoanp varchar(1000),
+    ngaycv timestamp,
+    mabv varchar(20),
+    lydo varchar(500),
+    malydocv varchar(20),
+    phuongtien varchar(200),
+    manvc varchar(20),
+    dauhieuls varchar(1000),
+    tinhtrang varchar(1000),
+    manv varchar(20),
+    taikhoan varchar(50),
+    tenmay varchar(100),
+    thangkt varchar(2),
+    namkt varchar(4),
+    madv varchar(20),
+    maphong varchar(20),
+    sogiuong varchar(20),
+    noigioithieu numeric,
+    xetnghiem varchar(1000),
+    thuoc varchar(1000),
+    socv varchar(20),
+    lydoct numeric,
+    htchuyen numeric,
+    kqdieutri numeric,
+    huongdt varchar(1000),
+    tuyencmkt numeric,
+    dudk numeric,
+    giatri1nam numeric,
+    phuongphaptt varchar(1000),
+    la_nguoi_benh integer,
+    xoa integer,
+    ngayxoa timestamp
+);
+
+CREATE TABLE store.chuyenvienlao (
+    mabn varchar(20),
+    maba varchar(20),
+    makb varchar(20),
+    noitru integer,
+    maicd varchar(20),
+    kqcdoan varchar(500),
+    maicdp varchar(200),
+    kqcdoanp varchar(1000),
+    ngaycv timestamp,
+    mabv varchar(20),
+    lydo varchar(500),
+    malydocv varchar(20),
+    phuongtien varchar(200),
+    manvc varchar(20),
+    dauhieuls varchar(1000),
+    tinhtrang varchar(1000),
+    manv varchar(20),
+    taikhoan varchar(50),
+    tenmay varchar(100),
+    thangkt varchar(2),
+    namkt varchar(4),
+    madv varchar(20),
+    maphong varchar(20),
+    sogiuong varchar(20),
+    noigioithieu numeric,
+    xetnghiem varchar(1000),
+    thuoc varchar(1000),
+    socv varchar(20),
+    lydoct numeric,
+    htchuyen numeric,
+    kqdieutri numeric,
+    huongdt varchar(1000),
+    tuyencmkt numeric,
+    dudk numeric,
+    giatri1nam numeric,
+    phuongphaptt varchar(1000),
+    la_nguoi_benh integer,
+    xoa integer,
+    ngayxoa timestamp
+);
+
+CREATE TABLE store.dutru (
+    madv varchar(20),
+    sohd varchar(20),
+    ngaylap timestamp,
+    tungay timestamp,
+    denngay timestamp,
+    loaidt varchar(10),
+    noitru numeric,
+    khocp varchar(20),
+    khoql varchar(20),
+    thangkt varchar(2),
+    namkt varchar(4),
+    taikhoan varchar(50),
+    tenmay varchar(50),
+    ghichu varchar(500),
+    manv varchar(20),
+    trangthai integer DEFAULT 0,
+    duyet integer DEFAULT 0,
+    ttchinhtoa integer DEFAULT 0,
+    xoa integer DEFAULT 0,
+    ngayxoa timestamp
+);
+
+CREATE TABLE store.dutruct (
+    madv varchar(20),
+    sohd varchar(20),
+    ngaylap timestamp,
+    loaidt varchar(10),
+    noitru numeric,
+    khocp varchar(20),
+    mahh varchar(20),
+    soluong numeric,
+    soluongcap numeric,
+    sohdc varchar(20),
+    makhc varchar(20),
+    tutrucc varchar(20),
+    thangkt varchar(2),
+    namkt varchar(4),
+    taikhoan varchar(50),
+    tenmay varchar(50),
+    duyet integer DEFAULT 0,
+    xoa integer DEFAULT 0,
+    ngayxoa timestamp
+);
+
+CREATE TABLE store.ekippt (
+    id varchar,
+    manv varchar,
+    loai varchar,
+    mabn varchar,
+    maba varchar,
+    oid serial,
+    phauthuat numeric,
+    makb varchar,
+    maloai varchar,
+    thangkt varchar,
+    namkt varchar,
+    noitru numeric
+);
+
+CREATE TABLE store.phauthuat (
+    manv1 varchar,
+    madv varchar,
+    mabn varchar,
+    macls varchar,
+    manv2 varchar,
+    maba varchar,
+    ngaygiobd timestamp,
+    mast varchar,
+    makb varchar,
+    id varchar,
+    mappdt varchar,
+    ngaygiokt timestamp,
+    matb varchar,
+    maicd varchar,
+    matgtv varchar,
+    kqcdoan varchar,
+    maloai varchar,
+    maicdt varchar,
+    mappvc varchar,
+    kqcdoant varchar,
+    mamay varchar,
+    maicds varchar,
+    path varchar,
+    kqcdoans varchar,
+    maicdpt varchar,
+    tinhhinhpt integer,
+    maicdps varchar,
+    vitri varchar,
+    kqcdoanpt varchar,
+    luocdo varchar,
+    kqcdoanps varchar,
+    danluu varchar,
+    nhommau varchar,
+    bac varchar,
+    rh varchar,
+    ngayrutchi date,
+    ngaycatchi date,
+    khac varchar,
+    trinhtu varchar,
+    taikhoan varchar,
+    mahsba varchar,
+    tenmay varchar,
+    thangkt varchar,
+    namkt varchar,
+    ghichu varchar,
+    manv_bspt varchar(20),
+    manv_bsgm varchar(20),
+    vande_lienquan varchar(1000),
+    ketqua_sau_phauthuat varchar(1000),
+    phuongphap_phauthuat integer,
+    phuongphap_gayme varchar(200),
+    dieutri_ngoai_phauthuat integer,
+    dieutri_ngoaipt_cuthe varchar(1000),
+    taibien_phauthuat varchar(1000),
+    taibien_khac varchar(1000),
+    noidung_danghe varchar(1000)
+);
+
+CREATE TABLE store.psdangky (
+    mabn varchar(20),
+    makb varchar(20),
+    maba varchar(20),
+    tuoi integer,
+    dvttuoi integer,
+    tiepnhan varchar(20),
+    mathe varchar(30),
+    loaiqh varchar(50),
+    hotenqh varchar(200),
+    diachiqh varchar(500),
+    namsinhqh date,
+    tuoiqh integer,
+    dienthoaiqh varchar(20),
+    cmndqh varchar(20),
+    ngayrv timestamp,
+    ravien integer,
+    trangthaichuyentuyen integer,
+    giayxacnhancutru integer,
+    ngaydk timestamp,
+    madt varchar,
+    ngaybd date,
+    ngaykt date,
+    mabvdk varchar,
+    giayxacnhan varchar,
+    giaychungsinh varchar,
+    ttkham integer,
+    huyetap varchar,
+    mach numeric,
+    nhiptho numeric,
+    chieucao numeric,
+    cannang numeric,
+    nhietdo numeric,
+    xoa integer,
+    luongtt numeric,
+    tienthu numeric
+);
+
+CREATE TABLE store.pshdxn (
+    sohd varchar(20),
+    makh varchar(20),
+    loaixn varchar(10),
+    xoa integer DEFAULT 0,
+    kyhieu varchar(10),
+    mahh varchar(20),
+    giavat numeric,
+    giaban numeric,
+    giabhyt numeric,
+    handung varchar(20),
+    visa varchar(20),
+    solo varchar(20),
+    soluong numeric,
+    thanhtien numeric,
+    tutruc varchar(20),
+    toatutruc integer,
+    khochan varchar(20),
+    khole varchar(20),
+    thangkt varchar(2),
+    namkt varchar(4),
+    mabn varchar(20),
+    stt integer,
+    cachuong varchar(200),
+    ngayxoa timestamp,
+    taikhoan varchar(50),
+    loaitoa numeric,
+    iddienbien varchar(20),
+    ngayhd date,
+    ngaylap date,
+    giolap timestamp,
+    madt varchar(20),
+    mathe varchar(30),
+    madv varchar(20),
+    noitru numeric,
+    giakc numeric,
+    tenmay varchar(50),
+    travedieutri numeric,
+    thanhtienbhyt numeric,
+    toacon numeric,
+    macon varchar(20),
+    bhyt numeric,
+    thuock numeric,
+    thanhtoan varchar(10),
+    sdnguonkhac numeric,
+    sohdx varchar(20),
+    soctvp varchar(20),
+    dain integer,
+    soctnb varchar(50),
+    nhanct integer,
+    tienvat numeric,
+    theodon numeric,
+    sang numeric,
+    trua numeric,
+    chieu numeric,
+    toi numeric,
+    toaxv numeric,
+    maphong varchar(20),
+    loaitoatt numeric,
+    lieu_dung varchar(500),
+    ngayth timestamp,
+    ngayth_khoa timestamp,
+    ttchinhtoa integer,
+    intoadieutri integer,
+    khoaso integer,
+    tamin integer
+);
+
+CREATE TABLE store.qtdieutri (
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    manv varchar,
+    ngaygio timestamp,
+    mach numeric,
+    huyetap varchar,
+    nhietdo numeric,
+    nhiptho numeric,
+    chieucao numeric,
+    cannang numeric,
+    maicd varchar,
+    kqcdoan varchar,
+    maicdp varchar,
+    kqcdoanp varchar,
+    maxt varchar,
+    dienbien varchar,
+    madv varchar,
+    maphong varchar,
+    sogiuong varchar,
+    mahsba varchar,
+    iddienbien varchar,
+    thangkt varchar,
+    namkt varchar,
+    ma_giuong varchar,
+    chamsoc varchar,
+    mayhct varchar,
+    tenyhct varchar,
+    hb varchar,
+    fio2 varchar,
+    giai_doan_benh varchar
+);
+
+CREATE TABLE store.tainan (
+    madv varchar(20),
+    mabn varchar(20),
+    maba varchar(20),
+    makb varchar(20),
+    ngaytn timestamp,
+    diachitn varchar(500),
+    mabp varchar(20),
+    mann varchar(20),
+    madb varchar(20),
+    maxt varchar(20),
+    madd varchar(20),
+    manv varchar(20),
+    maicd varchar(20),
+    kqcdoan varchar(500),
+    maicdp varchar(200),
+    kqcdoanp varchar(1000),
+    capcuu integer,
+    noitru integer,
+    tinhtrangvv varchar(500),
+    tinhtrangrv varchar(500),
+    taikhoan varchar(50),
+    tenmay varchar(100),
+    thangkt varchar(2),
+    namkt varchar(4),
+    xacnhan integer,
+    lydotn varchar(500),
+    dieutri varchar(500),
+    ravien integer,
+    chuyenvien integer,
+    mabv varchar(20),
+    mahsba varchar
+);
+
+CREATE TABLE store.ttcon (
+    mabnme varchar,
+    mabame varchar,
+    loaitt integer,
+    maicd varchar,
+    kqcdoan varchar,
+    maicdp varchar,
+    kqcdoanp varchar,
+    mayhct varchar,
+    tenyhct varchar,
+    iddienbien varchar,
+    manv varchar
+);
+
+-- current.isnull(value, default): coalesce under the name the SQL calls
+CREATE OR REPLACE FUNCTION current.isnull(anycompatible, anycompatible) RETURNS anycompatible
+    AS 'SELECT coalesce($1, $2)' LANGUAGE sql IMMUTABLE;
+
+-- generatesohd(thangkt, namkt, tenmay, loaixn, maloai) takes the next number of
+-- (month, year, machine, kind) in capsoct and gives it as text (callers save it as the document's stt)
+CREATE OR REPLACE FUNCTION current.generatesohd(varchar, varchar, varchar, varchar, varchar) RETURNS varchar AS $$
+DECLARE
+    n numeric;
+BEGIN
+    UPDATE current.capsoct SET stt = coalesce(stt, 0) + 1
+     WHERE thangkt = $1 AND namkt = $2 AND upper(tenmay) = upper($3) AND upper(loaixn) = upper($4)
+    RETURNING stt INTO n;
+    IF n IS NULL THEN
+        n := 1;
+        INSERT INTO current.capsoct (thangkt, namkt, loaixn, tenmay, stt, maloai) VALUES ($1, $2, $4, $3, n, coalesce($5, ''));
+    END IF;
+    RETURN n::text;
+END
+$$ LANGUAGE plpgsql;
+
+-- current.reverse(text), as the lot ordering calls it
+CREATE OR REPLACE FUNCTION current.reverse(text) RETURNS text AS 'SELECT pg_catalog.reverse($1)' LANGUAGE sql IMMUTABLE;
 
 -- next number of a code made of a prefix and a fixed count of digits (ToaPhacDoAdapter.GetMaToa)
 CREATE OR REPLACE FUNCTION current.getmax(pfield varchar, ptable varchar, ptiento varchar, plength numeric) RETURNS numeric AS $$
@@ -1072,1076 +2743,7 @@ BEGIN
     RETURN r;
 END $$ LANGUAGE plpgsql;
 
-ALTER TABLE current.system ADD COLUMN IF NOT EXISTS anh bytea;
-ALTER TABLE current.thangkt ADD COLUMN IF NOT EXISTS ngaybd timestamp;
-ALTER TABLE current.thangkt ADD COLUMN IF NOT EXISTS ngaykt timestamp;
-
--- services, sets of services, kinds
-CREATE TABLE IF NOT EXISTS current.dmcls ();
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS macls varchar(20);
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS tencls varchar(500);
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS dvt varchar(20);
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS macha varchar(20);
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS maloai varchar(20);
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS kho varchar(20);
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS mack varchar(20);
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS maloaipt varchar(20);
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS thuchien varchar(50);
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS diengiaicls varchar(500);
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS giabh numeric(18,2);
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS giadan numeric(18,2);
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS giadv numeric(18,2);
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS giabh03 numeric(18,2);
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS giadan03 numeric(18,2);
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS giadv03 numeric(18,2);
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS giabh07 numeric(18,2);
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS giadan07 numeric(18,2);
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS giadv07 numeric(18,2);
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS giausd numeric(18,2);
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS bhyt numeric;
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS laybo numeric;
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS sttxn numeric;
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS stt numeric;
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS sudung numeric;
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS tt37 numeric;
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS gioitinh numeric;
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS ktcao numeric;
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS ldanh numeric;
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS pttraituyen numeric;
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS chiphint numeric;
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS slmau numeric;
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS nguonkhac numeric;
-
-CREATE TABLE IF NOT EXISTS current.dmbo ();
-ALTER TABLE current.dmbo ADD COLUMN IF NOT EXISTS mabo varchar(20);
-ALTER TABLE current.dmbo ADD COLUMN IF NOT EXISTS tenbo varchar(200);
-CREATE TABLE IF NOT EXISTS current.bocls ();
-ALTER TABLE current.bocls ADD COLUMN IF NOT EXISTS mabo varchar(20);
-ALTER TABLE current.bocls ADD COLUMN IF NOT EXISTS macls varchar(20);
-ALTER TABLE current.bocls ADD COLUMN IF NOT EXISTS thutu numeric;
-ALTER TABLE current.bocls ADD COLUMN IF NOT EXISTS soluong numeric;
-CREATE TABLE IF NOT EXISTS current.dmloaicls ();
-ALTER TABLE current.dmloaicls ADD COLUMN IF NOT EXISTS maloai varchar(20);
-ALTER TABLE current.dmloaicls ADD COLUMN IF NOT EXISTS tenloai varchar(200);
-ALTER TABLE current.dmloaicls ADD COLUMN IF NOT EXISTS kho varchar(20);
-CREATE TABLE IF NOT EXISTS current.dmkhocls ();
-ALTER TABLE current.dmkhocls ADD COLUMN IF NOT EXISTS kho varchar(20);
-ALTER TABLE current.dmkhocls ADD COLUMN IF NOT EXISTS diengiai varchar(200);
-CREATE TABLE IF NOT EXISTS current.mahoack917 ();
-ALTER TABLE current.mahoack917 ADD COLUMN IF NOT EXISTS mack varchar(20);
-ALTER TABLE current.mahoack917 ADD COLUMN IF NOT EXISTS tenck varchar(200);
-CREATE TABLE IF NOT EXISTS current.clskhoa ();
-ALTER TABLE current.clskhoa ADD COLUMN IF NOT EXISTS macls varchar(20);
-ALTER TABLE current.clskhoa ADD COLUMN IF NOT EXISTS madv varchar(20);
-ALTER TABLE current.clskhoa ADD COLUMN IF NOT EXISTS manv varchar(20);
-
--- ICD
-CREATE TABLE IF NOT EXISTS current.dmicd ();
-ALTER TABLE current.dmicd ADD COLUMN IF NOT EXISTS maicd varchar(20);
-ALTER TABLE current.dmicd ADD COLUMN IF NOT EXISTS tenviet varchar(500);
-ALTER TABLE current.dmicd ADD COLUMN IF NOT EXISTS tenanh varchar(500);
-ALTER TABLE current.dmicd ADD COLUMN IF NOT EXISTS tenrieng varchar(500);
-ALTER TABLE current.dmicd ADD COLUMN IF NOT EXISTS manhom varchar(20);
-ALTER TABLE current.dmicd ADD COLUMN IF NOT EXISTS mapl varchar(20);
-ALTER TABLE current.dmicd ADD COLUMN IF NOT EXISTS xoa numeric;
-ALTER TABLE current.dmicd ADD COLUMN IF NOT EXISTS giatri1nam numeric;
-CREATE TABLE IF NOT EXISTS current.dmnhomicd ();
-ALTER TABLE current.dmnhomicd ADD COLUMN IF NOT EXISTS manhom varchar(20);
-ALTER TABLE current.dmnhomicd ADD COLUMN IF NOT EXISTS tennhom varchar(200);
-CREATE TABLE IF NOT EXISTS current.dmplbenh ();
-ALTER TABLE current.dmplbenh ADD COLUMN IF NOT EXISTS mapl varchar(20);
-ALTER TABLE current.dmplbenh ADD COLUMN IF NOT EXISTS tenpl varchar(200);
-CREATE TABLE IF NOT EXISTS current.phacdo ();
-ALTER TABLE current.phacdo ADD COLUMN IF NOT EXISTS maicd varchar(20);
-ALTER TABLE current.phacdo ADD COLUMN IF NOT EXISTS trangthai numeric;
-CREATE TABLE IF NOT EXISTS current.icdbacsi ();
-ALTER TABLE current.icdbacsi ADD COLUMN IF NOT EXISTS maicd varchar(20);
-ALTER TABLE current.icdbacsi ADD COLUMN IF NOT EXISTS tenviet varchar(500);
-ALTER TABLE current.icdbacsi ADD COLUMN IF NOT EXISTS tenanh varchar(500);
-ALTER TABLE current.icdbacsi ADD COLUMN IF NOT EXISTS tenrieng varchar(500);
-ALTER TABLE current.icdbacsi ADD COLUMN IF NOT EXISTS mapl varchar(20);
-ALTER TABLE current.icdbacsi ADD COLUMN IF NOT EXISTS manv varchar(20);
-CREATE TABLE IF NOT EXISTS current.icdchuyenkhoa ();
-ALTER TABLE current.icdchuyenkhoa ADD COLUMN IF NOT EXISTS maicd varchar(20);
-ALTER TABLE current.icdchuyenkhoa ADD COLUMN IF NOT EXISTS tenviet varchar(500);
-ALTER TABLE current.icdchuyenkhoa ADD COLUMN IF NOT EXISTS tenanh varchar(500);
-ALTER TABLE current.icdchuyenkhoa ADD COLUMN IF NOT EXISTS tenrieng varchar(500);
-ALTER TABLE current.icdchuyenkhoa ADD COLUMN IF NOT EXISTS madv varchar(20);
-ALTER TABLE current.icdchuyenkhoa ADD COLUMN IF NOT EXISTS mapl varchar(20);
-CREATE TABLE IF NOT EXISTS current.plbenhkhoa ();
-ALTER TABLE current.plbenhkhoa ADD COLUMN IF NOT EXISTS maicd varchar(20);
-ALTER TABLE current.plbenhkhoa ADD COLUMN IF NOT EXISTS madv varchar(20);
-ALTER TABLE current.plbenhkhoa ADD COLUMN IF NOT EXISTS mapl varchar(20);
-ALTER TABLE current.plbenhkhoa ADD COLUMN IF NOT EXISTS taikhoan varchar(50);
-ALTER TABLE current.plbenhkhoa ADD COLUMN IF NOT EXISTS ngaydc date;
-ALTER TABLE current.plbenhkhoa ADD COLUMN IF NOT EXISTS tenmay varchar(100);
-CREATE TABLE IF NOT EXISTS current.chuyenvien ();
-ALTER TABLE current.chuyenvien ADD COLUMN IF NOT EXISTS maicd varchar(20);
-CREATE TABLE IF NOT EXISTS current.dmbyt_benhyhct ();
-ALTER TABLE current.dmbyt_benhyhct ADD COLUMN IF NOT EXISTS ma_yhct varchar(20);
-ALTER TABLE current.dmbyt_benhyhct ADD COLUMN IF NOT EXISTS ten_benh_yhct varchar(500);
-ALTER TABLE current.dmbyt_benhyhct ADD COLUMN IF NOT EXISTS maicd10 varchar(20);
-
--- staff and duty roster
-CREATE TABLE IF NOT EXISTS current.dmnhanvien ();
-ALTER TABLE current.dmnhanvien ADD COLUMN IF NOT EXISTS manv varchar(20);
-ALTER TABLE current.dmnhanvien ADD COLUMN IF NOT EXISTS holot varchar(100);
-ALTER TABLE current.dmnhanvien ADD COLUMN IF NOT EXISTS holot_thuan varchar(100);
-ALTER TABLE current.dmnhanvien ADD COLUMN IF NOT EXISTS ten varchar(50);
-ALTER TABLE current.dmnhanvien ADD COLUMN IF NOT EXISTS taikhoan varchar(50);
-ALTER TABLE current.dmnhanvien ADD COLUMN IF NOT EXISTS matkhau varchar(100);
-ALTER TABLE current.dmnhanvien ADD COLUMN IF NOT EXISTS trangthai varchar(1);
-ALTER TABLE current.dmnhanvien ADD COLUMN IF NOT EXISTS duockham varchar(1);
-ALTER TABLE current.dmnhanvien ADD COLUMN IF NOT EXISTS madv varchar(20);
-ALTER TABLE current.dmnhanvien ADD COLUMN IF NOT EXISTS macv varchar(20);
-ALTER TABLE current.dmnhanvien ADD COLUMN IF NOT EXISTS macc_hanhnghe_cv2348 varchar(50);
-ALTER TABLE current.dmnhanvien ADD COLUMN IF NOT EXISTS chuky bytea;
-CREATE TABLE IF NOT EXISTS current.lichtruc ();
-ALTER TABLE current.lichtruc ADD COLUMN IF NOT EXISTS id serial;
-ALTER TABLE current.lichtruc ADD COLUMN IF NOT EXISTS manv varchar(20);
-ALTER TABLE current.lichtruc ADD COLUMN IF NOT EXISTS holot varchar(100);
-ALTER TABLE current.lichtruc ADD COLUMN IF NOT EXISTS ten varchar(50);
-ALTER TABLE current.lichtruc ADD COLUMN IF NOT EXISTS taikhoan varchar(50);
-ALTER TABLE current.lichtruc ADD COLUMN IF NOT EXISTS trangthai numeric;
-ALTER TABLE current.lichtruc ADD COLUMN IF NOT EXISTS tenmay varchar(100);
-ALTER TABLE current.lichtruc ADD COLUMN IF NOT EXISTS module varchar(100);
-ALTER TABLE current.lichtruc ADD COLUMN IF NOT EXISTS madv varchar(20);
-
--- drugs, stock
-ALTER TABLE current.dmthuoc ADD COLUMN IF NOT EXISTS tenhc varchar(500);
-ALTER TABLE current.dmthuoc ADD COLUMN IF NOT EXISTS nhasx varchar(200);
-ALTER TABLE current.dmthuoc ADD COLUMN IF NOT EXISTS nuocsx varchar(200);
-ALTER TABLE current.dmthuoc ADD COLUMN IF NOT EXISTS theodon numeric;
-ALTER TABLE current.dmthuoc ADD COLUMN IF NOT EXISTS kho varchar(20);
-ALTER TABLE current.dmthuoc ADD COLUMN IF NOT EXISTS xoa numeric;
-CREATE TABLE IF NOT EXISTS current.dmkho ();
-ALTER TABLE current.dmkho ADD COLUMN IF NOT EXISTS mahh varchar(20);
-ALTER TABLE current.dmkho ADD COLUMN IF NOT EXISTS makho varchar(20);
-ALTER TABLE current.dmkho ADD COLUMN IF NOT EXISTS bhyt numeric;
-ALTER TABLE current.dmkho ADD COLUMN IF NOT EXISTS ngayhh date;
-ALTER TABLE current.dmkho ADD COLUMN IF NOT EXISTS luuhanh varchar(1);
-ALTER TABLE current.dmkho ADD COLUMN IF NOT EXISTS xoa varchar(1);
-CREATE TABLE IF NOT EXISTS current.pstonkho ();
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS mahh varchar(20);
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS khocp varchar(20);
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS madv varchar(20);
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS thangkt varchar(2);
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS namkt varchar(4);
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS giavat numeric(18,2);
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS giaxuat numeric(18,2);
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS giakc numeric(18,2);
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS giabhyt numeric(18,2);
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS handung varchar(20);
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS solo varchar(50);
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS visa varchar(50);
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS toncuoi numeric(18,2);
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS tamxuat numeric(18,2);
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS uutien varchar(1);
-ALTER TABLE current.pstonkho ADD COLUMN IF NOT EXISTS oid serial;
-CREATE TABLE IF NOT EXISTS current.psspkemtheo ();
-ALTER TABLE current.psspkemtheo ADD COLUMN IF NOT EXISTS mahh varchar(20);
-ALTER TABLE current.psspkemtheo ADD COLUMN IF NOT EXISTS mahhkem varchar(20);
-CREATE TABLE IF NOT EXISTS current.dmtoathuoc ();
-ALTER TABLE current.dmtoathuoc ADD COLUMN IF NOT EXISTS mahh varchar(20);
-ALTER TABLE current.dmtoathuoc ADD COLUMN IF NOT EXISTS cachdung text;
-ALTER TABLE current.dmtoathuoc ADD COLUMN IF NOT EXISTS chongcd text;
-ALTER TABLE current.dmtoathuoc ADD COLUMN IF NOT EXISTS congthuc text;
-ALTER TABLE current.dmtoathuoc ADD COLUMN IF NOT EXISTS dangbc text;
-ALTER TABLE current.dmtoathuoc ADD COLUMN IF NOT EXISTS thantrong text;
-ALTER TABLE current.dmtoathuoc ADD COLUMN IF NOT EXISTS tinhchat text;
-ALTER TABLE current.dmtoathuoc ADD COLUMN IF NOT EXISTS ttthuoc text;
-ALTER TABLE current.dmtoathuoc ADD COLUMN IF NOT EXISTS tacdungkmm text;
-ALTER TABLE current.dmtoathuoc ADD COLUMN IF NOT EXISTS chidinh text;
-CREATE TABLE IF NOT EXISTS current.dmnhomsp ();
-ALTER TABLE current.dmnhomsp ADD COLUMN IF NOT EXISTS manhom varchar(20);
-ALTER TABLE current.dmnhomsp ADD COLUMN IF NOT EXISTS tennhom varchar(200);
-ALTER TABLE current.dmnhomsp ADD COLUMN IF NOT EXISTS kho varchar(20);
-
--- protocols and template prescriptions
-CREATE TABLE IF NOT EXISTS current.toaphacdo ();
-ALTER TABLE current.toaphacdo ADD COLUMN IF NOT EXISTS matoa varchar(20);
-ALTER TABLE current.toaphacdo ADD COLUMN IF NOT EXISTS tentoa varchar(200);
-ALTER TABLE current.toaphacdo ADD COLUMN IF NOT EXISTS diengiai varchar(500);
-ALTER TABLE current.toaphacdo ADD COLUMN IF NOT EXISTS ngayuong integer;
-ALTER TABLE current.toaphacdo ADD COLUMN IF NOT EXISTS chedoan varchar(500);
-ALTER TABLE current.toaphacdo ADD COLUMN IF NOT EXISTS sinhhoat varchar(500);
-ALTER TABLE current.toaphacdo ADD COLUMN IF NOT EXISTS ghichu varchar(500);
-CREATE TABLE IF NOT EXISTS current.ctthuoc ();
-ALTER TABLE current.ctthuoc ADD COLUMN IF NOT EXISTS matoa varchar(20);
-ALTER TABLE current.ctthuoc ADD COLUMN IF NOT EXISTS mahh varchar(20);
-ALTER TABLE current.ctthuoc ADD COLUMN IF NOT EXISTS soluong numeric(18,2);
-ALTER TABLE current.ctthuoc ADD COLUMN IF NOT EXISTS chidinh varchar(500);
-CREATE TABLE IF NOT EXISTS current.toabacsi ();
-ALTER TABLE current.toabacsi ADD COLUMN IF NOT EXISTS idtoabs serial;
-ALTER TABLE current.toabacsi ADD COLUMN IF NOT EXISTS manv varchar(20);
-ALTER TABLE current.toabacsi ADD COLUMN IF NOT EXISTS matoa varchar(20);
-ALTER TABLE current.toabacsi ADD COLUMN IF NOT EXISTS diengiai varchar(500);
-ALTER TABLE current.toabacsi ADD COLUMN IF NOT EXISTS ngayuong integer;
-ALTER TABLE current.toabacsi ADD COLUMN IF NOT EXISTS chedoan varchar(500);
-ALTER TABLE current.toabacsi ADD COLUMN IF NOT EXISTS sinhhoat varchar(500);
-ALTER TABLE current.toabacsi ADD COLUMN IF NOT EXISTS ghichu varchar(500);
-ALTER TABLE current.toabacsi ADD COLUMN IF NOT EXISTS stt numeric;
-ALTER TABLE current.toabacsi ADD COLUMN IF NOT EXISTS noitru numeric;
-ALTER TABLE current.toabacsi ADD COLUMN IF NOT EXISTS khoaduoc numeric;
-CREATE TABLE IF NOT EXISTS current.ctthuocbs ();
-ALTER TABLE current.ctthuocbs ADD COLUMN IF NOT EXISTS idtoabs integer;
-ALTER TABLE current.ctthuocbs ADD COLUMN IF NOT EXISTS mahh varchar(20);
-ALTER TABLE current.ctthuocbs ADD COLUMN IF NOT EXISTS soluong numeric(18,2);
-ALTER TABLE current.ctthuocbs ADD COLUMN IF NOT EXISTS chidinh varchar(500);
-
--- patient categories, hospitals, provinces
-CREATE TABLE IF NOT EXISTS current.dmdoituong ();
-ALTER TABLE current.dmdoituong ADD COLUMN IF NOT EXISTS madt varchar(20);
-ALTER TABLE current.dmdoituong ADD COLUMN IF NOT EXISTS tendt varchar(200);
-ALTER TABLE current.dmdoituong ADD COLUMN IF NOT EXISTS bhyt numeric;
-ALTER TABLE current.dmdoituong ADD COLUMN IF NOT EXISTS cothe numeric;
-CREATE TABLE IF NOT EXISTS current.dmbenhvien ();
-ALTER TABLE current.dmbenhvien ADD COLUMN IF NOT EXISTS mabv varchar(20);
-ALTER TABLE current.dmbenhvien ADD COLUMN IF NOT EXISTS tenbv varchar(500);
-ALTER TABLE current.dmbenhvien ADD COLUMN IF NOT EXISTS xoa numeric;
-CREATE TABLE IF NOT EXISTS current.dmtinh ();
-ALTER TABLE current.dmtinh ADD COLUMN IF NOT EXISTS matinh varchar(20);
-ALTER TABLE current.dmtinh ADD COLUMN IF NOT EXISTS tentinh varchar(200);
-
--- general catalogues (GetDMAdapter)
-CREATE TABLE IF NOT EXISTS current.dmdantoc ();
-ALTER TABLE current.dmdantoc ADD COLUMN IF NOT EXISTS madt varchar(20);
-ALTER TABLE current.dmdantoc ADD COLUMN IF NOT EXISTS tendt varchar(200);
-CREATE TABLE IF NOT EXISTS current.dmquocgia ();
-ALTER TABLE current.dmquocgia ADD COLUMN IF NOT EXISTS maqg varchar(20);
-ALTER TABLE current.dmquocgia ADD COLUMN IF NOT EXISTS tenqg varchar(200);
-CREATE TABLE IF NOT EXISTS current.dmtongiao ();
-ALTER TABLE current.dmtongiao ADD COLUMN IF NOT EXISTS matg varchar(20);
-ALTER TABLE current.dmtongiao ADD COLUMN IF NOT EXISTS tentg varchar(200);
-CREATE TABLE IF NOT EXISTS current.dmnghe ();
-ALTER TABLE current.dmnghe ADD COLUMN IF NOT EXISTS manghe varchar(20);
-ALTER TABLE current.dmnghe ADD COLUMN IF NOT EXISTS tennghe varchar(200);
-CREATE TABLE IF NOT EXISTS current.dmchucvu ();
-ALTER TABLE current.dmchucvu ADD COLUMN IF NOT EXISTS macv varchar(20);
-ALTER TABLE current.dmchucvu ADD COLUMN IF NOT EXISTS tencv varchar(200);
-CREATE TABLE IF NOT EXISTS current.dmketqua ();
-ALTER TABLE current.dmketqua ADD COLUMN IF NOT EXISTS makq varchar(20);
-ALTER TABLE current.dmketqua ADD COLUMN IF NOT EXISTS tenkq varchar(200);
-ALTER TABLE current.dmketqua ADD COLUMN IF NOT EXISTS cong numeric;
-CREATE TABLE IF NOT EXISTS current.dmppdt ();
-ALTER TABLE current.dmppdt ADD COLUMN IF NOT EXISTS mappdt varchar(20);
-ALTER TABLE current.dmppdt ADD COLUMN IF NOT EXISTS diengiai varchar(200);
-CREATE TABLE IF NOT EXISTS current.dmxutri ();
-ALTER TABLE current.dmxutri ADD COLUMN IF NOT EXISTS maxt varchar(20);
-ALTER TABLE current.dmxutri ADD COLUMN IF NOT EXISTS tenxt varchar(200);
-ALTER TABLE current.dmxutri ADD COLUMN IF NOT EXISTS cong numeric;
-CREATE TABLE IF NOT EXISTS current.dmnoicapthe ();
-ALTER TABLE current.dmnoicapthe ADD COLUMN IF NOT EXISTS manoicap varchar(20);
-ALTER TABLE current.dmnoicapthe ADD COLUMN IF NOT EXISTS tennoicap varchar(200);
-CREATE TABLE IF NOT EXISTS current.dmhspa ();
-ALTER TABLE current.dmhspa ADD COLUMN IF NOT EXISTS mahspa varchar(20);
-ALTER TABLE current.dmhspa ADD COLUMN IF NOT EXISTS tenhspa varchar(200);
-CREATE TABLE IF NOT EXISTS current.dmloaipt ();
-ALTER TABLE current.dmloaipt ADD COLUMN IF NOT EXISTS maloai varchar(20);
-ALTER TABLE current.dmloaipt ADD COLUMN IF NOT EXISTS tenloai varchar(200);
-ALTER TABLE current.dmloaipt ADD COLUMN IF NOT EXISTS loai varchar(20);
-CREATE TABLE IF NOT EXISTS current.dmsinhthiet ();
-ALTER TABLE current.dmsinhthiet ADD COLUMN IF NOT EXISTS mast varchar(20);
-ALTER TABLE current.dmsinhthiet ADD COLUMN IF NOT EXISTS diengiai varchar(200);
-CREATE TABLE IF NOT EXISTS current.dmppvc ();
-ALTER TABLE current.dmppvc ADD COLUMN IF NOT EXISTS mappvc varchar(20);
-ALTER TABLE current.dmppvc ADD COLUMN IF NOT EXISTS diengiai varchar(200);
-CREATE TABLE IF NOT EXISTS current.dmtaibien ();
-ALTER TABLE current.dmtaibien ADD COLUMN IF NOT EXISTS matb varchar(20);
-ALTER TABLE current.dmtaibien ADD COLUMN IF NOT EXISTS tentb varchar(200);
-CREATE TABLE IF NOT EXISTS current.dmtgtv ();
-ALTER TABLE current.dmtgtv ADD COLUMN IF NOT EXISTS matgtv varchar(20);
-ALTER TABLE current.dmtgtv ADD COLUMN IF NOT EXISTS diengiai varchar(200);
-CREATE TABLE IF NOT EXISTS current.dmloaicvpt ();
-ALTER TABLE current.dmloaicvpt ADD COLUMN IF NOT EXISTS loai varchar(20);
-ALTER TABLE current.dmloaicvpt ADD COLUMN IF NOT EXISTS tenloai varchar(200);
-ALTER TABLE current.dmloaicvpt ADD COLUMN IF NOT EXISTS hsphucap numeric;
-CREATE TABLE IF NOT EXISTS current.dmttkhisinh ();
-ALTER TABLE current.dmttkhisinh ADD COLUMN IF NOT EXISTS ttkhisinh varchar(20);
-ALTER TABLE current.dmttkhisinh ADD COLUMN IF NOT EXISTS diengiai varchar(200);
-CREATE TABLE IF NOT EXISTS current.dmnuoiduong ();
-ALTER TABLE current.dmnuoiduong ADD COLUMN IF NOT EXISTS nuoiduong varchar(20);
-ALTER TABLE current.dmnuoiduong ADD COLUMN IF NOT EXISTS diengiai varchar(200);
-CREATE TABLE IF NOT EXISTS current.dmchamsoc ();
-ALTER TABLE current.dmchamsoc ADD COLUMN IF NOT EXISTS chamsoc varchar(20);
-ALTER TABLE current.dmchamsoc ADD COLUMN IF NOT EXISTS diengiai varchar(200);
-CREATE TABLE IF NOT EXISTS current.dmtienthai ();
-ALTER TABLE current.dmtienthai ADD COLUMN IF NOT EXISTS tienthai varchar(20);
-ALTER TABLE current.dmtienthai ADD COLUMN IF NOT EXISTS diengiai varchar(200);
-CREATE TABLE IF NOT EXISTS current.dmkhocp ();
-ALTER TABLE current.dmkhocp ADD COLUMN IF NOT EXISTS khocp varchar(20);
-ALTER TABLE current.dmkhocp ADD COLUMN IF NOT EXISTS diengiai varchar(200);
-ALTER TABLE current.dmkhocp ADD COLUMN IF NOT EXISTS loai numeric;
-ALTER TABLE current.dmkhocp ADD COLUMN IF NOT EXISTS noitru numeric;
-ALTER TABLE current.dmkhocp ADD COLUMN IF NOT EXISTS khoaduoc numeric;
-ALTER TABLE current.dmkhocp ADD COLUMN IF NOT EXISTS khocpc varchar(20);
-CREATE TABLE IF NOT EXISTS current.dmphong ();
-ALTER TABLE current.dmphong ADD COLUMN IF NOT EXISTS madv varchar(20);
-ALTER TABLE current.dmphong ADD COLUMN IF NOT EXISTS maphong varchar(20);
-ALTER TABLE current.dmphong ADD COLUMN IF NOT EXISTS tenphong varchar(200);
-ALTER TABLE current.dmphong ADD COLUMN IF NOT EXISTS xoa numeric;
-CREATE TABLE IF NOT EXISTS current.dmmamay ();
-ALTER TABLE current.dmmamay ADD COLUMN IF NOT EXISTS mamay varchar(20);
-ALTER TABLE current.dmmamay ADD COLUMN IF NOT EXISTS tenmay varchar(200);
-ALTER TABLE current.dmmamay ADD COLUMN IF NOT EXISTS mamay_byt varchar(50);
-ALTER TABLE current.dmmamay ADD COLUMN IF NOT EXISTS khocls varchar(20);
-CREATE TABLE IF NOT EXISTS current.dmchidinh ();
-ALTER TABLE current.dmchidinh ADD COLUMN IF NOT EXISTS id serial;
-ALTER TABLE current.dmchidinh ADD COLUMN IF NOT EXISTS lieudung varchar(500);
-ALTER TABLE current.dmchidinh ADD COLUMN IF NOT EXISTS madv varchar(20);
-CREATE TABLE IF NOT EXISTS current.dmgiuongbenh ();
-ALTER TABLE current.dmgiuongbenh ADD COLUMN IF NOT EXISTS ma_giuong varchar(20);
-ALTER TABLE current.dmgiuongbenh ADD COLUMN IF NOT EXISTS diengiai varchar(200);
-ALTER TABLE current.dmgiuongbenh ADD COLUMN IF NOT EXISTS loai varchar(20);
-ALTER TABLE current.dmgiuongbenh ADD COLUMN IF NOT EXISTS madv varchar(20);
-ALTER TABLE current.dmgiuongbenh ADD COLUMN IF NOT EXISTS mabn varchar(20);
-ALTER TABLE current.dmgiuongbenh ADD COLUMN IF NOT EXISTS maba varchar(20);
-ALTER TABLE current.dmgiuongbenh ADD COLUMN IF NOT EXISTS ngayrv timestamp;
-CREATE TABLE IF NOT EXISTS current.dmdonvi ();
-ALTER TABLE current.dmdonvi ADD COLUMN IF NOT EXISTS madv varchar(20);
-ALTER TABLE current.dmdonvi ADD COLUMN IF NOT EXISTS tendv varchar(200);
-ALTER TABLE current.dmdonvi ADD COLUMN IF NOT EXISTS khocp varchar(20);
-ALTER TABLE current.dmdonvi ADD COLUMN IF NOT EXISTS xoa numeric;
-CREATE TABLE IF NOT EXISTS current.bnnoitru ();
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS mabn varchar(20);
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS maba varchar(20);
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS makb varchar(20);
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS madv varchar(20);
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS sogiuong varchar(20);
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS ngayvv timestamp;
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS ngayrv timestamp;
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS ravien numeric;
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS namvien numeric;
-CREATE TABLE IF NOT EXISTS current.chidinhcls ();
-ALTER TABLE current.chidinhcls ADD COLUMN IF NOT EXISTS idchidinh varchar(50);
-ALTER TABLE current.chidinhcls ADD COLUMN IF NOT EXISTS id varchar(50);
-ALTER TABLE current.chidinhcls ADD COLUMN IF NOT EXISTS macls varchar(20);
-ALTER TABLE current.chidinhcls ADD COLUMN IF NOT EXISTS mabn varchar(20);
-ALTER TABLE current.chidinhcls ADD COLUMN IF NOT EXISTS maba varchar(20);
-ALTER TABLE current.chidinhcls ADD COLUMN IF NOT EXISTS ngaykcb timestamp;
-ALTER TABLE current.chidinhcls ADD COLUMN IF NOT EXISTS xoa numeric;
-ALTER TABLE current.chidinhcls ADD COLUMN IF NOT EXISTS toacon numeric;
-ALTER TABLE current.dmbenhnhan ADD COLUMN IF NOT EXISTS diachi varchar(500);
-ALTER TABLE current.dmbenhnhan ADD COLUMN IF NOT EXISTS maxa varchar(20);
-CREATE TABLE IF NOT EXISTS current.dmxa ();
-ALTER TABLE current.dmxa ADD COLUMN IF NOT EXISTS maxa varchar(20);
-ALTER TABLE current.dmxa ADD COLUMN IF NOT EXISTS tenxa varchar(200);
-ALTER TABLE current.dmxa ADD COLUMN IF NOT EXISTS mahuyen varchar(20);
-CREATE TABLE IF NOT EXISTS current.dmhuyen ();
-ALTER TABLE current.dmhuyen ADD COLUMN IF NOT EXISTS mahuyen varchar(20);
-ALTER TABLE current.dmhuyen ADD COLUMN IF NOT EXISTS tenhuyen varchar(200);
-ALTER TABLE current.dmhuyen ADD COLUMN IF NOT EXISTS matinh varchar(20);
-CREATE TABLE IF NOT EXISTS current.dmxa4750 ();
-ALTER TABLE current.dmxa4750 ADD COLUMN IF NOT EXISTS id varchar(20);
-ALTER TABLE current.dmxa4750 ADD COLUMN IF NOT EXISTS tenxa varchar(200);
-ALTER TABLE current.dmxa4750 ADD COLUMN IF NOT EXISTS mahuyen varchar(20);
-ALTER TABLE current.dmxa4750 ADD COLUMN IF NOT EXISTS tenhuyen varchar(200);
-ALTER TABLE current.dmxa4750 ADD COLUMN IF NOT EXISTS matinh varchar(20);
-ALTER TABLE current.dmxa4750 ADD COLUMN IF NOT EXISTS tentinh varchar(200);
-
--- issue 6: ChiDinhCLS, CLs_TMO, HDXN, BLShowPT, PhauThuat (jobs 36-40)
--- Orders of services, ward service documents, surgery lists and records; store.* are the closed-month twins.
-CREATE TABLE IF NOT EXISTS current.bnnoitru ();
-ALTER TABLE current.bnnoitru
-    ADD COLUMN IF NOT EXISTS mabn varchar,
-    ADD COLUMN IF NOT EXISTS ravien numeric,
-    ADD COLUMN IF NOT EXISTS maba varchar,
-    ADD COLUMN IF NOT EXISTS makb varchar,
-    ADD COLUMN IF NOT EXISTS sogiuong varchar,
-    ADD COLUMN IF NOT EXISTS ngaydkchuyen timestamp,
-    ADD COLUMN IF NOT EXISTS magiuong_tb varchar,
-    ADD COLUMN IF NOT EXISTS madv varchar,
-    ADD COLUMN IF NOT EXISTS makhoaden varchar,
-    ADD COLUMN IF NOT EXISTS tinhtrangbn varchar,
-    ADD COLUMN IF NOT EXISTS ngayvv timestamp,
-    ADD COLUMN IF NOT EXISTS maicd varchar,
-    ADD COLUMN IF NOT EXISTS thongbao varchar,
-    ADD COLUMN IF NOT EXISTS kqcdoan varchar,
-    ADD COLUMN IF NOT EXISTS namsinh numeric,
-    ADD COLUMN IF NOT EXISTS namvien numeric,
-    ADD COLUMN IF NOT EXISTS kqcdoanp varchar;
-CREATE TABLE IF NOT EXISTS current.cauhinh_cls_icd ();
-ALTER TABLE current.cauhinh_cls_icd
-    ADD COLUMN IF NOT EXISTS macls varchar,
-    ADD COLUMN IF NOT EXISTS maicd varchar;
-CREATE TABLE IF NOT EXISTS current.cauhinh_phong_cls ();
-ALTER TABLE current.cauhinh_phong_cls
-    ADD COLUMN IF NOT EXISTS maphong varchar,
-    ADD COLUMN IF NOT EXISTS macls varchar;
-CREATE TABLE IF NOT EXISTS current.cauhinhvattu ();
-ALTER TABLE current.cauhinhvattu
-    ADD COLUMN IF NOT EXISTS mahh varchar,
-    ADD COLUMN IF NOT EXISTS chidinh numeric,
-    ADD COLUMN IF NOT EXISTS soluong numeric,
-    ADD COLUMN IF NOT EXISTS macls varchar;
-CREATE TABLE IF NOT EXISTS current.cauhinhxn ();
-ALTER TABLE current.cauhinhxn
-    ADD COLUMN IF NOT EXISTS maloai varchar,
-    ADD COLUMN IF NOT EXISTS thutu varchar,
-    ADD COLUMN IF NOT EXISTS macls varchar,
-    ADD COLUMN IF NOT EXISTS macls37 varchar;
-CREATE TABLE IF NOT EXISTS current.chidinhcls ();
-ALTER TABLE current.chidinhcls
-    ADD COLUMN IF NOT EXISTS macls varchar,
-    ADD COLUMN IF NOT EXISTS mabn varchar,
-    ADD COLUMN IF NOT EXISTS dichvu numeric,
-    ADD COLUMN IF NOT EXISTS dath numeric,
-    ADD COLUMN IF NOT EXISTS ngaykcb timestamp,
-    ADD COLUMN IF NOT EXISTS thanhtien numeric,
-    ADD COLUMN IF NOT EXISTS xoa numeric,
-    ADD COLUMN IF NOT EXISTS noitru numeric,
-    ADD COLUMN IF NOT EXISTS bhyt numeric,
-    ADD COLUMN IF NOT EXISTS dongia numeric,
-    ADD COLUMN IF NOT EXISTS giabh numeric,
-    ADD COLUMN IF NOT EXISTS manv varchar,
-    ADD COLUMN IF NOT EXISTS maba varchar,
-    ADD COLUMN IF NOT EXISTS makb varchar,
-    ADD COLUMN IF NOT EXISTS mathe varchar,
-    ADD COLUMN IF NOT EXISTS madv varchar,
-    ADD COLUMN IF NOT EXISTS ngayxoa timestamp,
-    ADD COLUMN IF NOT EXISTS ngaycd timestamp,
-    ADD COLUMN IF NOT EXISTS chenhlech numeric,
-    ADD COLUMN IF NOT EXISTS thuphi numeric,
-    ADD COLUMN IF NOT EXISTS iddienbien varchar,
-    ADD COLUMN IF NOT EXISTS idchidinh varchar,
-    ADD COLUMN IF NOT EXISTS id varchar,
-    ADD COLUMN IF NOT EXISTS taikhoan varchar,
-    ADD COLUMN IF NOT EXISTS madt varchar,
-    ADD COLUMN IF NOT EXISTS tile numeric,
-    ADD COLUMN IF NOT EXISTS giabhdm numeric,
-    ADD COLUMN IF NOT EXISTS ngaykq timestamp,
-    ADD COLUMN IF NOT EXISTS ma_giuong varchar,
-    ADD COLUMN IF NOT EXISTS dalappttt numeric,
-    ADD COLUMN IF NOT EXISTS tenmay varchar,
-    ADD COLUMN IF NOT EXISTS soluong numeric,
-    ADD COLUMN IF NOT EXISTS thangkt varchar,
-    ADD COLUMN IF NOT EXISTS namkt varchar,
-    ADD COLUMN IF NOT EXISTS maicd varchar,
-    ADD COLUMN IF NOT EXISTS dathu numeric,
-    ADD COLUMN IF NOT EXISTS kqcdoan varchar,
-    ADD COLUMN IF NOT EXISTS dain numeric,
-    ADD COLUMN IF NOT EXISTS maphong varchar,
-    ADD COLUMN IF NOT EXISTS madv_dichvu varchar,
-    ADD COLUMN IF NOT EXISTS miengiam numeric,
-    ADD COLUMN IF NOT EXISTS ptmiengiam numeric,
-    ADD COLUMN IF NOT EXISTS thanhtienmg numeric,
-    ADD COLUMN IF NOT EXISTS tinhtrang numeric,
-    ADD COLUMN IF NOT EXISTS travedieutri numeric,
-    ADD COLUMN IF NOT EXISTS buong varchar,
-    ADD COLUMN IF NOT EXISTS sogiuong varchar,
-    ADD COLUMN IF NOT EXISTS toacon numeric,
-    ADD COLUMN IF NOT EXISTS macon varchar,
-    ADD COLUMN IF NOT EXISTS dongiausd numeric,
-    ADD COLUMN IF NOT EXISTS thanhtienusd numeric,
-    ADD COLUMN IF NOT EXISTS tygia numeric,
-    ADD COLUMN IF NOT EXISTS ktcao numeric,
-    ADD COLUMN IF NOT EXISTS ldanh numeric,
-    ADD COLUMN IF NOT EXISTS pttraituyen numeric,
-    ADD COLUMN IF NOT EXISTS chiphint numeric,
-    ADD COLUMN IF NOT EXISTS tenclsphu varchar,
-    ADD COLUMN IF NOT EXISTS maicdp varchar,
-    ADD COLUMN IF NOT EXISTS sophong varchar,
-    ADD COLUMN IF NOT EXISTS stt_led numeric,
-    ADD COLUMN IF NOT EXISTS dinhsuat numeric,
-    ADD COLUMN IF NOT EXISTS sdnguonkhac numeric,
-    ADD COLUMN IF NOT EXISTS mayhct varchar,
-    ADD COLUMN IF NOT EXISTS tenyhct varchar,
-    ADD COLUMN IF NOT EXISTS kqcdoanp varchar,
-    ADD COLUMN IF NOT EXISTS idpacs varchar;
-ALTER TABLE current.chungtu
-    ADD COLUMN IF NOT EXISTS thanhtoan varchar,
-    ADD COLUMN IF NOT EXISTS tutruc varchar,
-    ADD COLUMN IF NOT EXISTS noitru numeric,
-    ADD COLUMN IF NOT EXISTS dathu numeric,
-    ADD COLUMN IF NOT EXISTS soctnb varchar,
-    ADD COLUMN IF NOT EXISTS macls varchar,
-    ADD COLUMN IF NOT EXISTS ttchinhtoa numeric,
-    ADD COLUMN IF NOT EXISTS tenmay varchar,
-    ADD COLUMN IF NOT EXISTS madt varchar,
-    ADD COLUMN IF NOT EXISTS toatutruc numeric,
-    ADD COLUMN IF NOT EXISTS dain numeric,
-    ADD COLUMN IF NOT EXISTS ngaylap timestamp,
-    ADD COLUMN IF NOT EXISTS sohdx varchar,
-    ADD COLUMN IF NOT EXISTS kyhieu varchar,
-    ADD COLUMN IF NOT EXISTS thanhtien numeric,
-    ADD COLUMN IF NOT EXISTS manv varchar,
-    ADD COLUMN IF NOT EXISTS iddienbien varchar,
-    ADD COLUMN IF NOT EXISTS thangkt varchar,
-    ADD COLUMN IF NOT EXISTS namkt varchar;
-ALTER TABLE current.dmbenhnhan
-    ADD COLUMN IF NOT EXISTS ngaysinh timestamp,
-    ADD COLUMN IF NOT EXISTS maxa varchar,
-    ADD COLUMN IF NOT EXISTS gioitinh numeric;
-CREATE TABLE IF NOT EXISTS current.dmchucai ();
-ALTER TABLE current.dmchucai
-    ADD COLUMN IF NOT EXISTS macc varchar,
-    ADD COLUMN IF NOT EXISTS moi numeric,
-    ADD COLUMN IF NOT EXISTS vanchuyen numeric;
-CREATE TABLE IF NOT EXISTS current.dmcls ();
-ALTER TABLE current.dmcls
-    ADD COLUMN IF NOT EXISTS macls varchar,
-    ADD COLUMN IF NOT EXISTS ktcao numeric,
-    ADD COLUMN IF NOT EXISTS thuchien numeric,
-    ADD COLUMN IF NOT EXISTS songay numeric,
-    ADD COLUMN IF NOT EXISTS kho varchar,
-    ADD COLUMN IF NOT EXISTS trisobt varchar,
-    ADD COLUMN IF NOT EXISTS laybo numeric,
-    ADD COLUMN IF NOT EXISTS chidinh varchar,
-    ADD COLUMN IF NOT EXISTS vocamgayte numeric,
-    ADD COLUMN IF NOT EXISTS sudung numeric,
-    ADD COLUMN IF NOT EXISTS tencls varchar,
-    ADD COLUMN IF NOT EXISTS macha varchar,
-    ADD COLUMN IF NOT EXISTS maloaipt varchar,
-    ADD COLUMN IF NOT EXISTS dvt varchar,
-    ADD COLUMN IF NOT EXISTS dinhsuat numeric,
-    ADD COLUMN IF NOT EXISTS giadan numeric,
-    ADD COLUMN IF NOT EXISTS giadv numeric,
-    ADD COLUMN IF NOT EXISTS stt numeric,
-    ADD COLUMN IF NOT EXISTS maloai varchar,
-    ADD COLUMN IF NOT EXISTS bhyt numeric,
-    ADD COLUMN IF NOT EXISTS sophutthuchienylenh numeric,
-    ADD COLUMN IF NOT EXISTS giadan03 numeric,
-    ADD COLUMN IF NOT EXISTS giadan07 numeric,
-    ADD COLUMN IF NOT EXISTS sophuttraketqua numeric,
-    ADD COLUMN IF NOT EXISTS giadv03 numeric,
-    ADD COLUMN IF NOT EXISTS giadv07 numeric,
-    ADD COLUMN IF NOT EXISTS batbuoc_mamay numeric,
-    ADD COLUMN IF NOT EXISTS sttxn numeric;
-CREATE TABLE IF NOT EXISTS current.dmcongviecphauthuat ();
-ALTER TABLE current.dmcongviecphauthuat
-    ADD COLUMN IF NOT EXISTS macongviec varchar,
-    ADD COLUMN IF NOT EXISTS diengiai varchar;
-CREATE TABLE IF NOT EXISTS current.dmdoituong ();
-ALTER TABLE current.dmdoituong
-    ADD COLUMN IF NOT EXISTS madt varchar,
-    ADD COLUMN IF NOT EXISTS bhyt numeric,
-    ADD COLUMN IF NOT EXISTS tendt varchar;
-CREATE TABLE IF NOT EXISTS current.dmdonvi ();
-ALTER TABLE current.dmdonvi
-    ADD COLUMN IF NOT EXISTS madv varchar,
-    ADD COLUMN IF NOT EXISTS dienthoai varchar,
-    ADD COLUMN IF NOT EXISTS tendv varchar,
-    ADD COLUMN IF NOT EXISTS khoaduoc numeric,
-    ADD COLUMN IF NOT EXISTS loaidv numeric,
-    ADD COLUMN IF NOT EXISTS ma_khoa_cv2348 varchar,
-    ADD COLUMN IF NOT EXISTS xoa numeric,
-    ADD COLUMN IF NOT EXISTS dieutri varchar,
-    ADD COLUMN IF NOT EXISTS vietngan varchar;
-CREATE TABLE IF NOT EXISTS current.dmgiuongbenh ();
-ALTER TABLE current.dmgiuongbenh
-    ADD COLUMN IF NOT EXISTS ma_giuong varchar,
-    ADD COLUMN IF NOT EXISTS mabn varchar,
-    ADD COLUMN IF NOT EXISTS diengiai varchar,
-    ADD COLUMN IF NOT EXISTS madv varchar,
-    ADD COLUMN IF NOT EXISTS maba varchar;
-CREATE TABLE IF NOT EXISTS current.dmhuyen ();
-ALTER TABLE current.dmhuyen
-    ADD COLUMN IF NOT EXISTS mahuyen varchar,
-    ADD COLUMN IF NOT EXISTS matinh varchar,
-    ADD COLUMN IF NOT EXISTS tenhuyen varchar;
-CREATE TABLE IF NOT EXISTS current.dmkhocls ();
-ALTER TABLE current.dmkhocls
-    ADD COLUMN IF NOT EXISTS diengiai varchar,
-    ADD COLUMN IF NOT EXISTS kho varchar;
-CREATE TABLE IF NOT EXISTS current.dmloaicls ();
-ALTER TABLE current.dmloaicls
-    ADD COLUMN IF NOT EXISTS maloai varchar,
-    ADD COLUMN IF NOT EXISTS tenloai varchar,
-    ADD COLUMN IF NOT EXISTS kho varchar,
-    ADD COLUMN IF NOT EXISTS phieuyc numeric,
-    ADD COLUMN IF NOT EXISTS sophutthuchienylenh numeric,
-    ADD COLUMN IF NOT EXISTS sophuttraketqua numeric;
-CREATE TABLE IF NOT EXISTS current.dmloaipt ();
-ALTER TABLE current.dmloaipt
-    ADD COLUMN IF NOT EXISTS maloai varchar,
-    ADD COLUMN IF NOT EXISTS tenloai varchar;
-CREATE TABLE IF NOT EXISTS current.dmmamay ();
-ALTER TABLE current.dmmamay
-    ADD COLUMN IF NOT EXISTS mamay varchar,
-    ADD COLUMN IF NOT EXISTS tenmay varchar,
-    ADD COLUMN IF NOT EXISTS mamay_byt varchar;
-CREATE TABLE IF NOT EXISTS current.dmnhanvien ();
-ALTER TABLE current.dmnhanvien
-    ADD COLUMN IF NOT EXISTS chuky varchar,
-    ADD COLUMN IF NOT EXISTS manv varchar,
-    ADD COLUMN IF NOT EXISTS holot varchar,
-    ADD COLUMN IF NOT EXISTS ten varchar,
-    ADD COLUMN IF NOT EXISTS taikhoan varchar,
-    ADD COLUMN IF NOT EXISTS madv varchar,
-    ADD COLUMN IF NOT EXISTS macc_hanhnghe_cv2348 varchar,
-    ADD COLUMN IF NOT EXISTS duockham varchar,
-    ADD COLUMN IF NOT EXISTS trangthai varchar,
-    ADD COLUMN IF NOT EXISTS loai varchar;
-CREATE TABLE IF NOT EXISTS current.dmphieuyc ();
-ALTER TABLE current.dmphieuyc
-    ADD COLUMN IF NOT EXISTS phieuyc varchar;
-CREATE TABLE IF NOT EXISTS current.dmphong ();
-ALTER TABLE current.dmphong
-    ADD COLUMN IF NOT EXISTS maphong varchar,
-    ADD COLUMN IF NOT EXISTS tenphong varchar;
-CREATE TABLE IF NOT EXISTS current.dmphong_cls ();
-ALTER TABLE current.dmphong_cls
-    ADD COLUMN IF NOT EXISTS maphong varchar,
-    ADD COLUMN IF NOT EXISTS sophong varchar,
-    ADD COLUMN IF NOT EXISTS stt numeric,
-    ADD COLUMN IF NOT EXISTS ngay timestamp;
-CREATE TABLE IF NOT EXISTS current.dmppdt ();
-ALTER TABLE current.dmppdt
-    ADD COLUMN IF NOT EXISTS mappdt varchar,
-    ADD COLUMN IF NOT EXISTS diengiai varchar;
-CREATE TABLE IF NOT EXISTS current.dmppvc ();
-ALTER TABLE current.dmppvc
-    ADD COLUMN IF NOT EXISTS mappvc varchar,
-    ADD COLUMN IF NOT EXISTS diengiai varchar;
-CREATE TABLE IF NOT EXISTS current.dmsinhthiet ();
-ALTER TABLE current.dmsinhthiet
-    ADD COLUMN IF NOT EXISTS mast varchar,
-    ADD COLUMN IF NOT EXISTS diengiai varchar;
-CREATE TABLE IF NOT EXISTS current.dmtaibien ();
-ALTER TABLE current.dmtaibien
-    ADD COLUMN IF NOT EXISTS matb varchar,
-    ADD COLUMN IF NOT EXISTS tentb varchar;
-CREATE TABLE IF NOT EXISTS current.dmtgtv ();
-ALTER TABLE current.dmtgtv
-    ADD COLUMN IF NOT EXISTS matgtv varchar,
-    ADD COLUMN IF NOT EXISTS diengiai varchar;
-CREATE TABLE IF NOT EXISTS current.dmtinh ();
-ALTER TABLE current.dmtinh
-    ADD COLUMN IF NOT EXISTS matinh varchar,
-    ADD COLUMN IF NOT EXISTS tentinh varchar;
-CREATE TABLE IF NOT EXISTS current.dmtoathuoc ();
-ALTER TABLE current.dmtoathuoc
-    ADD COLUMN IF NOT EXISTS ktmaicd varchar,
-    ADD COLUMN IF NOT EXISTS ktkqcdoan varchar,
-    ADD COLUMN IF NOT EXISTS mahh varchar;
-CREATE TABLE IF NOT EXISTS current.dmtuongtrinhpt ();
-ALTER TABLE current.dmtuongtrinhpt
-    ADD COLUMN IF NOT EXISTS mattpt varchar,
-    ADD COLUMN IF NOT EXISTS tenttpt varchar,
-    ADD COLUMN IF NOT EXISTS noidung varchar;
-CREATE TABLE IF NOT EXISTS current.dmxa ();
-ALTER TABLE current.dmxa
-    ADD COLUMN IF NOT EXISTS maxa varchar,
-    ADD COLUMN IF NOT EXISTS mahuyen varchar;
-CREATE TABLE IF NOT EXISTS current.dsphauthuat ();
-ALTER TABLE current.dsphauthuat
-    ADD COLUMN IF NOT EXISTS mabn varchar,
-    ADD COLUMN IF NOT EXISTS maba varchar,
-    ADD COLUMN IF NOT EXISTS loai integer,
-    ADD COLUMN IF NOT EXISTS mabs varchar,
-    ADD COLUMN IF NOT EXISTS giosinh timestamp,
-    ADD COLUMN IF NOT EXISTS chandoan varchar,
-    ADD COLUMN IF NOT EXISTS cannang varchar,
-    ADD COLUMN IF NOT EXISTS ttsaupt varchar,
-    ADD COLUMN IF NOT EXISTS ngaypt timestamp,
-    ADD COLUMN IF NOT EXISTS hienthi integer,
-    ADD COLUMN IF NOT EXISTS gioitinh varchar,
-    ADD COLUMN IF NOT EXISTS ngaykt timestamp,
-    ADD COLUMN IF NOT EXISTS madv varchar,
-    ADD COLUMN IF NOT EXISTS ttbe varchar,
-    ADD COLUMN IF NOT EXISTS chuyenkhoa varchar;
-CREATE TABLE IF NOT EXISTS current.ekippt ();
-ALTER TABLE current.ekippt
-    ADD COLUMN IF NOT EXISTS id varchar,
-    ADD COLUMN IF NOT EXISTS manv varchar,
-    ADD COLUMN IF NOT EXISTS loai varchar,
-    ADD COLUMN IF NOT EXISTS mabn varchar,
-    ADD COLUMN IF NOT EXISTS maba varchar,
-    ADD COLUMN IF NOT EXISTS oid serial,
-    ADD COLUMN IF NOT EXISTS phauthuat numeric,
-    ADD COLUMN IF NOT EXISTS makb varchar,
-    ADD COLUMN IF NOT EXISTS maloai varchar,
-    ADD COLUMN IF NOT EXISTS thangkt varchar,
-    ADD COLUMN IF NOT EXISTS namkt varchar,
-    ADD COLUMN IF NOT EXISTS noitru numeric;
-CREATE TABLE IF NOT EXISTS current.hoichan ();
-ALTER TABLE current.hoichan
-    ADD COLUMN IF NOT EXISTS mabs varchar,
-    ADD COLUMN IF NOT EXISTS mact varchar,
-    ADD COLUMN IF NOT EXISTS matk varchar,
-    ADD COLUMN IF NOT EXISTS mabn varchar,
-    ADD COLUMN IF NOT EXISTS maba varchar,
-    ADD COLUMN IF NOT EXISTS makb varchar,
-    ADD COLUMN IF NOT EXISTS id varchar,
-    ADD COLUMN IF NOT EXISTS ngay timestamp,
-    ADD COLUMN IF NOT EXISTS hoptai varchar,
-    ADD COLUMN IF NOT EXISTS tdhoichan varchar,
-    ADD COLUMN IF NOT EXISTS ychoichan varchar,
-    ADD COLUMN IF NOT EXISTS kqcdoan varchar,
-    ADD COLUMN IF NOT EXISTS kqcdoanp varchar,
-    ADD COLUMN IF NOT EXISTS tiensu varchar,
-    ADD COLUMN IF NOT EXISTS tinhtrang numeric,
-    ADD COLUMN IF NOT EXISTS chandoantd varchar,
-    ADD COLUMN IF NOT EXISTS dienbien varchar,
-    ADD COLUMN IF NOT EXISTS nguyennhan varchar,
-    ADD COLUMN IF NOT EXISTS huongdt varchar,
-    ADD COLUMN IF NOT EXISTS chamsoc varchar,
-    ADD COLUMN IF NOT EXISTS ketluan varchar;
-CREATE TABLE IF NOT EXISTS current.khambenh ();
-ALTER TABLE current.khambenh
-    ADD COLUMN IF NOT EXISTS mabn varchar,
-    ADD COLUMN IF NOT EXISTS makb varchar,
-    ADD COLUMN IF NOT EXISTS manv varchar,
-    ADD COLUMN IF NOT EXISTS maicd varchar,
-    ADD COLUMN IF NOT EXISTS kqcdoan varchar,
-    ADD COLUMN IF NOT EXISTS ngaykcb timestamp;
-CREATE TABLE IF NOT EXISTS current.phauthuat ();
-ALTER TABLE current.phauthuat
-    ADD COLUMN IF NOT EXISTS macls varchar,
-    ADD COLUMN IF NOT EXISTS id varchar,
-    ADD COLUMN IF NOT EXISTS madv varchar,
-    ADD COLUMN IF NOT EXISTS mabn varchar,
-    ADD COLUMN IF NOT EXISTS maba varchar,
-    ADD COLUMN IF NOT EXISTS ngaygiobd timestamp,
-    ADD COLUMN IF NOT EXISTS maloai varchar,
-    ADD COLUMN IF NOT EXISTS mast varchar,
-    ADD COLUMN IF NOT EXISTS makb varchar,
-    ADD COLUMN IF NOT EXISTS thangkt varchar,
-    ADD COLUMN IF NOT EXISTS namkt varchar,
-    ADD COLUMN IF NOT EXISTS ngaygiokt timestamp,
-    ADD COLUMN IF NOT EXISTS maicd varchar,
-    ADD COLUMN IF NOT EXISTS kqcdoan varchar,
-    ADD COLUMN IF NOT EXISTS maicdt varchar,
-    ADD COLUMN IF NOT EXISTS kqcdoant varchar,
-    ADD COLUMN IF NOT EXISTS maicds varchar,
-    ADD COLUMN IF NOT EXISTS kqcdoans varchar,
-    ADD COLUMN IF NOT EXISTS tinhhinhpt integer,
-    ADD COLUMN IF NOT EXISTS mappvc varchar,
-    ADD COLUMN IF NOT EXISTS vitri varchar,
-    ADD COLUMN IF NOT EXISTS luocdo varchar,
-    ADD COLUMN IF NOT EXISTS manv1 varchar,
-    ADD COLUMN IF NOT EXISTS danluu varchar,
-    ADD COLUMN IF NOT EXISTS manv2 varchar,
-    ADD COLUMN IF NOT EXISTS bac varchar,
-    ADD COLUMN IF NOT EXISTS ngayrutchi date,
-    ADD COLUMN IF NOT EXISTS ngaycatchi date,
-    ADD COLUMN IF NOT EXISTS matb varchar,
-    ADD COLUMN IF NOT EXISTS mappdt varchar,
-    ADD COLUMN IF NOT EXISTS khac varchar,
-    ADD COLUMN IF NOT EXISTS trinhtu varchar,
-    ADD COLUMN IF NOT EXISTS taikhoan varchar,
-    ADD COLUMN IF NOT EXISTS mahsba varchar,
-    ADD COLUMN IF NOT EXISTS matgtv varchar,
-    ADD COLUMN IF NOT EXISTS tenmay varchar,
-    ADD COLUMN IF NOT EXISTS path varchar,
-    ADD COLUMN IF NOT EXISTS mamay varchar,
-    ADD COLUMN IF NOT EXISTS maicdpt varchar,
-    ADD COLUMN IF NOT EXISTS maicdps varchar,
-    ADD COLUMN IF NOT EXISTS kqcdoanpt varchar,
-    ADD COLUMN IF NOT EXISTS kqcdoanps varchar,
-    ADD COLUMN IF NOT EXISTS nhommau varchar,
-    ADD COLUMN IF NOT EXISTS rh varchar,
-    ADD COLUMN IF NOT EXISTS ghichu varchar;
-CREATE TABLE IF NOT EXISTS current.psdangky ();
-ALTER TABLE current.psdangky
-    ADD COLUMN IF NOT EXISTS mabn varchar,
-    ADD COLUMN IF NOT EXISTS maba varchar,
-    ADD COLUMN IF NOT EXISTS cannang numeric,
-    ADD COLUMN IF NOT EXISTS tuoi varchar,
-    ADD COLUMN IF NOT EXISTS dvttuoi numeric;
-ALTER TABLE current.pshdxn
-    ADD COLUMN IF NOT EXISTS toatutruc numeric,
-    ADD COLUMN IF NOT EXISTS thanhtoan varchar,
-    ADD COLUMN IF NOT EXISTS ngayhd timestamp,
-    ADD COLUMN IF NOT EXISTS noitru numeric,
-    ADD COLUMN IF NOT EXISTS tutruc varchar,
-    ADD COLUMN IF NOT EXISTS madv varchar,
-    ADD COLUMN IF NOT EXISTS soctnb varchar;
-CREATE TABLE IF NOT EXISTS current.qtdieutri ();
-ALTER TABLE current.qtdieutri
-    ADD COLUMN IF NOT EXISTS mabn varchar,
-    ADD COLUMN IF NOT EXISTS iddienbien varchar,
-    ADD COLUMN IF NOT EXISTS maba varchar,
-    ADD COLUMN IF NOT EXISTS ngaygio timestamp,
-    ADD COLUMN IF NOT EXISTS makb varchar,
-    ADD COLUMN IF NOT EXISTS ma_giuong varchar,
-    ADD COLUMN IF NOT EXISTS manv varchar;
-ALTER TABLE current.system
-    ADD COLUMN IF NOT EXISTS anh varchar;
-ALTER TABLE current.thangkt
-    ADD COLUMN IF NOT EXISTS ngaybd date,
-    ADD COLUMN IF NOT EXISTS ngaykt date;
-CREATE TABLE IF NOT EXISTS current.ttcon ();
-ALTER TABLE current.ttcon
-    ADD COLUMN IF NOT EXISTS mabnme varchar,
-    ADD COLUMN IF NOT EXISTS mabame varchar,
-    ADD COLUMN IF NOT EXISTS hienthi numeric,
-    ADD COLUMN IF NOT EXISTS sksp varchar,
-    ADD COLUMN IF NOT EXISTS nguoidd varchar,
-    ADD COLUMN IF NOT EXISTS maba varchar,
-    ADD COLUMN IF NOT EXISTS ngaysinh timestamp,
-    ADD COLUMN IF NOT EXISTS cannang numeric,
-    ADD COLUMN IF NOT EXISTS gioitinh numeric,
-    ADD COLUMN IF NOT EXISTS chieucao numeric,
-    ADD COLUMN IF NOT EXISTS suckhoe varchar,
-    ADD COLUMN IF NOT EXISTS conthumay numeric,
-    ADD COLUMN IF NOT EXISTS loaitt numeric;
-CREATE TABLE IF NOT EXISTS store.bnnoitru ();
-ALTER TABLE store.bnnoitru
-    ADD COLUMN IF NOT EXISTS mabn varchar,
-    ADD COLUMN IF NOT EXISTS makb varchar,
-    ADD COLUMN IF NOT EXISTS maba varchar,
-    ADD COLUMN IF NOT EXISTS ravien numeric,
-    ADD COLUMN IF NOT EXISTS ngayvv timestamp,
-    ADD COLUMN IF NOT EXISTS madv varchar,
-    ADD COLUMN IF NOT EXISTS sogiuong varchar,
-    ADD COLUMN IF NOT EXISTS ngaydkchuyen timestamp,
-    ADD COLUMN IF NOT EXISTS magiuong_tb varchar,
-    ADD COLUMN IF NOT EXISTS makhoaden varchar,
-    ADD COLUMN IF NOT EXISTS tinhtrangbn varchar,
-    ADD COLUMN IF NOT EXISTS maicd varchar,
-    ADD COLUMN IF NOT EXISTS thongbao varchar,
-    ADD COLUMN IF NOT EXISTS kqcdoan varchar,
-    ADD COLUMN IF NOT EXISTS namsinh numeric,
-    ADD COLUMN IF NOT EXISTS namvien numeric,
-    ADD COLUMN IF NOT EXISTS kqcdoanp varchar;
-CREATE TABLE IF NOT EXISTS store.chidinhcls ();
-ALTER TABLE store.chidinhcls
-    ADD COLUMN IF NOT EXISTS macls varchar,
-    ADD COLUMN IF NOT EXISTS mabn varchar,
-    ADD COLUMN IF NOT EXISTS makb varchar,
-    ADD COLUMN IF NOT EXISTS maba varchar,
-    ADD COLUMN IF NOT EXISTS ngaykcb timestamp,
-    ADD COLUMN IF NOT EXISTS madt varchar,
-    ADD COLUMN IF NOT EXISTS id varchar,
-    ADD COLUMN IF NOT EXISTS dalappttt numeric,
-    ADD COLUMN IF NOT EXISTS dath numeric,
-    ADD COLUMN IF NOT EXISTS manv varchar,
-    ADD COLUMN IF NOT EXISTS soluong numeric,
-    ADD COLUMN IF NOT EXISTS dongia numeric,
-    ADD COLUMN IF NOT EXISTS thanhtien numeric,
-    ADD COLUMN IF NOT EXISTS thangkt varchar,
-    ADD COLUMN IF NOT EXISTS namkt varchar,
-    ADD COLUMN IF NOT EXISTS noitru numeric,
-    ADD COLUMN IF NOT EXISTS xoa numeric,
-    ADD COLUMN IF NOT EXISTS dathu numeric,
-    ADD COLUMN IF NOT EXISTS dain numeric,
-    ADD COLUMN IF NOT EXISTS dichvu numeric,
-    ADD COLUMN IF NOT EXISTS bhyt numeric,
-    ADD COLUMN IF NOT EXISTS giabh numeric,
-    ADD COLUMN IF NOT EXISTS mathe varchar,
-    ADD COLUMN IF NOT EXISTS madv varchar,
-    ADD COLUMN IF NOT EXISTS ngayxoa timestamp,
-    ADD COLUMN IF NOT EXISTS ngaycd timestamp,
-    ADD COLUMN IF NOT EXISTS chenhlech numeric,
-    ADD COLUMN IF NOT EXISTS thuphi numeric,
-    ADD COLUMN IF NOT EXISTS iddienbien varchar,
-    ADD COLUMN IF NOT EXISTS idchidinh varchar,
-    ADD COLUMN IF NOT EXISTS taikhoan varchar,
-    ADD COLUMN IF NOT EXISTS tile numeric,
-    ADD COLUMN IF NOT EXISTS giabhdm numeric,
-    ADD COLUMN IF NOT EXISTS ngaykq timestamp,
-    ADD COLUMN IF NOT EXISTS ma_giuong varchar,
-    ADD COLUMN IF NOT EXISTS tenmay varchar,
-    ADD COLUMN IF NOT EXISTS maicd varchar,
-    ADD COLUMN IF NOT EXISTS kqcdoan varchar,
-    ADD COLUMN IF NOT EXISTS maphong varchar,
-    ADD COLUMN IF NOT EXISTS madv_dichvu varchar,
-    ADD COLUMN IF NOT EXISTS miengiam numeric,
-    ADD COLUMN IF NOT EXISTS ptmiengiam numeric,
-    ADD COLUMN IF NOT EXISTS thanhtienmg numeric,
-    ADD COLUMN IF NOT EXISTS tinhtrang numeric,
-    ADD COLUMN IF NOT EXISTS travedieutri numeric,
-    ADD COLUMN IF NOT EXISTS buong varchar,
-    ADD COLUMN IF NOT EXISTS sogiuong varchar,
-    ADD COLUMN IF NOT EXISTS toacon numeric,
-    ADD COLUMN IF NOT EXISTS macon varchar,
-    ADD COLUMN IF NOT EXISTS dongiausd numeric,
-    ADD COLUMN IF NOT EXISTS thanhtienusd numeric,
-    ADD COLUMN IF NOT EXISTS tygia numeric,
-    ADD COLUMN IF NOT EXISTS ktcao numeric,
-    ADD COLUMN IF NOT EXISTS ldanh numeric,
-    ADD COLUMN IF NOT EXISTS pttraituyen numeric,
-    ADD COLUMN IF NOT EXISTS chiphint numeric,
-    ADD COLUMN IF NOT EXISTS tenclsphu varchar,
-    ADD COLUMN IF NOT EXISTS maicdp varchar,
-    ADD COLUMN IF NOT EXISTS sophong varchar,
-    ADD COLUMN IF NOT EXISTS stt_led numeric,
-    ADD COLUMN IF NOT EXISTS dinhsuat numeric,
-    ADD COLUMN IF NOT EXISTS sdnguonkhac numeric,
-    ADD COLUMN IF NOT EXISTS mayhct varchar,
-    ADD COLUMN IF NOT EXISTS tenyhct varchar,
-    ADD COLUMN IF NOT EXISTS kqcdoanp varchar,
-    ADD COLUMN IF NOT EXISTS idpacs varchar;
-CREATE TABLE IF NOT EXISTS store.ekippt ();
-ALTER TABLE store.ekippt
-    ADD COLUMN IF NOT EXISTS id varchar,
-    ADD COLUMN IF NOT EXISTS manv varchar,
-    ADD COLUMN IF NOT EXISTS loai varchar,
-    ADD COLUMN IF NOT EXISTS mabn varchar,
-    ADD COLUMN IF NOT EXISTS maba varchar,
-    ADD COLUMN IF NOT EXISTS oid serial,
-    ADD COLUMN IF NOT EXISTS phauthuat numeric,
-    ADD COLUMN IF NOT EXISTS makb varchar,
-    ADD COLUMN IF NOT EXISTS maloai varchar,
-    ADD COLUMN IF NOT EXISTS thangkt varchar,
-    ADD COLUMN IF NOT EXISTS namkt varchar,
-    ADD COLUMN IF NOT EXISTS noitru numeric;
-CREATE TABLE IF NOT EXISTS store.phauthuat ();
-ALTER TABLE store.phauthuat
-    ADD COLUMN IF NOT EXISTS manv1 varchar,
-    ADD COLUMN IF NOT EXISTS madv varchar,
-    ADD COLUMN IF NOT EXISTS mabn varchar,
-    ADD COLUMN IF NOT EXISTS macls varchar,
-    ADD COLUMN IF NOT EXISTS manv2 varchar,
-    ADD COLUMN IF NOT EXISTS maba varchar,
-    ADD COLUMN IF NOT EXISTS ngaygiobd timestamp,
-    ADD COLUMN IF NOT EXISTS mast varchar,
-    ADD COLUMN IF NOT EXISTS makb varchar,
-    ADD COLUMN IF NOT EXISTS id varchar,
-    ADD COLUMN IF NOT EXISTS mappdt varchar,
-    ADD COLUMN IF NOT EXISTS ngaygiokt timestamp,
-    ADD COLUMN IF NOT EXISTS matb varchar,
-    ADD COLUMN IF NOT EXISTS maicd varchar,
-    ADD COLUMN IF NOT EXISTS matgtv varchar,
-    ADD COLUMN IF NOT EXISTS kqcdoan varchar,
-    ADD COLUMN IF NOT EXISTS maloai varchar,
-    ADD COLUMN IF NOT EXISTS maicdt varchar,
-    ADD COLUMN IF NOT EXISTS mappvc varchar,
-    ADD COLUMN IF NOT EXISTS kqcdoant varchar,
-    ADD COLUMN IF NOT EXISTS mamay varchar,
-    ADD COLUMN IF NOT EXISTS maicds varchar,
-    ADD COLUMN IF NOT EXISTS path varchar,
-    ADD COLUMN IF NOT EXISTS kqcdoans varchar,
-    ADD COLUMN IF NOT EXISTS maicdpt varchar,
-    ADD COLUMN IF NOT EXISTS tinhhinhpt integer,
-    ADD COLUMN IF NOT EXISTS maicdps varchar,
-    ADD COLUMN IF NOT EXISTS vitri varchar,
-    ADD COLUMN IF NOT EXISTS kqcdoanpt varchar,
-    ADD COLUMN IF NOT EXISTS luocdo varchar,
-    ADD COLUMN IF NOT EXISTS kqcdoanps varchar,
-    ADD COLUMN IF NOT EXISTS danluu varchar,
-    ADD COLUMN IF NOT EXISTS nhommau varchar,
-    ADD COLUMN IF NOT EXISTS bac varchar,
-    ADD COLUMN IF NOT EXISTS rh varchar,
-    ADD COLUMN IF NOT EXISTS ngayrutchi date,
-    ADD COLUMN IF NOT EXISTS ngaycatchi date,
-    ADD COLUMN IF NOT EXISTS khac varchar,
-    ADD COLUMN IF NOT EXISTS trinhtu varchar,
-    ADD COLUMN IF NOT EXISTS taikhoan varchar,
-    ADD COLUMN IF NOT EXISTS mahsba varchar,
-    ADD COLUMN IF NOT EXISTS tenmay varchar,
-    ADD COLUMN IF NOT EXISTS thangkt varchar,
-    ADD COLUMN IF NOT EXISTS namkt varchar,
-    ADD COLUMN IF NOT EXISTS ghichu varchar;
-
--- issue 9: TKChiPhiDieuTri, TongKetChiPhiAdapter, BaoCaoNoiTru, BLTaiNanThuongTich
 -- current.sumtext(text): the texts of a group joined (each already ends with its separator)
 CREATE OR REPLACE FUNCTION current.sumtext_concat(text, text) RETURNS text
     AS 'SELECT coalesce($1, '''') || coalesce($2, '''')' LANGUAGE sql IMMUTABLE;
 CREATE OR REPLACE AGGREGATE current.sumtext(text) (SFUNC = current.sumtext_concat, STYPE = text);
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS cv2384 integer, ADD COLUMN IF NOT EXISTS luongtt numeric, ADD COLUMN IF NOT EXISTS mabvdk varchar,
-    ADD COLUMN IF NOT EXISTS macc varchar, ADD COLUMN IF NOT EXISTS makq varchar, ADD COLUMN IF NOT EXISTS manoicap varchar,
-    ADD COLUMN IF NOT EXISTS mattdt varchar, ADD COLUMN IF NOT EXISTS maxt varchar, ADD COLUMN IF NOT EXISTS mayhct varchar,
-    ADD COLUMN IF NOT EXISTS mienchitra numeric, ADD COLUMN IF NOT EXISTS namkt varchar, ADD COLUMN IF NOT EXISTS ngaybd timestamp,
-    ADD COLUMN IF NOT EXISTS ngaykt timestamp, ADD COLUMN IF NOT EXISTS ngaytachthe timestamp, ADD COLUMN IF NOT EXISTS ptngansach numeric,
-    ADD COLUMN IF NOT EXISTS ptthu integer, ADD COLUMN IF NOT EXISTS soluu integer, ADD COLUMN IF NOT EXISTS tenyhct varchar,
-    ADD COLUMN IF NOT EXISTS thangkt varchar, ADD COLUMN IF NOT EXISTS themoi integer, ADD COLUMN IF NOT EXISTS tienhotro numeric,
-    ADD COLUMN IF NOT EXISTS tienthu numeric, ADD COLUMN IF NOT EXISTS tienthu_ktc integer, ADD COLUMN IF NOT EXISTS tuyen integer,
-    ADD COLUMN IF NOT EXISTS tuyenbv integer, ADD COLUMN IF NOT EXISTS vanchuyen integer;
-ALTER TABLE current.chidinhcls ADD COLUMN IF NOT EXISTS bhyt integer, ADD COLUMN IF NOT EXISTS chenhlech numeric, ADD COLUMN IF NOT EXISTS chiphint numeric,
-    ADD COLUMN IF NOT EXISTS dain integer, ADD COLUMN IF NOT EXISTS dath integer, ADD COLUMN IF NOT EXISTS dathu integer,
-    ADD COLUMN IF NOT EXISTS dichvu numeric, ADD COLUMN IF NOT EXISTS giabh numeric, ADD COLUMN IF NOT EXISTS giabhdm numeric,
-    ADD COLUMN IF NOT EXISTS id varchar, ADD COLUMN IF NOT EXISTS iddienbien varchar, ADD COLUMN IF NOT EXISTS intoadieutri integer,
-    ADD COLUMN IF NOT EXISTS ktcao integer, ADD COLUMN IF NOT EXISTS macon varchar, ADD COLUMN IF NOT EXISTS madt varchar,
-    ADD COLUMN IF NOT EXISTS manv varchar, ADD COLUMN IF NOT EXISTS maphong varchar, ADD COLUMN IF NOT EXISTS mathe varchar,
-    ADD COLUMN IF NOT EXISTS miengiam numeric, ADD COLUMN IF NOT EXISTS namkt varchar, ADD COLUMN IF NOT EXISTS noitru integer,
-    ADD COLUMN IF NOT EXISTS ptmiengiam numeric, ADD COLUMN IF NOT EXISTS pttraituyen numeric, ADD COLUMN IF NOT EXISTS soct varchar,
-    ADD COLUMN IF NOT EXISTS taikhoan varchar, ADD COLUMN IF NOT EXISTS tamin integer, ADD COLUMN IF NOT EXISTS thangkt varchar,
-    ADD COLUMN IF NOT EXISTS thanhtien numeric, ADD COLUMN IF NOT EXISTS thanhtienmg numeric, ADD COLUMN IF NOT EXISTS thuphi integer,
-    ADD COLUMN IF NOT EXISTS tile numeric, ADD COLUMN IF NOT EXISTS toacon integer;
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS api integer, ADD COLUMN IF NOT EXISTS dathu integer, ADD COLUMN IF NOT EXISTS intoadieutri integer,
-    ADD COLUMN IF NOT EXISTS macon varchar, ADD COLUMN IF NOT EXISTS madt varchar, ADD COLUMN IF NOT EXISTS mathe varchar,
-    ADD COLUMN IF NOT EXISTS tamin integer, ADD COLUMN IF NOT EXISTS thanhtoan varchar;
-CREATE TABLE IF NOT EXISTS current.congno ();
-ALTER TABLE current.congno ADD COLUMN IF NOT EXISTS chi numeric, ADD COLUMN IF NOT EXISTS maba varchar, ADD COLUMN IF NOT EXISTS mabn varchar,
-    ADD COLUMN IF NOT EXISTS miengiam numeric, ADD COLUMN IF NOT EXISTS tamung numeric, ADD COLUMN IF NOT EXISTS thu numeric,
-    ADD COLUMN IF NOT EXISTS xoa integer;
-ALTER TABLE current.dmbenhnhan ADD COLUMN IF NOT EXISTS giayks varchar;
-CREATE TABLE IF NOT EXISTS current.dmchucai ();
-ALTER TABLE current.dmchucai ADD COLUMN IF NOT EXISTS macc varchar, ADD COLUMN IF NOT EXISTS maql varchar, ADD COLUMN IF NOT EXISTS mathe varchar,
-    ADD COLUMN IF NOT EXISTS moi integer, ADD COLUMN IF NOT EXISTS ptthu numeric, ADD COLUMN IF NOT EXISTS vanchuyen integer;
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS bhyt integer, ADD COLUMN IF NOT EXISTS giabh numeric, ADD COLUMN IF NOT EXISTS giabh03 numeric,
-    ADD COLUMN IF NOT EXISTS giadan numeric, ADD COLUMN IF NOT EXISTS giadan03 numeric, ADD COLUMN IF NOT EXISTS giadv numeric,
-    ADD COLUMN IF NOT EXISTS giadv03 numeric, ADD COLUMN IF NOT EXISTS ktcao integer, ADD COLUMN IF NOT EXISTS laybo integer,
-    ADD COLUMN IF NOT EXISTS macha varchar, ADD COLUMN IF NOT EXISTS maloai varchar, ADD COLUMN IF NOT EXISTS maloaipt varchar;
-CREATE TABLE IF NOT EXISTS current.dmgioitinh ();
-ALTER TABLE current.dmgioitinh ADD COLUMN IF NOT EXISTS gioitinh varchar, ADD COLUMN IF NOT EXISTS id integer;
-CREATE TABLE IF NOT EXISTS current.dmhsba ();
-ALTER TABLE current.dmhsba ADD COLUMN IF NOT EXISTS mahsba varchar, ADD COLUMN IF NOT EXISTS tenhsba varchar;
-CREATE TABLE IF NOT EXISTS current.dmhuyen ();
-ALTER TABLE current.dmhuyen ADD COLUMN IF NOT EXISTS mahuyen varchar, ADD COLUMN IF NOT EXISTS matinh varchar, ADD COLUMN IF NOT EXISTS tenhuyen varchar;
-CREATE TABLE IF NOT EXISTS current.dmketqua ();
-ALTER TABLE current.dmketqua ADD COLUMN IF NOT EXISTS cong integer, ADD COLUMN IF NOT EXISTS makq varchar, ADD COLUMN IF NOT EXISTS tenkq varchar;
-ALTER TABLE current.dmkho ADD COLUMN IF NOT EXISTS bhyt integer;
-CREATE TABLE IF NOT EXISTS current.dmkhocls ();
-ALTER TABLE current.dmkhocls ADD COLUMN IF NOT EXISTS diengiai varchar, ADD COLUMN IF NOT EXISTS kho varchar;
-ALTER TABLE current.dmkhocp ADD COLUMN IF NOT EXISTS khoaduoc integer, ADD COLUMN IF NOT EXISTS loai integer;
-CREATE TABLE IF NOT EXISTS current.dmloaibv ();
-ALTER TABLE current.dmloaibv ADD COLUMN IF NOT EXISTS maloai varchar, ADD COLUMN IF NOT EXISTS ptthanhtoan numeric;
-CREATE TABLE IF NOT EXISTS current.dmloaicls ();
-ALTER TABLE current.dmloaicls ADD COLUMN IF NOT EXISTS kho varchar, ADD COLUMN IF NOT EXISTS maloai varchar, ADD COLUMN IF NOT EXISTS tenloai varchar;
-CREATE TABLE IF NOT EXISTS current.dmloaipt ();
-ALTER TABLE current.dmloaipt ADD COLUMN IF NOT EXISTS maloai varchar, ADD COLUMN IF NOT EXISTS tenloai varchar;
-ALTER TABLE current.dmnhanvien ADD COLUMN IF NOT EXISTS chuky varchar;
-CREATE TABLE IF NOT EXISTS current.dmphong ();
-ALTER TABLE current.dmphong ADD COLUMN IF NOT EXISTS maphong varchar;
-CREATE TABLE IF NOT EXISTS current.dmplbenh ();
-ALTER TABLE current.dmplbenh ADD COLUMN IF NOT EXISTS mapl varchar, ADD COLUMN IF NOT EXISTS tenpl varchar;
-CREATE TABLE IF NOT EXISTS current.dmppvc ();
-ALTER TABLE current.dmppvc ADD COLUMN IF NOT EXISTS diengiai varchar, ADD COLUMN IF NOT EXISTS mappvc varchar;
-ALTER TABLE current.dmthuoc ADD COLUMN IF NOT EXISTS dachat integer, ADD COLUMN IF NOT EXISTS hamluong varchar, ADD COLUMN IF NOT EXISTS kho varchar,
-    ADD COLUMN IF NOT EXISTS khoql varchar, ADD COLUMN IF NOT EXISTS manhom varchar, ADD COLUMN IF NOT EXISTS stent numeric,
-    ADD COLUMN IF NOT EXISTS t_trantt integer, ADD COLUMN IF NOT EXISTS tenhc varchar, ADD COLUMN IF NOT EXISTS thuock integer,
-    ADD COLUMN IF NOT EXISTS thuocsd integer;
-CREATE TABLE IF NOT EXISTS current.dmtinh ();
-ALTER TABLE current.dmtinh ADD COLUMN IF NOT EXISTS matinh varchar, ADD COLUMN IF NOT EXISTS tentinh varchar;
-CREATE TABLE IF NOT EXISTS current.dmttdt ();
-ALTER TABLE current.dmttdt ADD COLUMN IF NOT EXISTS diengiai varchar, ADD COLUMN IF NOT EXISTS mattdt varchar;
-CREATE TABLE IF NOT EXISTS current.dmxa ();
-ALTER TABLE current.dmxa ADD COLUMN IF NOT EXISTS mahuyen varchar, ADD COLUMN IF NOT EXISTS maxa varchar, ADD COLUMN IF NOT EXISTS tenxa varchar;
-ALTER TABLE current.dmxutri ADD COLUMN IF NOT EXISTS cong integer;
-CREATE TABLE IF NOT EXISTS current.ekippt ();
-ALTER TABLE current.ekippt ADD COLUMN IF NOT EXISTS id varchar, ADD COLUMN IF NOT EXISTS manv varchar, ADD COLUMN IF NOT EXISTS namkt varchar,
-    ADD COLUMN IF NOT EXISTS oid serial, ADD COLUMN IF NOT EXISTS phauthuat integer, ADD COLUMN IF NOT EXISTS thangkt varchar;
-ALTER TABLE current.phauthuat ADD COLUMN IF NOT EXISTS ghichu varchar, ADD COLUMN IF NOT EXISTS kqcdoanps varchar, ADD COLUMN IF NOT EXISTS kqcdoans varchar,
-    ADD COLUMN IF NOT EXISTS madv varchar, ADD COLUMN IF NOT EXISTS maicds varchar, ADD COLUMN IF NOT EXISTS maloai varchar,
-    ADD COLUMN IF NOT EXISTS manv1 varchar, ADD COLUMN IF NOT EXISTS mappvc varchar, ADD COLUMN IF NOT EXISTS namkt varchar,
-    ADD COLUMN IF NOT EXISTS thangkt varchar;
-CREATE TABLE IF NOT EXISTS current.plbenhkhoa ();
-ALTER TABLE current.plbenhkhoa ADD COLUMN IF NOT EXISTS madv varchar, ADD COLUMN IF NOT EXISTS maicd varchar, ADD COLUMN IF NOT EXISTS mapl varchar;
-ALTER TABLE current.psdangky ADD COLUMN IF NOT EXISTS luongtt numeric, ADD COLUMN IF NOT EXISTS mabvdk varchar, ADD COLUMN IF NOT EXISTS madt varchar,
-    ADD COLUMN IF NOT EXISTS tienthu numeric;
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS bhyt integer, ADD COLUMN IF NOT EXISTS giabhyt numeric, ADD COLUMN IF NOT EXISTS intoadieutri integer,
-    ADD COLUMN IF NOT EXISTS khoaso integer, ADD COLUMN IF NOT EXISTS macon varchar, ADD COLUMN IF NOT EXISTS maphong varchar,
-    ADD COLUMN IF NOT EXISTS mathe varchar, ADD COLUMN IF NOT EXISTS soctvp varchar, ADD COLUMN IF NOT EXISTS tamin integer,
-    ADD COLUMN IF NOT EXISTS thanhtienbhyt numeric, ADD COLUMN IF NOT EXISTS thuock integer, ADD COLUMN IF NOT EXISTS toacon integer,
-    ADD COLUMN IF NOT EXISTS toatutruc integer;
-ALTER TABLE current.tainan ADD COLUMN IF NOT EXISTS mahsba varchar;
-CREATE TABLE IF NOT EXISTS current.thuchi ();
-ALTER TABLE current.thuchi ADD COLUMN IF NOT EXISTS khct integer, ADD COLUMN IF NOT EXISTS loai integer, ADD COLUMN IF NOT EXISTS lydo varchar,
-    ADD COLUMN IF NOT EXISTS mabn varchar, ADD COLUMN IF NOT EXISTS makb varchar, ADD COLUMN IF NOT EXISTS ngayct timestamp,
-    ADD COLUMN IF NOT EXISTS nguoigiao varchar, ADD COLUMN IF NOT EXISTS quyen varchar, ADD COLUMN IF NOT EXISTS soct varchar,
-    ADD COLUMN IF NOT EXISTS taikhoan varchar, ADD COLUMN IF NOT EXISTS thucthu numeric, ADD COLUMN IF NOT EXISTS xoa integer;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS diachi varchar, ADD COLUMN IF NOT EXISTS dvtuoi integer, ADD COLUMN IF NOT EXISTS giayks varchar,
-    ADD COLUMN IF NOT EXISTS gioitinh integer, ADD COLUMN IF NOT EXISTS hoten varchar, ADD COLUMN IF NOT EXISTS kqcdoan varchar,
-    ADD COLUMN IF NOT EXISTS kqcdoanp varchar, ADD COLUMN IF NOT EXISTS loaitt integer, ADD COLUMN IF NOT EXISTS mabnme varchar,
-    ADD COLUMN IF NOT EXISTS mabvdk varchar, ADD COLUMN IF NOT EXISTS macc varchar, ADD COLUMN IF NOT EXISTS madt varchar,
-    ADD COLUMN IF NOT EXISTS maicd varchar, ADD COLUMN IF NOT EXISTS maicdp varchar, ADD COLUMN IF NOT EXISTS makbme varchar,
-    ADD COLUMN IF NOT EXISTS manv varchar, ADD COLUMN IF NOT EXISTS mathe varchar, ADD COLUMN IF NOT EXISTS mayhct varchar,
-    ADD COLUMN IF NOT EXISTS mienchitra numeric, ADD COLUMN IF NOT EXISTS namsinh integer, ADD COLUMN IF NOT EXISTS ngaybd timestamp,
-    ADD COLUMN IF NOT EXISTS ngaykt timestamp, ADD COLUMN IF NOT EXISTS ngaysinh timestamp, ADD COLUMN IF NOT EXISTS ptngansach numeric,
-    ADD COLUMN IF NOT EXISTS ptthu integer, ADD COLUMN IF NOT EXISTS tenyhct varchar, ADD COLUMN IF NOT EXISTS tuoi integer,
-    ADD COLUMN IF NOT EXISTS tuyen integer, ADD COLUMN IF NOT EXISTS vanchuyen integer;
--- Closed months: each store twin holds the columns of its current table (every section above)
-DO $$
-DECLARE t text; c record;
-BEGIN
-    FOREACH t IN ARRAY ARRAY['bnnoitru', 'psdangky', 'chuyenvien', 'chuyenvienlao', 'chuyenphong', 'chidinhcls', 'phauthuat', 'tainan', 'chungtu', 'pshdxn'] LOOP
-        EXECUTE format('CREATE TABLE IF NOT EXISTS store.%I ()', t);
-        FOR c IN SELECT attname, format_type(atttypid, atttypmod) AS typ FROM pg_attribute
-                  WHERE attrelid = ('current.' || t)::regclass AND attnum > 0 AND NOT attisdropped LOOP
-            EXECUTE format('ALTER TABLE store.%I ADD COLUMN IF NOT EXISTS %I %s', t, c.attname, c.typ);
-        END LOOP;
-    END LOOP;
-END $$;
