@@ -169,7 +169,8 @@ CREATE TABLE current.cauhinhmay (
     khott varchar(20),
     tenkhott varchar(200),
     khottnhathuoc varchar(20),
-    tenkhottnhathuoc varchar(200)
+    tenkhottnhathuoc varchar(200),
+    phienban varchar(20)
 );
 
 CREATE TABLE current.cauhinhvattu (

@@ -123,5 +123,17 @@ namespace Program.Tests
             Assert.False(lichTruc.InsertCapSoCT("2026", "thphieu"));
             Assert.Equal(120m, Db.Scalar("select stt from current.capsoct where loaixn = 'thphieu'"));
         }
+
+        [Fact]
+        public void LichTruc_takes_the_treatment_machines_back_to_the_previous_version()
+        {
+            Db.Exec("delete from current.cauhinhmay; insert into current.cauhinhmay (tenmayw, module, phienban) values"
+                + " ('may1', 'Treatment', '2.1'), ('may2', 'Treatment', '2.0'), ('may3', 'Pharmacy', '2.1')");
+
+            new LichTruc().UpdateLuiPB("2.1", "2.0");
+
+            Assert.Equal(0L, Db.Scalar("select count(*) from current.cauhinhmay where module = 'Treatment' and phienban = '2.1'"));
+            Assert.Equal("2.1", Db.Scalar("select phienban from current.cauhinhmay where tenmayw = 'may3'"));
+        }
     }
 }
