@@ -2747,3 +2747,117 @@ END $$ LANGUAGE plpgsql;
 CREATE OR REPLACE FUNCTION current.sumtext_concat(text, text) RETURNS text
     AS 'SELECT coalesce($1, '''') || coalesce($2, '''')' LANGUAGE sql IMMUTABLE;
 CREATE OR REPLACE AGGREGATE current.sumtext(text) (SFUNC = current.sumtext_concat, STYPE = text);
+
+-- round 2 b: KhamBenh
+CREATE TABLE IF NOT EXISTS current.soluutru (
+    stt numeric,
+    tam boolean,
+    dacap boolean
+);
+CREATE TABLE IF NOT EXISTS current.dmgiaiphau (
+    magp varchar,
+    tengp varchar
+);
+CREATE TABLE IF NOT EXISTS current.pssinhthiet (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    noitru integer,
+    macls varchar,
+    ngaykcb timestamp,
+    duoclaytu text,
+    dungdichcodinh text,
+    ngaycodinh timestamp,
+    tomtat text,
+    quatrinhdieutri text,
+    nhanxetdaithelaysinhthiet text,
+    ketqualantruoc text,
+    chandoanlamsang text
+);
+CREATE TABLE IF NOT EXISTS current.benhan (
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    tomtatkq varchar
+);
+CREATE TABLE IF NOT EXISTS current.pskhamha (
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    macls varchar,
+    ngaycd timestamp,
+    ketluan varchar,
+    ketluan_plaintext varchar
+);
+CREATE TABLE IF NOT EXISTS current.psmotaxn (
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    macls varchar,
+    ketqua varchar
+);
+CREATE TABLE IF NOT EXISTS store.congno (
+    chi numeric,
+    maba varchar,
+    mabn varchar,
+    miengiam numeric,
+    tamung numeric,
+    thu numeric,
+    xoa integer
+);
+ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS benhnang integer;
+ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS cbsv integer;
+ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS ngaybenh numeric;
+ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS socv varchar;
+ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS maicdxml varchar;
+ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS kqcdoanxml varchar;
+ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS maicdpxml varchar;
+ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS ngaytaikham date;
+ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS ptthuxv numeric;
+ALTER TABLE store.bnnoitru ADD COLUMN IF NOT EXISTS benhnang integer;
+ALTER TABLE store.bnnoitru ADD COLUMN IF NOT EXISTS cbsv integer;
+ALTER TABLE store.bnnoitru ADD COLUMN IF NOT EXISTS ngaybenh numeric;
+ALTER TABLE store.bnnoitru ADD COLUMN IF NOT EXISTS socv varchar;
+ALTER TABLE store.bnnoitru ADD COLUMN IF NOT EXISTS maicdxml varchar;
+ALTER TABLE store.bnnoitru ADD COLUMN IF NOT EXISTS kqcdoanxml varchar;
+ALTER TABLE store.bnnoitru ADD COLUMN IF NOT EXISTS maicdpxml varchar;
+ALTER TABLE store.bnnoitru ADD COLUMN IF NOT EXISTS ngaytaikham date;
+ALTER TABLE store.bnnoitru ADD COLUMN IF NOT EXISTS ptthuxv numeric;
+ALTER TABLE current.psdangky ADD COLUMN IF NOT EXISTS vongdau numeric;
+ALTER TABLE current.psdangky ADD COLUMN IF NOT EXISTS vongnguc numeric;
+ALTER TABLE current.psdangky ADD COLUMN IF NOT EXISTS tungaytd date;
+ALTER TABLE current.psdangky ADD COLUMN IF NOT EXISTS denngaytd date;
+ALTER TABLE store.psdangky ADD COLUMN IF NOT EXISTS vongdau numeric;
+ALTER TABLE store.psdangky ADD COLUMN IF NOT EXISTS vongnguc numeric;
+ALTER TABLE store.psdangky ADD COLUMN IF NOT EXISTS tungaytd date;
+ALTER TABLE store.psdangky ADD COLUMN IF NOT EXISTS denngaytd date;
+ALTER TABLE current.qtdieutri ADD COLUMN IF NOT EXISTS ylenh varchar;
+ALTER TABLE store.qtdieutri ADD COLUMN IF NOT EXISTS ylenh varchar;
+ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS oid serial;
+ALTER TABLE current.chidinhcls ADD COLUMN IF NOT EXISTS divat varchar;
+ALTER TABLE current.khambenh ADD COLUMN IF NOT EXISTS madv varchar;
+ALTER TABLE current.khambenh ADD COLUMN IF NOT EXISTS maphong varchar;
+ALTER TABLE current.khambenh ADD COLUMN IF NOT EXISTS mapl varchar;
+ALTER TABLE current.khambenh ADD COLUMN IF NOT EXISTS lydo varchar;
+ALTER TABLE current.khambenh ADD COLUMN IF NOT EXISTS ngaybenh numeric;
+ALTER TABLE current.khambenh ADD COLUMN IF NOT EXISTS tinhtrang numeric;
+ALTER TABLE current.khambenh ADD COLUMN IF NOT EXISTS dain numeric;
+ALTER TABLE current.khambenh ADD COLUMN IF NOT EXISTS mabv varchar;
+ALTER TABLE current.khambenh ADD COLUMN IF NOT EXISTS xoa integer;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS kqcls varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS daxutri varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS tmh varchar;
+ALTER TABLE current.dmkhocp ADD COLUMN IF NOT EXISTS khoa integer;
+ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS kttutuoi integer;
+ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS ktdentuoi integer;
+ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS ccdmaicd varchar;
+ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS ccdkqcdoan varchar;
+ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS ktmaicd varchar;
+ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS ktkqcdoan varchar;
+ALTER TABLE current.dmtoathuoc ADD COLUMN IF NOT EXISTS kttutuoi integer;
+ALTER TABLE current.dmtoathuoc ADD COLUMN IF NOT EXISTS ktdentuoi integer;
+ALTER TABLE current.dmtoathuoc ADD COLUMN IF NOT EXISTS ccdmaicd varchar;
+ALTER TABLE current.dmtoathuoc ADD COLUMN IF NOT EXISTS ccdkqcdoan varchar;
+ALTER TABLE current.dmicd ADD COLUMN IF NOT EXISTS cdc_loaitru integer;
+ALTER TABLE current.dmchucai ADD COLUMN IF NOT EXISTS songay integer;
+ALTER TABLE current.phongmo ADD COLUMN IF NOT EXISTS madv varchar;

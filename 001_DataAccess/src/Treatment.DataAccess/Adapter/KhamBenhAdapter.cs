@@ -190,7 +190,21 @@ namespace DataAccess.Adapter
 
                 khambenh = (KhamBenh)entity;
 
+                arrField = new string[6] { "mabn", "makb", "madv", "maphong", "lydo", "mabv" };
 
+                arrType = new NpgsqlDbType[6] { NpgsqlDbType.Varchar, NpgsqlDbType.Varchar, NpgsqlDbType.Varchar, NpgsqlDbType.Varchar, NpgsqlDbType.Varchar, NpgsqlDbType.Varchar };
+
+                PgUpdate(ClsTableName.tbl_c_khambenh, new string[2] { "mabn", "makb" }, arrField, arrType, new object[]
+                { khambenh.Mabn, khambenh.Makb, khambenh.Madv, khambenh.Maphong, khambenh.Lydo, khambenh.Mabv }, trans);
+
+                PgInsert(new string[11] { "mabn", "makb", "madv", "maphong", "noitru", "mabv", "lydo", "phuongtien", "manvc", "dauhieuls", "tinhtrang" },
+                    new NpgsqlDbType[11] { NpgsqlDbType.Varchar, NpgsqlDbType.Varchar, NpgsqlDbType.Varchar, NpgsqlDbType.Varchar, NpgsqlDbType.Numeric,
+                    NpgsqlDbType.Varchar, NpgsqlDbType.Varchar, NpgsqlDbType.Varchar, NpgsqlDbType.Varchar, NpgsqlDbType.Varchar, NpgsqlDbType.Varchar },
+                    ClsTableName.tbl_c_chuyenvien, new object[]
+                { khambenh.Mabn, khambenh.Makb, khambenh.Madv, khambenh.Maphong, khambenh.Chuyenvien["noitru"], khambenh.Mabv
+                    , khambenh.Lydo, khambenh.Chuyenvien["phuongtien"], khambenh.Chuyenvien["manvc"], khambenh.Chuyenvien["dauhieuls"], khambenh.Chuyenvien["tinhtrang"]}, trans);
+
+                trans.Commit();
                 state = true;
             }
             catch (Exception ex)
