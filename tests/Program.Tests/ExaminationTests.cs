@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Data;
 using System.Windows.Forms;
 using BusinessLogic.Classes;
@@ -118,6 +119,143 @@ namespace Program.Tests
             Assert.Equal(1, Db.Scalar("select ravien from current.psdangky where maba = 'BA1'"));
             Assert.Equal(1, Db.Scalar("select tuyenxml from current.bnnoitru where maba = 'BA1'"));
             Assert.Equal(1L, Db.Scalar("select count(*) from current.nhatky where tacvu = 'Kết thúc điều trị'"));
+        }
+
+        [Fact]
+        public void KhamBenh_lists_the_ward_with_patients_transferred_in_and_marks_those_seen_on_the_working_day()
+        {
+            Patient();
+            Db.Exec("delete from current.chuyenphong; update current.bnnoitru set madv = 'K01', namvien = 1, ravien = 0, thangkt = '12', namkt = '2026';"
+                + "insert into current.dmbenhnhan (mabn, holot, ten) values ('BN2', 'Lê', 'Nam'), ('BN3', 'Võ', 'Hà');"
+                + "insert into current.bnnoitru (mabn, maba, makb, madv, namvien, ravien, thangkt, namkt, thangrv, namrv) values"
+                + " ('BN2', 'BA2', 'KB2', 'K02', 1, 0, '12', '2026', null, null), ('BN3', 'BA3', 'KB3', 'K01', 1, 1, '11', '2026', '11', '2026');"
+                + "insert into current.chuyenphong (mabn, maba, makb, madvc, thangkt, namkt) values ('BN2', 'BA2', 'KB2', 'K01', '12', '2026');"
+                + "insert into current.qtdieutri (mabn, maba, madv, thangkt, namkt, ngaygio) values ('BN1', 'BA1', 'K01', '12', '2026', '2026-12-03 10:00')");
+            var kb = new KhamBenh(Ngay1, "12", "2026", "12", "2026", "K01", "P01", "bs01", "may1", 40);
+
+            DataTable ds = kb.GetDsBNNoiTru("K01");
+
+            Assert.Equal(2, ds.Rows.Count);
+            DataRow bn1 = ds.Select("maba = 'BA1'")[0], bn2 = ds.Select("maba = 'BA2'")[0];
+            Assert.Equal(0, bn1["chuyenkhoa"]);
+            Assert.Equal(1, bn1["khammoi"]);
+            Assert.Equal(1, bn2["chuyenkhoa"]);
+            Assert.Equal("Nam", bn2["ten"]);
+            Assert.Empty(ds.Select("maba = 'BA3'"));
+        }
+
+        [Fact]
+        public void KhamBenh_gives_the_discharge_information_with_its_catalogue_names()
+        {
+            Patient();
+            Db.Exec("delete from current.dmketqua; delete from current.dmgiaiphau; delete from current.dmdoituong;"
+                + "insert into current.dmketqua (makq, tenkq) values ('1', 'Khỏi'); insert into current.dmgiaiphau (magp, tengp) values ('GP1', 'Phù hợp');"
+                + "insert into current.dmdoituong (madt, tendt, bhyt) values ('BH', 'Bảo hiểm', 1);"
+                + "update current.bnnoitru set manv = 'NV1', makq = '1', magp = 'GP1', madt = 'BH', maxt = '01'");
+
+            Hashtable rv = NewKhamBenh().GetThongTinRaVien("BN1", "BA1");
+
+            Assert.Equal("Lê Văn Cường", rv["tenbs"]);
+            Assert.Equal("Khỏi", rv["tenkq"]);
+            Assert.Equal("Phù hợp", rv["tengp"]);
+            Assert.Equal("Bảo hiểm", rv["doituong"]);
+            Assert.Equal(1, rv["dt_bhyt"]);
+            Assert.Equal("Điều trị tiếp", rv["tenxt"]);
+            Assert.Empty(NewKhamBenh().GetThongTinRaVien("BN1", "BA9"));
+        }
+
+        [Fact]
+        public void KhamBenh_hands_out_the_lowest_free_storage_and_transfer_numbers()
+        {
+            Db.Exec("delete from current.soluutru; delete from current.socv;"
+                + "insert into current.soluutru (stt, tam, dacap) values (1, false, true), (2, false, false), (3, false, false);"
+                + "insert into current.socv (socv, tam, dacap) values ('CV1', false, true), ('CV2', false, false), ('CV3', false, false)");
+            var kb = NewKhamBenh();
+
+            Assert.Equal(2m, kb.GetSoLuuTru("2026"));
+            kb.UpdateSoLuuTru(true, false, 2, "2026");
+            Assert.Equal(3m, kb.GetSoLuuTru("2026"));
+            kb.UpdateSoLuuTru(false, true, 2, "2026");
+            Assert.True(kb.CheckSoLuuTruDaCap(2, "2026"));
+            Assert.False(kb.CheckSoLuuTruDaCap(3, "2026"));
+            Assert.Equal("CV2", kb.GetSoChuyenVien());
+            kb.UpdateSoChuyenVien(true, false, "CV2");
+            Assert.Equal("CV3", kb.GetSoChuyenVien());
+            Assert.True(kb.CheckSoChuyenVienDaCap("CV1"));
+            Assert.False(kb.CheckSoChuyenVienDaCap("CV2"));
+        }
+
+        [Fact]
+        public void KhamBenh_saves_a_transfer_changes_it_and_undoes_a_failed_one()
+        {
+            Db.Exec("delete from current.chuyenvien; delete from current.khambenh; insert into current.khambenh (mabn, makb, maba) values ('BN1', 'KB1', 'BA1')");
+            var kb = NewKhamBenh();
+            kb.khambenh = new DataAccess.Entity.KhamBenh { Mabn = "BN1", Makb = "KB1", Madv = "K01", Maphong = "P01", Lydo = "Vượt khả năng", Mabv = "79001",
+                Chuyenvien = new Hashtable { { "noitru", 1 }, { "phuongtien", "Xe cứu thương" }, { "manvc", "NV2" }, { "dauhieuls", "Sốt" }, { "tinhtrang", "Nặng" } } };
+
+            Assert.True(kb.InsChuyenVien());
+            kb.khambenh.Chuyenvien["tinhtrang"] = "Ổn";
+            Assert.True(kb.UpdChuyenVien());
+            kb.khambenh = new DataAccess.Entity.KhamBenh { Mabn = "BN1", Makb = "KB1", Lydo = "Theo yêu cầu" };
+            Assert.ThrowsAny<Exception>(() => kb.InsChuyenVien());
+
+            Assert.Equal(1L, Db.Scalar("select count(*) from current.chuyenvien"));
+            Assert.Equal("Ổn", Db.Scalar("select tinhtrang from current.chuyenvien where mabn = 'BN1' and makb = 'KB1' and mabv = '79001'"));
+            Assert.Equal("Vượt khả năng", Db.Scalar("select lydo from current.khambenh"));
+        }
+
+        [Fact]
+        public void KhamBenh_totals_costs_net_of_returns_and_payments_net_of_refunds_leaving_out_deleted_rows()
+        {
+            Db.Exec("delete from current.thangkt; delete from current.chungtu; delete from current.chidinhcls; delete from current.congno;"
+                + "insert into current.chungtu (sohd, mabn, makh, loaixn, noitru, xoa, thanhtien) values"
+                + " ('HD1', 'BN1', 'BA1', 'xbb', 1, 0, 30000), ('HD2', 'BN1', 'BA1', 'nkt', 1, 0, 10000), ('HD3', 'BN1', 'BA1', 'xbb', 1, 1, 99000), ('HD4', 'BN1', 'BA1', 'xbb', 0, 0, 5000);"
+                + "insert into current.chidinhcls (mabn, maba, macls, noitru, xoa, thanhtien) values ('BN1', 'BA1', 'XN1', 1, 0, 50000), ('BN1', 'BA1', 'XN2', 1, 1, 70000);"
+                + "insert into current.congno (mabn, maba, tamung, thu, miengiam, chi, xoa) values ('BN1', 'BA1', 1000000, 200000, 50000, 100000, 0), ('BN1', 'BA1', 500000, 0, 0, 0, 1)");
+            var kb = NewKhamBenh();
+
+            Assert.Equal(70000d, kb.GetTongChiPhi("BN1", "BA1"));
+            Assert.Equal(1150000d, kb.GetTongThu("BN1", "BA1"));
+            Assert.Equal(900000d, kb.GetTongTamUng("BN1", "BA1"));
+            Assert.Equal(0d, kb.GetTongThu("BN1", "BA9"));
+            Db.Exec("insert into current.thangkt (thang, namkt, ketchuyen) values ('12', '2026', true)");
+            Assert.Equal(0d, NewKhamBenh().GetTongThu("BN1", "BA1"));
+        }
+
+        [Fact]
+        public void KhamBenh_biopsy_sheet_is_written_once_then_updated()
+        {
+            Db.Exec("delete from current.pssinhthiet; delete from current.chidinhcls;"
+                + "insert into current.chidinhcls (mabn, maba, makb, macls, ngaykcb) values ('BN1', 'BA1', 'KB1', 'XN1', '2026-12-03 08:00'), ('BN1', 'BA1', 'KB1', 'XN1', '2026-12-04 09:30')");
+            var kb = NewKhamBenh();
+
+            kb.InsertSinhThiet("BN1", "BA1", "XN1", Ngay1, "Dạ dày", "Formol", Ngay1, "Tóm tắt", "", "", "", "Viêm");
+            kb.InsertSinhThiet("BN1", "BA1", "XN1", Ngay1, "Dạ dày", "Formol 10%", Ngay1, "Tóm tắt", "", "", "", "Loét");
+            kb.UpdateDiVat("BN1", "BA1", "XN1", "Mảnh 1cm", Ngay2);
+            Hashtable st = kb.GetSinhThiet("BN1", "BA1", "XN1", Ngay1);
+
+            Assert.Equal(1L, Db.Scalar("select count(*) from current.pssinhthiet"));
+            Assert.Equal("Formol 10%", st["dungdichcodinh"]);
+            Assert.Equal("Loét", st["chandoanlamsang"]);
+            Assert.Empty(kb.GetSinhThiet("BN1", "BA1", "XN1", Ngay2));
+            Assert.Equal("Mảnh 1cm", Db.Scalar("select divat from current.chidinhcls where ngaykcb = '2026-12-04 09:30'"));
+            Assert.Equal(DBNull.Value, Db.Scalar("select divat from current.chidinhcls where ngaykcb = '2026-12-03 08:00'"));
+        }
+
+        [Fact]
+        public void KhamBenh_warns_when_the_diagnoses_of_the_stay_exceed_the_configured_count()
+        {
+            Patient();
+            Db.Exec("delete from current.system; insert into current.system (tents, giatri) values ('ma_benh_kt.soluong', '2'), ('pcchandoan', ';');"
+                + "insert into current.qtdieutri (mabn, maba, makb, maicd, maicdp) values ('BN1', 'BA1', 'KB1', 'J18', 'I10')");
+            var kb = NewKhamBenh();
+
+            Assert.Equal("J18;I10;K29", kb.gomTenBenh("BN1", "BA1", "KB1", true, ";", "J18; K29"));
+            Db.Boxes = 0;
+            Assert.False(kb.vuot12Benh("BN1", "BA1", "KB1", "J18", "K29"));
+            Db.Answer(DialogResult.OK);
+            Assert.True(kb.vuot12Benh("BN1", "BA1", "KB1", "J18", "K29;E11"));
+            Assert.Equal(1, Db.Boxes);
         }
 
         [Fact]
