@@ -1623,7 +1623,7 @@ CREATE TABLE current.phongmo (
     maba varchar,
     makb varchar,
     hoten varchar,
-    namsinh integer,
+    namsinh date,
     gioitinh integer,
     tinhtrang integer,
     ngaymo timestamp
