@@ -2747,3 +2747,175 @@ END $$ LANGUAGE plpgsql;
 CREATE OR REPLACE FUNCTION current.sumtext_concat(text, text) RETURNS text
     AS 'SELECT coalesce($1, '''') || coalesce($2, '''')' LANGUAGE sql IMMUTABLE;
 CREATE OR REPLACE AGGREGATE current.sumtext(text) (SFUNC = current.sumtext_concat, STYPE = text);
+
+-- round 2 a: ThongTinBenhNhan
+-- care sheets, infusions, 15-day summaries, vital signs (current, and store by closed month)
+CREATE TABLE IF NOT EXISTS current.chamsoc (
+    idchamsoc varchar, mabn varchar, maba varchar, makb varchar, manv varchar, ngaykcb timestamp,
+    mach numeric, huyetap varchar, nhietdo numeric, nhiptho numeric, chieucao numeric, cannang numeric,
+    maicd varchar, kqcdoan varchar, maicdp varchar, kqcdoanp varchar, ylenh varchar, dienbien varchar,
+    madv varchar, buong varchar, sogiuong varchar, xoa integer, ngayxoa timestamp
+);
+CREATE TABLE IF NOT EXISTS current.truyendich (
+    id varchar, mabn varchar, maba varchar, makb varchar, ngayth timestamp, tocdo double precision,
+    giobd timestamp, giokt timestamp, mabs varchar, mayt varchar, madv varchar, taikhoan varchar, tenmay varchar,
+    thangkt varchar, namkt varchar, xoa integer, ngayxoa timestamp
+);
+CREATE TABLE IF NOT EXISTS current.truyendichct (
+    id varchar, mabn varchar, maba varchar, makb varchar, ngayth timestamp, mahh varchar, solo varchar,
+    soluong double precision, mabs varchar, mayt varchar, madv varchar, taikhoan varchar, tenmay varchar,
+    thangkt varchar, namkt varchar, xoa integer, ngayxoa timestamp
+);
+CREATE TABLE IF NOT EXISTS current.tongket15 (
+    id varchar, mabn varchar, maba varchar, makb varchar, ngaysk timestamp, manv varchar, maicd varchar,
+    kqcdoan varchar, maicdp varchar, kqcdoanp varchar, dienbien varchar, xetnghiem varchar, qtdieutri varchar,
+    dgketqua varchar, huongdieutri varchar, buong varchar, giuong varchar, madv varchar, taikhoan varchar,
+    tenmay varchar, xoa integer, ngayxoa timestamp
+);
+CREATE TABLE IF NOT EXISTS current.cnsong (
+    id varchar, mabn varchar, maba varchar, makb varchar, manv varchar, ngay timestamp, mach numeric,
+    huyetap varchar, nhietdo numeric, nhiptho numeric, cannang numeric, madv varchar, xoa integer, ngayxoa timestamp
+);
+CREATE TABLE IF NOT EXISTS current.dshoichan (
+    id varchar, mabn varchar, maba varchar, makb varchar, manv varchar, ghichu varchar
+);
+ALTER TABLE current.hoichan ADD COLUMN IF NOT EXISTS hinhthuc integer;
+ALTER TABLE current.hoichan ADD COLUMN IF NOT EXISTS lydo varchar;
+ALTER TABLE current.hoichan ADD COLUMN IF NOT EXISTS iddienbien varchar;
+ALTER TABLE current.hoichan ADD COLUMN IF NOT EXISTS ngayxoa timestamp;
+CREATE TABLE IF NOT EXISTS store.chamsoc (LIKE current.chamsoc);
+CREATE TABLE IF NOT EXISTS store.truyendich (LIKE current.truyendich);
+CREATE TABLE IF NOT EXISTS store.truyendichct (LIKE current.truyendichct);
+CREATE TABLE IF NOT EXISTS store.tongket15 (LIKE current.tongket15);
+CREATE TABLE IF NOT EXISTS store.cnsong (LIKE current.cnsong);
+CREATE TABLE IF NOT EXISTS store.dshoichan (LIKE current.dshoichan);
+CREATE TABLE IF NOT EXISTS store.hoichan (LIKE current.hoichan);
+CREATE TABLE IF NOT EXISTS store.chinhdoituong (LIKE current.chinhdoituong);
+-- rehabilitation sheets (current only)
+CREATE TABLE IF NOT EXISTS current.phcn (
+    id varchar, mabn varchar, maba varchar, makb varchar, madv varchar, macls varchar, idchidinh varchar,
+    iddienbien varchar, ngay timestamp, manv varchar, phut numeric, mota varchar, taikhoan varchar,
+    tenmay varchar, thangkt varchar, namkt varchar, xoa integer, ngayxoa timestamp
+);
+ALTER TABLE current.phauthuat ADD COLUMN IF NOT EXISTS phut numeric;
+ALTER TABLE current.phauthuat ADD COLUMN IF NOT EXISTS mota varchar;
+-- newborns: the child's record and card, the foster parent, birth certificate numbers
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS thutu varchar;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS taikhoan varchar;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS tenmay varchar;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS thangkt varchar;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS namkt varchar;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS ngaychinh timestamp;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS socon numeric;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS tendudinh varchar;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS soconsong numeric;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS hotencha varchar;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS noisinh varchar;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS ghichu varchar;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS dienbien varchar;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS thetam integer;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS lan_sinh numeric;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS sinhcon_phauthuat numeric;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS sinhcon_duoi32tuan numeric;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS ngayxoa timestamp;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS solanin integer;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS dagui integer;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS tenbvdk varchar;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS manoicap varchar;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS tennoicap varchar;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS tienhotro numeric;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS tienthu_ktc numeric;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS tuyenbv numeric;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS mahongheo varchar;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS dtss varchar;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS ngaymienct date;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS thongtuyen7312 numeric;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS tuyenxml integer;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS sdnguonkhac integer;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS ngaymienct_ketthuc date;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS ngay5nam date;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS maba varchar(20);
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS quyen varchar(20);
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS so varchar(20);
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS xoa integer;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS hienthi numeric;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS sksp varchar;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS nguoidd varchar;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS ngaysinh timestamp;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS cannang numeric;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS gioitinh numeric;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS chieucao numeric;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS suckhoe varchar;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS conthumay numeric;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS diachi varchar;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS dvtuoi integer;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS giayks varchar;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS hoten varchar;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS mabvdk varchar;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS macc varchar;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS madt varchar;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS makbme varchar;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS mathe varchar;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS mienchitra numeric;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS namsinh integer;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS ngaybd timestamp;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS ngaykt timestamp;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS ptngansach numeric;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS ptthu integer;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS tuoi integer;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS tuyen integer;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS vanchuyen integer;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS thutu varchar;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS taikhoan varchar;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS tenmay varchar;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS thangkt varchar;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS namkt varchar;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS ngaychinh timestamp;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS socon numeric;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS tendudinh varchar;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS soconsong numeric;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS hotencha varchar;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS noisinh varchar;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS ghichu varchar;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS dienbien varchar;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS thetam integer;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS lan_sinh numeric;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS sinhcon_phauthuat numeric;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS sinhcon_duoi32tuan numeric;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS ngayxoa timestamp;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS solanin integer;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS dagui integer;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS tenbvdk varchar;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS manoicap varchar;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS tennoicap varchar;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS tienhotro numeric;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS tienthu_ktc numeric;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS tuyenbv numeric;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS mahongheo varchar;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS dtss varchar;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS ngaymienct date;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS thongtuyen7312 numeric;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS tuyenxml integer;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS sdnguonkhac integer;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS ngaymienct_ketthuc date;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS ngay5nam date;
+CREATE TABLE IF NOT EXISTS current.psnguoinuoiduong (
+    maba varchar, mabame varchar, ma_bhxh_nnd varchar, ma_the_nnd varchar, ho_ten_nnd varchar, ngaysinh_nnd timestamp,
+    ma_dantoc_nnd varchar, so_cccd_nnd varchar, ngaycap_cccd_nnd timestamp, noicap_cccd_nnd varchar,
+    noi_cu_tru_nnd varchar, ma_quoctich_nnd varchar, id_cu_tru_nnd varchar
+);
+CREATE TABLE IF NOT EXISTS current.socs (stt double precision, nam varchar, tam boolean, dacap boolean);
+CREATE TABLE IF NOT EXISTS current.dmthongtingcs (mabn varchar, hotenme varchar);
+ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS mabac varchar;
+ALTER TABLE store.bnnoitru ADD COLUMN IF NOT EXISTS mabac varchar;
+ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS ngayin timestamp;
+-- catalogues: age units, codes of decision 4750
+CREATE TABLE IF NOT EXISTS current.dmtuoi (id integer, tendvtuoi varchar);
+ALTER TABLE current.dmxa4750 ADD COLUMN IF NOT EXISTS maxa varchar;
+ALTER TABLE current.dmxa4750 ADD COLUMN IF NOT EXISTS viettat varchar;
+ALTER TABLE current.dmdantoc ADD COLUMN IF NOT EXISTS ma4750 varchar;
+ALTER TABLE current.dmquocgia ADD COLUMN IF NOT EXISTS ma4750 varchar;
+ALTER TABLE current.dmdoituong ADD COLUMN IF NOT EXISTS cccd_required integer;
+ALTER TABLE current.dmbenhvien ADD COLUMN IF NOT EXISTS matinh varchar;
+ALTER TABLE current.dmbenhvien ADD COLUMN IF NOT EXISTS masyt varchar;
+ALTER TABLE current.dmbenhvien ADD COLUMN IF NOT EXISTS bhyt integer;

@@ -35,7 +35,7 @@ namespace DataAccess.Adapter
 
                 cmd.ExecuteNonQuery();
 
-                ClsOtherMethods.GhiNhatKy(pTaiKhoan, pTenMay, "Xóa phiếu phục hồi chức năng", pID, "10", pMaBA + ". " + pMaBA + " . " + pMaKB + ". ID: " + pID + " Ngày: " + pNgayXoa.ToString(), "");
+                ClsOtherMethods.GhiNhatKy(pTaiKhoan, pTenMay, "Xóa phiếu phục hồi chức năng", pID, "10", pMaBN + ". " + pMaBA + " . " + pMaKB + ". ID: " + pID + " Ngày: " + pNgayXoa.ToString(), "");
                 return true;
             }
             catch (Exception ex) { throw ex; }
