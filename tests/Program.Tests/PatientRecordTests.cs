@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Windows.Forms;
 using BusinessLogic.Classes;
 using Xunit;
@@ -9,6 +10,8 @@ namespace Program.Tests
     {
         const string The1 = "DN4797900000001", The2 = "HC4797900000002";
         static readonly DateTime D1 = new DateTime(2026, 1, 1), D2 = new DateTime(2026, 12, 31);
+
+        static DataRow One(DataTable t) => (DataRow)Assert.Single(t.Rows);
 
         /// <summary>Two inpatients of December 2026: BN1 (insured, Khoa Nội) and BN2 (paying, Khoa Ngoại).</summary>
         static void Patients()
@@ -83,6 +86,10 @@ namespace Program.Tests
                 DBNull.Value, DBNull.Value, DBNull.Value);
             Assert.Equal(1L, Db.Scalar("select count(*) from current.chinhdoituong"));
             Assert.Equal("BH", Db.Scalar("select madt from current.bnnoitru where mabn = 'BN2'"));
+            Db.Exec("delete from current.dmnoicapthe; insert into current.dmnoicapthe (manoicap, tennoicap) values ('79', 'BHXH TP HCM')");
+            var history = ttbn.GetChinhDoiTuong();
+            Assert.Equal("Thu phí>Bảo hiểm", history.Rows[0]["tendt_bd"] + ">" + history.Rows[0]["tendt"]);
+            Assert.Equal("BHXH TP HCM/HC", history.Rows[0]["tennoicap"] + "/" + history.Rows[0]["macc"]);
         }
 
         [Fact]
@@ -123,6 +130,106 @@ namespace Program.Tests
             Db.Exec("insert into current.chungtu (sohd, makh, mabn, xoa, noitru) values ('HD1', 'BA1', 'BN1', 0, 1)");
             Assert.True(ctt.KiemTraCoChiPhiPhatSinh("BN1", "BA1"));
             Assert.False(ctt.KiemTraCoChiPhiPhatSinh("BN2", "BA2"));
+        }
+
+        [Fact]
+        public void ThongTinBenhNhan_infusion_sheet_replaces_its_lines_on_update_in_an_open_or_a_closed_month()
+        {
+            Patients();
+            Db.Exec("delete from current.truyendich; delete from current.truyendichct; delete from store.truyendich; delete from store.truyendichct;"
+                + "delete from current.dmthuoc; delete from current.dmnhanvien; insert into current.dmnhanvien (manv, holot, ten) values ('bs01', 'Lý Văn', 'Tâm');"
+                + "insert into current.dmthuoc (mahh, tenhh, dvt) values ('H1', 'NaCl 0.9%', 'chai'), ('H2', 'Glucose 5%', 'chai')");
+            var lines = new DataTable();
+            lines.Columns.Add("mahh"); lines.Columns.Add("solo"); lines.Columns.Add("soluong", typeof(double));
+            lines.Rows.Add("H1", "L1", 2d); lines.Rows.Add("H2", "L2", 1d);
+            var day = new DateTime(2026, 12, 2);
+            var ttbn = new ThongTinBenhNhan("12/2026", "BN1", "BA1", "KB1");
+
+            Assert.True(ttbn.InsertTruyenDich("TD1", "BN1", "BA1", "KB1", "bs01", "yt01", day, 40, day.AddHours(8), day.AddHours(10), "K01", "bs01", "may1", lines));
+            ttbn.InsertTruyenDich("TD2", "BN2", "BA2", "KB2", "bs01", "yt01", day, 30, day.AddHours(9), day.AddHours(11), "K02", "bs01", "may1", lines);
+            var print = ttbn.GetTruyenDichInALL("BN1", "BA1", "KB1");
+            Assert.Equal(2, print.Rows.Count);
+            Assert.Equal("Lý Văn Tâm NaCl 0.9% 08:00:00", print.Rows[0]["tenbs"] + " " + print.Rows[0]["tenhh"] + " " + print.Rows[0]["giobdin"]);
+            lines.Rows.RemoveAt(0);
+            ttbn.UpdateTruyenDich("TD1", "BN1", "BA1", "KB1", "bs01", "yt01", day, 50, day.AddHours(8), day.AddHours(12), "K01", "bs01", "may1", lines);
+            Assert.Equal("H2", One(ttbn.GetTruyenDichChiTiet("BN1", "BA1", "KB1", "TD1"))["mahh"]);
+            Assert.True(ttbn.XoaTruyenDich("TD1", "BN1", "BA1", "KB1", day, "bs01", "may1"));
+            Assert.Empty(ttbn.GetTruyenDich("BN1", "BA1", "KB1").Rows);
+            Assert.Equal(2, ttbn.GetTruyenDichChiTietALL("BN2", "BA2", "KB2").Rows.Count);
+
+            Db.Exec("insert into current.thangkt (thang, thangkt, namkt, ketchuyen) values ('12/2026', '12', '2026', true)");
+            lines.Rows.Add("H1", "L1", 2d);
+            ttbn.InsertTruyenDich("TD3", "BN1", "BA1", "KB1", "bs01", "yt01", day, 40, day.AddHours(8), day.AddHours(10), "K01", "bs01", "may1", lines);
+            lines.Rows.RemoveAt(0);
+            ttbn.UpdateTruyenDich("TD3", "BN1", "BA1", "KB1", "bs01", "yt01", day, 40, day.AddHours(8), day.AddHours(10), "K01", "bs01", "may1", lines);
+            Assert.Equal("H1", One(ttbn.GetTruyenDichChiTietALL("BN1", "BA1", "KB1"))["mahh"]);
+            Assert.Equal(1L, Db.Scalar("select count(*) from store.truyendich"));
+            Assert.Equal(2L, Db.Scalar("select count(*) from current.truyendich"));
+        }
+
+        [Fact]
+        public void ThongTinBenhNhan_records_newborns_their_foster_parent_birth_numbers_and_second_card()
+        {
+            Patients();
+            Db.Exec("delete from current.ttcon; delete from current.psnguoinuoiduong; delete from current.dmdantoc; delete from current.socs;"
+                + "insert into current.dmdantoc (madt, tendt, ma4750) values ('01', 'Kinh', '01');"
+                + "insert into current.socs (stt, nam, tam, dacap) values (1, '2026', false, true), (2, '2026', false, false), (3, '2026', false, false)");
+            var ttbn = new ThongTinBenhNhan("12/2026", "BN2", "BA2", "KB2");
+            var born = new DateTime(2026, 12, 4, 6, 30, 0);
+            foreach (var con in new[] { "1", "2" })
+                Assert.True(ttbn.InsertTTCon("BN2", "BA2", "KB2", "bs01", con, "BAC" + con, "Con " + con + " Trần Thị Bình", born, 0, 3, con == "1" ? 1 : 0, "", 50, 3.1m,
+                    "Z38", "Trẻ sơ sinh", "", "", "", "", "BH", "12", "2026", "bs01", "may1", born, "", "", "", 1, "Q3", 100, D1, D2, "Q1", con == "1" ? "2" : "", 1, 2, "", "",
+                    2, "Tốt", 0, 0, 1, "", "BV", "", 0, 1, 0, 0));
+
+            Assert.Equal("2", ttbn.GetTTCon("BN2", "BA2"));
+            Assert.True(ttbn.CheckSoCS_TTCon("BN2", "BAC1"));
+            Assert.False(ttbn.CheckSoCS_TTCon("BN2", "BAC2"));
+            Assert.Equal(2d, ttbn.GetSoCS("2026"));
+            ttbn.UpdateSoCS(false, true, 2, "2026");
+            Assert.Equal(3d, ttbn.GetSoCS("2026"));
+            Assert.True(ttbn.CheckSoCSDaCap(2, "2026"));
+
+            ttbn.insertNguoiND("BAC1", "BA2", "", "", "Lê Thị Nga", new DateTime(1985, 1, 1), "01", "079185000001", DBNull.Value, "", "Q3", "000", "");
+            ttbn.insertNguoiND("BAC1", "BA2", "", "", "Lê Thị Ngà", new DateTime(1985, 1, 1), "01", "079185000001", new DateTime(2021, 5, 1), "", "Q3", "000", "");
+            Assert.True(ttbn.DeleteTTCon("BN2", "BA2", "KB2", "BAC2", born, "bs01", "may1"));
+            var tre = One(ttbn.GetThongTinTreSoSinh("BN2", "BA2", "KB2"));
+            Assert.Equal("Nam Lê Thị Ngà Kinh", tre["tengioitinh"] + " " + tre["ho_ten_nnd"] + " " + tre["dantoc_nnd"]);
+            Assert.Equal(1L, Db.Scalar("select count(*) from current.psnguoinuoiduong"));
+
+            ttbn.InsertBHYT2("BN2", "BA2", "KB2", "BAC1", "Con 1 Trần Thị Bình", born, 0, 3, 1, "BH", "12", "2026", "bs01", "may1", The2, "79001", "79001", "BV", "79", "BHXH",
+                "HC", 1, "Q3", 100, D1, D2, 1, 0, 0, 0, 1, "", 0, 0, "", 2026, born, DBNull.Value, 3.1, 0, 1, 0, DBNull.Value, DBNull.Value);
+            Assert.Equal(The2, ttbn.GetThongTinBHYT2("BN2", "BA2", "KB2")["mathe"]);
+            Assert.Single(ttbn.GetThongTinTreSoSinh("BN2", "BA2", "KB2").Rows);
+            ttbn.BHYT2Delete("BN2", "BA2", "BAC1", "KB2");
+            Assert.Empty(ttbn.GetThongTinBHYT2("BN2", "BA2", "KB2"));
+            Assert.Equal(DBNull.Value, Db.Scalar("select ngaytachthe from current.bnnoitru where mabn = 'BN2'"));
+        }
+
+        [Fact]
+        public void ThongTinBenhNhan_keeps_a_consultation_with_its_members_and_hides_it_when_deleted()
+        {
+            Patients();
+            Db.Exec("delete from current.hoichan; delete from current.dshoichan; delete from current.dmnhanvien;"
+                + "insert into current.dmnhanvien (manv, holot, ten) values ('bs01', 'Lý Văn', 'Tâm'), ('bs02', 'Võ', 'Hùng'), ('yt01', 'Hồ Thị', 'Lan')");
+            var ttbn = new ThongTinBenhNhan("12/2026", "BN1", "BA1", "KB1");
+
+            Assert.True(ttbn.InsertHoiChan("BN1", "BA1", "KB1", "HC1", new DateTime(2026, 12, 3, 9, 0, 0), "B1", "G1", "bs01", "yt01", "bs02", "K01", 1, "J18", "Viêm phổi", "", "",
+                "12", "2026", "may1", "bs01", "Phòng giao ban", "", "", "", "", "", "", "", "Kháng sinh", "", "Tiếp tục điều trị", "", 1, "01", "DB1"));
+            foreach (var nv in new[] { "bs01", "bs02", "yt01" })
+                ttbn.InsertDSHoiChan("BN1", "BA1", "KB1", "HC1", nv, "");
+
+            var hc = One(ttbn.GetHoiChan("BN1", "BA1", "KB1", 0));
+            Assert.Equal("Lý Văn Tâm/Hồ Thị Lan/1", hc["tenct"] + "/" + hc["tentk"] + "/" + hc["hthuc"]);
+            Assert.Empty(ttbn.GetHoiChan("BN1", "BA1", "KB1", 1).Rows);
+            Assert.Equal("bs02", One(ttbn.GetDSThanhVienHoiChan("BN1", "BA1", "KB1", "HC1", "('bs01', 'yt01')"))["manv"]);
+            Assert.Equal(3, ttbn.GetDSThanhVienHoiChan("BN1", "BA1", "KB1", "HC1", "").Rows.Count);
+            ttbn.DelDSHoiChan("BN1", "BA1", "KB1", "HC1", "bs02");
+            Assert.False(ttbn.KTDanhSachHoiChan("HC1", "bs02"));
+            Assert.True(ttbn.KTDanhSachHoiChan("HC1", "yt01"));
+
+            Assert.True(ttbn.XoaHoiChan("BN1", "BA1", "KB1", "Nguyễn Văn An", "HC1", DateTime.Now, 1, "may1", "bs01"));
+            Assert.Empty(ttbn.GetHoiChan("BN1", "BA1", "KB1", 0).Rows);
+            Assert.Equal(1L, Db.Scalar("select count(*) from current.nhatky where tacvu = 'Xóa phiếu biên bản hội chẩn'"));
         }
 
         [Fact]

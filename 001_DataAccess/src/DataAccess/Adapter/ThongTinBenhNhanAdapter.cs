@@ -401,7 +401,7 @@ namespace DataAccess.Adapter
         private void Del_TruyenDichCT(string pID, string pMaBN, string pMaBA, string pMaKB, string pTaiKhoan, string pTenMay)
         {
             StringBuilder cmdSQL;
-            string CTTruyenDich = oTableName.tbl_c_truyendichct;
+            string CTTruyenDich = !oCheckLogIn.CheckKetChuyen(strThang) ? oTableName.tbl_c_truyendichct : oTableName.tbl_s_truyendichct;
             try
             {
                 cmdSQL = new StringBuilder("UPDATE " + CTTruyenDich + " SET ");
