@@ -2747,3 +2747,939 @@ END $$ LANGUAGE plpgsql;
 CREATE OR REPLACE FUNCTION current.sumtext_concat(text, text) RETURNS text
     AS 'SELECT coalesce($1, '''') || coalesce($2, '''')' LANGUAGE sql IMMUTABLE;
 CREATE OR REPLACE AGGREGATE current.sumtext(text) (SFUNC = current.sumtext_concat, STYPE = text);
+
+-- round 2 c: BenhNhan, ChinhThongTin, BL2163, BLCapSoCT, _InBenhAn, TomTatBA, _TongKetBenhAn, _KhamBenh, _HoiBenh, HoiChanBussinessLogic, DinhDuong, Nutrion_NV, PPCham
+CREATE SCHEMA IF NOT EXISTS xml130;
+CREATE TABLE IF NOT EXISTS current.bntruyenmau (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    loaitm integer,
+    solan integer,
+    phanung integer,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+CREATE TABLE IF NOT EXISTS current.dmdolot (
+    dolot numeric,
+    diengiai varchar
+);
+CREATE TABLE IF NOT EXISTS current.dmloaitm (
+    loaitm integer,
+    tenloai varchar
+);
+CREATE TABLE IF NOT EXISTS current.dmmauda (
+    mauda integer,
+    diengiai varchar
+);
+CREATE TABLE IF NOT EXISTS current.dmoivo (
+    oivo numeric,
+    diengiai varchar
+);
+CREATE TABLE IF NOT EXISTS current.dmphanung (
+    phanung integer,
+    tenpu varchar
+);
+CREATE TABLE IF NOT EXISTS current.dmppde (
+    ppde numeric,
+    tenpp varchar
+);
+CREATE TABLE IF NOT EXISTS current.dmpphoisinh (
+    mapp varchar,
+    tenpp varchar
+);
+CREATE TABLE IF NOT EXISTS current.dmtinhtrangkh (
+    tinhtrang numeric,
+    diengiai varchar
+);
+CREATE TABLE IF NOT EXISTS current.dmtinhtrangoi (
+    tinhtrangoi numeric,
+    diengiai varchar
+);
+CREATE TABLE IF NOT EXISTS current.hbcnsinhhoat (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    anuong numeric,
+    chaitoc numeric,
+    danhrang numeric,
+    tam numeric,
+    macqa numeric,
+    divs numeric,
+    namns numeric,
+    namnn numeric,
+    dungngoi numeric,
+    tusandl numeric,
+    khanangdc numeric,
+    dungcutg numeric,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+CREATE TABLE IF NOT EXISTS current.hbhoisinh (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    mabnme varchar,
+    mabame varchar,
+    mapp varchar,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+CREATE TABLE IF NOT EXISTS current.hbphukhoa (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    lydovv varchar,
+    ngaybenh numeric,
+    qtbenhly varchar,
+    tsbanthan varchar,
+    tsgiadinh varchar,
+    tuoi numeric,
+    tckinh varchar,
+    chuky numeric,
+    songay numeric,
+    luongkinh varchar,
+    ngaycuoi date,
+    daubung numeric,
+    thoidiem numeric,
+    ngaylgd date,
+    tuoilgd numeric,
+    ngayhk date,
+    tuoihk numeric,
+    benhddt varchar,
+    tienthai varchar,
+    manv varchar,
+    ngayba date,
+    mahsba varchar
+);
+CREATE TABLE IF NOT EXISTS current.hbqtsinhtruong (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    lydovv varchar,
+    ngaybenh numeric,
+    qtbenhly varchar,
+    tsbanthan varchar,
+    tsgiadinh varchar,
+    ttcon numeric,
+    tienthai varchar,
+    ttkhisinh varchar,
+    cannangls numeric,
+    ditatls numeric,
+    maicddt varchar,
+    kqcdoandt varchar,
+    tinhthan varchar,
+    vandong varchar,
+    benhkhac varchar,
+    nuoiduong varchar,
+    caisua numeric,
+    chamsoc varchar,
+    tiemchung varchar,
+    benhdtc varchar,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+CREATE TABLE IF NOT EXISTS current.hbsankhoa (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    lydovv varchar,
+    ngaybenh numeric,
+    tsbanthan varchar,
+    tsgiadinh varchar,
+    ngaybdk date,
+    ngayktk date,
+    tuoithai numeric,
+    noikt varchar,
+    tiempuv numeric,
+    solantiem numeric,
+    ngaycd timestamp,
+    dauhieu varchar,
+    chuyenbien varchar,
+    namck date,
+    tuoi numeric,
+    tckinh varchar,
+    chuky numeric,
+    songay numeric,
+    luongkinh varchar,
+    ngaylgd date,
+    tuoilgd numeric,
+    benhddt varchar,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+CREATE TABLE IF NOT EXISTS current.hbtresosinh (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    mabnme varchar,
+    mabame varchar,
+    lydovv varchar,
+    ngaybenh numeric,
+    ngayov date,
+    mausac varchar,
+    cachde numeric,
+    ngayde timestamp,
+    lydoct varchar,
+    tinhtrang numeric,
+    ngaysinh timestamp,
+    apgar1 numeric,
+    apgar5 numeric,
+    apgar10 numeric,
+    cannang numeric,
+    manv varchar,
+    tennv varchar,
+    chucdanh varchar,
+    dinhduong varchar,
+    mabs varchar,
+    ngayba date,
+    mahsba varchar
+);
+CREATE TABLE IF NOT EXISTS current.kbdieuduong (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    toanthan varchar,
+    bophan varchar,
+    khuyettat varchar,
+    thankinhvd varchar,
+    thankinhpx varchar,
+    thankinhsn varchar,
+    thankinhcg varchar,
+    thankinhct varchar,
+    thankinhrlcn varchar,
+    tuanhoannt varchar,
+    tuanhoantt varchar,
+    tuanhoantm varchar,
+    hohapln varchar,
+    hohapttk varchar,
+    hohapbl varchar,
+    hohapcn varchar,
+    tieuhoabl varchar,
+    tieuhoacn varchar,
+    damd varchar,
+    khopht varchar,
+    khopvv varchar,
+    khoprv varchar,
+    cobl varchar,
+    cocn varchar,
+    codt varchar,
+    bacthu varchar,
+    cotsongbl varchar,
+    cotsongsch varchar,
+    cotsongsti varchar,
+    cotsongcn varchar,
+    tietnieu varchar,
+    coquank varchar,
+    motatt varchar,
+    sau varchar,
+    truoc varchar,
+    nghiengphai varchar,
+    nghiengtrai varchar,
+    canls varchar,
+    tomtatba varchar,
+    phanbiet varchar,
+    vandekt varchar,
+    mucdichdt varchar,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+CREATE TABLE IF NOT EXISTS current.kbhuyethoc (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    tinhthan varchar,
+    hinhdanh varchar,
+    da varchar,
+    niemmac varchar,
+    trieuchungxh varchar,
+    ltmong varchar,
+    tcphu varchar,
+    tuyengiap varchar,
+    gankt varchar,
+    ganmd varchar,
+    ganbo varchar,
+    ganmg varchar,
+    gandau varchar,
+    lachkt varchar,
+    lachmd varchar,
+    lachbo varchar,
+    lachmg varchar,
+    lachdau varchar,
+    hachvt varchar,
+    hachkt varchar,
+    hachsl varchar,
+    hachdd varchar,
+    hachdau varchar,
+    thankinh varchar,
+    timmach varchar,
+    hohap varchar,
+    tieuhoa varchar,
+    tietnieu varchar,
+    khac varchar,
+    canls varchar,
+    tomtatba varchar,
+    phanbiet varchar,
+    tienluong varchar,
+    huongdt varchar,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+CREATE TABLE IF NOT EXISTS current.kbmat (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    toanthan varchar,
+    maicdck varchar,
+    kqcdoanck varchar,
+    motabenhck varchar,
+    thilucp varchar,
+    thiluct varchar,
+    thilucpk varchar,
+    thiluctk varchar,
+    nhanapp varchar,
+    nhanapt varchar,
+    nhanappk varchar,
+    nhanaptk varchar,
+    ledaop varchar,
+    ledaot varchar,
+    mimatp varchar,
+    mimatt varchar,
+    ketmacp varchar,
+    ketmact varchar,
+    mathotp varchar,
+    mathott varchar,
+    giacmacp varchar,
+    giacmact varchar,
+    cungmacp varchar,
+    cungmact varchar,
+    tienphongp varchar,
+    tienphongt varchar,
+    mongmatp varchar,
+    mongmatt varchar,
+    phanxadtp varchar,
+    phanxadtt varchar,
+    ttthep varchar,
+    ttthet varchar,
+    ttdichp varchar,
+    ttdicht varchar,
+    anhdtp varchar,
+    anhdtt varchar,
+    nhancaup varchar,
+    nhancaut varchar,
+    hocmatp varchar,
+    hocmatt varchar,
+    daymatp varchar,
+    daymatt varchar,
+    thilucrvp varchar,
+    thilucrvt varchar,
+    thilucrvpk varchar,
+    thilucrvtk varchar,
+    nhanaprvp varchar,
+    nhanaprvt varchar,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+CREATE TABLE IF NOT EXISTS current.kbmatgl (
+    ledaop varchar,
+    ledaot varchar,
+    mathotp varchar,
+    mathott varchar,
+    mimatp varchar,
+    mimatt varchar,
+    ketmacp varchar,
+    ketmact varchar,
+    cuongtup varchar,
+    cuongtut varchar,
+    seomop varchar,
+    seomot varchar,
+    bongp varchar,
+    bongt varchar,
+    giacmacp varchar,
+    giacmact varchar,
+    tttrongsuotp varchar,
+    tttrongsuott varchar,
+    duongkinhp varchar,
+    duongkinht varchar,
+    docongp varchar,
+    docongt varchar,
+    phunep varchar,
+    phunet varchar,
+    tuap varchar,
+    tuat varchar,
+    cungmacp varchar,
+    cungmact varchar,
+    danloip varchar,
+    danloit varchar,
+    cmseomop varchar,
+    cmseomot varchar,
+    tienphongp varchar,
+    tienphongt varchar,
+    tpdosaup varchar,
+    tpdosaut varchar,
+    herickp varchar,
+    herickt varchar,
+    soitpp varchar,
+    soitpt varchar,
+    motap varchar,
+    motat varchar,
+    sodo varchar,
+    mongmacp varchar,
+    mongmact varchar,
+    mausacp varchar,
+    mausact varchar,
+    thoaihoap varchar,
+    thoaihoat varchar,
+    dongtup varchar,
+    dongtut varchar,
+    sactop varchar,
+    sactot varchar,
+    phanxap varchar,
+    phanxat varchar,
+    tthuytinhp varchar,
+    tthuytinht varchar,
+    ttinhdichp varchar,
+    ttinhdicht varchar,
+    vnlacp varchar,
+    vnlact varchar,
+    nhancaup varchar,
+    nhancaut varchar,
+    daymatp varchar,
+    daymatt varchar,
+    giathip varchar,
+    giathit varchar,
+    lomgaip varchar,
+    lomgait varchar,
+    machmaup varchar,
+    machmaut varchar,
+    sodo2 varchar,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    thangkt varchar,
+    namkt varchar
+);
+CREATE TABLE IF NOT EXISTS current.kbmatlvn (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    khucxat varchar,
+    khucxas varchar,
+    thiluc varchar,
+    thiluck varchar,
+    nhanap varchar,
+    vnngoailai varchar,
+    vnnoitai varchar,
+    canqt varchar,
+    nhancau varchar,
+    tclac varchar,
+    lacdung varchar,
+    tanhinxa varchar,
+    tanhingan varchar,
+    sanhinxa varchar,
+    sanhingan varchar,
+    skhachquan varchar,
+    schuquan varchar,
+    dongthi varchar,
+    hopthi varchar,
+    bdhopthi varchar,
+    phuthi varchar,
+    vongmac varchar,
+    songthip varchar,
+    songthit varchar,
+    ddsongthi varchar,
+    mimat varchar,
+    mathot varchar,
+    banphant varchar,
+    banphans varchar,
+    trieuchung varchar,
+    hoangdiem varchar,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+CREATE TABLE IF NOT EXISTS current.kbmatte (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    thilucp varchar,
+    thiluct varchar,
+    thilucpk varchar,
+    thiluctk varchar,
+    nhanapp varchar,
+    nhanapt varchar,
+    choimatp varchar,
+    choimatt varchar,
+    chaynmp varchar,
+    chaynmt varchar,
+    soasp varchar,
+    soast varchar,
+    momatp varchar,
+    momatt varchar,
+    rucmatp varchar,
+    rucmatt varchar,
+    trieuchungp varchar,
+    trieuchungt varchar,
+    mimatp varchar,
+    mimatt varchar,
+    lebop varchar,
+    lebot varchar,
+    ketmatp varchar,
+    ketmact varchar,
+    cungmacp varchar,
+    cungmact varchar,
+    vungriap varchar,
+    vungriat varchar,
+    dkgmp varchar,
+    dkgmt varchar,
+    sdtonthuongp varchar,
+    sdtonthuongt varchar,
+    tienphongp varchar,
+    tienphongt varchar,
+    gtienphongp varchar,
+    gtienphongt varchar,
+    mongmatp varchar,
+    mongmatt varchar,
+    dongtup varchar,
+    dongtut varchar,
+    tthuytinhp varchar,
+    tthuytinht varchar,
+    dichkinhp varchar,
+    dichkinht varchar,
+    nhancaup varchar,
+    nhancaut varchar,
+    vannhanp varchar,
+    vannhant varchar,
+    daymatp varchar,
+    daymatt varchar,
+    manv varchar,
+    ngayba timestamp,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+CREATE TABLE IF NOT EXISTS current.kbrhm (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    toanthan varchar,
+    maicdck varchar,
+    kqcdoanck varchar,
+    motabenhck varchar,
+    matphai varchar,
+    matthang varchar,
+    mattrai varchar,
+    hamtren varchar,
+    hong varchar,
+    hamduoi varchar,
+    moi varchar,
+    orang varchar,
+    cungham varchar,
+    vmcung varchar,
+    vmmem varchar,
+    tomtat varchar,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+CREATE TABLE IF NOT EXISTS current.kbsan (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    ptcu numeric,
+    hinhdangtc varchar,
+    tuthe varchar,
+    chieucaotc numeric,
+    vongbung numeric,
+    concotc varchar,
+    timthai numeric,
+    vu varchar,
+    bishop numeric,
+    amho varchar,
+    amdao varchar,
+    cotc double precision,
+    phanphu varchar,
+    oivo numeric,
+    ngayvo timestamp,
+    mausac varchar,
+    luongoi varchar,
+    ngoi varchar,
+    thengoi varchar,
+    kieuthe varchar,
+    dolot numeric,
+    tangsm varchar,
+    tinhtrangoi numeric,
+    dknhv double precision,
+    mach double precision,
+    nhietdo double precision,
+    huyetap varchar,
+    nhiptho double precision,
+    chieucao double precision,
+    cannang double precision,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+CREATE TABLE IF NOT EXISTS current.kbthankinh (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    daytksn varchar,
+    daymat varchar,
+    vandong varchar,
+    truonglc varchar,
+    camgiac varchar,
+    trigiac varchar,
+    tuduyht varchar,
+    tuduynd varchar,
+    hanhvicyt varchar,
+    hanhvibn varchar,
+    trinhomm varchar,
+    trinhoth varchar,
+    trinangpt varchar,
+    trinangth varchar,
+    chuy varchar,
+    canls varchar,
+    tomtatba varchar,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+CREATE TABLE IF NOT EXISTS current.kbtmh (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    toanthan varchar,
+    maicdck varchar,
+    kqcdoanck varchar,
+    motabenhck varchar,
+    mangnhip varchar,
+    mangnhit varchar,
+    muitruoc varchar,
+    muisau varchar,
+    thanhquan varchar,
+    hong varchar,
+    conghiengp varchar,
+    conghiengt varchar,
+    kqtoanthan varchar,
+    manv varchar,
+    ngayba timestamp,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+CREATE TABLE IF NOT EXISTS current.kbtqmat (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    toanthan varchar,
+    hohap varchar,
+    xuongkhop varchar,
+    tuanhoan varchar,
+    tietnieu varchar,
+    tieuhoa varchar,
+    tmh varchar,
+    tomtat varchar,
+    maicd varchar,
+    kqcdoan varchar,
+    maicdp varchar,
+    kqcdoanp varchar,
+    phanbiet varchar,
+    tienluong varchar,
+    ppdt varchar,
+    chedoan varchar,
+    kiencu varchar,
+    chamsoc varchar,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+CREATE TABLE IF NOT EXISTS current.kbtresosinh (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    hotennv varchar,
+    chucvunv varchar,
+    ditat integer,
+    cohm integer,
+    ditatct varchar,
+    maicdvk varchar,
+    kqcdoanvk varchar,
+    toanthan varchar,
+    mauda integer,
+    cannang integer,
+    chieudai integer,
+    vongdau integer,
+    nhietdo integer,
+    nhiptho integer,
+    nghephoi varchar,
+    silveman integer,
+    nhiptim integer,
+    bung varchar,
+    cqsdngoai varchar,
+    xuongkhop varchar,
+    tkphanxa varchar,
+    tktruonglc varchar,
+    canls varchar,
+    tomtatba varchar,
+    cdtheodoi varchar,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+CREATE TABLE IF NOT EXISTS current.kbtruyenhoc (
+    mabn varchar,
+    maba varchar,
+    loaitm integer,
+    phanung integer
+);
+CREATE TABLE IF NOT EXISTS current.pshspa (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    mahspa varchar,
+    soto numeric,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+CREATE TABLE IF NOT EXISTS current.pssinhthiet (
+    mabn varchar,
+    makb varchar,
+    chandoangiaiphaubenh varchar
+);
+CREATE TABLE IF NOT EXISTS current.tkbamat (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    qtbenhly varchar,
+    canls varchar,
+    ppdieutri varchar,
+    thilucp varchar,
+    thiluct varchar,
+    thilucpk varchar,
+    thiluctk varchar,
+    nhanapp varchar,
+    nhanapt varchar,
+    ttravien varchar,
+    huongdt varchar,
+    nguoigiao varchar,
+    nguoinhan varchar,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+CREATE TABLE IF NOT EXISTS current.tksanbd (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    ngayvb timestamp,
+    ssngaysinh timestamp,
+    ssapgar1 numeric,
+    ssapgar5 numeric,
+    ssapgar10 numeric,
+    sscannang numeric,
+    sschieucao numeric,
+    ssvongdau numeric,
+    ssdonthai numeric,
+    ssdathai numeric,
+    sstatbs numeric,
+    sscohm numeric,
+    sstentatbs varchar,
+    sstttre varchar,
+    ssxuly varchar,
+    rrau numeric,
+    rngaysr timestamp,
+    rcachsr varchar,
+    rmatmang varchar,
+    rmatmui varchar,
+    rbanhrau varchar,
+    rcannang numeric,
+    rraucc numeric,
+    rcdcr numeric,
+    rchaymauss numeric,
+    rmaumat numeric,
+    rkiemsoattc numeric,
+    rxuly varchar,
+    sdda varchar,
+    sdniemmac varchar,
+    sdppde numeric,
+    sdlydoct varchar,
+    sdtangsm numeric,
+    sdppkhau varchar,
+    sdsmkhau numeric,
+    sdcotc numeric,
+    sdmach numeric,
+    sdnhietdo numeric,
+    sdhuyetap varchar,
+    sdnhiptho numeric,
+    manv varchar,
+    ngayba timestamp,
+    mahsba varchar,
+    nguoitheodoi varchar,
+    chucdanh varchar,
+    maicdtpt varchar,
+    kqcdoantpt varchar,
+    maicdspt varchar,
+    kqcdoanspt varchar,
+    thangkt varchar,
+    namkt varchar
+);
+CREATE TABLE IF NOT EXISTS current.tksanbdphauthuat (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    id varchar,
+    ngaypt timestamp,
+    mappvc varchar,
+    mabspt varchar,
+    mabsgm varchar,
+    thangkt varchar,
+    namkt varchar
+);
+CREATE TABLE IF NOT EXISTS current.tssankhoa (
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    lanthai numeric,
+    nam numeric,
+    dedt numeric,
+    say numeric,
+    hut numeric,
+    nao numeric,
+    covac numeric,
+    chuantc numeric,
+    chuatrung numeric,
+    thaicl numeric,
+    conhs numeric,
+    cannang double precision,
+    ppde numeric,
+    taibien numeric,
+    thangkt varchar,
+    namkt varchar
+);
+CREATE TABLE IF NOT EXISTS xml130.psxml (
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    daguibhxh integer
+);
+ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS nhanphieu integer;
+ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS tthotro integer DEFAULT 0;
+ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS kqcdoanxml varchar;
+ALTER TABLE store.bnnoitru ADD COLUMN IF NOT EXISTS nhanphieu integer;
+ALTER TABLE store.bnnoitru ADD COLUMN IF NOT EXISTS tthotro integer DEFAULT 0;
+ALTER TABLE store.bnnoitru ADD COLUMN IF NOT EXISTS kqcdoanxml varchar;
+ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS covid19 integer;
+ALTER TABLE current.dmketqua ADD COLUMN IF NOT EXISTS ma_medisoft varchar;
+ALTER TABLE current.dmthuoc ADD COLUMN IF NOT EXISTS covid19 integer;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS benhck varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS danm varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS hach varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS vu varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS timmach varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS tieuhoa varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS sinhduc varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS thankinh varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS xuongco varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS noitiet varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS mat varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS tmh varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS rhm varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS dalieu varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS motatt varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS kyhieutt varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS tiledb double precision;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS thantruoc varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS thansau varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS chanphai varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS chantrai varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS duiphai varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS duitrai varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS mbtphai varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS mbttrai varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS lbtphai varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS lbttrai varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS ttsuckhoe varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS phanloai varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS yeudiem varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS tomtat varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS maicd varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS kqcdoan varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS maicdp varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS kqcdoanp varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS phanbiet varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS tienluong varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS huongdt varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS mach double precision;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS nhietdo double precision;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS huyetap varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS nhiptho double precision;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS chieucao double precision;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS cannang double precision;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS ngayba date;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS mahsba varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS thangkt varchar;
+ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS namkt varchar;
+ALTER TABLE current.psdangky ADD COLUMN IF NOT EXISTS cdoantd varchar;
+ALTER TABLE store.psdangky ADD COLUMN IF NOT EXISTS cdoantd varchar;
+ALTER TABLE current.thuchi ADD COLUMN IF NOT EXISTS noitru integer;
+ALTER TABLE current.thuchi ALTER COLUMN loai TYPE varchar;
+ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS dienbiencls varchar;
+ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS xetnghiem varchar;
+ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS danhgia varchar;
+ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS buong varchar;
+ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS giuong varchar;
+ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS maicd varchar;
+ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS kqcdoan varchar;
+ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS maicdp varchar;
+ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS kqcdoanp varchar;
+ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS qtbenhly varchar;
+ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS tsbenh varchar;
+ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS dhlamsang varchar;
+ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS ppdieutri integer;
+ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS ppdieutri_ghichu varchar;
+ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS pttt integer;
+ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS pttt_ghichu varchar;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS tuyenxml integer;
+ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS sdnguonkhac integer;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS tuyenxml integer;
+ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS sdnguonkhac integer;

@@ -571,7 +571,7 @@ namespace DataAccess.Adapter
                 cm.Parameters.Add(":mabn", NpgsqlDbType.Varchar).Value = pMaBN;
                 cm.Parameters.Add(":maba", NpgsqlDbType.Varchar).Value = pMaBA;
                 cm.Parameters.Add(":ngayrv", NpgsqlDbType.Timestamp).Value = DBNull.Value;
-                cm.Parameters.Add(":ngaytrave", NpgsqlDbType.Varchar).Value = pNgayTraVe;
+                cm.Parameters.Add(":ngaytrave", NpgsqlDbType.Timestamp).Value = Convert.ToDateTime(pNgayTraVe);
                 cm.Transaction = oTrans;
                 cm.ExecuteNonQuery();
 

@@ -164,7 +164,7 @@ namespace DataAccess.Adapter
 			strSQL = " select hb.*, nv.holot ||' '|| nv.ten as tenbs , tt.diengiai as tinhtrangdg, cd.tenpp as cachdedg " +
 				" from " + table + " hb " +
 				" left outer join " + tblnv + " nv on hb.mabs = nv.manv " +
-				" left outer join " + tbltt + " tt on hb.trinhtrang = tt.tinhtrang " +
+				" left outer join " + tbltt + " tt on hb.tinhtrang = tt.tinhtrang " +
 				" left outer join " + tblcd + " cd on hb.cachde = cd.ppde " +
 				" where mabn = '" + EscapeSql(pMaBN) + "' and maba = '" + EscapeSql(pMaBA) + "' " +
 				"     and mabnme = '" + EscapeSql(pMaBNMe) + "' and mabame = '" + EscapeSql(pMaBAMe) + "'";
@@ -473,7 +473,7 @@ namespace DataAccess.Adapter
                 cmd.Parameters.Add(":vandong", NpgsqlTypes.NpgsqlDbType.Varchar).Value = pVanDong;
                 cmd.Parameters.Add(":benhkhac", NpgsqlTypes.NpgsqlDbType.Varchar).Value = pBenhKhac;
                 cmd.Parameters.Add(":nuoiduong", NpgsqlTypes.NpgsqlDbType.Varchar).Value = pNuoiDuong;
-                cmd.Parameters.Add(":caisua", NpgsqlTypes.NpgsqlDbType.Varchar).Value = pCaiSua;
+                cmd.Parameters.Add(":caisua", NpgsqlTypes.NpgsqlDbType.Numeric).Value = pCaiSua;
                 cmd.Parameters.Add(":chamsoc", NpgsqlTypes.NpgsqlDbType.Varchar).Value = pChamSoc;
                 cmd.Parameters.Add(":tiemchung", NpgsqlTypes.NpgsqlDbType.Varchar).Value = strTiemChung;
                 cmd.Parameters.Add(":benhdtc", NpgsqlTypes.NpgsqlDbType.Varchar).Value = pBenhDTC;

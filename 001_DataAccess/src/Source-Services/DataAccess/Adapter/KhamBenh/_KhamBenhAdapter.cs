@@ -18,8 +18,8 @@ namespace DataAccess.Adapter
                 comm.Parameters.Add(":maba", NpgsqlDbType.Varchar).Value = pMaBA;
                 comm.Parameters.Add(":hotennv", NpgsqlDbType.Varchar).Value = pHoTenNV;
                 comm.Parameters.Add(":chucvunv", NpgsqlDbType.Varchar).Value = pChucVuNV;
-                comm.Parameters.Add(":ditat", NpgsqlDbType.Varchar).Value = pDiTat;
-                comm.Parameters.Add(":cohm", NpgsqlDbType.Varchar).Value = pCoHM;
+                comm.Parameters.Add(":ditat", NpgsqlDbType.Integer).Value = pDiTat;
+                comm.Parameters.Add(":cohm", NpgsqlDbType.Integer).Value = pCoHM;
                 comm.Parameters.Add(":ditatct", NpgsqlDbType.Varchar).Value = pDiTatCT;
 
                 comm.Parameters.Add(":maicdvk", NpgsqlDbType.Varchar).Value = pMaICDVK;
@@ -28,23 +28,23 @@ namespace DataAccess.Adapter
 
                 comm.Parameters.Add(":toanthan", NpgsqlDbType.Varchar).Value = pToanThan;
 
-                comm.Parameters.Add(":mauda", NpgsqlDbType.Varchar).Value = pMauDa;
+                comm.Parameters.Add(":mauda", NpgsqlDbType.Integer).Value = pMauDa;
 
-                comm.Parameters.Add(":cannang", NpgsqlDbType.Varchar).Value = pCanNang;
+                comm.Parameters.Add(":cannang", NpgsqlDbType.Integer).Value = pCanNang;
 
-                comm.Parameters.Add(":chieudai", NpgsqlDbType.Varchar).Value = pChieuDai;
+                comm.Parameters.Add(":chieudai", NpgsqlDbType.Integer).Value = pChieuDai;
 
-                comm.Parameters.Add(":vongdau", NpgsqlDbType.Varchar).Value = pVongDau;
+                comm.Parameters.Add(":vongdau", NpgsqlDbType.Integer).Value = pVongDau;
 
-                comm.Parameters.Add(":nhietdo", NpgsqlDbType.Varchar).Value = pNhietDo;
+                comm.Parameters.Add(":nhietdo", NpgsqlDbType.Integer).Value = pNhietDo;
 
-                comm.Parameters.Add(":nhiptho", NpgsqlDbType.Varchar).Value = pNhipTho;
+                comm.Parameters.Add(":nhiptho", NpgsqlDbType.Integer).Value = pNhipTho;
 
                 comm.Parameters.Add(":nghephoi", NpgsqlDbType.Varchar).Value = pNghePhoi;
 
-                comm.Parameters.Add(":silveman", NpgsqlDbType.Varchar).Value = pSilveMan;
+                comm.Parameters.Add(":silveman", NpgsqlDbType.Integer).Value = pSilveMan;
 
-                comm.Parameters.Add(":nhiptim", NpgsqlDbType.Varchar).Value = pNhipTim;
+                comm.Parameters.Add(":nhiptim", NpgsqlDbType.Integer).Value = pNhipTim;
                 comm.Parameters.Add(":bung", NpgsqlDbType.Varchar).Value = pBung;
 
                 comm.Parameters.Add(":cqsdngoai", NpgsqlDbType.Varchar).Value = pCQSDNgoai;
