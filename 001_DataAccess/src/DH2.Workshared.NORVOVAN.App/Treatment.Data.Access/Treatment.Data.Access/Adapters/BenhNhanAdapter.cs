@@ -184,7 +184,7 @@ namespace DataAccess.Adapter
             {
                 strDieuKien01 = "";
                 strDieuKien02 = "";
-                strDieuKien03 = "";
+                strDieuKien03 = "        where TRUE ";
                 strDieuKien04 = "        where (nt1.madvvv != nt1.madv or COALESCE(nt1.madvvv,'') = '') ";
             }
 
