@@ -144,6 +144,40 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void Newborn_exam_and_history_are_updated_in_place_and_read_with_their_catalogue_names()
+        {
+            Patient();
+            Db.Exec("delete from current.kbtresosinh; delete from current.hbtresosinh; delete from current.hbqtsinhtruong;"
+                + "delete from current.dmmauda; delete from current.dmtinhtrangkh; delete from current.dmppde;"
+                + "insert into current.dmmauda (mauda, diengiai) values (1, 'Hồng'), (2, 'Tím');"
+                + "insert into current.dmtinhtrangkh (tinhtrang, diengiai) values (1, 'Khóc ngay');"
+                + "insert into current.dmppde (ppde, tenpp) values (2, 'Mổ lấy thai')");
+            var kb = new _KhamBenh("12", "2026", "K01", "bs01", "may1");
+            var hb = new _HoiBenh("12", "2026", "K01", "bs01", "may1");
+
+            foreach (var mauda in new[] { 2, 1 })
+                kb.Insert_KBTreSoSinh("BN1", "KB1", "BA1", "Lê Văn Cường", "BS", 0, 0, "", "", "", "Tỉnh", mauda, 3200 + mauda, 50, 34, 37, 40, "", 0, 140,
+                    "", "", "", "", "", "", "", "", "NV1", Ngay1, "HS1");
+            var kham = kb.GetKBTreSoSinh("BN1", "BA1", "HS1");
+            Assert.Equal("Hồng", kham["maudadg"]);
+            Assert.Equal(3201, kham["cannang"]);
+            Assert.Equal(1L, Db.Scalar("select count(*) from current.kbtresosinh"));
+
+            hb.Insert_HBTreSoSinh("BN1", "KB1", "BA1", "BA0", "BN0", "", 0, Ngay1, "Trong", 2, Ngay1, "Suy thai", 1, Ngay1, 8, 9, 10, 3200,
+                "NV1", "Lê Văn Cường", "BS", "Bú mẹ", "NV1", Ngay1, "HS1");
+            var hoi = hb.GetHBTreSoSinh("BN1", "BA1", "BN0", "BA0", "HS1");
+            Assert.Equal("Khóc ngay", hoi["tinhtrangdg"]);
+            Assert.Equal("Mổ lấy thai", hoi["cachdedg"]);
+            Assert.Equal("Lê Văn Cường", hoi["tenbs"]);
+
+            foreach (var caiSua in new[] { 0, 12 })
+                hb.Insert_HBQTSinhTruong("BN1", "KB1", "BA1", "Sốt", 2, "", "", "", 1, "", "", 3200, 0, "", "", "", "", "", "Sữa mẹ", caiSua, "", "",
+                    1, 1, 0, 0, 0, 0, 0, "", "NV1", Ngay1, "HS1");
+            Assert.Equal(12m, hb.GetHBQTSinhTruong("BN1", "BA1", "HS1")["caisua"]);
+            Assert.Equal(1L, Db.Scalar("select count(*) from current.hbqtsinhtruong"));
+        }
+
+        [Fact]
         public void HoiBenh_history_is_written_once_then_updated_and_listed_by_record()
         {
             Patient();
@@ -228,6 +262,23 @@ namespace Program.Tests
             Assert.Equal(2, dd.GetNuTritionChiTiet("12", "2026", "K01").Rows.Count);
             Assert.Equal(1L, Db.Scalar("select count(*) from current.chidinhcls where soth = 'TH01' and dath = 1"));
             Assert.Equal(1L, Db.Scalar("select count(*) from current.chidinhnutrition where soth = 'TH01' and dath = 1"));
+        }
+
+        [Fact]
+        public void DinhDuong_reports_the_meals_served_by_days_and_by_quarter()
+        {
+            Patient();
+            Db.Exec("delete from current.chidinhcls; delete from current.dmcls;"
+                + "insert into current.dmcls (macls, tencls, dvt, kho) values ('DD1', 'Cháo', 'suất', 'DV'), ('XN1', 'Công thức máu', 'lần', 'XN');"
+                + "insert into current.chidinhcls (mabn, maba, makb, macls, soluong, chiphint, dath, thangkt, namkt, ngaykcb) values"
+                + " ('BN1', 'BA1', 'KB1', 'DD1', 2, 1, 1, '12', '2026', '2026-12-03 08:00'), ('BN1', 'BA1', 'KB1', 'DD1', 1, 1, 1, '11', '2026', '2026-11-20 08:00'),"
+                + " ('BN1', 'BA1', 'KB1', 'DD1', 5, 1, 0, '12', '2026', '2026-12-04 08:00'), ('BN1', 'BA1', 'KB1', 'XN1', 1, 1, 1, '12', '2026', '2026-12-03 08:00')");
+            var dd = new DinhDuong();
+
+            Assert.Equal("Trần Thị Bình", ((DataRow)Assert.Single(dd.GetTongHopDD(20261201, 20261231, "K01").Rows))["hoten"]);
+            Assert.Equal(2m, ((DataRow)Assert.Single(dd.GetTongHo(20261201, 20261231).Rows))["soluong"]);
+            Assert.Equal(2, dd.GetTongHopQuyNam("('10', '11', '12')", "('2026')").Rows.Count);
+            Assert.Equal(3m, ((DataRow)Assert.Single(dd.GetTongHoQuyNam("('10', '11', '12')", "('2026')").Rows))["soluong"]);
         }
 
         [Fact]

@@ -126,6 +126,42 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void BenhNhan_GetXuatVien_lists_the_patients_moved_into_the_department_or_into_any()
+        {
+            Patients();
+            Db.Exec("delete from current.chuyenphong; insert into current.chuyenphong (mabn, maba, makb, ngaychuyen, madvc, madvn, thangkt, namkt) values"
+                + " ('BN1', 'BA1', 'KB1', '2026-12-02', 'K01', 'K02', '12', '2026'), ('BN2', 'BA2', 'KB2', '2026-12-04', 'K02', 'K01', '12', '2026')");
+            var bn = new BenhNhan("12", "2026", "12", "2026", "K01", "", "bs01", "may1");
+
+            var vao = bn.GetXuatVien("K01", 6, 0);
+            Assert.Equal("BN2", ((System.Data.DataRow)Assert.Single(vao.Rows))["mabn"]);
+            Assert.Equal("Khoa Ngoại", vao.Rows[0]["tendv"]);
+            Assert.Equal("Khoa Nội", vao.Rows[0]["tendvn"]);
+            Assert.Equal(2, bn.GetXuatVien("K01", 6, 1).Rows.Count);
+        }
+
+        [Fact]
+        public void ChinhThongTin_returns_a_discharged_patient_to_treatment_and_sees_the_receipts()
+        {
+            Patients();
+            Db.Exec("delete from current.thuchi; update current.bnnoitru set ravien = 1, ngayrv = '2026-12-05', thangrv = '12', namrv = '2026' where mabn = 'BN1';"
+                + "update current.psdangky set ravien = 1 where mabn = 'BN1';"
+                + "insert into current.thuchi (mabn, makb, noitru, xoa, loai) values ('BN1', 'BA1', 1, 0, 'tu')");
+            var ctt = new ChinhThongTin("12/2026", "12", "2026", "bs01", "may1");
+
+            ctt.DoiTrangThaiRaVien("BN1", "BA1", "Nguyễn Văn An", "bs01", "may1", "2026-12-06 08:00", "Treatment", "ra nhầm");
+
+            Assert.Equal("0/1/2026-12-06 08:00:00", Db.Scalar("select ravien || '/' || travedieutri || '/' || ngaytrave from current.bnnoitru where mabn = 'BN1'"));
+            Assert.Equal(0, Db.Scalar("select ravien from current.psdangky where mabn = 'BN1'"));
+            Assert.True(ctt.KiemTraCoPhieuThu("BN1", "BA1", ""));
+            Assert.False(ctt.KiemTraCoPhieuThu("BN1", "BA1", "pt"));
+            Assert.False(ctt.KiemTraCoPhieuThu("BN2", "BA2", ""));
+            Db.Exec("insert into current.thuchi (mabn, makb, noitru, xoa, loai) values ('BN1', 'BA1', 1, 0, 'pt')");
+            Assert.True(ctt.KiemTraCoPhieuThu("BN1", "BA1", "pt"));
+            Assert.Equal(1, ctt.BNDaDongTienVP("BN1", "BA1"));
+        }
+
+        [Fact]
         public void HSBA_signs_in_and_checks_rights()
         {
             Db.Exec("delete from current.dmnhanvien; insert into current.dmnhanvien (manv, holot, ten, taikhoan, matkhau, trangthai, duockham) values"
