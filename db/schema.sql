@@ -3463,12 +3463,6 @@ CREATE TABLE IF NOT EXISTS current.kbtresosinh (
     thangkt varchar,
     namkt varchar
 );
-CREATE TABLE IF NOT EXISTS current.kbtruyenhoc (
-    mabn varchar,
-    maba varchar,
-    loaitm integer,
-    phanung integer
-);
 CREATE TABLE IF NOT EXISTS current.pshspa (
     mabn varchar,
     makb varchar,

@@ -141,6 +141,16 @@ namespace Program.Tests
             Assert.Equal(1, ls.Rows[0]["hientai"]);
             Assert.Equal("Phạm Dung", ls.Rows[1]["tennv"]);
             Assert.Empty(kb.GetKBPhuKhoa("BN1", "BA9", "HS1"));
+
+            Db.Exec("delete from current.bntruyenmau; delete from current.dmloaitm; insert into current.dmloaitm (loaitm, tenloai) values (1, 'Hồng cầu')");
+            var tm = new DataTable();
+            foreach (var c in new[] { "loaitm", "solan", "phanung" })
+                tm.Columns.Add(c, typeof(int));
+            tm.Rows.Add(1, 2, 0);
+            kb.Insert_BNTruyenMau("BN1", "KB1", "BA1", tm, "HS1");
+            kb.Insert_BNTruyenMau("BN1", "KB1", "BA1", tm, "HS1");
+            Assert.Equal("Hồng cầu", kb.GetKBTruyenMau("BN1", "BA1", "HS1")["tenloai"]);
+            Assert.Equal(1L, Db.Scalar("select count(*) from current.bntruyenmau"));
         }
 
         [Fact]

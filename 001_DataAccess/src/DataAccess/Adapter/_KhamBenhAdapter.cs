@@ -200,7 +200,7 @@ namespace DataAccess.Adapter
         {
             String cmdSQL = "";
 
-            String tbl_c_kbtruyenmau = oTableName.tbl_c_kbtruyenmau;
+            String tbl_c_kbtruyenmau = oTableName.tbl_c_bntruyenmau;
             String tbl_dmloaitm = oTableName.tbl_dmloaitm;
             String tbl_dmphanung = oTableName.tbl_dmphanung;
 
