@@ -2747,3 +2747,87 @@ END $$ LANGUAGE plpgsql;
 CREATE OR REPLACE FUNCTION current.sumtext_concat(text, text) RETURNS text
     AS 'SELECT coalesce($1, '''') || coalesce($2, '''')' LANGUAGE sql IMMUTABLE;
 CREATE OR REPLACE AGGREGATE current.sumtext(text) (SFUNC = current.sumtext_concat, STYPE = text);
+
+-- round 2 d: ToaThuoc, RaToaNT, TongHopToaNTAdapter, QLSuDungThuoc
+ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS toangoaitru numeric;
+ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS ngaytoangoaitru timestamp;
+ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS nhanphieuxv integer;
+ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS oid serial;
+ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS manvn varchar(20);
+ALTER TABLE store.chungtu ADD COLUMN IF NOT EXISTS manvn varchar(20);
+ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS tiendm numeric;
+ALTER TABLE current.dmthebhyt ADD COLUMN IF NOT EXISTS ngaycuoi date;
+ALTER TABLE current.dmthebhyt ADD COLUMN IF NOT EXISTS songay integer;
+ALTER TABLE current.dmthebhyt ADD COLUMN IF NOT EXISTS namkt varchar(4);
+ALTER TABLE current.dmthuoc ADD COLUMN IF NOT EXISTS tienich integer;
+ALTER TABLE current.psspkemtheo ADD COLUMN IF NOT EXISTS tangtheo numeric;
+ALTER TABLE current.psspkemtheo ADD COLUMN IF NOT EXISTS soluongkt numeric;
+ALTER TABLE current.psspkemtheo ADD COLUMN IF NOT EXISTS keotheo numeric;
+ALTER TABLE current.congno ADD COLUMN IF NOT EXISTS thangkt varchar(2);
+ALTER TABLE current.congno ADD COLUMN IF NOT EXISTS namkt varchar(4);
+CREATE TABLE IF NOT EXISTS store.congno (
+    mabn varchar(20),
+    maba varchar(20),
+    chi numeric,
+    miengiam numeric,
+    tamung numeric,
+    thu numeric,
+    xoa integer,
+    thangkt varchar(2),
+    namkt varchar(4)
+);
+CREATE TABLE IF NOT EXISTS current.pskhodb (
+    madt varchar(20),
+    makho varchar(20),
+    noitru numeric(1,0) DEFAULT 0
+);
+CREATE TABLE IF NOT EXISTS current.quyenmatoathuoc (
+    quyen varchar(4),
+    kyhieu varchar(10),
+    tuso varchar(6),
+    denso varchar(6),
+    sohientai varchar(6),
+    sudung integer,
+    ngungsd integer
+);
+CREATE TABLE IF NOT EXISTS current.cauhinh_thuoc_icd (
+    mahh varchar(20),
+    maicd varchar(20)
+);
+CREATE TABLE IF NOT EXISTS current.psttthuoc (
+    mahh varchar(20),
+    mahhtt varchar(20),
+    capdo varchar(20)
+);
+CREATE TABLE IF NOT EXISTS current.dmcapdo (
+    capdo varchar(20),
+    diengiai varchar
+);
+CREATE TABLE IF NOT EXISTS current.dmloaiql (
+    khoql varchar(20),
+    diengiai varchar
+);
+CREATE TABLE IF NOT EXISTS store.pstonkho (
+    mahh varchar(20),
+    giavat numeric,
+    giaxuat numeric,
+    giabhyt numeric,
+    giakc numeric,
+    handung varchar(20),
+    solo varchar(20),
+    visa varchar(20),
+    tondau numeric DEFAULT 0,
+    nhap numeric DEFAULT 0,
+    xuat numeric DEFAULT 0,
+    toncuoi numeric DEFAULT 0,
+    tontt numeric DEFAULT 0,
+    tamnhap numeric DEFAULT 0,
+    tamxuat numeric DEFAULT 0,
+    madv varchar(20),
+    khocp varchar(20),
+    thangkt varchar(2),
+    namkt varchar(4),
+    uutien numeric,
+    xoa integer DEFAULT 0,
+    oid serial
+);

@@ -162,6 +162,7 @@ namespace DataAccess.Adapter
                 sSQL += "     where sohd = '" + pSoHD + "' and COALESCE(xoa,0) =0) ";
                 sSQL += " where COALESCE(a.sohd,'') = '" + pSoHD + "' ";
                 sSQL += " and COALESCE(a.xoa,0) = 0 ";
+                new NpgsqlCommand(sSQL, bsConn).ExecuteNonQuery();
             }
             catch (Exception ex)
             {

@@ -106,7 +106,7 @@ namespace DataAccess.Adapter
                 temp = "select a.kyhieu, a.sohd, a.mahh, a.giavat, a.giaban, a.handung, a.visa, a.solo, " +
                             "a.cachuong,  a.soluong, a.sang, a.trua, a.chieu, a.toi, a.thanhtien, " +
                             "1 as sllan, " +
-                            "b.tenhh, b.dvt, a.cachuong, a.iddienbien, COALESCE(b.duongdung,'') as duongdung, " +
+                            "b.tenhh, b.dvt, a.cachuong, a.iddienbien, COALESCE(dd.duongdung,'') as duongdung, " +
                             "cast(0 as varchar) as trangthai,cast(0 as varchar) as change " +
                     "from " + this.oTableName.tbl_c_pshdxn + " a " +
                     "left outer join current.dmthuoc b on a.mahh = b.mahh " +
@@ -120,7 +120,7 @@ namespace DataAccess.Adapter
             {
                 temp = "select a.kyhieu, a.sohd, a.mahh,b.tenhh, b.dvt, a.giavat, a.giaban, a.handung, " +
                             "a.visa, a.solo, a.soluong, a.sang, a.trua, a.chieu, a.toi, 1 as sllan, " +
-                            "a.thanhtien, a.cachuong, a.iddienbien,COALESCE(b.duongdung,'') as duongdung, " +
+                            "a.thanhtien, a.cachuong, a.iddienbien,COALESCE(dd.duongdung,'') as duongdung, " +
                             "cast(0 as varchar) as trangthai,cast(0 as varchar) as change " +
                     "from " + this.oTableName.tbl_c_pshdxn + " a " +
                     "left outer join current.dmthuoc b on a.mahh = b.mahh " +
