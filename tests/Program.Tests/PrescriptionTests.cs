@@ -105,6 +105,43 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ToaThuoc_reads_lines_with_their_route_syncs_the_total_and_checks_a_new_drug_against_them()
+        {
+            SavedPrescription();
+            Db.Exec("delete from current.dmduongdung; delete from current.psttthuoc; delete from current.dmcapdo; delete from current.cauhinh_thuoc_icd;"
+                + "update current.dmthuoc set madd = 'U' where mahh = 'T1'; insert into current.dmduongdung (madd, duongdung) values ('U', 'Uống');"
+                + "update current.chungtu set thanhtien = 0 where sohd = 'SO1';"
+                + "insert into current.psttthuoc (mahh, mahhtt, capdo) values ('T2', 'T1', '3'); insert into current.dmcapdo (capdo, diengiai) values ('3', 'Nặng');"
+                + "insert into current.cauhinh_thuoc_icd (mahh, maicd) values ('T1', 'J00')");
+            var toa = new ToaThuoc("12", "2026", "K01", "", "bs01", "MAY1", "KC1", "KCC", "K01");
+
+            DataTable ct = toa.GetChungTuDetail("SO1", "BA1");
+            toa.SyncCT_HD("SO1");
+
+            Assert.Equal(new[] { "Uống", "Uống" }, ct.Select().Select(r => (string)r["duongdung"]));
+            Assert.Equal(620m, Db.Scalar("select thanhtien from current.chungtu where sohd = 'SO1'"));
+            Assert.Equal("Paracetamol Cấp độ: Nặng\n", toa.KiemTraTuongTacThuoc(ct, "T2"));
+            Assert.Equal("", toa.KiemTraTuongTacThuoc(ct, "T1"));
+            Assert.True(toa.KiemTraThuocICD("T1", "J00"));
+            Assert.False(toa.KiemTraThuocICD("T1", "J01"));
+        }
+
+        // A year's book of prescription codes runs to 999999, then a new book (next sign) is opened
+        [Fact]
+        public void ToaThuoc_gives_prescription_codes_from_the_years_book_and_opens_the_next_when_full()
+        {
+            Db.Exec("delete from current.quyenmatoathuoc");
+            var toa = new ToaThuoc("12", "2026", "K01", "", "bs01", "MAY1", "KC1", "KCC", "K01");
+
+            Assert.Equal("790016000001-c", toa.getMatoathuoc("2026", "79001", "c"));
+            Assert.Equal("790016000002-c", toa.getMatoathuoc("2026", "79001", "c"));
+            Db.Exec("update current.quyenmatoathuoc set sohientai = '999998'");
+            Assert.Equal("790016999999-c", toa.getMatoathuoc("2026", "79001", "c"));
+            Assert.Equal("790017000001-c", toa.getMatoathuoc("2026", "79001", "c"));
+            Assert.Equal(1L, Db.Scalar("select count(*) from current.quyenmatoathuoc where ngungsd = 1"));
+        }
+
+        [Fact]
         public void RaToaNT_saves_a_discharge_prescription_from_the_lots_and_lists_it()
         {
             Stock();
@@ -163,6 +200,9 @@ namespace Program.Tests
             Assert.Equal("Paracetamol (3), ", phieu.Rows[0]["thuoc"]);
             Assert.Equal("Bơm tiêm (1.50), ", phieu.Rows[0]["vtth"]);
             Assert.False(th.KTSoTHDaIn("000042", Ngay, 1, "K01", "'xbb'"));
+
+            Db.Exec("update current.chungtu set khole = 'KC1' where sohd <> 'HD0'");
+            Assert.Equal(new[] { "HD1", "HD2" }, th.GetNKyToaNT("K01").Select().Select(r => (string)r["sohd"]).OrderBy(x => x));
 
             th.XoaCTLinh("'000042'", 0, "K01", "'xbb'");
             Assert.Equal(2, th.GetChungTu("", "0", "K01", Ngay, 0, 0).Rows.Count);
