@@ -1,9 +1,17 @@
 -- Schema of dbhospital that the built jobs run on: each table, column and function that
 -- their adapters name, typed as the code binds and reads them. Sample rows belong to tests.
--- current: this year's data; store: closed months (the store twins hold the columns of
--- their current tables).
+-- current: this year's data; store: closed months (the tables the code reads or writes there
+-- when CheckKetChuyen finds the month closed); xml130: the insurance XML sending state.
 CREATE SCHEMA IF NOT EXISTS current;
 CREATE SCHEMA IF NOT EXISTS store;
+CREATE SCHEMA IF NOT EXISTS xml130;
+
+CREATE TABLE current.benhan (
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    tomtatkq varchar
+);
 
 CREATE TABLE current.bnnoitru (
     mabn varchar(20),
@@ -133,7 +141,34 @@ CREATE TABLE current.bnnoitru (
     ngaytachthe timestamp,
     thangkt varchar,
     tienthu numeric,
-    tuyenbv integer
+    tuyenbv integer,
+    benhnang integer,
+    cbsv integer,
+    ngaybenh numeric,
+    socv varchar,
+    maicdxml varchar,
+    kqcdoanxml varchar,
+    maicdpxml varchar,
+    ngaytaikham date,
+    ptthuxv numeric,
+    mabac varchar,
+    nhanphieu integer,
+    tthotro integer DEFAULT 0,
+    toangoaitru numeric,
+    ngaytoangoaitru timestamp,
+    nhanphieuxv integer
+);
+
+CREATE TABLE current.bntruyenmau (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    loaitm integer,
+    solan integer,
+    phanung integer,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
 );
 
 CREATE TABLE current.bocls (
@@ -162,6 +197,11 @@ CREATE TABLE current.cauhinh_phong_cls (
     macls varchar
 );
 
+CREATE TABLE current.cauhinh_thuoc_icd (
+    mahh varchar(20),
+    maicd varchar(20)
+);
+
 CREATE TABLE current.cauhinhmay (
     tenmayw varchar(100),
     madv varchar(20),
@@ -185,6 +225,32 @@ CREATE TABLE current.cauhinhxn (
     thutu varchar,
     macls varchar,
     macls37 varchar
+);
+
+CREATE TABLE current.chamsoc (
+    idchamsoc varchar,
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    manv varchar,
+    ngaykcb timestamp,
+    mach numeric,
+    huyetap varchar,
+    nhietdo numeric,
+    nhiptho numeric,
+    chieucao numeric,
+    cannang numeric,
+    maicd varchar,
+    kqcdoan varchar,
+    maicdp varchar,
+    kqcdoanp varchar,
+    ylenh varchar,
+    dienbien varchar,
+    madv varchar,
+    buong varchar,
+    sogiuong varchar,
+    xoa integer,
+    ngayxoa timestamp
 );
 
 CREATE TABLE current.chidinhcls (
@@ -258,7 +324,8 @@ CREATE TABLE current.chidinhcls (
     idpacs varchar,
     intoadieutri integer,
     soct varchar,
-    tamin integer
+    tamin integer,
+    divat varchar
 );
 
 CREATE TABLE current.chidinhnutrition (
@@ -376,7 +443,10 @@ CREATE TABLE current.chungtu (
     solanin integer,
     tamkhoa integer,
     api integer,
-    intoadieutri integer
+    intoadieutri integer,
+    ngayin timestamp,
+    oid serial,
+    manvn varchar(20)
 );
 
 CREATE TABLE current.chuyenphong (
@@ -529,6 +599,23 @@ CREATE TABLE current.clskhoa (
     manv varchar(20)
 );
 
+CREATE TABLE current.cnsong (
+    id varchar,
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    manv varchar,
+    ngay timestamp,
+    mach numeric,
+    huyetap varchar,
+    nhietdo numeric,
+    nhiptho numeric,
+    cannang numeric,
+    madv varchar,
+    xoa integer,
+    ngayxoa timestamp
+);
+
 CREATE TABLE current.congno (
     chi numeric,
     maba varchar,
@@ -536,7 +623,9 @@ CREATE TABLE current.congno (
     miengiam numeric,
     tamung numeric,
     thu numeric,
-    xoa integer
+    xoa integer,
+    thangkt varchar(2),
+    namkt varchar(4)
 );
 
 CREATE TABLE current.ctthuoc (
@@ -589,7 +678,10 @@ CREATE TABLE current.dmbenhvien (
     tenbv varchar(200),
     tuyencmkt integer,
     chuyenvien integer,
-    xoa integer DEFAULT 0
+    xoa integer DEFAULT 0,
+    matinh varchar,
+    masyt varchar,
+    bhyt integer
 );
 
 CREATE TABLE current.dmbo (
@@ -613,6 +705,11 @@ CREATE TABLE current.dmcachdt (
     diengiai varchar
 );
 
+CREATE TABLE current.dmcapdo (
+    capdo varchar(20),
+    diengiai varchar
+);
+
 CREATE TABLE current.dmchamsoc (
     chamsoc varchar(20),
     diengiai varchar(200)
@@ -631,7 +728,8 @@ CREATE TABLE current.dmchucai (
     ptthu numeric,
     ptngansach numeric,
     vanchuyen integer,
-    mathe varchar
+    mathe varchar,
+    songay integer
 );
 
 CREATE TABLE current.dmchucvu (
@@ -692,7 +790,15 @@ CREATE TABLE current.dmcls (
     dinhsuat numeric,
     sophutthuchienylenh numeric,
     sophuttraketqua numeric,
-    batbuoc_mamay numeric
+    batbuoc_mamay numeric,
+    kttutuoi integer,
+    ktdentuoi integer,
+    ccdmaicd varchar,
+    ccdkqcdoan varchar,
+    ktmaicd varchar,
+    ktkqcdoan varchar,
+    covid19 integer,
+    tiendm numeric
 );
 
 CREATE TABLE current.dmcongviecphauthuat (
@@ -702,7 +808,8 @@ CREATE TABLE current.dmcongviecphauthuat (
 
 CREATE TABLE current.dmdantoc (
     madt varchar(20),
-    tendt varchar(100)
+    tendt varchar(100),
+    ma4750 varchar
 );
 
 CREATE TABLE current.dmdapung (
@@ -724,13 +831,19 @@ CREATE TABLE current.dmdoituong (
     madt varchar(20),
     tendt varchar(200),
     bhyt integer,
-    cothe integer
+    cothe integer,
+    cccd_required integer
 );
 
 CREATE TABLE current.dmdoituongkhocp (
     madt varchar(20),
     khocp varchar(20),
     noitru integer
+);
+
+CREATE TABLE current.dmdolot (
+    dolot numeric,
+    diengiai varchar
 );
 
 CREATE TABLE current.dmdonvi (
@@ -750,6 +863,11 @@ CREATE TABLE current.dmdonvi (
 CREATE TABLE current.dmduongdung (
     madd varchar(20),
     duongdung varchar(100)
+);
+
+CREATE TABLE current.dmgiaiphau (
+    magp varchar,
+    tengp varchar
 );
 
 CREATE TABLE current.dmgioitinh (
@@ -792,13 +910,15 @@ CREATE TABLE current.dmicd (
     manhom varchar(20),
     mapl varchar(20),
     xoa numeric,
-    giatri1nam numeric
+    giatri1nam numeric,
+    cdc_loaitru integer
 );
 
 CREATE TABLE current.dmketqua (
     makq varchar,
     tenkq varchar,
-    cong integer
+    cong integer,
+    ma_medisoft varchar
 );
 
 CREATE TABLE current.dmkho (
@@ -822,7 +942,8 @@ CREATE TABLE current.dmkhocp (
     khoaduoc integer,
     dongy integer,
     loai integer,
-    noitru integer
+    noitru integer,
+    khoa integer
 );
 
 CREATE TABLE current.dmloaibv (
@@ -856,6 +977,16 @@ CREATE TABLE current.dmloaipt (
     loai varchar(20)
 );
 
+CREATE TABLE current.dmloaiql (
+    khoql varchar(20),
+    diengiai varchar
+);
+
+CREATE TABLE current.dmloaitm (
+    loaitm integer,
+    tenloai varchar
+);
+
 CREATE TABLE current.dmloaixn (
     loaixn varchar(20),
     diengiai varchar(200)
@@ -871,6 +1002,11 @@ CREATE TABLE current.dmmamay (
     tenmay varchar(200),
     mamay_byt varchar(50),
     khocls varchar(20)
+);
+
+CREATE TABLE current.dmmauda (
+    mauda integer,
+    diengiai varchar
 );
 
 CREATE TABLE current.dmnghe (
@@ -955,6 +1091,16 @@ CREATE TABLE current.dmnutrition (
     maloaipt varchar
 );
 
+CREATE TABLE current.dmoivo (
+    oivo numeric,
+    diengiai varchar
+);
+
+CREATE TABLE current.dmphanung (
+    phanung integer,
+    tenpu varchar
+);
+
 CREATE TABLE current.dmphieuyc (
     phieuyc varchar
 );
@@ -978,9 +1124,19 @@ CREATE TABLE current.dmplbenh (
     tenpl varchar(200)
 );
 
+CREATE TABLE current.dmppde (
+    ppde numeric,
+    tenpp varchar
+);
+
 CREATE TABLE current.dmppdt (
     mappdt varchar(20),
     diengiai varchar(200)
+);
+
+CREATE TABLE current.dmpphoisinh (
+    mapp varchar,
+    tenpp varchar
 );
 
 CREATE TABLE current.dmppvc (
@@ -990,7 +1146,8 @@ CREATE TABLE current.dmppvc (
 
 CREATE TABLE current.dmquocgia (
     maqg varchar(20),
-    tenqg varchar(100)
+    tenqg varchar(100),
+    ma4750 varchar
 );
 
 CREATE TABLE current.dmquyencs (
@@ -1035,7 +1192,15 @@ CREATE TABLE current.dmthebhyt (
     mabvkb varchar,
     manoicap varchar,
     macc varchar,
-    themoi integer
+    themoi integer,
+    ngaycuoi date,
+    songay integer,
+    namkt varchar(4)
+);
+
+CREATE TABLE current.dmthongtingcs (
+    mabn varchar,
+    hotenme varchar
 );
 
 CREATE TABLE current.dmthuoc (
@@ -1061,6 +1226,8 @@ CREATE TABLE current.dmthuoc (
     stent numeric,
     t_trantt integer,
     thuocsd integer,
+    covid19 integer,
+    tienich integer,
     PRIMARY KEY (mahh)
 );
 
@@ -1072,6 +1239,16 @@ CREATE TABLE current.dmtienthai (
 CREATE TABLE current.dmtinh (
     matinh varchar,
     tentinh varchar
+);
+
+CREATE TABLE current.dmtinhtrangkh (
+    tinhtrang numeric,
+    diengiai varchar
+);
+
+CREATE TABLE current.dmtinhtrangoi (
+    tinhtrangoi numeric,
+    diengiai varchar
 );
 
 CREATE TABLE current.dmtoathuoc (
@@ -1086,7 +1263,11 @@ CREATE TABLE current.dmtoathuoc (
     tacdungkmm text,
     chidinh text,
     ktmaicd varchar,
-    ktkqcdoan varchar
+    ktkqcdoan varchar,
+    kttutuoi integer,
+    ktdentuoi integer,
+    ccdmaicd varchar,
+    ccdkqcdoan varchar
 );
 
 CREATE TABLE current.dmtongiao (
@@ -1102,6 +1283,11 @@ CREATE TABLE current.dmttdt (
 CREATE TABLE current.dmttkhisinh (
     ttkhisinh varchar(20),
     diengiai varchar(200)
+);
+
+CREATE TABLE current.dmtuoi (
+    id integer,
+    tendvtuoi varchar
 );
 
 CREATE TABLE current.dmtuongtrinhpt (
@@ -1123,13 +1309,24 @@ CREATE TABLE current.dmxa4750 (
     mahuyen varchar(20),
     tenhuyen varchar(200),
     matinh varchar(20),
-    tentinh varchar(200)
+    tentinh varchar(200),
+    maxa varchar,
+    viettat varchar
 );
 
 CREATE TABLE current.dmxutri (
     maxt varchar(20),
     tenxt varchar(200),
     cong integer
+);
+
+CREATE TABLE current.dshoichan (
+    id varchar,
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    manv varchar,
+    ghichu varchar
 );
 
 CREATE TABLE current.dsphauthuat (
@@ -1208,6 +1405,162 @@ CREATE TABLE current.ekippt (
     thangkt varchar,
     namkt varchar,
     noitru numeric
+);
+
+CREATE TABLE current.hbcnsinhhoat (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    anuong numeric,
+    chaitoc numeric,
+    danhrang numeric,
+    tam numeric,
+    macqa numeric,
+    divs numeric,
+    namns numeric,
+    namnn numeric,
+    dungngoi numeric,
+    tusandl numeric,
+    khanangdc numeric,
+    dungcutg numeric,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+
+CREATE TABLE current.hbhoisinh (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    mabnme varchar,
+    mabame varchar,
+    mapp varchar,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+
+CREATE TABLE current.hbphukhoa (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    lydovv varchar,
+    ngaybenh numeric,
+    qtbenhly varchar,
+    tsbanthan varchar,
+    tsgiadinh varchar,
+    tuoi numeric,
+    tckinh varchar,
+    chuky numeric,
+    songay numeric,
+    luongkinh varchar,
+    ngaycuoi date,
+    daubung numeric,
+    thoidiem numeric,
+    ngaylgd date,
+    tuoilgd numeric,
+    ngayhk date,
+    tuoihk numeric,
+    benhddt varchar,
+    tienthai varchar,
+    manv varchar,
+    ngayba date,
+    mahsba varchar
+);
+
+CREATE TABLE current.hbqtsinhtruong (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    lydovv varchar,
+    ngaybenh numeric,
+    qtbenhly varchar,
+    tsbanthan varchar,
+    tsgiadinh varchar,
+    ttcon numeric,
+    tienthai varchar,
+    ttkhisinh varchar,
+    cannangls numeric,
+    ditatls numeric,
+    maicddt varchar,
+    kqcdoandt varchar,
+    tinhthan varchar,
+    vandong varchar,
+    benhkhac varchar,
+    nuoiduong varchar,
+    caisua numeric,
+    chamsoc varchar,
+    tiemchung varchar,
+    benhdtc varchar,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+
+CREATE TABLE current.hbsankhoa (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    lydovv varchar,
+    ngaybenh numeric,
+    tsbanthan varchar,
+    tsgiadinh varchar,
+    ngaybdk date,
+    ngayktk date,
+    tuoithai numeric,
+    noikt varchar,
+    tiempuv numeric,
+    solantiem numeric,
+    ngaycd timestamp,
+    dauhieu varchar,
+    chuyenbien varchar,
+    namck date,
+    tuoi numeric,
+    tckinh varchar,
+    chuky numeric,
+    songay numeric,
+    luongkinh varchar,
+    ngaylgd date,
+    tuoilgd numeric,
+    benhddt varchar,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+
+CREATE TABLE current.hbtresosinh (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    mabnme varchar,
+    mabame varchar,
+    lydovv varchar,
+    ngaybenh numeric,
+    ngayov date,
+    mausac varchar,
+    cachde numeric,
+    ngayde timestamp,
+    lydoct varchar,
+    tinhtrang numeric,
+    ngaysinh timestamp,
+    apgar1 numeric,
+    apgar5 numeric,
+    apgar10 numeric,
+    cannang numeric,
+    manv varchar,
+    tennv varchar,
+    chucdanh varchar,
+    dinhduong varchar,
+    mabs varchar,
+    ngayba date,
+    mahsba varchar
 );
 
 CREATE TABLE current.hbtsbenh (
@@ -1296,7 +1649,11 @@ CREATE TABLE current.hoichan (
     phanphuphai varchar,
     tuicung varchar,
     sieuam varchar,
-    clskhac varchar
+    clskhac varchar,
+    hinhthuc integer,
+    lydo varchar,
+    iddienbien varchar,
+    ngayxoa timestamp
 );
 
 CREATE TABLE current.hsba (
@@ -1445,6 +1802,349 @@ CREATE TABLE current.icdchuyenkhoa (
     mapl varchar(20)
 );
 
+CREATE TABLE current.kbdieuduong (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    toanthan varchar,
+    bophan varchar,
+    khuyettat varchar,
+    thankinhvd varchar,
+    thankinhpx varchar,
+    thankinhsn varchar,
+    thankinhcg varchar,
+    thankinhct varchar,
+    thankinhrlcn varchar,
+    tuanhoannt varchar,
+    tuanhoantt varchar,
+    tuanhoantm varchar,
+    hohapln varchar,
+    hohapttk varchar,
+    hohapbl varchar,
+    hohapcn varchar,
+    tieuhoabl varchar,
+    tieuhoacn varchar,
+    damd varchar,
+    khopht varchar,
+    khopvv varchar,
+    khoprv varchar,
+    cobl varchar,
+    cocn varchar,
+    codt varchar,
+    bacthu varchar,
+    cotsongbl varchar,
+    cotsongsch varchar,
+    cotsongsti varchar,
+    cotsongcn varchar,
+    tietnieu varchar,
+    coquank varchar,
+    motatt varchar,
+    sau varchar,
+    truoc varchar,
+    nghiengphai varchar,
+    nghiengtrai varchar,
+    canls varchar,
+    tomtatba varchar,
+    phanbiet varchar,
+    vandekt varchar,
+    mucdichdt varchar,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+
+CREATE TABLE current.kbhuyethoc (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    tinhthan varchar,
+    hinhdanh varchar,
+    da varchar,
+    niemmac varchar,
+    trieuchungxh varchar,
+    ltmong varchar,
+    tcphu varchar,
+    tuyengiap varchar,
+    gankt varchar,
+    ganmd varchar,
+    ganbo varchar,
+    ganmg varchar,
+    gandau varchar,
+    lachkt varchar,
+    lachmd varchar,
+    lachbo varchar,
+    lachmg varchar,
+    lachdau varchar,
+    hachvt varchar,
+    hachkt varchar,
+    hachsl varchar,
+    hachdd varchar,
+    hachdau varchar,
+    thankinh varchar,
+    timmach varchar,
+    hohap varchar,
+    tieuhoa varchar,
+    tietnieu varchar,
+    khac varchar,
+    canls varchar,
+    tomtatba varchar,
+    phanbiet varchar,
+    tienluong varchar,
+    huongdt varchar,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+
+CREATE TABLE current.kbmat (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    toanthan varchar,
+    maicdck varchar,
+    kqcdoanck varchar,
+    motabenhck varchar,
+    thilucp varchar,
+    thiluct varchar,
+    thilucpk varchar,
+    thiluctk varchar,
+    nhanapp varchar,
+    nhanapt varchar,
+    nhanappk varchar,
+    nhanaptk varchar,
+    ledaop varchar,
+    ledaot varchar,
+    mimatp varchar,
+    mimatt varchar,
+    ketmacp varchar,
+    ketmact varchar,
+    mathotp varchar,
+    mathott varchar,
+    giacmacp varchar,
+    giacmact varchar,
+    cungmacp varchar,
+    cungmact varchar,
+    tienphongp varchar,
+    tienphongt varchar,
+    mongmatp varchar,
+    mongmatt varchar,
+    phanxadtp varchar,
+    phanxadtt varchar,
+    ttthep varchar,
+    ttthet varchar,
+    ttdichp varchar,
+    ttdicht varchar,
+    anhdtp varchar,
+    anhdtt varchar,
+    nhancaup varchar,
+    nhancaut varchar,
+    hocmatp varchar,
+    hocmatt varchar,
+    daymatp varchar,
+    daymatt varchar,
+    thilucrvp varchar,
+    thilucrvt varchar,
+    thilucrvpk varchar,
+    thilucrvtk varchar,
+    nhanaprvp varchar,
+    nhanaprvt varchar,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+
+CREATE TABLE current.kbmatgl (
+    ledaop varchar,
+    ledaot varchar,
+    mathotp varchar,
+    mathott varchar,
+    mimatp varchar,
+    mimatt varchar,
+    ketmacp varchar,
+    ketmact varchar,
+    cuongtup varchar,
+    cuongtut varchar,
+    seomop varchar,
+    seomot varchar,
+    bongp varchar,
+    bongt varchar,
+    giacmacp varchar,
+    giacmact varchar,
+    tttrongsuotp varchar,
+    tttrongsuott varchar,
+    duongkinhp varchar,
+    duongkinht varchar,
+    docongp varchar,
+    docongt varchar,
+    phunep varchar,
+    phunet varchar,
+    tuap varchar,
+    tuat varchar,
+    cungmacp varchar,
+    cungmact varchar,
+    danloip varchar,
+    danloit varchar,
+    cmseomop varchar,
+    cmseomot varchar,
+    tienphongp varchar,
+    tienphongt varchar,
+    tpdosaup varchar,
+    tpdosaut varchar,
+    herickp varchar,
+    herickt varchar,
+    soitpp varchar,
+    soitpt varchar,
+    motap varchar,
+    motat varchar,
+    sodo varchar,
+    mongmacp varchar,
+    mongmact varchar,
+    mausacp varchar,
+    mausact varchar,
+    thoaihoap varchar,
+    thoaihoat varchar,
+    dongtup varchar,
+    dongtut varchar,
+    sactop varchar,
+    sactot varchar,
+    phanxap varchar,
+    phanxat varchar,
+    tthuytinhp varchar,
+    tthuytinht varchar,
+    ttinhdichp varchar,
+    ttinhdicht varchar,
+    vnlacp varchar,
+    vnlact varchar,
+    nhancaup varchar,
+    nhancaut varchar,
+    daymatp varchar,
+    daymatt varchar,
+    giathip varchar,
+    giathit varchar,
+    lomgaip varchar,
+    lomgait varchar,
+    machmaup varchar,
+    machmaut varchar,
+    sodo2 varchar,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    thangkt varchar,
+    namkt varchar
+);
+
+CREATE TABLE current.kbmatlvn (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    khucxat varchar,
+    khucxas varchar,
+    thiluc varchar,
+    thiluck varchar,
+    nhanap varchar,
+    vnngoailai varchar,
+    vnnoitai varchar,
+    canqt varchar,
+    nhancau varchar,
+    tclac varchar,
+    lacdung varchar,
+    tanhinxa varchar,
+    tanhingan varchar,
+    sanhinxa varchar,
+    sanhingan varchar,
+    skhachquan varchar,
+    schuquan varchar,
+    dongthi varchar,
+    hopthi varchar,
+    bdhopthi varchar,
+    phuthi varchar,
+    vongmac varchar,
+    songthip varchar,
+    songthit varchar,
+    ddsongthi varchar,
+    mimat varchar,
+    mathot varchar,
+    banphant varchar,
+    banphans varchar,
+    trieuchung varchar,
+    hoangdiem varchar,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+
+CREATE TABLE current.kbmatte (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    thilucp varchar,
+    thiluct varchar,
+    thilucpk varchar,
+    thiluctk varchar,
+    nhanapp varchar,
+    nhanapt varchar,
+    choimatp varchar,
+    choimatt varchar,
+    chaynmp varchar,
+    chaynmt varchar,
+    soasp varchar,
+    soast varchar,
+    momatp varchar,
+    momatt varchar,
+    rucmatp varchar,
+    rucmatt varchar,
+    trieuchungp varchar,
+    trieuchungt varchar,
+    mimatp varchar,
+    mimatt varchar,
+    lebop varchar,
+    lebot varchar,
+    ketmatp varchar,
+    ketmact varchar,
+    cungmacp varchar,
+    cungmact varchar,
+    vungriap varchar,
+    vungriat varchar,
+    dkgmp varchar,
+    dkgmt varchar,
+    sdtonthuongp varchar,
+    sdtonthuongt varchar,
+    tienphongp varchar,
+    tienphongt varchar,
+    gtienphongp varchar,
+    gtienphongt varchar,
+    mongmatp varchar,
+    mongmatt varchar,
+    dongtup varchar,
+    dongtut varchar,
+    tthuytinhp varchar,
+    tthuytinht varchar,
+    dichkinhp varchar,
+    dichkinht varchar,
+    nhancaup varchar,
+    nhancaut varchar,
+    vannhanp varchar,
+    vannhant varchar,
+    daymatp varchar,
+    daymatt varchar,
+    manv varchar,
+    ngayba timestamp,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+
 CREATE TABLE current.kbphukhoa (
     mabn varchar,
     makb varchar,
@@ -1466,6 +2166,126 @@ CREATE TABLE current.kbphukhoa (
     mahsba varchar
 );
 
+CREATE TABLE current.kbrhm (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    toanthan varchar,
+    maicdck varchar,
+    kqcdoanck varchar,
+    motabenhck varchar,
+    matphai varchar,
+    matthang varchar,
+    mattrai varchar,
+    hamtren varchar,
+    hong varchar,
+    hamduoi varchar,
+    moi varchar,
+    orang varchar,
+    cungham varchar,
+    vmcung varchar,
+    vmmem varchar,
+    tomtat varchar,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+
+CREATE TABLE current.kbsan (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    ptcu numeric,
+    hinhdangtc varchar,
+    tuthe varchar,
+    chieucaotc numeric,
+    vongbung numeric,
+    concotc varchar,
+    timthai numeric,
+    vu varchar,
+    bishop numeric,
+    amho varchar,
+    amdao varchar,
+    cotc double precision,
+    phanphu varchar,
+    oivo numeric,
+    ngayvo timestamp,
+    mausac varchar,
+    luongoi varchar,
+    ngoi varchar,
+    thengoi varchar,
+    kieuthe varchar,
+    dolot numeric,
+    tangsm varchar,
+    tinhtrangoi numeric,
+    dknhv double precision,
+    mach double precision,
+    nhietdo double precision,
+    huyetap varchar,
+    nhiptho double precision,
+    chieucao double precision,
+    cannang double precision,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+
+CREATE TABLE current.kbthankinh (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    daytksn varchar,
+    daymat varchar,
+    vandong varchar,
+    truonglc varchar,
+    camgiac varchar,
+    trigiac varchar,
+    tuduyht varchar,
+    tuduynd varchar,
+    hanhvicyt varchar,
+    hanhvibn varchar,
+    trinhomm varchar,
+    trinhoth varchar,
+    trinangpt varchar,
+    trinangth varchar,
+    chuy varchar,
+    canls varchar,
+    tomtatba varchar,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+
+CREATE TABLE current.kbtmh (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    toanthan varchar,
+    maicdck varchar,
+    kqcdoanck varchar,
+    motabenhck varchar,
+    mangnhip varchar,
+    mangnhit varchar,
+    muitruoc varchar,
+    muisau varchar,
+    thanhquan varchar,
+    hong varchar,
+    conghiengp varchar,
+    conghiengt varchar,
+    kqtoanthan varchar,
+    manv varchar,
+    ngayba timestamp,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+
 CREATE TABLE current.kbtongquat (
     mabn varchar,
     maba varchar,
@@ -1476,7 +2296,122 @@ CREATE TABLE current.kbtongquat (
     hohap varchar,
     tietnieu varchar,
     bophan varchar,
-    canls varchar
+    canls varchar,
+    kqcls varchar,
+    daxutri varchar,
+    tmh varchar,
+    benhck varchar,
+    danm varchar,
+    hach varchar,
+    vu varchar,
+    timmach varchar,
+    tieuhoa varchar,
+    sinhduc varchar,
+    thankinh varchar,
+    xuongco varchar,
+    noitiet varchar,
+    mat varchar,
+    rhm varchar,
+    dalieu varchar,
+    motatt varchar,
+    kyhieutt varchar,
+    tiledb double precision,
+    thantruoc varchar,
+    thansau varchar,
+    chanphai varchar,
+    chantrai varchar,
+    duiphai varchar,
+    duitrai varchar,
+    mbtphai varchar,
+    mbttrai varchar,
+    lbtphai varchar,
+    lbttrai varchar,
+    ttsuckhoe varchar,
+    phanloai varchar,
+    yeudiem varchar,
+    tomtat varchar,
+    maicd varchar,
+    kqcdoan varchar,
+    maicdp varchar,
+    kqcdoanp varchar,
+    phanbiet varchar,
+    tienluong varchar,
+    huongdt varchar,
+    mach double precision,
+    nhietdo double precision,
+    huyetap varchar,
+    nhiptho double precision,
+    chieucao double precision,
+    cannang double precision,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+
+CREATE TABLE current.kbtqmat (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    toanthan varchar,
+    hohap varchar,
+    xuongkhop varchar,
+    tuanhoan varchar,
+    tietnieu varchar,
+    tieuhoa varchar,
+    tmh varchar,
+    tomtat varchar,
+    maicd varchar,
+    kqcdoan varchar,
+    maicdp varchar,
+    kqcdoanp varchar,
+    phanbiet varchar,
+    tienluong varchar,
+    ppdt varchar,
+    chedoan varchar,
+    kiencu varchar,
+    chamsoc varchar,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+
+CREATE TABLE current.kbtresosinh (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    hotennv varchar,
+    chucvunv varchar,
+    ditat integer,
+    cohm integer,
+    ditatct varchar,
+    maicdvk varchar,
+    kqcdoanvk varchar,
+    toanthan varchar,
+    mauda integer,
+    cannang integer,
+    chieudai integer,
+    vongdau integer,
+    nhietdo integer,
+    nhiptho integer,
+    nghephoi varchar,
+    silveman integer,
+    nhiptim integer,
+    bung varchar,
+    cqsdngoai varchar,
+    xuongkhop varchar,
+    tkphanxa varchar,
+    tktruonglc varchar,
+    canls varchar,
+    tomtatba varchar,
+    cdtheodoi varchar,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
 );
 
 CREATE TABLE current.khambenh (
@@ -1499,7 +2434,16 @@ CREATE TABLE current.khambenh (
     kqcdoanp varchar,
     maxt varchar,
     thangkt varchar,
-    namkt varchar
+    namkt varchar,
+    madv varchar,
+    maphong varchar,
+    mapl varchar,
+    lydo varchar,
+    ngaybenh numeric,
+    tinhtrang numeric,
+    dain numeric,
+    mabv varchar,
+    xoa integer
 );
 
 CREATE TABLE current.lichtruc (
@@ -1600,7 +2544,30 @@ CREATE TABLE current.phauthuat (
     kqcdoanps varchar,
     nhommau varchar,
     rh varchar,
-    ghichu varchar
+    ghichu varchar,
+    phut numeric,
+    mota varchar
+);
+
+CREATE TABLE current.phcn (
+    id varchar,
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    madv varchar,
+    macls varchar,
+    idchidinh varchar,
+    iddienbien varchar,
+    ngay timestamp,
+    manv varchar,
+    phut numeric,
+    mota varchar,
+    taikhoan varchar,
+    tenmay varchar,
+    thangkt varchar,
+    namkt varchar,
+    xoa integer,
+    ngayxoa timestamp
 );
 
 CREATE TABLE current.phieutainan (
@@ -1626,7 +2593,8 @@ CREATE TABLE current.phongmo (
     namsinh date,
     gioitinh integer,
     tinhtrang integer,
-    ngaymo timestamp
+    ngaymo timestamp,
+    madv varchar
 );
 
 CREATE TABLE current.plbenhkhoa (
@@ -1673,7 +2641,12 @@ CREATE TABLE current.psdangky (
     nhietdo numeric,
     xoa integer DEFAULT 0,
     luongtt numeric,
-    tienthu numeric
+    tienthu numeric,
+    vongdau numeric,
+    vongnguc numeric,
+    tungaytd date,
+    denngaytd date,
+    cdoantd varchar
 );
 
 CREATE TABLE current.pshdxn (
@@ -1741,12 +2714,84 @@ CREATE TABLE current.pshdxn (
     ttchinhtoa integer,
     intoadieutri integer,
     khoaso integer,
-    tamin integer
+    tamin integer,
+    oid serial
+);
+
+CREATE TABLE current.pshspa (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    mahspa varchar,
+    soto numeric,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+
+CREATE TABLE current.pskhamha (
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    macls varchar,
+    ngaycd timestamp,
+    ketluan varchar,
+    ketluan_plaintext varchar
+);
+
+CREATE TABLE current.pskhodb (
+    madt varchar(20),
+    makho varchar(20),
+    noitru numeric(1,0) DEFAULT 0
+);
+
+CREATE TABLE current.psmotaxn (
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    macls varchar,
+    ketqua varchar
+);
+
+CREATE TABLE current.psnguoinuoiduong (
+    maba varchar,
+    mabame varchar,
+    ma_bhxh_nnd varchar,
+    ma_the_nnd varchar,
+    ho_ten_nnd varchar,
+    ngaysinh_nnd timestamp,
+    ma_dantoc_nnd varchar,
+    so_cccd_nnd varchar,
+    ngaycap_cccd_nnd timestamp,
+    noicap_cccd_nnd varchar,
+    noi_cu_tru_nnd varchar,
+    ma_quoctich_nnd varchar,
+    id_cu_tru_nnd varchar
+);
+
+CREATE TABLE current.pssinhthiet (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    noitru integer,
+    macls varchar,
+    ngaykcb timestamp,
+    duoclaytu text,
+    dungdichcodinh text,
+    ngaycodinh timestamp,
+    tomtat text,
+    quatrinhdieutri text,
+    nhanxetdaithelaysinhthiet text,
+    ketqualantruoc text,
+    chandoanlamsang text
 );
 
 CREATE TABLE current.psspkemtheo (
     mahh varchar(20),
-    mahhkem varchar(20)
+    mahhkem varchar(20),
+    tangtheo numeric,
+    soluongkt numeric,
+    keotheo numeric
 );
 
 CREATE TABLE current.pstonkho (
@@ -1772,6 +2817,12 @@ CREATE TABLE current.pstonkho (
     uutien numeric,
     xoa integer DEFAULT 0,
     oid serial
+);
+
+CREATE TABLE current.psttthuoc (
+    mahh varchar(20),
+    mahhtt varchar(20),
+    capdo varchar(20)
 );
 
 CREATE TABLE current.qtdieutri (
@@ -1805,11 +2856,35 @@ CREATE TABLE current.qtdieutri (
     tenyhct varchar,
     hb varchar,
     fio2 varchar,
-    giai_doan_benh varchar
+    giai_doan_benh varchar,
+    ylenh varchar
+);
+
+CREATE TABLE current.quyenmatoathuoc (
+    quyen varchar(4),
+    kyhieu varchar(10),
+    tuso varchar(6),
+    denso varchar(6),
+    sohientai varchar(6),
+    sudung integer,
+    ngungsd integer
+);
+
+CREATE TABLE current.socs (
+    stt double precision,
+    nam varchar,
+    tam boolean,
+    dacap boolean
 );
 
 CREATE TABLE current.socv (
     socv varchar(20),
+    tam boolean,
+    dacap boolean
+);
+
+CREATE TABLE current.soluutru (
+    stt numeric,
     tam boolean,
     dacap boolean
 );
@@ -1871,7 +2946,7 @@ CREATE TABLE current.thangkt (
 
 CREATE TABLE current.thuchi (
     khct integer,
-    loai integer,
+    loai varchar,
     lydo varchar,
     mabn varchar,
     makb varchar,
@@ -1881,7 +2956,32 @@ CREATE TABLE current.thuchi (
     soct varchar,
     taikhoan varchar,
     thucthu numeric,
-    xoa integer
+    xoa integer,
+    noitru integer
+);
+
+CREATE TABLE current.tkbamat (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    qtbenhly varchar,
+    canls varchar,
+    ppdieutri varchar,
+    thilucp varchar,
+    thiluct varchar,
+    thilucpk varchar,
+    thiluctk varchar,
+    nhanapp varchar,
+    nhanapt varchar,
+    ttravien varchar,
+    huongdt varchar,
+    nguoigiao varchar,
+    nguoinhan varchar,
+    manv varchar,
+    ngayba date,
+    mahsba varchar,
+    thangkt varchar,
+    namkt varchar
 );
 
 CREATE TABLE current.tkdatatemp (
@@ -1907,6 +3007,76 @@ CREATE TABLE current.tkdatatemp (
     madv varchar(20),
     da_can_kho integer,
     tutruc varchar(20)
+);
+
+CREATE TABLE current.tksanbd (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    ngayvb timestamp,
+    ssngaysinh timestamp,
+    ssapgar1 numeric,
+    ssapgar5 numeric,
+    ssapgar10 numeric,
+    sscannang numeric,
+    sschieucao numeric,
+    ssvongdau numeric,
+    ssdonthai numeric,
+    ssdathai numeric,
+    sstatbs numeric,
+    sscohm numeric,
+    sstentatbs varchar,
+    sstttre varchar,
+    ssxuly varchar,
+    rrau numeric,
+    rngaysr timestamp,
+    rcachsr varchar,
+    rmatmang varchar,
+    rmatmui varchar,
+    rbanhrau varchar,
+    rcannang numeric,
+    rraucc numeric,
+    rcdcr numeric,
+    rchaymauss numeric,
+    rmaumat numeric,
+    rkiemsoattc numeric,
+    rxuly varchar,
+    sdda varchar,
+    sdniemmac varchar,
+    sdppde numeric,
+    sdlydoct varchar,
+    sdtangsm numeric,
+    sdppkhau varchar,
+    sdsmkhau numeric,
+    sdcotc numeric,
+    sdmach numeric,
+    sdnhietdo numeric,
+    sdhuyetap varchar,
+    sdnhiptho numeric,
+    manv varchar,
+    ngayba timestamp,
+    mahsba varchar,
+    nguoitheodoi varchar,
+    chucdanh varchar,
+    maicdtpt varchar,
+    kqcdoantpt varchar,
+    maicdspt varchar,
+    kqcdoanspt varchar,
+    thangkt varchar,
+    namkt varchar
+);
+
+CREATE TABLE current.tksanbdphauthuat (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    id varchar,
+    ngaypt timestamp,
+    mappvc varchar,
+    mabspt varchar,
+    mabsgm varchar,
+    thangkt varchar,
+    namkt varchar
 );
 
 CREATE TABLE current.toabacsi (
@@ -1945,7 +3115,48 @@ CREATE TABLE current.tomtatba (
     ngaylap date,
     manv varchar,
     makhoa varchar,
-    xoa integer DEFAULT 0
+    xoa integer DEFAULT 0,
+    dienbiencls varchar,
+    xetnghiem varchar,
+    danhgia varchar,
+    buong varchar,
+    giuong varchar,
+    maicd varchar,
+    kqcdoan varchar,
+    maicdp varchar,
+    kqcdoanp varchar,
+    qtbenhly varchar,
+    tsbenh varchar,
+    dhlamsang varchar,
+    ppdieutri integer,
+    ppdieutri_ghichu varchar,
+    pttt integer,
+    pttt_ghichu varchar
+);
+
+CREATE TABLE current.tongket15 (
+    id varchar,
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    ngaysk timestamp,
+    manv varchar,
+    maicd varchar,
+    kqcdoan varchar,
+    maicdp varchar,
+    kqcdoanp varchar,
+    dienbien varchar,
+    xetnghiem varchar,
+    qtdieutri varchar,
+    dgketqua varchar,
+    huongdieutri varchar,
+    buong varchar,
+    giuong varchar,
+    madv varchar,
+    taikhoan varchar,
+    tenmay varchar,
+    xoa integer,
+    ngayxoa timestamp
 );
 
 CREATE TABLE current.tongketba (
@@ -1974,6 +3185,68 @@ CREATE TABLE current.tongketba (
     manv varchar,
     ngayba date,
     mahsba varchar,
+    thangkt varchar,
+    namkt varchar
+);
+
+CREATE TABLE current.truyendich (
+    id varchar,
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    ngayth timestamp,
+    tocdo double precision,
+    giobd timestamp,
+    giokt timestamp,
+    mabs varchar,
+    mayt varchar,
+    madv varchar,
+    taikhoan varchar,
+    tenmay varchar,
+    thangkt varchar,
+    namkt varchar,
+    xoa integer,
+    ngayxoa timestamp
+);
+
+CREATE TABLE current.truyendichct (
+    id varchar,
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    ngayth timestamp,
+    mahh varchar,
+    solo varchar,
+    soluong double precision,
+    mabs varchar,
+    mayt varchar,
+    madv varchar,
+    taikhoan varchar,
+    tenmay varchar,
+    thangkt varchar,
+    namkt varchar,
+    xoa integer,
+    ngayxoa timestamp
+);
+
+CREATE TABLE current.tssankhoa (
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    lanthai numeric,
+    nam numeric,
+    dedt numeric,
+    say numeric,
+    hut numeric,
+    nao numeric,
+    covac numeric,
+    chuantc numeric,
+    chuatrung numeric,
+    thaicl numeric,
+    conhs numeric,
+    cannang double precision,
+    ppde numeric,
+    taibien numeric,
     thangkt varchar,
     namkt varchar
 );
@@ -2020,7 +3293,41 @@ CREATE TABLE current.ttcon (
     ptthu integer,
     tuoi integer,
     tuyen integer,
-    vanchuyen integer
+    vanchuyen integer,
+    thutu varchar,
+    taikhoan varchar,
+    tenmay varchar,
+    thangkt varchar,
+    namkt varchar,
+    ngaychinh timestamp,
+    socon numeric,
+    tendudinh varchar,
+    soconsong numeric,
+    hotencha varchar,
+    noisinh varchar,
+    ghichu varchar,
+    dienbien varchar,
+    thetam integer,
+    lan_sinh numeric,
+    sinhcon_phauthuat numeric,
+    sinhcon_duoi32tuan numeric,
+    ngayxoa timestamp,
+    solanin integer,
+    dagui integer,
+    tenbvdk varchar,
+    manoicap varchar,
+    tennoicap varchar,
+    tienhotro numeric,
+    tienthu_ktc numeric,
+    tuyenbv numeric,
+    mahongheo varchar,
+    dtss varchar,
+    ngaymienct date,
+    thongtuyen7312 numeric,
+    tuyenxml integer,
+    sdnguonkhac integer,
+    ngaymienct_ketthuc date,
+    ngay5nam date
 );
 
 CREATE TABLE store.bnnoitru (
@@ -2151,7 +3458,45 @@ CREATE TABLE store.bnnoitru (
     ngaytachthe timestamp,
     thangkt varchar,
     tienthu numeric,
-    tuyenbv integer
+    tuyenbv integer,
+    benhnang integer,
+    cbsv integer,
+    ngaybenh numeric,
+    socv varchar,
+    maicdxml varchar,
+    kqcdoanxml varchar,
+    maicdpxml varchar,
+    ngaytaikham date,
+    ptthuxv numeric,
+    mabac varchar,
+    nhanphieu integer,
+    tthotro integer DEFAULT 0
+);
+
+CREATE TABLE store.chamsoc (
+    idchamsoc varchar,
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    manv varchar,
+    ngaykcb timestamp,
+    mach numeric,
+    huyetap varchar,
+    nhietdo numeric,
+    nhiptho numeric,
+    chieucao numeric,
+    cannang numeric,
+    maicd varchar,
+    kqcdoan varchar,
+    maicdp varchar,
+    kqcdoanp varchar,
+    ylenh varchar,
+    dienbien varchar,
+    madv varchar,
+    buong varchar,
+    sogiuong varchar,
+    xoa integer,
+    ngayxoa timestamp
 );
 
 CREATE TABLE store.chidinhcls (
@@ -2228,6 +3573,30 @@ CREATE TABLE store.chidinhcls (
     tamin integer
 );
 
+CREATE TABLE store.chinhdoituong (
+    mabn varchar,
+    makb varchar,
+    maba varchar,
+    madt_bd varchar,
+    mathe_bd varchar,
+    ngaybd_bd date,
+    ngaykt_bd date,
+    mabvdk_bd varchar,
+    madt varchar,
+    mathe varchar,
+    ngaybd date,
+    ngaykt date,
+    mabvdk varchar,
+    ngaychinh timestamp,
+    taikhoan varchar,
+    tenmay varchar,
+    lydo varchar,
+    madv varchar,
+    thangkt varchar,
+    namkt varchar,
+    noitru numeric
+);
+
 CREATE TABLE store.chungtu (
     sohd varchar(20),
     makh varchar(20),
@@ -2299,7 +3668,8 @@ CREATE TABLE store.chungtu (
     solanin integer,
     tamkhoa integer,
     api integer,
-    intoadieutri integer
+    intoadieutri integer,
+    manvn varchar(20)
 );
 
 CREATE TABLE store.chuyenphong (
@@ -2402,6 +3772,42 @@ CREATE TABLE store.chuyenvienlao (
     ngayxoa timestamp
 );
 
+CREATE TABLE store.cnsong (
+    id varchar,
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    manv varchar,
+    ngay timestamp,
+    mach numeric,
+    huyetap varchar,
+    nhietdo numeric,
+    nhiptho numeric,
+    cannang numeric,
+    madv varchar,
+    xoa integer,
+    ngayxoa timestamp
+);
+
+CREATE TABLE store.congno (
+    chi numeric,
+    maba varchar,
+    mabn varchar,
+    miengiam numeric,
+    tamung numeric,
+    thu numeric,
+    xoa integer
+);
+
+CREATE TABLE store.dshoichan (
+    id varchar,
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    manv varchar,
+    ghichu varchar
+);
+
 CREATE TABLE store.dutru (
     madv varchar(20),
     sohd varchar(20),
@@ -2460,6 +3866,72 @@ CREATE TABLE store.ekippt (
     thangkt varchar,
     namkt varchar,
     noitru numeric
+);
+
+CREATE TABLE store.hoichan (
+    id varchar,
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    ngay timestamp,
+    buong varchar,
+    giuong varchar,
+    mact varchar,
+    matk varchar,
+    dienbien varchar,
+    ketluan varchar,
+    huongdt varchar,
+    ghichu varchar,
+    thangkt varchar,
+    namkt varchar,
+    noitru integer,
+    madv varchar,
+    taikhoan varchar,
+    tenmay varchar,
+    maicd varchar,
+    kqcdoan varchar,
+    maicdp varchar,
+    kqcdoanp varchar,
+    hoptai varchar,
+    ychoichan varchar,
+    tiensu varchar,
+    tinhtrang varchar,
+    chandoantd varchar,
+    nguyennhan varchar,
+    chamsoc varchar,
+    mabs varchar,
+    tdhoichan varchar,
+    huongdt2 varchar,
+    loaihc integer,
+    xoa integer,
+    para varchar,
+    dusanh date,
+    sanphu varchar,
+    huyetap varchar,
+    mach integer,
+    nhietdo numeric,
+    nhiptho numeric,
+    vongbung numeric,
+    becaotc numeric,
+    timthai numeric,
+    cotucung numeric,
+    cotucungtxt varchar,
+    kinhchot date,
+    tim varchar,
+    phoi varchar,
+    bung varchar,
+    niem varchar,
+    amdao varchar,
+    thantucung varchar,
+    phanphutrai varchar,
+    phanphuphai varchar,
+    tuicung varchar,
+    sieuam varchar,
+    clskhac varchar,
+    hinhthuc integer,
+    lydo varchar,
+    iddienbien varchar,
+    ngayxoa timestamp
 );
 
 CREATE TABLE store.phauthuat (
@@ -2556,7 +4028,12 @@ CREATE TABLE store.psdangky (
     nhietdo numeric,
     xoa integer,
     luongtt numeric,
-    tienthu numeric
+    tienthu numeric,
+    vongdau numeric,
+    vongnguc numeric,
+    tungaytd date,
+    denngaytd date,
+    cdoantd varchar
 );
 
 CREATE TABLE store.pshdxn (
@@ -2627,6 +4104,31 @@ CREATE TABLE store.pshdxn (
     tamin integer
 );
 
+CREATE TABLE store.pstonkho (
+    mahh varchar(20),
+    giavat numeric,
+    giaxuat numeric,
+    giabhyt numeric,
+    giakc numeric,
+    handung varchar(20),
+    solo varchar(20),
+    visa varchar(20),
+    tondau numeric DEFAULT 0,
+    nhap numeric DEFAULT 0,
+    xuat numeric DEFAULT 0,
+    toncuoi numeric DEFAULT 0,
+    tontt numeric DEFAULT 0,
+    tamnhap numeric DEFAULT 0,
+    tamxuat numeric DEFAULT 0,
+    madv varchar(20),
+    khocp varchar(20),
+    thangkt varchar(2),
+    namkt varchar(4),
+    uutien numeric,
+    xoa integer DEFAULT 0,
+    oid serial
+);
+
 CREATE TABLE store.qtdieutri (
     mabn varchar,
     maba varchar,
@@ -2658,7 +4160,8 @@ CREATE TABLE store.qtdieutri (
     tenyhct varchar,
     hb varchar,
     fio2 varchar,
-    giai_doan_benh varchar
+    giai_doan_benh varchar,
+    ylenh varchar
 );
 
 CREATE TABLE store.tainan (
@@ -2695,6 +4198,71 @@ CREATE TABLE store.tainan (
     mahsba varchar
 );
 
+CREATE TABLE store.tongket15 (
+    id varchar,
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    ngaysk timestamp,
+    manv varchar,
+    maicd varchar,
+    kqcdoan varchar,
+    maicdp varchar,
+    kqcdoanp varchar,
+    dienbien varchar,
+    xetnghiem varchar,
+    qtdieutri varchar,
+    dgketqua varchar,
+    huongdieutri varchar,
+    buong varchar,
+    giuong varchar,
+    madv varchar,
+    taikhoan varchar,
+    tenmay varchar,
+    xoa integer,
+    ngayxoa timestamp
+);
+
+CREATE TABLE store.truyendich (
+    id varchar,
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    ngayth timestamp,
+    tocdo double precision,
+    giobd timestamp,
+    giokt timestamp,
+    mabs varchar,
+    mayt varchar,
+    madv varchar,
+    taikhoan varchar,
+    tenmay varchar,
+    thangkt varchar,
+    namkt varchar,
+    xoa integer,
+    ngayxoa timestamp
+);
+
+CREATE TABLE store.truyendichct (
+    id varchar,
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    ngayth timestamp,
+    mahh varchar,
+    solo varchar,
+    soluong double precision,
+    mabs varchar,
+    mayt varchar,
+    madv varchar,
+    taikhoan varchar,
+    tenmay varchar,
+    thangkt varchar,
+    namkt varchar,
+    xoa integer,
+    ngayxoa timestamp
+);
+
 CREATE TABLE store.ttcon (
     mabnme varchar,
     mabame varchar,
@@ -2706,7 +4274,79 @@ CREATE TABLE store.ttcon (
     mayhct varchar,
     tenyhct varchar,
     iddienbien varchar,
-    manv varchar
+    manv varchar,
+    maba varchar(20),
+    quyen varchar(20),
+    so varchar(20),
+    xoa integer,
+    hienthi numeric,
+    sksp varchar,
+    nguoidd varchar,
+    ngaysinh timestamp,
+    cannang numeric,
+    gioitinh numeric,
+    chieucao numeric,
+    suckhoe varchar,
+    conthumay numeric,
+    diachi varchar,
+    dvtuoi integer,
+    giayks varchar,
+    hoten varchar,
+    mabvdk varchar,
+    macc varchar,
+    madt varchar,
+    makbme varchar,
+    mathe varchar,
+    mienchitra numeric,
+    namsinh integer,
+    ngaybd timestamp,
+    ngaykt timestamp,
+    ptngansach numeric,
+    ptthu integer,
+    tuoi integer,
+    tuyen integer,
+    vanchuyen integer,
+    thutu varchar,
+    taikhoan varchar,
+    tenmay varchar,
+    thangkt varchar,
+    namkt varchar,
+    ngaychinh timestamp,
+    socon numeric,
+    tendudinh varchar,
+    soconsong numeric,
+    hotencha varchar,
+    noisinh varchar,
+    ghichu varchar,
+    dienbien varchar,
+    thetam integer,
+    lan_sinh numeric,
+    sinhcon_phauthuat numeric,
+    sinhcon_duoi32tuan numeric,
+    ngayxoa timestamp,
+    solanin integer,
+    dagui integer,
+    tenbvdk varchar,
+    manoicap varchar,
+    tennoicap varchar,
+    tienhotro numeric,
+    tienthu_ktc numeric,
+    tuyenbv numeric,
+    mahongheo varchar,
+    dtss varchar,
+    ngaymienct date,
+    thongtuyen7312 numeric,
+    tuyenxml integer,
+    sdnguonkhac integer,
+    ngaymienct_ketthuc date,
+    ngay5nam date
+);
+
+CREATE TABLE xml130.psxml (
+    mabn varchar,
+    maba varchar,
+    makb varchar,
+    daguibhxh integer
 );
 
 -- current.isnull(value, default): coalesce under the name the SQL calls
@@ -2748,1219 +4388,3 @@ END $$ LANGUAGE plpgsql;
 CREATE OR REPLACE FUNCTION current.sumtext_concat(text, text) RETURNS text
     AS 'SELECT coalesce($1, '''') || coalesce($2, '''')' LANGUAGE sql IMMUTABLE;
 CREATE OR REPLACE AGGREGATE current.sumtext(text) (SFUNC = current.sumtext_concat, STYPE = text);
-
--- round 2 b: KhamBenh
-CREATE TABLE IF NOT EXISTS current.soluutru (
-    stt numeric,
-    tam boolean,
-    dacap boolean
-);
-CREATE TABLE IF NOT EXISTS current.dmgiaiphau (
-    magp varchar,
-    tengp varchar
-);
-CREATE TABLE IF NOT EXISTS current.pssinhthiet (
-    mabn varchar,
-    makb varchar,
-    maba varchar,
-    noitru integer,
-    macls varchar,
-    ngaykcb timestamp,
-    duoclaytu text,
-    dungdichcodinh text,
-    ngaycodinh timestamp,
-    tomtat text,
-    quatrinhdieutri text,
-    nhanxetdaithelaysinhthiet text,
-    ketqualantruoc text,
-    chandoanlamsang text
-);
-CREATE TABLE IF NOT EXISTS current.benhan (
-    mabn varchar,
-    maba varchar,
-    makb varchar,
-    tomtatkq varchar
-);
-CREATE TABLE IF NOT EXISTS current.pskhamha (
-    mabn varchar,
-    maba varchar,
-    makb varchar,
-    macls varchar,
-    ngaycd timestamp,
-    ketluan varchar,
-    ketluan_plaintext varchar
-);
-CREATE TABLE IF NOT EXISTS current.psmotaxn (
-    mabn varchar,
-    maba varchar,
-    makb varchar,
-    macls varchar,
-    ketqua varchar
-);
-CREATE TABLE IF NOT EXISTS store.congno (
-    chi numeric,
-    maba varchar,
-    mabn varchar,
-    miengiam numeric,
-    tamung numeric,
-    thu numeric,
-    xoa integer
-);
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS benhnang integer;
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS cbsv integer;
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS ngaybenh numeric;
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS socv varchar;
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS maicdxml varchar;
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS kqcdoanxml varchar;
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS maicdpxml varchar;
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS ngaytaikham date;
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS ptthuxv numeric;
-ALTER TABLE store.bnnoitru ADD COLUMN IF NOT EXISTS benhnang integer;
-ALTER TABLE store.bnnoitru ADD COLUMN IF NOT EXISTS cbsv integer;
-ALTER TABLE store.bnnoitru ADD COLUMN IF NOT EXISTS ngaybenh numeric;
-ALTER TABLE store.bnnoitru ADD COLUMN IF NOT EXISTS socv varchar;
-ALTER TABLE store.bnnoitru ADD COLUMN IF NOT EXISTS maicdxml varchar;
-ALTER TABLE store.bnnoitru ADD COLUMN IF NOT EXISTS kqcdoanxml varchar;
-ALTER TABLE store.bnnoitru ADD COLUMN IF NOT EXISTS maicdpxml varchar;
-ALTER TABLE store.bnnoitru ADD COLUMN IF NOT EXISTS ngaytaikham date;
-ALTER TABLE store.bnnoitru ADD COLUMN IF NOT EXISTS ptthuxv numeric;
-ALTER TABLE current.psdangky ADD COLUMN IF NOT EXISTS vongdau numeric;
-ALTER TABLE current.psdangky ADD COLUMN IF NOT EXISTS vongnguc numeric;
-ALTER TABLE current.psdangky ADD COLUMN IF NOT EXISTS tungaytd date;
-ALTER TABLE current.psdangky ADD COLUMN IF NOT EXISTS denngaytd date;
-ALTER TABLE store.psdangky ADD COLUMN IF NOT EXISTS vongdau numeric;
-ALTER TABLE store.psdangky ADD COLUMN IF NOT EXISTS vongnguc numeric;
-ALTER TABLE store.psdangky ADD COLUMN IF NOT EXISTS tungaytd date;
-ALTER TABLE store.psdangky ADD COLUMN IF NOT EXISTS denngaytd date;
-ALTER TABLE current.qtdieutri ADD COLUMN IF NOT EXISTS ylenh varchar;
-ALTER TABLE store.qtdieutri ADD COLUMN IF NOT EXISTS ylenh varchar;
-ALTER TABLE current.pshdxn ADD COLUMN IF NOT EXISTS oid serial;
-ALTER TABLE current.chidinhcls ADD COLUMN IF NOT EXISTS divat varchar;
-ALTER TABLE current.khambenh ADD COLUMN IF NOT EXISTS madv varchar;
-ALTER TABLE current.khambenh ADD COLUMN IF NOT EXISTS maphong varchar;
-ALTER TABLE current.khambenh ADD COLUMN IF NOT EXISTS mapl varchar;
-ALTER TABLE current.khambenh ADD COLUMN IF NOT EXISTS lydo varchar;
-ALTER TABLE current.khambenh ADD COLUMN IF NOT EXISTS ngaybenh numeric;
-ALTER TABLE current.khambenh ADD COLUMN IF NOT EXISTS tinhtrang numeric;
-ALTER TABLE current.khambenh ADD COLUMN IF NOT EXISTS dain numeric;
-ALTER TABLE current.khambenh ADD COLUMN IF NOT EXISTS mabv varchar;
-ALTER TABLE current.khambenh ADD COLUMN IF NOT EXISTS xoa integer;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS kqcls varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS daxutri varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS tmh varchar;
-ALTER TABLE current.dmkhocp ADD COLUMN IF NOT EXISTS khoa integer;
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS kttutuoi integer;
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS ktdentuoi integer;
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS ccdmaicd varchar;
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS ccdkqcdoan varchar;
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS ktmaicd varchar;
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS ktkqcdoan varchar;
-ALTER TABLE current.dmtoathuoc ADD COLUMN IF NOT EXISTS kttutuoi integer;
-ALTER TABLE current.dmtoathuoc ADD COLUMN IF NOT EXISTS ktdentuoi integer;
-ALTER TABLE current.dmtoathuoc ADD COLUMN IF NOT EXISTS ccdmaicd varchar;
-ALTER TABLE current.dmtoathuoc ADD COLUMN IF NOT EXISTS ccdkqcdoan varchar;
-ALTER TABLE current.dmicd ADD COLUMN IF NOT EXISTS cdc_loaitru integer;
-ALTER TABLE current.dmchucai ADD COLUMN IF NOT EXISTS songay integer;
-ALTER TABLE current.phongmo ADD COLUMN IF NOT EXISTS madv varchar;
-
--- round 2 a: ThongTinBenhNhan
--- care sheets, infusions, 15-day summaries, vital signs (current, and store by closed month)
-CREATE TABLE IF NOT EXISTS current.chamsoc (
-    idchamsoc varchar, mabn varchar, maba varchar, makb varchar, manv varchar, ngaykcb timestamp,
-    mach numeric, huyetap varchar, nhietdo numeric, nhiptho numeric, chieucao numeric, cannang numeric,
-    maicd varchar, kqcdoan varchar, maicdp varchar, kqcdoanp varchar, ylenh varchar, dienbien varchar,
-    madv varchar, buong varchar, sogiuong varchar, xoa integer, ngayxoa timestamp
-);
-CREATE TABLE IF NOT EXISTS current.truyendich (
-    id varchar, mabn varchar, maba varchar, makb varchar, ngayth timestamp, tocdo double precision,
-    giobd timestamp, giokt timestamp, mabs varchar, mayt varchar, madv varchar, taikhoan varchar, tenmay varchar,
-    thangkt varchar, namkt varchar, xoa integer, ngayxoa timestamp
-);
-CREATE TABLE IF NOT EXISTS current.truyendichct (
-    id varchar, mabn varchar, maba varchar, makb varchar, ngayth timestamp, mahh varchar, solo varchar,
-    soluong double precision, mabs varchar, mayt varchar, madv varchar, taikhoan varchar, tenmay varchar,
-    thangkt varchar, namkt varchar, xoa integer, ngayxoa timestamp
-);
-CREATE TABLE IF NOT EXISTS current.tongket15 (
-    id varchar, mabn varchar, maba varchar, makb varchar, ngaysk timestamp, manv varchar, maicd varchar,
-    kqcdoan varchar, maicdp varchar, kqcdoanp varchar, dienbien varchar, xetnghiem varchar, qtdieutri varchar,
-    dgketqua varchar, huongdieutri varchar, buong varchar, giuong varchar, madv varchar, taikhoan varchar,
-    tenmay varchar, xoa integer, ngayxoa timestamp
-);
-CREATE TABLE IF NOT EXISTS current.cnsong (
-    id varchar, mabn varchar, maba varchar, makb varchar, manv varchar, ngay timestamp, mach numeric,
-    huyetap varchar, nhietdo numeric, nhiptho numeric, cannang numeric, madv varchar, xoa integer, ngayxoa timestamp
-);
-CREATE TABLE IF NOT EXISTS current.dshoichan (
-    id varchar, mabn varchar, maba varchar, makb varchar, manv varchar, ghichu varchar
-);
-ALTER TABLE current.hoichan ADD COLUMN IF NOT EXISTS hinhthuc integer;
-ALTER TABLE current.hoichan ADD COLUMN IF NOT EXISTS lydo varchar;
-ALTER TABLE current.hoichan ADD COLUMN IF NOT EXISTS iddienbien varchar;
-ALTER TABLE current.hoichan ADD COLUMN IF NOT EXISTS ngayxoa timestamp;
-CREATE TABLE IF NOT EXISTS store.chamsoc (LIKE current.chamsoc);
-CREATE TABLE IF NOT EXISTS store.truyendich (LIKE current.truyendich);
-CREATE TABLE IF NOT EXISTS store.truyendichct (LIKE current.truyendichct);
-CREATE TABLE IF NOT EXISTS store.tongket15 (LIKE current.tongket15);
-CREATE TABLE IF NOT EXISTS store.cnsong (LIKE current.cnsong);
-CREATE TABLE IF NOT EXISTS store.dshoichan (LIKE current.dshoichan);
-CREATE TABLE IF NOT EXISTS store.hoichan (LIKE current.hoichan);
-CREATE TABLE IF NOT EXISTS store.chinhdoituong (LIKE current.chinhdoituong);
--- rehabilitation sheets (current only)
-CREATE TABLE IF NOT EXISTS current.phcn (
-    id varchar, mabn varchar, maba varchar, makb varchar, madv varchar, macls varchar, idchidinh varchar,
-    iddienbien varchar, ngay timestamp, manv varchar, phut numeric, mota varchar, taikhoan varchar,
-    tenmay varchar, thangkt varchar, namkt varchar, xoa integer, ngayxoa timestamp
-);
-ALTER TABLE current.phauthuat ADD COLUMN IF NOT EXISTS phut numeric;
-ALTER TABLE current.phauthuat ADD COLUMN IF NOT EXISTS mota varchar;
--- newborns: the child's record and card, the foster parent, birth certificate numbers
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS thutu varchar;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS taikhoan varchar;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS tenmay varchar;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS thangkt varchar;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS namkt varchar;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS ngaychinh timestamp;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS socon numeric;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS tendudinh varchar;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS soconsong numeric;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS hotencha varchar;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS noisinh varchar;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS ghichu varchar;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS dienbien varchar;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS thetam integer;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS lan_sinh numeric;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS sinhcon_phauthuat numeric;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS sinhcon_duoi32tuan numeric;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS ngayxoa timestamp;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS solanin integer;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS dagui integer;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS tenbvdk varchar;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS manoicap varchar;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS tennoicap varchar;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS tienhotro numeric;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS tienthu_ktc numeric;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS tuyenbv numeric;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS mahongheo varchar;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS dtss varchar;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS ngaymienct date;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS thongtuyen7312 numeric;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS tuyenxml integer;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS sdnguonkhac integer;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS ngaymienct_ketthuc date;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS ngay5nam date;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS maba varchar(20);
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS quyen varchar(20);
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS so varchar(20);
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS xoa integer;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS hienthi numeric;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS sksp varchar;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS nguoidd varchar;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS ngaysinh timestamp;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS cannang numeric;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS gioitinh numeric;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS chieucao numeric;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS suckhoe varchar;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS conthumay numeric;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS diachi varchar;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS dvtuoi integer;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS giayks varchar;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS hoten varchar;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS mabvdk varchar;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS macc varchar;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS madt varchar;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS makbme varchar;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS mathe varchar;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS mienchitra numeric;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS namsinh integer;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS ngaybd timestamp;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS ngaykt timestamp;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS ptngansach numeric;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS ptthu integer;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS tuoi integer;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS tuyen integer;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS vanchuyen integer;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS thutu varchar;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS taikhoan varchar;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS tenmay varchar;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS thangkt varchar;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS namkt varchar;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS ngaychinh timestamp;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS socon numeric;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS tendudinh varchar;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS soconsong numeric;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS hotencha varchar;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS noisinh varchar;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS ghichu varchar;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS dienbien varchar;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS thetam integer;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS lan_sinh numeric;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS sinhcon_phauthuat numeric;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS sinhcon_duoi32tuan numeric;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS ngayxoa timestamp;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS solanin integer;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS dagui integer;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS tenbvdk varchar;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS manoicap varchar;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS tennoicap varchar;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS tienhotro numeric;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS tienthu_ktc numeric;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS tuyenbv numeric;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS mahongheo varchar;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS dtss varchar;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS ngaymienct date;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS thongtuyen7312 numeric;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS tuyenxml integer;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS sdnguonkhac integer;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS ngaymienct_ketthuc date;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS ngay5nam date;
-CREATE TABLE IF NOT EXISTS current.psnguoinuoiduong (
-    maba varchar, mabame varchar, ma_bhxh_nnd varchar, ma_the_nnd varchar, ho_ten_nnd varchar, ngaysinh_nnd timestamp,
-    ma_dantoc_nnd varchar, so_cccd_nnd varchar, ngaycap_cccd_nnd timestamp, noicap_cccd_nnd varchar,
-    noi_cu_tru_nnd varchar, ma_quoctich_nnd varchar, id_cu_tru_nnd varchar
-);
-CREATE TABLE IF NOT EXISTS current.socs (stt double precision, nam varchar, tam boolean, dacap boolean);
-CREATE TABLE IF NOT EXISTS current.dmthongtingcs (mabn varchar, hotenme varchar);
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS mabac varchar;
-ALTER TABLE store.bnnoitru ADD COLUMN IF NOT EXISTS mabac varchar;
-ALTER TABLE current.chungtu ADD COLUMN IF NOT EXISTS ngayin timestamp;
--- catalogues: age units, codes of decision 4750
-CREATE TABLE IF NOT EXISTS current.dmtuoi (id integer, tendvtuoi varchar);
-ALTER TABLE current.dmxa4750 ADD COLUMN IF NOT EXISTS maxa varchar;
-ALTER TABLE current.dmxa4750 ADD COLUMN IF NOT EXISTS viettat varchar;
-ALTER TABLE current.dmdantoc ADD COLUMN IF NOT EXISTS ma4750 varchar;
-ALTER TABLE current.dmquocgia ADD COLUMN IF NOT EXISTS ma4750 varchar;
-ALTER TABLE current.dmdoituong ADD COLUMN IF NOT EXISTS cccd_required integer;
-ALTER TABLE current.dmbenhvien ADD COLUMN IF NOT EXISTS matinh varchar;
-ALTER TABLE current.dmbenhvien ADD COLUMN IF NOT EXISTS masyt varchar;
-ALTER TABLE current.dmbenhvien ADD COLUMN IF NOT EXISTS bhyt integer;
-
--- round 2 c: BenhNhan, ChinhThongTin, BL2163, BLCapSoCT, _InBenhAn, TomTatBA, _TongKetBenhAn, _KhamBenh, _HoiBenh, HoiChanBussinessLogic, DinhDuong, Nutrion_NV, PPCham
-CREATE SCHEMA IF NOT EXISTS xml130;
-CREATE TABLE IF NOT EXISTS current.bntruyenmau (
-    mabn varchar,
-    makb varchar,
-    maba varchar,
-    loaitm integer,
-    solan integer,
-    phanung integer,
-    mahsba varchar,
-    thangkt varchar,
-    namkt varchar
-);
-CREATE TABLE IF NOT EXISTS current.dmdolot (
-    dolot numeric,
-    diengiai varchar
-);
-CREATE TABLE IF NOT EXISTS current.dmloaitm (
-    loaitm integer,
-    tenloai varchar
-);
-CREATE TABLE IF NOT EXISTS current.dmmauda (
-    mauda integer,
-    diengiai varchar
-);
-CREATE TABLE IF NOT EXISTS current.dmoivo (
-    oivo numeric,
-    diengiai varchar
-);
-CREATE TABLE IF NOT EXISTS current.dmphanung (
-    phanung integer,
-    tenpu varchar
-);
-CREATE TABLE IF NOT EXISTS current.dmppde (
-    ppde numeric,
-    tenpp varchar
-);
-CREATE TABLE IF NOT EXISTS current.dmpphoisinh (
-    mapp varchar,
-    tenpp varchar
-);
-CREATE TABLE IF NOT EXISTS current.dmtinhtrangkh (
-    tinhtrang numeric,
-    diengiai varchar
-);
-CREATE TABLE IF NOT EXISTS current.dmtinhtrangoi (
-    tinhtrangoi numeric,
-    diengiai varchar
-);
-CREATE TABLE IF NOT EXISTS current.hbcnsinhhoat (
-    mabn varchar,
-    makb varchar,
-    maba varchar,
-    anuong numeric,
-    chaitoc numeric,
-    danhrang numeric,
-    tam numeric,
-    macqa numeric,
-    divs numeric,
-    namns numeric,
-    namnn numeric,
-    dungngoi numeric,
-    tusandl numeric,
-    khanangdc numeric,
-    dungcutg numeric,
-    manv varchar,
-    ngayba date,
-    mahsba varchar,
-    thangkt varchar,
-    namkt varchar
-);
-CREATE TABLE IF NOT EXISTS current.hbhoisinh (
-    mabn varchar,
-    makb varchar,
-    maba varchar,
-    mabnme varchar,
-    mabame varchar,
-    mapp varchar,
-    ngayba date,
-    mahsba varchar,
-    thangkt varchar,
-    namkt varchar
-);
-CREATE TABLE IF NOT EXISTS current.hbphukhoa (
-    mabn varchar,
-    makb varchar,
-    maba varchar,
-    lydovv varchar,
-    ngaybenh numeric,
-    qtbenhly varchar,
-    tsbanthan varchar,
-    tsgiadinh varchar,
-    tuoi numeric,
-    tckinh varchar,
-    chuky numeric,
-    songay numeric,
-    luongkinh varchar,
-    ngaycuoi date,
-    daubung numeric,
-    thoidiem numeric,
-    ngaylgd date,
-    tuoilgd numeric,
-    ngayhk date,
-    tuoihk numeric,
-    benhddt varchar,
-    tienthai varchar,
-    manv varchar,
-    ngayba date,
-    mahsba varchar
-);
-CREATE TABLE IF NOT EXISTS current.hbqtsinhtruong (
-    mabn varchar,
-    makb varchar,
-    maba varchar,
-    lydovv varchar,
-    ngaybenh numeric,
-    qtbenhly varchar,
-    tsbanthan varchar,
-    tsgiadinh varchar,
-    ttcon numeric,
-    tienthai varchar,
-    ttkhisinh varchar,
-    cannangls numeric,
-    ditatls numeric,
-    maicddt varchar,
-    kqcdoandt varchar,
-    tinhthan varchar,
-    vandong varchar,
-    benhkhac varchar,
-    nuoiduong varchar,
-    caisua numeric,
-    chamsoc varchar,
-    tiemchung varchar,
-    benhdtc varchar,
-    manv varchar,
-    ngayba date,
-    mahsba varchar,
-    thangkt varchar,
-    namkt varchar
-);
-CREATE TABLE IF NOT EXISTS current.hbsankhoa (
-    mabn varchar,
-    makb varchar,
-    maba varchar,
-    lydovv varchar,
-    ngaybenh numeric,
-    tsbanthan varchar,
-    tsgiadinh varchar,
-    ngaybdk date,
-    ngayktk date,
-    tuoithai numeric,
-    noikt varchar,
-    tiempuv numeric,
-    solantiem numeric,
-    ngaycd timestamp,
-    dauhieu varchar,
-    chuyenbien varchar,
-    namck date,
-    tuoi numeric,
-    tckinh varchar,
-    chuky numeric,
-    songay numeric,
-    luongkinh varchar,
-    ngaylgd date,
-    tuoilgd numeric,
-    benhddt varchar,
-    manv varchar,
-    ngayba date,
-    mahsba varchar,
-    thangkt varchar,
-    namkt varchar
-);
-CREATE TABLE IF NOT EXISTS current.hbtresosinh (
-    mabn varchar,
-    makb varchar,
-    maba varchar,
-    mabnme varchar,
-    mabame varchar,
-    lydovv varchar,
-    ngaybenh numeric,
-    ngayov date,
-    mausac varchar,
-    cachde numeric,
-    ngayde timestamp,
-    lydoct varchar,
-    tinhtrang numeric,
-    ngaysinh timestamp,
-    apgar1 numeric,
-    apgar5 numeric,
-    apgar10 numeric,
-    cannang numeric,
-    manv varchar,
-    tennv varchar,
-    chucdanh varchar,
-    dinhduong varchar,
-    mabs varchar,
-    ngayba date,
-    mahsba varchar
-);
-CREATE TABLE IF NOT EXISTS current.kbdieuduong (
-    mabn varchar,
-    makb varchar,
-    maba varchar,
-    toanthan varchar,
-    bophan varchar,
-    khuyettat varchar,
-    thankinhvd varchar,
-    thankinhpx varchar,
-    thankinhsn varchar,
-    thankinhcg varchar,
-    thankinhct varchar,
-    thankinhrlcn varchar,
-    tuanhoannt varchar,
-    tuanhoantt varchar,
-    tuanhoantm varchar,
-    hohapln varchar,
-    hohapttk varchar,
-    hohapbl varchar,
-    hohapcn varchar,
-    tieuhoabl varchar,
-    tieuhoacn varchar,
-    damd varchar,
-    khopht varchar,
-    khopvv varchar,
-    khoprv varchar,
-    cobl varchar,
-    cocn varchar,
-    codt varchar,
-    bacthu varchar,
-    cotsongbl varchar,
-    cotsongsch varchar,
-    cotsongsti varchar,
-    cotsongcn varchar,
-    tietnieu varchar,
-    coquank varchar,
-    motatt varchar,
-    sau varchar,
-    truoc varchar,
-    nghiengphai varchar,
-    nghiengtrai varchar,
-    canls varchar,
-    tomtatba varchar,
-    phanbiet varchar,
-    vandekt varchar,
-    mucdichdt varchar,
-    manv varchar,
-    ngayba date,
-    mahsba varchar,
-    thangkt varchar,
-    namkt varchar
-);
-CREATE TABLE IF NOT EXISTS current.kbhuyethoc (
-    mabn varchar,
-    makb varchar,
-    maba varchar,
-    tinhthan varchar,
-    hinhdanh varchar,
-    da varchar,
-    niemmac varchar,
-    trieuchungxh varchar,
-    ltmong varchar,
-    tcphu varchar,
-    tuyengiap varchar,
-    gankt varchar,
-    ganmd varchar,
-    ganbo varchar,
-    ganmg varchar,
-    gandau varchar,
-    lachkt varchar,
-    lachmd varchar,
-    lachbo varchar,
-    lachmg varchar,
-    lachdau varchar,
-    hachvt varchar,
-    hachkt varchar,
-    hachsl varchar,
-    hachdd varchar,
-    hachdau varchar,
-    thankinh varchar,
-    timmach varchar,
-    hohap varchar,
-    tieuhoa varchar,
-    tietnieu varchar,
-    khac varchar,
-    canls varchar,
-    tomtatba varchar,
-    phanbiet varchar,
-    tienluong varchar,
-    huongdt varchar,
-    manv varchar,
-    ngayba date,
-    mahsba varchar,
-    thangkt varchar,
-    namkt varchar
-);
-CREATE TABLE IF NOT EXISTS current.kbmat (
-    mabn varchar,
-    makb varchar,
-    maba varchar,
-    toanthan varchar,
-    maicdck varchar,
-    kqcdoanck varchar,
-    motabenhck varchar,
-    thilucp varchar,
-    thiluct varchar,
-    thilucpk varchar,
-    thiluctk varchar,
-    nhanapp varchar,
-    nhanapt varchar,
-    nhanappk varchar,
-    nhanaptk varchar,
-    ledaop varchar,
-    ledaot varchar,
-    mimatp varchar,
-    mimatt varchar,
-    ketmacp varchar,
-    ketmact varchar,
-    mathotp varchar,
-    mathott varchar,
-    giacmacp varchar,
-    giacmact varchar,
-    cungmacp varchar,
-    cungmact varchar,
-    tienphongp varchar,
-    tienphongt varchar,
-    mongmatp varchar,
-    mongmatt varchar,
-    phanxadtp varchar,
-    phanxadtt varchar,
-    ttthep varchar,
-    ttthet varchar,
-    ttdichp varchar,
-    ttdicht varchar,
-    anhdtp varchar,
-    anhdtt varchar,
-    nhancaup varchar,
-    nhancaut varchar,
-    hocmatp varchar,
-    hocmatt varchar,
-    daymatp varchar,
-    daymatt varchar,
-    thilucrvp varchar,
-    thilucrvt varchar,
-    thilucrvpk varchar,
-    thilucrvtk varchar,
-    nhanaprvp varchar,
-    nhanaprvt varchar,
-    manv varchar,
-    ngayba date,
-    mahsba varchar,
-    thangkt varchar,
-    namkt varchar
-);
-CREATE TABLE IF NOT EXISTS current.kbmatgl (
-    ledaop varchar,
-    ledaot varchar,
-    mathotp varchar,
-    mathott varchar,
-    mimatp varchar,
-    mimatt varchar,
-    ketmacp varchar,
-    ketmact varchar,
-    cuongtup varchar,
-    cuongtut varchar,
-    seomop varchar,
-    seomot varchar,
-    bongp varchar,
-    bongt varchar,
-    giacmacp varchar,
-    giacmact varchar,
-    tttrongsuotp varchar,
-    tttrongsuott varchar,
-    duongkinhp varchar,
-    duongkinht varchar,
-    docongp varchar,
-    docongt varchar,
-    phunep varchar,
-    phunet varchar,
-    tuap varchar,
-    tuat varchar,
-    cungmacp varchar,
-    cungmact varchar,
-    danloip varchar,
-    danloit varchar,
-    cmseomop varchar,
-    cmseomot varchar,
-    tienphongp varchar,
-    tienphongt varchar,
-    tpdosaup varchar,
-    tpdosaut varchar,
-    herickp varchar,
-    herickt varchar,
-    soitpp varchar,
-    soitpt varchar,
-    motap varchar,
-    motat varchar,
-    sodo varchar,
-    mongmacp varchar,
-    mongmact varchar,
-    mausacp varchar,
-    mausact varchar,
-    thoaihoap varchar,
-    thoaihoat varchar,
-    dongtup varchar,
-    dongtut varchar,
-    sactop varchar,
-    sactot varchar,
-    phanxap varchar,
-    phanxat varchar,
-    tthuytinhp varchar,
-    tthuytinht varchar,
-    ttinhdichp varchar,
-    ttinhdicht varchar,
-    vnlacp varchar,
-    vnlact varchar,
-    nhancaup varchar,
-    nhancaut varchar,
-    daymatp varchar,
-    daymatt varchar,
-    giathip varchar,
-    giathit varchar,
-    lomgaip varchar,
-    lomgait varchar,
-    machmaup varchar,
-    machmaut varchar,
-    sodo2 varchar,
-    manv varchar,
-    ngayba date,
-    mahsba varchar,
-    mabn varchar,
-    maba varchar,
-    makb varchar,
-    thangkt varchar,
-    namkt varchar
-);
-CREATE TABLE IF NOT EXISTS current.kbmatlvn (
-    mabn varchar,
-    makb varchar,
-    maba varchar,
-    khucxat varchar,
-    khucxas varchar,
-    thiluc varchar,
-    thiluck varchar,
-    nhanap varchar,
-    vnngoailai varchar,
-    vnnoitai varchar,
-    canqt varchar,
-    nhancau varchar,
-    tclac varchar,
-    lacdung varchar,
-    tanhinxa varchar,
-    tanhingan varchar,
-    sanhinxa varchar,
-    sanhingan varchar,
-    skhachquan varchar,
-    schuquan varchar,
-    dongthi varchar,
-    hopthi varchar,
-    bdhopthi varchar,
-    phuthi varchar,
-    vongmac varchar,
-    songthip varchar,
-    songthit varchar,
-    ddsongthi varchar,
-    mimat varchar,
-    mathot varchar,
-    banphant varchar,
-    banphans varchar,
-    trieuchung varchar,
-    hoangdiem varchar,
-    manv varchar,
-    ngayba date,
-    mahsba varchar,
-    thangkt varchar,
-    namkt varchar
-);
-CREATE TABLE IF NOT EXISTS current.kbmatte (
-    mabn varchar,
-    makb varchar,
-    maba varchar,
-    thilucp varchar,
-    thiluct varchar,
-    thilucpk varchar,
-    thiluctk varchar,
-    nhanapp varchar,
-    nhanapt varchar,
-    choimatp varchar,
-    choimatt varchar,
-    chaynmp varchar,
-    chaynmt varchar,
-    soasp varchar,
-    soast varchar,
-    momatp varchar,
-    momatt varchar,
-    rucmatp varchar,
-    rucmatt varchar,
-    trieuchungp varchar,
-    trieuchungt varchar,
-    mimatp varchar,
-    mimatt varchar,
-    lebop varchar,
-    lebot varchar,
-    ketmatp varchar,
-    ketmact varchar,
-    cungmacp varchar,
-    cungmact varchar,
-    vungriap varchar,
-    vungriat varchar,
-    dkgmp varchar,
-    dkgmt varchar,
-    sdtonthuongp varchar,
-    sdtonthuongt varchar,
-    tienphongp varchar,
-    tienphongt varchar,
-    gtienphongp varchar,
-    gtienphongt varchar,
-    mongmatp varchar,
-    mongmatt varchar,
-    dongtup varchar,
-    dongtut varchar,
-    tthuytinhp varchar,
-    tthuytinht varchar,
-    dichkinhp varchar,
-    dichkinht varchar,
-    nhancaup varchar,
-    nhancaut varchar,
-    vannhanp varchar,
-    vannhant varchar,
-    daymatp varchar,
-    daymatt varchar,
-    manv varchar,
-    ngayba timestamp,
-    mahsba varchar,
-    thangkt varchar,
-    namkt varchar
-);
-CREATE TABLE IF NOT EXISTS current.kbrhm (
-    mabn varchar,
-    makb varchar,
-    maba varchar,
-    toanthan varchar,
-    maicdck varchar,
-    kqcdoanck varchar,
-    motabenhck varchar,
-    matphai varchar,
-    matthang varchar,
-    mattrai varchar,
-    hamtren varchar,
-    hong varchar,
-    hamduoi varchar,
-    moi varchar,
-    orang varchar,
-    cungham varchar,
-    vmcung varchar,
-    vmmem varchar,
-    tomtat varchar,
-    manv varchar,
-    ngayba date,
-    mahsba varchar,
-    thangkt varchar,
-    namkt varchar
-);
-CREATE TABLE IF NOT EXISTS current.kbsan (
-    mabn varchar,
-    makb varchar,
-    maba varchar,
-    ptcu numeric,
-    hinhdangtc varchar,
-    tuthe varchar,
-    chieucaotc numeric,
-    vongbung numeric,
-    concotc varchar,
-    timthai numeric,
-    vu varchar,
-    bishop numeric,
-    amho varchar,
-    amdao varchar,
-    cotc double precision,
-    phanphu varchar,
-    oivo numeric,
-    ngayvo timestamp,
-    mausac varchar,
-    luongoi varchar,
-    ngoi varchar,
-    thengoi varchar,
-    kieuthe varchar,
-    dolot numeric,
-    tangsm varchar,
-    tinhtrangoi numeric,
-    dknhv double precision,
-    mach double precision,
-    nhietdo double precision,
-    huyetap varchar,
-    nhiptho double precision,
-    chieucao double precision,
-    cannang double precision,
-    manv varchar,
-    ngayba date,
-    mahsba varchar,
-    thangkt varchar,
-    namkt varchar
-);
-CREATE TABLE IF NOT EXISTS current.kbthankinh (
-    mabn varchar,
-    makb varchar,
-    maba varchar,
-    daytksn varchar,
-    daymat varchar,
-    vandong varchar,
-    truonglc varchar,
-    camgiac varchar,
-    trigiac varchar,
-    tuduyht varchar,
-    tuduynd varchar,
-    hanhvicyt varchar,
-    hanhvibn varchar,
-    trinhomm varchar,
-    trinhoth varchar,
-    trinangpt varchar,
-    trinangth varchar,
-    chuy varchar,
-    canls varchar,
-    tomtatba varchar,
-    manv varchar,
-    ngayba date,
-    mahsba varchar,
-    thangkt varchar,
-    namkt varchar
-);
-CREATE TABLE IF NOT EXISTS current.kbtmh (
-    mabn varchar,
-    makb varchar,
-    maba varchar,
-    toanthan varchar,
-    maicdck varchar,
-    kqcdoanck varchar,
-    motabenhck varchar,
-    mangnhip varchar,
-    mangnhit varchar,
-    muitruoc varchar,
-    muisau varchar,
-    thanhquan varchar,
-    hong varchar,
-    conghiengp varchar,
-    conghiengt varchar,
-    kqtoanthan varchar,
-    manv varchar,
-    ngayba timestamp,
-    mahsba varchar,
-    thangkt varchar,
-    namkt varchar
-);
-CREATE TABLE IF NOT EXISTS current.kbtqmat (
-    mabn varchar,
-    makb varchar,
-    maba varchar,
-    toanthan varchar,
-    hohap varchar,
-    xuongkhop varchar,
-    tuanhoan varchar,
-    tietnieu varchar,
-    tieuhoa varchar,
-    tmh varchar,
-    tomtat varchar,
-    maicd varchar,
-    kqcdoan varchar,
-    maicdp varchar,
-    kqcdoanp varchar,
-    phanbiet varchar,
-    tienluong varchar,
-    ppdt varchar,
-    chedoan varchar,
-    kiencu varchar,
-    chamsoc varchar,
-    manv varchar,
-    ngayba date,
-    mahsba varchar,
-    thangkt varchar,
-    namkt varchar
-);
-CREATE TABLE IF NOT EXISTS current.kbtresosinh (
-    mabn varchar,
-    makb varchar,
-    maba varchar,
-    hotennv varchar,
-    chucvunv varchar,
-    ditat integer,
-    cohm integer,
-    ditatct varchar,
-    maicdvk varchar,
-    kqcdoanvk varchar,
-    toanthan varchar,
-    mauda integer,
-    cannang integer,
-    chieudai integer,
-    vongdau integer,
-    nhietdo integer,
-    nhiptho integer,
-    nghephoi varchar,
-    silveman integer,
-    nhiptim integer,
-    bung varchar,
-    cqsdngoai varchar,
-    xuongkhop varchar,
-    tkphanxa varchar,
-    tktruonglc varchar,
-    canls varchar,
-    tomtatba varchar,
-    cdtheodoi varchar,
-    manv varchar,
-    ngayba date,
-    mahsba varchar,
-    thangkt varchar,
-    namkt varchar
-);
-CREATE TABLE IF NOT EXISTS current.pshspa (
-    mabn varchar,
-    makb varchar,
-    maba varchar,
-    mahspa varchar,
-    soto numeric,
-    mahsba varchar,
-    thangkt varchar,
-    namkt varchar
-);
-CREATE TABLE IF NOT EXISTS current.pssinhthiet (
-    mabn varchar,
-    makb varchar,
-    chandoangiaiphaubenh varchar
-);
-CREATE TABLE IF NOT EXISTS current.tkbamat (
-    mabn varchar,
-    makb varchar,
-    maba varchar,
-    qtbenhly varchar,
-    canls varchar,
-    ppdieutri varchar,
-    thilucp varchar,
-    thiluct varchar,
-    thilucpk varchar,
-    thiluctk varchar,
-    nhanapp varchar,
-    nhanapt varchar,
-    ttravien varchar,
-    huongdt varchar,
-    nguoigiao varchar,
-    nguoinhan varchar,
-    manv varchar,
-    ngayba date,
-    mahsba varchar,
-    thangkt varchar,
-    namkt varchar
-);
-CREATE TABLE IF NOT EXISTS current.tksanbd (
-    mabn varchar,
-    makb varchar,
-    maba varchar,
-    ngayvb timestamp,
-    ssngaysinh timestamp,
-    ssapgar1 numeric,
-    ssapgar5 numeric,
-    ssapgar10 numeric,
-    sscannang numeric,
-    sschieucao numeric,
-    ssvongdau numeric,
-    ssdonthai numeric,
-    ssdathai numeric,
-    sstatbs numeric,
-    sscohm numeric,
-    sstentatbs varchar,
-    sstttre varchar,
-    ssxuly varchar,
-    rrau numeric,
-    rngaysr timestamp,
-    rcachsr varchar,
-    rmatmang varchar,
-    rmatmui varchar,
-    rbanhrau varchar,
-    rcannang numeric,
-    rraucc numeric,
-    rcdcr numeric,
-    rchaymauss numeric,
-    rmaumat numeric,
-    rkiemsoattc numeric,
-    rxuly varchar,
-    sdda varchar,
-    sdniemmac varchar,
-    sdppde numeric,
-    sdlydoct varchar,
-    sdtangsm numeric,
-    sdppkhau varchar,
-    sdsmkhau numeric,
-    sdcotc numeric,
-    sdmach numeric,
-    sdnhietdo numeric,
-    sdhuyetap varchar,
-    sdnhiptho numeric,
-    manv varchar,
-    ngayba timestamp,
-    mahsba varchar,
-    nguoitheodoi varchar,
-    chucdanh varchar,
-    maicdtpt varchar,
-    kqcdoantpt varchar,
-    maicdspt varchar,
-    kqcdoanspt varchar,
-    thangkt varchar,
-    namkt varchar
-);
-CREATE TABLE IF NOT EXISTS current.tksanbdphauthuat (
-    mabn varchar,
-    makb varchar,
-    maba varchar,
-    id varchar,
-    ngaypt timestamp,
-    mappvc varchar,
-    mabspt varchar,
-    mabsgm varchar,
-    thangkt varchar,
-    namkt varchar
-);
-CREATE TABLE IF NOT EXISTS current.tssankhoa (
-    mabn varchar,
-    maba varchar,
-    makb varchar,
-    lanthai numeric,
-    nam numeric,
-    dedt numeric,
-    say numeric,
-    hut numeric,
-    nao numeric,
-    covac numeric,
-    chuantc numeric,
-    chuatrung numeric,
-    thaicl numeric,
-    conhs numeric,
-    cannang double precision,
-    ppde numeric,
-    taibien numeric,
-    thangkt varchar,
-    namkt varchar
-);
-CREATE TABLE IF NOT EXISTS xml130.psxml (
-    mabn varchar,
-    maba varchar,
-    makb varchar,
-    daguibhxh integer
-);
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS nhanphieu integer;
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS tthotro integer DEFAULT 0;
-ALTER TABLE current.bnnoitru ADD COLUMN IF NOT EXISTS kqcdoanxml varchar;
-ALTER TABLE store.bnnoitru ADD COLUMN IF NOT EXISTS nhanphieu integer;
-ALTER TABLE store.bnnoitru ADD COLUMN IF NOT EXISTS tthotro integer DEFAULT 0;
-ALTER TABLE store.bnnoitru ADD COLUMN IF NOT EXISTS kqcdoanxml varchar;
-ALTER TABLE current.dmcls ADD COLUMN IF NOT EXISTS covid19 integer;
-ALTER TABLE current.dmketqua ADD COLUMN IF NOT EXISTS ma_medisoft varchar;
-ALTER TABLE current.dmthuoc ADD COLUMN IF NOT EXISTS covid19 integer;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS benhck varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS danm varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS hach varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS vu varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS timmach varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS tieuhoa varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS sinhduc varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS thankinh varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS xuongco varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS noitiet varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS mat varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS tmh varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS rhm varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS dalieu varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS motatt varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS kyhieutt varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS tiledb double precision;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS thantruoc varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS thansau varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS chanphai varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS chantrai varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS duiphai varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS duitrai varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS mbtphai varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS mbttrai varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS lbtphai varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS lbttrai varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS ttsuckhoe varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS phanloai varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS yeudiem varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS tomtat varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS maicd varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS kqcdoan varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS maicdp varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS kqcdoanp varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS phanbiet varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS tienluong varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS huongdt varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS mach double precision;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS nhietdo double precision;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS huyetap varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS nhiptho double precision;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS chieucao double precision;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS cannang double precision;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS ngayba date;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS mahsba varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS thangkt varchar;
-ALTER TABLE current.kbtongquat ADD COLUMN IF NOT EXISTS namkt varchar;
-ALTER TABLE current.psdangky ADD COLUMN IF NOT EXISTS cdoantd varchar;
-ALTER TABLE store.psdangky ADD COLUMN IF NOT EXISTS cdoantd varchar;
-ALTER TABLE current.thuchi ADD COLUMN IF NOT EXISTS noitru integer;
-ALTER TABLE current.thuchi ALTER COLUMN loai TYPE varchar;
-ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS dienbiencls varchar;
-ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS xetnghiem varchar;
-ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS danhgia varchar;
-ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS buong varchar;
-ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS giuong varchar;
-ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS maicd varchar;
-ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS kqcdoan varchar;
-ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS maicdp varchar;
-ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS kqcdoanp varchar;
-ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS qtbenhly varchar;
-ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS tsbenh varchar;
-ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS dhlamsang varchar;
-ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS ppdieutri integer;
-ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS ppdieutri_ghichu varchar;
-ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS pttt integer;
-ALTER TABLE current.tomtatba ADD COLUMN IF NOT EXISTS pttt_ghichu varchar;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS tuyenxml integer;
-ALTER TABLE current.ttcon ADD COLUMN IF NOT EXISTS sdnguonkhac integer;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS tuyenxml integer;
-ALTER TABLE store.ttcon ADD COLUMN IF NOT EXISTS sdnguonkhac integer;
