@@ -34,11 +34,6 @@ namespace DataAccess
             MsgBoxAdv.Information(pMessage);
         }
 
-        public static void Error(string pMessage)
-        {
-            MsgBoxAdv.Error(pMessage);
-        }
-
         public static void Error(string pMessage, Exception ex)
         {
             MsgBoxAdv.Error(pMessage, ex);
