@@ -115,7 +115,7 @@ CREATE TABLE current.bnnoitru (
     manoicap varchar,
     macc varchar,
     themoi integer,
-    ptthu numeric,
+    ptthu integer,
     hangbv integer,
     loaigoi integer,
     bangay integer,
@@ -124,7 +124,7 @@ CREATE TABLE current.bnnoitru (
     ngay5nam date,
     vanchuyen integer,
     nkho integer,
-    tienthu_ktc numeric,
+    tienthu_ktc integer,
     tienhotro numeric,
     mahongheo varchar,
     ptngansach numeric,
@@ -308,7 +308,7 @@ CREATE TABLE current.chidinhcls (
     dongiausd numeric,
     thanhtienusd numeric,
     tygia numeric,
-    ktcao numeric,
+    ktcao integer,
     ldanh numeric,
     pttraituyen numeric,
     chiphint numeric,
@@ -343,7 +343,7 @@ CREATE TABLE current.chidinhnutrition (
     soluong numeric,
     xoa integer DEFAULT 0,
     ngayxoa timestamp,
-    dath integer,
+    dath integer DEFAULT 0,
     soth varchar,
     ngayth timestamp
 );
@@ -832,7 +832,8 @@ CREATE TABLE current.dmdoituong (
     tendt varchar(200),
     bhyt integer,
     cothe integer,
-    cccd_required integer
+    cccd_required integer,
+    xoa integer
 );
 
 CREATE TABLE current.dmdoituongkhocp (
@@ -1218,7 +1219,7 @@ CREATE TABLE current.dmthuoc (
     tyle_tt numeric,
     theodon varchar(1),
     ghichu varchar(500),
-    thuock numeric,
+    thuock integer,
     nguonkhac numeric,
     nhasx varchar(200),
     nuocsx varchar(200),
@@ -3437,7 +3438,7 @@ CREATE TABLE store.bnnoitru (
     manoicap varchar,
     macc varchar,
     themoi integer,
-    ptthu numeric,
+    ptthu integer,
     hangbv integer,
     loaigoi integer,
     bangay integer,
@@ -3446,7 +3447,7 @@ CREATE TABLE store.bnnoitru (
     ngay5nam date,
     vanchuyen integer,
     nkho integer,
-    tienthu_ktc numeric,
+    tienthu_ktc integer,
     tienhotro numeric,
     mahongheo varchar,
     ptngansach numeric,
@@ -3552,7 +3553,7 @@ CREATE TABLE store.chidinhcls (
     dongiausd numeric,
     thanhtienusd numeric,
     tygia numeric,
-    ktcao numeric,
+    ktcao integer,
     ldanh numeric,
     pttraituyen numeric,
     chiphint numeric,

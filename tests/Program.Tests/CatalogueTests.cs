@@ -371,7 +371,7 @@ namespace Program.Tests
             Db.Exec("delete from current.dmdantoc; delete from current.dmdoituong; delete from current.dmicd; delete from current.dmkhocp; delete from current.dmdonvi;"
                 + " delete from current.dmchucvu; delete from current.dmchidinh;"
                 + "insert into current.dmdantoc values ('01', 'Kinh'), ('02', 'Tày');"
-                + "insert into current.dmdoituong (madt, tendt, bhyt, cothe) values ('1', 'BHYT', 1, 1), ('2', 'Thu phí', 0, 0);"
+                + "insert into current.dmdoituong (madt, tendt, bhyt, cothe, xoa) values ('1', 'BHYT', 1, 1, 0), ('2', 'Thu phí', 0, 0, null), ('3', 'Cũ', 0, 0, 1);"
                 + "insert into current.dmicd (maicd, tenviet, xoa) values ('A00', 'Tả', 0), ('Z99', 'Đã xóa', 1);"
                 + "insert into current.dmchucvu values ('CV1', 'Trưởng khoa');"
                 + "insert into current.dmkhocp (khocp, diengiai, loai, noitru, khoaduoc, khocpc) values ('KL1', 'Kho lẻ', 2, 1, 1, 'KC1'), ('KC1', 'Kho chẵn', 1, 0, 1, null), ('KC2', 'Kho chẵn 2', 1, 0, 1, null);"
@@ -380,7 +380,11 @@ namespace Program.Tests
 
             Assert.Equal("Tày", dm.GetDanToc("02")["tendt"]);
             Assert.Equal("", dm.GetDanToc("09")["tendt"]);
-            Assert.Equal(2, dm.GetDMDoiTuong().Rows.Count);
+            Assert.Equal(3, dm.GetDMDoiTuong().Rows.Count);
+            Assert.Equal("Thu phí", dm.GetDoiTuongTreEmTP("2")["tendt"]);
+            Assert.Empty(dm.GetDoiTuongTreEmTP("3"));
+            Assert.Equal("BHYT", dm.GetDoiTuongTreEmBH("1")["tendt"]);
+            Assert.Empty(dm.GetDoiTuongTreEmBH("2"));
             Assert.Equal("Tả", dm.GetICD10("A00")["tenviet"]);
             Assert.Equal("", dm.GetICD10("Z99")["tenviet"]);
             Assert.Equal("Nguyễn Văn An", dm.GetNhanVien("BS1")["hoten"]);

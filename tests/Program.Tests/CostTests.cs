@@ -42,6 +42,8 @@ namespace Program.Tests
             Assert.Equal("V1", ngoaiBH.Rows.Cast<DataRow>().Single()["mahh"]);
             Assert.Equal(5000m, ngoaiBH.Rows[0]["thanhtien"]);
             Assert.Empty(tk.GetChungTuChiTiet("BN9", "BA1", 1, 0, "").Rows);
+            Db.Exec("delete from current.system; insert into current.system (tents, giatri) values ('maubhyt.tenhh', '0'), ('nt.mau02tmo', '0'), ('maubhyt.matd37', '0'), ('phieu02.giagoc', '0')");
+            Assert.Null(Record.Exception(() => tk.TongKetChiPhi("BN1", "BA1", "KB1", "", 0, 0, "(0)")));
         }
 
         [Fact]

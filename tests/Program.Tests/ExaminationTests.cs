@@ -441,6 +441,7 @@ namespace Program.Tests
             ct.Rows.Add("DD2", 0m, 25000m, 25000m, 25000m, 1m);
 
             nv.Insert("N1", "NV1", "12", "2026", Ngay1, "K01", ct);
+            Assert.Equal(0, nv.KiemTraTH("NV1", "DV058", Ngay1));
             Db.Exec("update current.chidinhnutrition set dath = 1 where macls = 'DV058'");
 
             Assert.Equal(2, nv.GetNutrition_DaCD("NV1").Rows.Count);

@@ -85,11 +85,11 @@ namespace Program.Tests
         public void DsChuyenVien_lists_the_patients_a_department_transferred_in_the_month()
         {
             Db.Exec(BenhNhan + "delete from current.chuyenvien; delete from current.dmbenhvien; delete from current.dmdoituong;"
-                + "insert into current.dmbenhvien (mabv, tenbv) values ('BV1', 'BV Chợ Rẫy'); insert into current.dmdoituong (madt, tendt, bhyt) values ('BH', 'BHYT', 1);"
+                + "insert into current.dmbenhvien (mabv, tenbv) values ('BV1', 'BV Chợ Rẫy'), ('BV2', 'BV Nhi Đồng'); insert into current.dmdoituong (madt, tendt, bhyt) values ('BH', 'BHYT', 1);"
                 + "insert into current.bnnoitru (mabn, maba, makb, madv, madt, mathe, namvien, ravien, thangrv, namrv, ngayvv, ngayrv) values"
                 + " ('BN1', 'BA1', 'KB1', 'K01', 'BH', 'DN1', 1, 4, '12', '2026', '2026-12-01', '2026-12-05'), ('BN2', 'BA2', 'KB2', 'K01', 'DV', 'DN2', 1, 4, '12', '2026', '2026-12-02', '2026-12-04'),"
                 + " ('BN3', 'BA3', 'KB3', 'K01', 'BH', '', 1, 1, '12', '2026', '2026-12-01', '2026-12-03');"
-                + "insert into current.chuyenvien (mabn, maba, noitru, mabv) values ('BN1', 'BA1', 1, 'BV1'), ('BN2', 'BA2', 1, 'BV1')");
+                + "insert into current.chuyenvien (mabn, maba, noitru, mabv, xoa) values ('BN1', 'BA1', 1, 'BV2', 1), ('BN1', 'BA1', 1, 'BV1', 0), ('BN2', 'BA2', 1, 'BV1', 0)");
 
             DataTable dt = new DsChuyenVien().GetDsChuyenVien("K01", 0, "12", "2026");
 
@@ -190,6 +190,22 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void XuatDieuVe_reads_the_return_and_its_lines_of_a_closed_month_from_store()
+        {
+            Db.Exec(TuTruc + ";delete from store.chungtu; delete from store.pshdxn;"
+                + "insert into store.chungtu (sohd, loaixn, noitru, tutruc, thangkt, namkt, xoa) values ('HD1', 'ntt', 1, 'TT1', '12', '2026', 0);"
+                + "insert into store.pshdxn (sohd, loaixn, noitru, tutruc, mahh, soluong, thangkt, namkt, xoa) values"
+                + " ('HD1', 'ntt', 1, 'TT1', 'T1', 2, '12', '2026', 0), ('HD1', 'ntt', 1, 'TT1', 'T1', 1, '12', '2026', 0);"
+                + "insert into current.thangkt (thang, namkt, ketchuyen) values ('12/2026', '2026', true)");
+            var xd = new XuatDieuVe("12", "2026", "K01", "", "tk1", "may1", "TT1", "KC", "KL");
+
+            Assert.Single(xd.GetChungTuTuTrucTra("TT1").Rows);
+            Assert.Equal(2, xd.GetChungTuTuTrucTraChiTiet("TT1", "HD1").Rows.Count);
+            Assert.Equal(2, xd.GetChungTuTuTrucTraChiTiet("TT1", "").Rows.Count);
+            Db.Exec("delete from current.thangkt");
+        }
+
+        [Fact]
         public void TuVong_records_a_death_and_logs_its_deletion_in_the_same_transaction()
         {
             Db.Exec(BenhNhan + "delete from current.nhatky; insert into current.bnnoitru (mabn, maba, makb, madv, manv, namvien, xoa, dagui) values"
@@ -241,7 +257,7 @@ namespace Program.Tests
             var gcs = new GiayChungSinh();
 
             gcs.insertQuyenCS(1, "Q1", "CS", "1", "50", "4", 1);
-            gcs.insertQuyenCS(1, "Q2", "CS", "51", "99", "51", 1);
+            gcs.insertQuyenCS(1, "Q2", "CS", "40001", "40100", "40001", 1);
             DataTable dm = gcs.getDMQuyenCS();
             DataTable xoa = gcs.getCSXoa();
 
@@ -257,10 +273,14 @@ namespace Program.Tests
             Assert.False(gcs.KiemTraSuDungQuyenCS("Q2"));
 
             gcs.updateQuyenCS("Q1", "000005");
-            gcs.updateQuyenCS("Q2", "000100");
+            gcs.updateQuyenCS("Q2", "040050");
 
             Assert.Equal("000005 1", Db.Scalar("select sohientai || ' ' || sudung from current.dmquyencs where quyen = 'Q1'"));
-            Assert.Equal("000051 0", Db.Scalar("select sohientai || ' ' || sudung from current.dmquyencs where quyen = 'Q2'"));
+            Assert.Equal("040050 1", Db.Scalar("select sohientai || ' ' || sudung from current.dmquyencs where quyen = 'Q2'"));
+
+            gcs.updateQuyenCS("Q2", "040101");
+
+            Assert.Equal("040050 0", Db.Scalar("select sohientai || ' ' || sudung from current.dmquyencs where quyen = 'Q2'"));
 
             gcs.insertQuyenCS(2, "Q2", "CS", "", "", "", 0);
 

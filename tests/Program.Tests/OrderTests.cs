@@ -87,12 +87,13 @@ namespace Program.Tests
                 + "insert into current.chungtu (sohd, makh, mabn, madv, ngayhd, xoa, kyhieu, macls, noitru, thangkt, namkt) values"
                 + " ('HD1', 'BA1', 'BN1', 'K01', '2026-01-05', 0, 'tmo', 'PT1', 1, '01', '2026'), ('HD2', 'BA1', 'BN1', 'K02', '2026-01-05', 0, 'TMO', 'PT1', 1, '01', '2026');"
                 + "insert into current.pshdxn (sohd, mahh, giaban, soluong, thanhtien, xoa, noitru) values"
-                + " ('HD1', 'T1', 100, 2, 200, 0, 1), ('HD1', 'T1', 100, 3, 200, 0, 1), ('HD1', 'T2', 50, 1, 50, 0, 1), ('HD1', 'T2', 50, 9, 450, 1, 1), ('HD2', 'T1', 100, 7, 700, 0, 1)");
+                + " ('HD1', 'T1', 100, 2, 200, 0, 1), ('HD1', 'T1', 100, 3, 300, 0, 1), ('HD1', 'T2', 50, 1, 50, 0, 1), ('HD1', 'T2', 50, 9, 450, 1, 1), ('HD2', 'T1', 100, 7, 700, 0, 1)");
 
             DataTable dt = new CLs_TMO().GetCLS_TMO(20260101, 20260131, "K01", "01", "2026");
 
             Assert.Equal(2, dt.Rows.Count);
             Assert.Equal(5m, dt.Select("mahh = 'T1'")[0]["soluong"]);
+            Assert.Equal(500m, dt.Select("mahh = 'T1'")[0]["thanhtien"]);
             Assert.Equal(1m, dt.Select("mahh = 'T2'")[0]["soluong"]);
             Assert.Equal("[BA1] Nguyễn Văn An", dt.Rows[0]["hoten"]);
             Assert.Equal("[PT1] Mổ ruột thừa", dt.Rows[0]["tencls"]);
@@ -170,6 +171,8 @@ namespace Program.Tests
             Assert.Empty(pt.GetPhauThuat().Rows);
             Assert.Empty(pt.GetEkip("EK1").Rows);
             Assert.Equal(0, pt.GetChiDinhPhauThuat("0", 1).Rows[0]["dath"]);
+            Db.Exec("insert into store.chidinhcls (mabn, maba, makb, macls, ngaykcb, xoa, toacon) values ('BN1', 'BA2', 'KB2', 'PT1', '2026-02-05 09:30', 0, 0)");
+            Assert.Single(new PhauThuat("02", "K01", "BN1", "BA2", "KB2", "bs01", "may1", "HS1").GetChiDinhPhauThuat("0", 1).Rows);
         }
     }
 }

@@ -52,6 +52,13 @@ namespace Program.Tests
             Assert.Equal(1, ht["loaigoi"]);
             Assert.Equal("Nguyễn Văn Bé", ttbn.getThongTinNguoiThan("BN1", "BA1", "KB1")["hotenqh"]);
             Assert.Equal("Phạm Văn Dũng", ttbn.getThongTinNguoiThan("BN2", "BA2", "KB2")["hotenqh"]);
+
+            Db.Exec("insert into current.thangkt (thang, thangkt, namkt, ketchuyen) values ('12/2026', '12', '2026', true); delete from store.bnnoitru; delete from store.psdangky;"
+                + "insert into store.bnnoitru (mabn, maba, makb) values ('BN2', 'BA2', 'KB2'); insert into store.psdangky (mabn, maba, makb) values ('BN2', 'BA2', 'KB2')");
+            ttbn.UpdateThongTinBenhNhan("BN2", "BA2", "KB2", "Trần Thị", "Bình", 0, new DateTime(1990, 2, 3), 36, 1, "VN", "Q3", "", "", "", "01",
+                "", "", "", "", "TP", "", D1, D2, "", "Chồng", "Phạm Văn Dũng", "Q3", "", "", 2, new DateTime(1988, 1, 1), 38);
+            Assert.Equal(2, Db.Scalar("select loaigoi from store.bnnoitru"));
+            Assert.Equal("Phạm Văn Dũng", Db.Scalar("select hotenqh from store.psdangky"));
         }
 
         [Fact]

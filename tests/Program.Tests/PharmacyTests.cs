@@ -160,6 +160,10 @@ namespace Program.Tests
             Assert.Equal(8m, xuatTra.Item1.Rows[0]["xuat"]);
             Assert.Equal(3m, xuatTra.Item2.Rows[0]["tra"]);
             Assert.Equal(3m, Db.Scalar("select tamnhap from current.pstonkho where khocp = 'KCP1' and mahh = 'T2'"));
+            DataTable saved = tmo.GetChungTuDetail(soHD, "BN1", "BA1", 0, "");
+            Assert.Equal("", tmo.KiemTraXoa("KCP1", saved));
+            saved.Rows[0]["soluong"] = 50m;
+            Assert.Contains("không đủ tồn kho", tmo.KiemTraXoa("KCP1", saved));
             Assert.False(tmo.CheckKhoaThang());
             Db.Exec("insert into current.thangkt (thangkt, namkt, dakhoa) values ('12', '2026', true)");
             Assert.True(tmo.CheckKhoaThang());
@@ -184,6 +188,18 @@ namespace Program.Tests
             Assert.Single(tuTruc.GetDsChungTu("BN1", "BA1", 0, "").Rows);
             Assert.Equal(2m, Db.Scalar("select toncuoi from current.pstonkho where madv = 'TT01' and mahh = 'T1'"));
             Assert.Equal(8, tuTruc.GetTongXuatTruTra("T1", "BA1", "DT1", 0, "", 0));
+
+            DataTable saved = tuTruc.GetChungTuDetail(soHD, "BA1", 0, "");
+            saved.Rows[0]["soluong"] = 1m;
+            int boxes = Db.Boxes;
+            Db.Answer(DialogResult.OK);
+            tuTruc.Update(0, "", soHD, Ngay, Ngay, Ngay, "BN1", "BA1", "DT1", "", 1, 120m, "", saved, "KCP1", "KCPC", 0, 110m, "XB1", 0, 0, "", "", "", "NV1");
+            Assert.Equal(boxes, Db.Boxes);
+            MessageBox.Show("");    // takes the unused Db.Answer
+            Assert.Equal(1m, tuTruc.GetChungTuDetail(soHD, "BA1", 0, "").Rows[0]["soluong"]);
+            Assert.Equal(2m, Db.Scalar("select sum(soluong) from current.pshdxn where sohd = '" + soHD + "' and xoa = 1"));
+            Assert.Single(tuTruc.GetDsChungTu("BN1", "BA1", 0, "").Rows);
+            Assert.Equal("1 1", Db.Scalar("select nhap::float8 || ' ' || toncuoi::float8 from current.pstonkho where madv = 'TT01' and mahh = 'T1'"));
 
             tuTruc.Delete(soHD, Ngay, Ngay, tuTruc.GetChungTuDetail(soHD, "BA1", 0, ""), "KCP1", "KCPC");
             Assert.Empty(tuTruc.GetDsChungTu("BN1", "BA1", 0, "").Rows);

@@ -155,13 +155,16 @@ namespace Program.Tests
             ra.Insert(so, 1, "", so, Ngay, Ngay, "BN1", "BA1", "BH", "", "bs01", 1, "J00", "Viêm", "", "", 490m, 0m, 2, "", "", 0,
                 ct, "KC1", "KCC", "", Ngay, "TMN", Ngay, 0, 1, 0, "", 0m, "", "", "", "", 0, 0, 0, 0, 0, 0, "", "", "", 0);
             ra.UpdateChinhToa("BN1", "BA1", so, 1);
+            Db.Exec("insert into current.pshdxn (sohd, mabn, makh, mahh, soluong, loaixn, noitru, xoa) values ('W3', 'BN1', 'BA1', 'T2', 2, 'xbb', 1, 0)");
 
             Assert.Equal("1", so);
+            Assert.Equal(0L, Db.Scalar("select count(*) from current.tkdatatemp"));
+            Assert.Equal(3, ra.getChungTuDetails("", "BN1", "BA1", 1).Rows.Count);
             Assert.Equal("2", ra.GenerateSoHD("12", "2026", "MAY2", "xbb").ToString());
             DataTable ds = ra.getChungTu("BN1", "BA1", 1);
             Assert.Single(ds.Rows);
             Assert.Equal(1, ds.Rows[0]["ttchinhtoa"]);
-            Assert.Equal(new[] { 3m, 1m }, ra.getChungTuDetails(so, "BN1", "BA1", 1).Select().Select(r => (decimal)r["soluong"]));
+            Assert.Equal(new[] { 1m, 3m }, ra.getChungTuDetails(so, "BN1", "BA1", 1).Select().Select(r => (decimal)r["soluong"]).OrderBy(x => x));
             Assert.Equal(3m, TamXuat("L1"));
             Assert.Equal(1m, TamXuat("L2"));
             Assert.Equal(0d, ra.GetHangHoaTonCuoi("12", "2026", "T2", "KC1"));

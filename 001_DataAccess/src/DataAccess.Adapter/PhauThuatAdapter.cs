@@ -86,7 +86,7 @@ namespace DataAccess.Adapter
             sql += "        COALESCE(lls.sophutthuchienylenh,0) as lls_batdau, ";
             sql += "        COALESCE(lls.sophuttraketqua,0) as lls_ketthuc, ";
             sql += "        COALESCE(ls.batbuoc_mamay,0) as batbuoc_mamay ";
-            sql += " FROM   CURRENT.chidinhcls cd ";
+            sql += " FROM   " + tblChiDinh + " cd ";
             sql += "        LEFT JOIN CURRENT.dmcls ls ON ls.macls = cd.macls ";
             sql += "        LEFT JOIN CURRENT.dmloaicls lls ON ls.maloai = lls.maloai ";
             sql += "        LEFT JOIN CURRENT.dmloaipt lpt ON ls.maloaipt = lpt.maloai ";

@@ -41,7 +41,7 @@ namespace DataAccess.Adapter
                 + " FROM  current.bnnoitru  nt "
                     + "     LEFT JOIN  current.dmbenhnhan  bn on nt.mabn = bn.mabn "
                     + "     LEFT JOIN  current.psdangky  dk on nt.makb = dk.makb and nt.mabn = dk.mabn "
-                    + "     LEFT JOIN  current.chuyenvien  cv on nt.maba = cv.maba AND COALESCE(cv.noitru,0) = 1 "
+                    + "     LEFT JOIN  current.chuyenvien  cv on nt.maba = cv.maba AND COALESCE(cv.noitru,0) = 1 AND coalesce(cv.xoa,0) = 0 "
                     + "     LEFT JOIN  current.dmdoituong  dtuong on nt.madt = dtuong.madt "
                     + "     LEFT JOIN  current.dmdonvi  dv on nt.madv = dv.madv "
                     + "     LEFT JOIN  current.dmbenhvien  bv on cv.mabv = bv.mabv "

@@ -22,7 +22,7 @@ namespace DataAccess.Adapter
             {
                 string sql = " SELECT ct.mabn, ct.makh as maba, '['||ct.makh || '] ' || bn.holot || ' ' || bn.ten as hoten, " +
                         "       ct.macls, '['||ct.macls || '] ' || cls.tencls as tencls, hd.mahh, th.tenhh, " +
-                        "       ct.ngayhd, ct.kyhieu, hd.giaban as dongia, hd.thanhtien,th.dvt, sum(hd.soluong) as soluong" +
+                        "       ct.ngayhd, ct.kyhieu, hd.giaban as dongia, sum(hd.thanhtien) as thanhtien,th.dvt, sum(hd.soluong) as soluong" +
                         "   FROM current.chungtu as ct " +
                         "       LEFT JOIN current.dmbenhnhan bn ON ct.mabn = bn.mabn " +
                         "       LEFT JOIN current.dmcls as cls ON ct.macls = cls.macls " +
@@ -40,7 +40,7 @@ namespace DataAccess.Adapter
                         "       AND ct.thangkt ='" + QuoteText(pThangKT) + "'" +
                         "       AND ct.namkt ='" + QuoteText(pNamKT) + "'" +
                         "   GROUP BY  ct.mabn, ct.makh, bn.holot, bn.ten, ct.macls, cls.tencls, hd.mahh, " +
-                        "       th.tenhh, ct.ngayhd, ct.kyhieu, hd.giaban , hd.thanhtien, th.dvt";
+                        "       th.tenhh, ct.ngayhd, ct.kyhieu, hd.giaban , th.dvt";
                 gDataTable1 = new DataTable();
                 gDataTable1 = GetTable("", sql);
                 return gDataTable1;

@@ -45,7 +45,7 @@ namespace DataAccess.Adapter
                     "          (sum(case when loaixn='xbb' then thanhtienbhyt else 0 end) - sum(case when loaixn='nkt' then thanhtienbhyt else 0 end)) as thanhtienbhyt " +
                     "       FROM " + strDMHoaDonNoiTru + " ct " +
                     "       LEFT JOIN " + strDMDoiTuong + " dt ON ct.madt = dt.madt " +
-                    "       WHERE noitru = 1  AND current.isnull(xoa,0) = 0 " +
+                    "       WHERE noitru = 1  AND current.isnull(ct.xoa,0) = 0 " +
                     "           AND mabn = '" + EscapeSqlText(pMaBN) + "'" +
                     "           AND makh = '" + EscapeSqlText(pMaBA) + "'" +
                     "           AND madv = '" + EscapeSqlText(pMaDV) + "' " + strDKToaMoHD +

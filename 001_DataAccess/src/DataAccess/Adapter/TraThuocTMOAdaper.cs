@@ -744,6 +744,7 @@ namespace DataAccess.Adapter
                                    "  AND giavat=:giavat" +
                                    "  AND giaxuat=:giaxuat" +
                                    "  AND COALESCE(handung,'')=:handung" +
+                                   "  AND tamnhap >= :nhap" +
                                    "  AND thangkt=:thangkt" +
                                    "  AND namkt=:namkt )";
 

@@ -127,12 +127,13 @@ namespace DataAccess.Adapter
         public DataTable GetChungTuTuTrucTraChiTiet(string pMaTuTruc, string pSoHD)
         {
             string s = "";
+            string strPshdxn = !oCheckLogIn.CheckKetChuyen(strThangLV) ? oTableName.tbl_c_pshdxn : oTableName.tbl_s_pshdxn;
 
             if (pSoHD != "")
             {
                 s = " select a.madt, a.sohd, a.mahh, a.giavat, a.giaban, a.handung, a.visa, a.solo, a.soluong, a.soluong as theodon, a.thanhtien, b.tenhh, b.dvt, "
                   + "            a.iddienbien, cast(0 as varchar) as trangthai, cast(0 as varchar) as change "
-                  + " from " + clsTableName.T_pshdxn + " a "
+                  + " from " + strPshdxn + " a "
                   + " left outer join current.dmthuoc b on a.mahh = b.mahh "
                   + " where a.sohd = :sohd "
                   + "     and a.tutruc = :tutruc "
@@ -146,7 +147,7 @@ namespace DataAccess.Adapter
             {
                 s = " select a.madt, a.sohd, a.mahh,b.tenhh, b.dvt, a.giavat, a.giaban, a.handung, a.visa, a.solo, a.soluong, a.soluong as theodon, a.thanhtien, a.cachuong,"
                   + "           a.iddienbien, cast(0 as varchar) as trangthai, cast(0 as varchar) as change "
-                  + " from " + clsTableName.T_pshdxn + " a "
+                  + " from " + strPshdxn + " a "
                   + " left outer join current.dmthuoc b on a.mahh = b.mahh "
                   + "    where a.xoa = 0  "
                   + "      and a.tutruc = :tutruc "

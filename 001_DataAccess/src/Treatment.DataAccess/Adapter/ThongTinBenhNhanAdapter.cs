@@ -197,13 +197,14 @@ namespace DataAccess.Adapter
             if (!this.oCheckLogIn.CheckKetChuyen(this.strThang))
             {
                 strBANoiTru = this.oTableName.tbl_c_psdangky;
+                strBNNoiTru = this.oTableName.tbl_c_bnnoitru;
             }
             else
             {
                 strBANoiTru = this.oTableName.tbl_s_psdangky;
+                strBNNoiTru = this.oTableName.tbl_s_bnnoitru;
             }
             strBenhNhan = this.oTableName.tbl_dmbenhnhan;
-            strBNNoiTru = this.oTableName.tbl_c_bnnoitru;
 
             try
             {

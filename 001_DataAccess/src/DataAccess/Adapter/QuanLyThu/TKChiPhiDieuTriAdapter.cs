@@ -316,7 +316,7 @@ namespace DataAccess.Adapter
                     + "      FROM " + sTable + " ct "
                     + "      LEFT JOIN " + strDMDoiTuong + " dt ON ct.madt = dt.madt "
                     + "      WHERE noitru = 1 "
-                    + "           AND current.isnull(xoa,0) = 0 "
+                    + "           AND current.isnull(ct.xoa,0) = 0 "
                     + "           AND mabn = '" + EscapeSql(pMaBN) + "' "
                     + "           AND makh = '" + EscapeSql(pMaBA) + "' " + strDKToaMoHD
                     + "      GROUP BY mahh, giavat, giaban, handung, ct.madt, mathe,ngayhd, dt.bhyt) as hd "
@@ -361,7 +361,7 @@ namespace DataAccess.Adapter
                     + "      FROM " + sTable + " ct "
                     + "      LEFT JOIN " + strDMDoiTuong + " dt ON ct.madt = dt.madt "
                     + "      WHERE noitru = 1 "
-                    + "           AND current.isnull(xoa,0) = 0 "
+                    + "           AND current.isnull(ct.xoa,0) = 0 "
                     + "           AND mabn = '" + EscapeSql(pMaBN) + "' "
                     + "           AND makh = '" + EscapeSql(pMaBA) + "' " + strDKToaMoHD
                     + "      GROUP BY mahh, giavat, giaban, handung, ct.madt, mathe,ngayhd, dt.bhyt) as hd "
@@ -406,7 +406,7 @@ namespace DataAccess.Adapter
                     + "      FROM " + sTable + " ct "
                     + "      LEFT JOIN " + strDMDoiTuong + " dt ON ct.madt = dt.madt "
                     + "      WHERE noitru = 1 "
-                    + "           AND xoa = 0 "
+                    + "           AND ct.xoa = 0 "
                     + "           AND mabn = '" + EscapeSql(pMaBN) + "' "
                     + "           AND makh = '" + EscapeSql(pMaBA) + "' " + strDKToaMoHD
                     + "      GROUP BY mahh, giavat, giaban, handung, ct.madt, mathe,ngayhd, dt.bhyt) as hd "

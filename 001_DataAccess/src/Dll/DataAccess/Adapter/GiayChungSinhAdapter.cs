@@ -124,10 +124,10 @@ namespace DataAccess.Adapter
                 pCommand.Parameters.AddWithValue(":quyen", quyen);
                 pCommand.Parameters.AddWithValue(":sohientai", sohientai);
 
-                int intdenso = Convert.ToInt16(pCommand.ExecuteScalar());
+                int intdenso = Convert.ToInt32(pCommand.ExecuteScalar());
                 if (intdenso > 0)
                 {
-                    int intSoHienTai = Convert.ToInt16(sohientai);
+                    int intSoHienTai = Convert.ToInt32(sohientai);
                     if (intSoHienTai > intdenso)
                     {
                         strSql = "";

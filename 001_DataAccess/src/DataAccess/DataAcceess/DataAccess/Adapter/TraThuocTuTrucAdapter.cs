@@ -1124,8 +1124,8 @@ namespace DataAccess.Adapter
             NpgsqlTransaction trans = bsConn.BeginTransaction();
             try
             {
-                Delete(false, pSoHD, pNgayHD, pNgayLap, pDtChiTiet, pKhoCP, pKhoCPCha, trans);
-                Insert(false, "", pLoaiToa, pIDDienBien, pSoHD, pNgayHD, pNgayLap, pGioLap, pMaBN, pMakh, pMaDT, pMaThe, pNoiTru, pThanhTien, pLyDo, pDtChiTiet, pKhoCP, pKhoCPCha, pTraVeDieuTri, pThanhTienBHYT, pSoHDX, pTraToa, pToaCon, pMaCon, pMaCLS, pIDChiDinh, pMaBS, trans);
+                Delete(true, pSoHD, pNgayHD, pNgayLap, pDtChiTiet, pKhoCP, pKhoCPCha, trans);
+                Insert(false, "", pLoaiToa, pIDDienBien, pSoHD, pSoHDX, pNgayHD, pNgayLap, pGioLap, pMaBN, pMakh, pMaDT, pMaThe, pNoiTru, pThanhTien, pLyDo, pDtChiTiet, pKhoCP, pKhoCPCha, pTraVeDieuTri, pThanhTienBHYT, pTraToa, pToaCon, pMaCon, 0, pMaCLS, pIDChiDinh, pMaBS, strMaKhoTuTruc, 0, trans);
                 trans.Commit();
             }
             catch (Exception ex)

@@ -61,7 +61,7 @@ namespace DataAccess.Adapter
                                           (sum(case when loaixn='xbb' then thanhtienbhyt else 0 end) - sum(case when loaixn='nkt' then thanhtienbhyt else 0 end)) as thanhtienbhyt 
                                       FROM " + strTableCTu + @" ct
                                       LEFT JOIN " + strTableDT + @" dt ON ct.madt = dt.madt
-                                      WHERE noitru = 1  AND current.isnull(xoa,0) = 0
+                                      WHERE noitru = 1  AND current.isnull(ct.xoa,0) = 0
                                           AND mabn = '" + EscapeChungTuText(pMaBN) + "'" +
                                           @" AND makh = '" + EscapeChungTuText(pMaBA) + "'" +
                                           @" AND madv = '" + EscapeChungTuText(pMaDV) + "' " + strDKToaMoHD +
@@ -128,7 +128,7 @@ namespace DataAccess.Adapter
                                           (sum(case when loaixn='xbb' then thanhtienbhyt else 0 end) - sum(case when loaixn='nkt' then thanhtienbhyt else 0 end)) as thanhtienbhyt 
                                       FROM " + strTableCTu + @" ct
                                       LEFT JOIN " + strTableDT + @" dt ON ct.madt = dt.madt
-                                      WHERE noitru = 1  AND current.isnull(xoa,0) = 0
+                                      WHERE noitru = 1  AND current.isnull(ct.xoa,0) = 0
                                           AND mabn = '" + EscapeChungTuText(pMaBN) + "'" +
                                           @" AND makh = '" + EscapeChungTuText(pMaBA) + "'" +
                                           @" AND madv = '" + EscapeChungTuText(pMaDV) + "' " + strDKToaMoHD +
@@ -195,7 +195,7 @@ namespace DataAccess.Adapter
                                           (sum(case when loaixn='xbb' then thanhtienbhyt else 0 end) - sum(case when loaixn='nkt' then thanhtienbhyt else 0 end)) as thanhtienbhyt 
                                       FROM " + strTableCTu + @" ct
                                       LEFT JOIN " + strTableDT + @" dt ON ct.madt = dt.madt
-                                      WHERE noitru = 1  AND current.isnull(xoa,0) = 0
+                                      WHERE noitru = 1  AND current.isnull(ct.xoa,0) = 0
                                           AND mabn = '" + EscapeChungTuText(pMaBN) + "'" +
                                           @" AND makh = '" + EscapeChungTuText(pMaBA) + "'" +
                                           @" AND madv = '" + EscapeChungTuText(pMaDV) + "' " + strDKToaMoHD +

@@ -94,7 +94,7 @@ namespace DataAccess.Adapter
                         + "   and  sohd   = :sohd"
                         + "   and  tenmay   = '" + tenmay + "'"
                         + "   and  tenmaywin   = '" + tenmaywin + "'"
-                        + "   and  madv   = '" + khoa + "'"
+                        + "   and  madv   = '" + strMaKhoa + "'"
                         + "   and  khocp   = :khocp"
                         + "   and  upper(loaixn) = '" + loaixn.ToUpper() + "'"
                         + "   and  ngaylv = :ngaylv ";
@@ -141,7 +141,7 @@ namespace DataAccess.Adapter
             cmd.Parameters.Add("khocp", NpgsqlDbType.Varchar).Value = pKhoCP;
             cmd.Parameters.Add("thangkt", NpgsqlDbType.Varchar).Value = thangkt;
             cmd.Parameters.Add("namkt", NpgsqlDbType.Varchar).Value = namkt;
-            cmd.Parameters.Add("madv", NpgsqlDbType.Varchar).Value = khoa;
+            cmd.Parameters.Add("madv", NpgsqlDbType.Varchar).Value = strMaKhoa;
             cmd.Transaction = pTrans;
 
             cmd.ExecuteNonQuery();
@@ -498,7 +498,7 @@ namespace DataAccess.Adapter
                     break;
             }
 
-            if (pSoHD == "")
+            if (pSoHD != "")
             {
                 strSql = "select a.stt, a.kyhieu,a.sohd,a.ngayhd, a.mahh, a.giavat, a.giaban, a.giabhyt, a.giakc, "
 						+ "     a.handung, a.visa, a.solo, a.cachuong,  a.soluong, a.soluong as theodon , a.sang, a.trua, "
