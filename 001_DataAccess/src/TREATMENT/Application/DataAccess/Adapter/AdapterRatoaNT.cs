@@ -962,7 +962,6 @@ namespace DataAccess.Adapter
 		private string thangkt = "";
         private string namkt = "";
         private string tenmaywin = "";
-        private string khoa = "";  // mã khoa
         private string tenmay = "";
         private string loaixn = "";
         private string strLoaixn = "xbb";
