@@ -418,9 +418,9 @@ namespace Program.Tests
             Patient();
             Db.Exec("delete from current.chidinhcls; delete from current.dmcls;"
                 + "insert into current.dmcls (macls, tencls, dvt, kho) values ('DD1', 'Cháo', 'suất', 'DV'), ('XN1', 'Công thức máu', 'lần', 'XN');"
-                + "insert into current.chidinhcls (mabn, maba, makb, macls, soluong, chiphint, dath, thangkt, namkt, ngaykcb) values"
-                + " ('BN1', 'BA1', 'KB1', 'DD1', 2, 1, 1, '12', '2026', '2026-12-03 08:00'), ('BN1', 'BA1', 'KB1', 'DD1', 1, 1, 1, '11', '2026', '2026-11-20 08:00'),"
-                + " ('BN1', 'BA1', 'KB1', 'DD1', 5, 1, 0, '12', '2026', '2026-12-04 08:00'), ('BN1', 'BA1', 'KB1', 'XN1', 1, 1, 1, '12', '2026', '2026-12-03 08:00')");
+                + "insert into current.chidinhcls (mabn, maba, makb, macls, soluong, chiphint, dath, thangkt, namkt, ngaykcb, madv) values"
+                + " ('BN1', 'BA1', 'KB1', 'DD1', 2, 1, 1, '12', '2026', '2026-12-03 08:00', 'K01'), ('BN1', 'BA1', 'KB1', 'DD1', 1, 1, 1, '11', '2026', '2026-11-20 08:00', 'K01'),"
+                + " ('BN1', 'BA1', 'KB1', 'DD1', 5, 1, 0, '12', '2026', '2026-12-04 08:00', 'K01'), ('BN1', 'BA1', 'KB1', 'XN1', 1, 1, 1, '12', '2026', '2026-12-03 08:00', 'K01')");
             var dd = new DinhDuong();
 
             Assert.Equal("Trần Thị Bình", ((DataRow)Assert.Single(dd.GetTongHopDD(20261201, 20261231, "K01").Rows))["hoten"]);

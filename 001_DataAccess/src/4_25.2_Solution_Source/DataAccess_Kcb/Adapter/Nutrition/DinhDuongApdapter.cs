@@ -42,6 +42,8 @@ namespace DataAccess.Adapter
                 strSql += " AND COALESCE(ls.dath,0) = 1 ";
                 strSql += " AND cls.kho = 'DV' ";
                 strSql += " AND to_char(ls.ngaykcb,'yyyyMMdd')::numeric BETWEEN " + pTuNgay.ToString() + " AND " + pDenNgay.ToString();
+                if (pMaDV != "00")
+                    strSql += " AND ls.madv = '" + EscapeLiteral(pMaDV) + "' ";
             }
             catch (Exception err)
             {
@@ -634,6 +636,7 @@ namespace DataAccess.Adapter
             catch (Exception ex)
             {
                 trans.Rollback();
+                MsgBoxAdv.Error(ex.ToString());
             }
 
         }
