@@ -4102,7 +4102,8 @@ CREATE TABLE store.pshdxn (
     ttchinhtoa integer,
     intoadieutri integer,
     khoaso integer,
-    tamin integer
+    tamin integer,
+    oid serial
 );
 
 CREATE TABLE store.pstonkho (

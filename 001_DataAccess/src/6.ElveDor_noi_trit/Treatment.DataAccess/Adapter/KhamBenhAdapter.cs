@@ -114,7 +114,7 @@ namespace DataAccess.Adapter
                          "                           SELECT ps.mabn, ps.makh, ngayhd, ps.iddienbien, ps.mahh, th.tenhh, th.dvt, " +
                          "                                  CASE WHEN ps.loaixn IN('nkt', 'ttt', 'tmo') THEN ps.soluong ElSE 0 END as tra, " +
                          "                                  CASE WHEN ps.loaixn IN('xbb') THEN ps.soluong ElSE 0 END as xuat " +
-                         "                           FROM current.pshdxn ps " +
+                         "                           FROM " + strTenCSDLC_PSHD + " ps " +
                          "                               LEFT JOIN current.dmthuoc th ON ps.mahh = th.mahh " +
                          "                           WHERE ps.noitru = 1 and ps.xoa = 0 " +
                                                        strDieuKienVTYT +
@@ -129,7 +129,7 @@ namespace DataAccess.Adapter
                          "            SELECT DISTINCT a.iddienbien, a.mabn, a.makh, a.mahh, COALESCE(b.cachuong, '') as cachuong " +
                          "      FROM (" +
                          "        SELECT DISTINCT iddienbien, mabn, makh, ps.mahh, COALESCE(ps.cachuong, '') as cachuong " +
-                         "        FROM current.pshdxn ps " +
+                         "        FROM " + strTenCSDLC_PSHD + " ps " +
                          "            LEFT JOIN current.dmthuoc th ON ps.mahh = th.mahh " +
                          "        WHERE ps.noitru = 1 and ps.xoa = 0 " +
                                       strDieuKienVTYT +
@@ -138,7 +138,7 @@ namespace DataAccess.Adapter
                                      strDieuKienTuKy + ") a " +
                          "     LEFT JOIN ( " +
                          "       SELECT DISTINCT iddienbien, ps.mahh, COALESCE(ps.cachuong, '') as cachuong" +
-                         "       FROM current.pshdxn ps " +
+                         "       FROM " + strTenCSDLC_PSHD + " ps " +
                          "       WHERE ps.noitru = 1 and ps.xoa = 0 " +
                          "          and ps.mabn = :mabn " +
                          "          and ps.makh = :maba " +
@@ -439,10 +439,11 @@ namespace DataAccess.Adapter
                          " kqcdoanp = :kqcdoanp, " +
                          " ngaygio  = :ngaygio, " +
                          " maxt = :maxt " +
-                         " where maba = :maba ";
+                         " where maba = :maba and mabn = :mabn ";
                            
                 NpgsqlCommand cmd = new NpgsqlCommand(strSQL, bsConn);
                 cmd.Parameters.Add(":maba", NpgsqlDbType.Varchar).Value = pMaBA;
+                cmd.Parameters.Add(":mabn", NpgsqlDbType.Varchar).Value = pMaBN;
                 cmd.Parameters.Add(":manv", NpgsqlDbType.Varchar).Value = pManv;
                 cmd.Parameters.Add(":mach", NpgsqlDbType.Double).Value = pMach;
                 cmd.Parameters.Add(":huyetap", NpgsqlDbType.Varchar).Value = pHuyetAp;
