@@ -313,10 +313,10 @@ namespace DataAccess.Adapter
                 foreach (DataRow drMaster in pChiTiet.Rows)
                 {
                     string mahh = (drMaster["mahh"] != null ? drMaster["mahh"].ToString() : "");
-                    decimal giavat = Math.Round(Convert.ToDecimal(drMaster["giavat"]), sole, MidpointRounding.AwayFromZero);
-                    decimal giaban = Math.Round(Convert.ToDecimal(drMaster["giaban"]), sole, MidpointRounding.AwayFromZero);
-                    decimal giabhyt = Math.Round(Convert.ToDecimal(drMaster["giabhyt"]), sole, MidpointRounding.AwayFromZero);
-                    double soluong = -Convert.ToDouble(drMaster["soluong"]);
+                    decimal giavat = Math.Round(Convert.ToDecimal(drMaster["giavat"] == DBNull.Value ? 0 : drMaster["giavat"]), sole, MidpointRounding.AwayFromZero);
+                    decimal giaban = Math.Round(Convert.ToDecimal(drMaster["giaban"] == DBNull.Value ? 0 : drMaster["giaban"]), sole, MidpointRounding.AwayFromZero);
+                    decimal giabhyt = Math.Round(Convert.ToDecimal(drMaster["giabhyt"] == DBNull.Value ? 0 : drMaster["giabhyt"]), sole, MidpointRounding.AwayFromZero);
+                    double soluong = -Convert.ToDouble(drMaster["soluong"] == DBNull.Value ? 0 : drMaster["soluong"]);
                     string handung = (drMaster["handung"] != null ? drMaster["handung"].ToString() : "");
                     string solo = (drMaster["solo"] != null ? drMaster["solo"].ToString() : "");
                     string visa = (drMaster["visa"] != null ? drMaster["visa"].ToString() : "");
