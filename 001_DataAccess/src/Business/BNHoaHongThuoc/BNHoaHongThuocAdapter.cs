@@ -222,8 +222,8 @@ namespace DataAccess.Adapter
                         "    0 as xvtth_rv, 0 as xthuoc_rv, 0 as nvtth_rv, 0 as nthuoc_rv, " +
 	                    "     0 as xvtth_rvc, 0 as xthuoc_rvc, 0 as nvtth_rvc, 0 as nthuoc_rvc " +
 
-                        " from  current.pshdxn as hd " +
-                        " left outer join  current.dmthuoc  as hh on hd.mahh = hh.mahh " +
+                        " from  " + sTblChungTuXN + " as hd " +
+                        " left outer join  " + DmTbl + "  as hh on hd.mahh = hh.mahh " +
                         " where " +
                         "       (hd.loaixn ='xkp' or hd.loaixn = 'nkp') " +
                         "       and hd.xoa = 0 " + strMaKH +
@@ -238,8 +238,8 @@ namespace DataAccess.Adapter
                         "    case when hh.kho != '03' and hd.loaixn = 'nkp' then sum(hd.thanhtien) else 0 end as nthuoc_rv, " +
                         "     0 as xvtth_rvc, 0 as xthuoc_rvc, 0 as nvtth_rvc, 0 as nthuoc_rvc" +
 
-                        " from  current.pshdxn as hd " +
-                        " left outer join  current.dmthuoc  as hh on hd.mahh = hh.mahh " +
+                        " from  " + sTblChungTuXN + " as hd " +
+                        " left outer join  " + DmTbl + "  as hh on hd.mahh = hh.mahh " +
                         " where " +
                         "       (hd.loaixn ='xkp' or hd.loaixn = 'nkp') " +
                         "       and hd.xoa = 0 " + strMaKH +
