@@ -745,7 +745,7 @@ namespace DataAccess.Adapter
                                  " CASE WHEN nt.ngayrv is null THEN (CURRENT_DATE - nt.ngayvv ::date)+1 ELSE (nt.ngayrv :: date - nt.ngayvv ::date) +1  END as songaydt, nt.ravien, nt.madv, dv.tendv " +
                                  " FROM " + strNoiTru + " nt " +
                                  " LEFT JOIN " + strBenhNhan + " bn on nt.mabn = bn.mabn " +
-                                 " LEFT JOIN " + strPsDangKy + " dk on nt.makb = dk.makb and nt.mabn = dk.mabn LEFT JOIN " + strChuyenVien + " cv on nt.maba = cv.maba" +
+                                 " LEFT JOIN " + strPsDangKy + " dk on nt.makb = dk.makb and nt.mabn = dk.mabn LEFT JOIN " + strChuyenVien + " cv on nt.maba = cv.maba AND nt.mabn = cv.mabn AND COALESCE(cv.noitru,0) = 1 AND COALESCE(cv.xoa,0) = 0" +
                                  " LEFT JOIN " + strDoiTuong + " dtuong on nt.madt = dtuong.madt " +
                                  " LEFT JOIN " + strXuTri + " xt on nt.maxt = xt.maxt " +
                                  " LEFT JOIN " + strNghe + " ng on bn.manghe = ng.manghe " +
