@@ -111,6 +111,11 @@ namespace DataAccess.Adapter
             }
         }
 
+        private static string QuoteEsc(string s)
+        {
+            return s == null ? null : s.Replace("'", "''");
+        }
+
         #region GET INFO
         public DataTable GetDsChungTu()
         {
@@ -131,6 +136,7 @@ namespace DataAccess.Adapter
         //Lấy DS chứng từ theo khoa lâm sàng, lâm sàng tra thuốc khoa
         public DataTable GetDsChungTu(string pMaBA, string pMaBN, int pToaCon, string pMaCon)
         {
+            pMaBA = QuoteEsc(pMaBA); pMaBN = QuoteEsc(pMaBN); pMaCon = QuoteEsc(pMaCon);
             string sSqlToaCon = "";
 
             if (pToaCon == 1)
@@ -184,6 +190,7 @@ namespace DataAccess.Adapter
         //Lấy Chi tiết chứng từ theo khoa lâm sàng, lâm sàng tra thuốc khoa
         public DataTable GetChungTuDetail(string pSoHD, string pMaBA, string pMaBN, int pToaCon, string pMaCon)
         {
+            pSoHD = QuoteEsc(pSoHD); pMaBA = QuoteEsc(pMaBA); pMaBN = QuoteEsc(pMaBN); pMaCon = QuoteEsc(pMaCon);
             String sSQL = "";
             string sSqlToaCon = "";
 
@@ -385,28 +392,28 @@ namespace DataAccess.Adapter
             {
                 sSQL = " update " + clsTableName.T_pstonkho +
                             " set    tamnhap        =  COALESCE(tamnhap,0)    + (" + pSoLuong + ") " +
-                            " where upper(mahh)  = '" + pMahh.ToUpper() + "'" +
+                            " where upper(mahh)  = '" + QuoteEsc(pMahh.ToUpper()) + "'" +
                             "   and giavat       =  " + (pGiaVat != null ? pGiaVat.ToString() : null) +
                             "   and giaxuat      =  " + (pGiaXuat != null ? pGiaXuat.ToString() : null) +
-                            "   and COALESCE(handung,'') = '" + pHandung + "'" +
+                            "   and COALESCE(handung,'') = '" + QuoteEsc(pHandung) + "'" +
                             "   and thangkt = '" + strThang + "'" +
                             "   and namkt   = '" + strNam + "'" +
                             "   and xoa   = 0 " +
-                            "   and upper(khocp)   = '" + pKhoCP + "'";
+                            "   and upper(khocp)   = '" + QuoteEsc(pKhoCP) + "'";
             }
             else
             {
                 sSQL = " update " + clsTableName.T_pstonkho +
                             " set    tamnhap        =  COALESCE(tamnhap,0)    + (" + pSoLuong + ") " +
-                            " where upper(mahh)  = '" + pMahh.ToUpper() + "'" +
+                            " where upper(mahh)  = '" + QuoteEsc(pMahh.ToUpper()) + "'" +
                             "   and giavat       =  " + (pGiaVat != null ? pGiaVat.ToString() : null) +
                             "   and giaxuat      =  " + (pGiaXuat != null ? pGiaXuat.ToString() : null) +
-                            "   and COALESCE(handung,'') = '" + pHandung + "'" +
-                            "   and coalesce(solo,'') = '" + pSoLo.Trim() + "'" +
+                            "   and COALESCE(handung,'') = '" + QuoteEsc(pHandung) + "'" +
+                            "   and coalesce(solo,'') = '" + QuoteEsc(pSoLo.Trim()) + "'" +
                             "   and thangkt = '" + strThang + "'" +
                             "   and namkt   = '" + strNam + "'" +
                             "   and xoa   = 0 " +
-                            "   and upper(khocp)   = '" + pKhoCP + "'";
+                            "   and upper(khocp)   = '" + QuoteEsc(pKhoCP) + "'";
             }
 
             PgUpdate(sSQL, pTrans);
@@ -1032,6 +1039,7 @@ namespace DataAccess.Adapter
 
         public bool KiemTraChungTuThuocThang(string pMaKH, string pSoHD)
         {
+            pMaKH = QuoteEsc(pMaKH); pSoHD = QuoteEsc(pSoHD);
             string sSql = " select sohd from " + clsTableName.T_chungtu +
                             " where sohd = '" + pSoHD + "'" +
                             "       and makh ='" + pMaKH + "' " +
@@ -1613,6 +1621,7 @@ namespace DataAccess.Adapter
             }
             catch (Exception ex)
             {
+                trans.Rollback();
                 throw ex;
             }
         }
@@ -2249,6 +2258,8 @@ namespace DataAccess.Adapter
         public double GetTongXuatTruTraTheoSoHD(string pMaHH, string pMaKH, string pMaDT, int pToaCon, string pMaCon, string pKhoLe, int pNgayHD,
                                                      string pThanhToan, string pMaDV, string pTraTheoKhoa, string pSoHDX, string pSoCT_Tra)
         {
+            pMaKH = QuoteEsc(pMaKH); pMaDT = QuoteEsc(pMaDT); pMaCon = QuoteEsc(pMaCon); pKhoLe = QuoteEsc(pKhoLe);
+            pThanhToan = QuoteEsc(pThanhToan); pMaDV = QuoteEsc(pMaDV); pSoHDX = QuoteEsc(pSoHDX); pSoCT_Tra = QuoteEsc(pSoCT_Tra);
             string sSqlToaCon = "";
             string sSqlTraTheoKhoa = "";
             string sSql_SoHD = "";
