@@ -60,6 +60,12 @@ namespace DataAccess.Adapter
             return pValue == null ? null : pValue.Replace("'", "''");
         }
 
+        private string GetNamThangTruoc(int pSoThang)
+        {
+            DateTime d = new DateTime(Convert.ToInt32(strNam), Convert.ToInt32(strThang), 1).AddMonths(-pSoThang);
+            return d.Year.ToString() + d.Month.ToString().PadLeft(2, '0');
+        }
+
         #region GetBenhNhanDangDieuTri
         public DataTable GetBenhNhanDangDieuTri(string pMaDV)
         {
@@ -1501,7 +1507,7 @@ namespace DataAccess.Adapter
                "                       case when hh.kho !='03' and hd.loaixn = 'xbb'  then sum(hd.thanhtien)  else 0 end as thuoc, " +
                "   			    case when hh.kho ='03'  and hd.loaixn = 'nkt'  then sum(hd.thanhtien)  else 0 end as vtthtra, " +
                "                       case when hh.kho !='03' and hd.loaixn = 'nkt'  then sum(hd.thanhtien)  else 0 end as thuoctra " +
-               "	                from current.pshdxn as hd " +
+               "	                from " + strHD + " as hd " +
                "                    left outer join " + strDMThuoc + " as hh on hd.mahh = hh.mahh" +
                "                   where   (hd.loaixn = 'xbb' or hd.loaixn = 'nkt')      " +
                "		                and hd.noitru = 1 " +
@@ -1606,7 +1612,7 @@ namespace DataAccess.Adapter
           strsql_tmp += "    CASE WHEN nt.ngayrv is NULL THEN(CURRENT_DATE - nt.ngayvv ::date) + 1 ELSE(nt.ngayrv :: date - nt.ngayvv ::date) + 1 END AS songaydt,  ";
           strsql_tmp += "    nt.maicd, nt.kqcdoan,  ";
           strsql_tmp += "    CASE WHEN (nt.ravien != 0 AND((nt.namrv || nt.thangrv)::numeric) > " + iThanght.ToString() + ") THEN 0 ELSE nt.ravien END AS ravien, nt.madv ";
-          strsql_tmp += " FROM current.bnnoitru nt ";
+          strsql_tmp += " FROM " + strNT + " nt ";
           strsql_tmp += "    LEFT JOIN current.dmbenhnhan bn ON nt.mabn = bn.mabn ";
           strsql_tmp += "    LEFT JOIN current.psdangky dk ON nt.makb = dk.makb AND nt.mabn = dk.mabn ";
           strsql_tmp += " WHERE(nt.namkt || nt.thangkt)::NUMERIC BETWEEN " + iThang03.ToString() + " AND " + iThanght.ToString();
@@ -1625,7 +1631,7 @@ namespace DataAccess.Adapter
           strsql_tmp += "    CASE WHEN nt.ngayrv is NULL THEN(CURRENT_DATE - nt.ngayvv ::date) + 1 ELSE(nt.ngayrv :: date - nt.ngayvv ::date) + 1 END AS songaydt,  ";
           strsql_tmp += "    nt.maicd, nt.kqcdoan,  ";
           strsql_tmp += "    CASE WHEN (nt.ravien != 0 AND((nt.namrv || nt.thangrv)::numeric) > " + iThanght.ToString() + ") THEN 0 ELSE nt.ravien END AS ravien, nt.madv ";
-          strsql_tmp += " FROM current.bnnoitru nt ";
+          strsql_tmp += " FROM " + strNT + " nt ";
           strsql_tmp += "    LEFT JOIN current.dmbenhnhan bn ON nt.mabn = bn.mabn ";
           strsql_tmp += "    LEFT JOIN current.psdangky dk ON nt.makb = dk.makb AND nt.mabn = dk.mabn ";
           strsql_tmp += " WHERE(nt.namkt || nt.thangkt)::NUMERIC BETWEEN " + iThang03.ToString() + " AND " + iThanght.ToString();
@@ -1644,7 +1650,7 @@ namespace DataAccess.Adapter
           strsql_tmp += "    CASE WHEN nt.ngayrv is NULL THEN(CURRENT_DATE - nt.ngayvv ::date) + 1 ELSE(nt.ngayrv :: date - nt.ngayvv ::date) + 1 END AS songaydt,  ";
           strsql_tmp += "    nt.maicd, nt.kqcdoan,  ";
           strsql_tmp += "    CASE WHEN (nt.ravien != 0 AND((nt.namrv || nt.thangrv)::numeric) > " + iThanght.ToString() + ") THEN 0 ELSE nt.ravien END AS ravien, nt.madv ";
-          strsql_tmp += " FROM current.bnnoitru nt ";
+          strsql_tmp += " FROM " + strNT + " nt ";
           strsql_tmp += "    LEFT JOIN current.dmbenhnhan bn ON nt.mabn = bn.mabn ";
           strsql_tmp += "    LEFT JOIN current.psdangky dk ON nt.makb = dk.makb AND nt.mabn = dk.mabn ";
           strsql_tmp += " WHERE(nt.namkt || nt.thangkt)::NUMERIC BETWEEN " + iThang03.ToString() + " AND " + iThanght.ToString();
@@ -1663,7 +1669,7 @@ namespace DataAccess.Adapter
           strsql_tmp += "    CASE WHEN nt.ngayrv is NULL THEN(CURRENT_DATE - nt.ngayvv ::date) + 1 ELSE(nt.ngayrv :: date - nt.ngayvv ::date) + 1 END AS songaydt,  ";
           strsql_tmp += "    nt.maicd, nt.kqcdoan,  ";
           strsql_tmp += "    CASE WHEN (nt.ravien != 0 AND((nt.namrv || nt.thangrv)::numeric) > " + iThanght.ToString() + ") THEN 0 ELSE nt.ravien END AS ravien, nt.madv ";
-          strsql_tmp += " FROM current.bnnoitru nt ";
+          strsql_tmp += " FROM " + strNT + " nt ";
           strsql_tmp += "    LEFT JOIN current.dmbenhnhan bn ON nt.mabn = bn.mabn ";
           strsql_tmp += "    LEFT JOIN current.psdangky dk ON nt.makb = dk.makb AND nt.mabn = dk.mabn ";
           strsql_tmp += " WHERE(nt.namkt || nt.thangkt)::NUMERIC BETWEEN " + iThang03.ToString() + " AND " + iThanght.ToString();
@@ -1735,7 +1741,7 @@ namespace DataAccess.Adapter
                "                       case when hh.kho !='03' and hd.loaixn = 'xbb' then sum(hd.thanhtien)  else 0 end as thuoc, " +
                "   			    case when hh.kho ='03'  and hd.loaixn in ('nkt','ttt','tto') then sum(hd.thanhtien)  else 0 end as vtthtra, " +
                "                       case when hh.kho !='03' and hd.loaixn in ('nkt','ttt','tto') then sum(hd.thanhtien)  else 0 end as thuoctra " +
-               "	                from current.pshdxn as hd " +
+               "	                from " + strHD + " as hd " +
                "                    left outer join " + strDMThuoc + " as hh on hd.mahh = hh.mahh" +
                "                   where   (hd.loaixn = 'xbb' or hd.loaixn = 'nkt' or hd.loaixn = 'ttt' or hd.loaixn = 'tto')      " +
                "		                and hd.noitru = 1 " +
@@ -1873,7 +1879,7 @@ namespace DataAccess.Adapter
                "                       case when hh.kho !='03' and hd.loaixn = 'xbb' then sum(hd.thanhtien)  else 0 end as thuoc, " +
                "   			    case when hh.kho ='03'  and hd.loaixn in ('nkt','ttt','tto') then sum(hd.thanhtien)  else 0 end as vtthtra, " +
                "                       case when hh.kho !='03' and hd.loaixn in ('nkt','ttt','tto') then sum(hd.thanhtien)  else 0 end as thuoctra " +
-               "	                from current.pshdxn as hd " +
+               "	                from " + strHD + " as hd " +
                "                    left outer join " + strDMThuoc + " as hh on hd.mahh = hh.mahh" +
                "                   where   (hd.loaixn = 'xbb' or hd.loaixn = 'nkt' or hd.loaixn = 'ttt' or hd.loaixn = 'tto')      " +
                "		                and hd.noitru = 1 " +
@@ -2668,7 +2674,7 @@ namespace DataAccess.Adapter
                  "\t                LEFT JOIN current.dmphong ph on nt.maphong = ph.maphong" +
                  "                WHERE nt.namvien = 1 " +
                  "\t                AND nt.madv = '" + strMaKhoa + "' " +
-                 "\t                AND ((nt.namkt||nt.thangkt)::numeric) > ((" + strNam + strThang + ")::numeric) - 7 " +
+                 "\t                AND ((nt.namkt||nt.thangkt)::numeric) > " + GetNamThangTruoc(7) + " " +
                  "\t                AND ((nt.namkt||nt.thangkt)::numeric) <= " + strNam + strThang +
                  "\t                AND (nt.ravien = 0 OR (nt.ravien != 0 AND ((nt.namrv||nt.thangrv)::numeric) >= " + strNam + strThang + "::numeric))" +
                  "                UNION" +
@@ -2721,7 +2727,7 @@ namespace DataAccess.Adapter
                  "\t                LEFT JOIN current.dmphong ph on nt.maphong = ph.maphong" +
                  "                WHERE nt.namvien = 1 " +
                  "\t                AND nt.madv = '" + strMaKhoa + "' " +
-                 "\t                AND ((nt.namkt||nt.thangkt)::numeric) > ((" + strNam + strThang + ")::numeric) - 7 " +
+                 "\t                AND ((nt.namkt||nt.thangkt)::numeric) > " + GetNamThangTruoc(7) + " " +
                  "\t                AND ((nt.namkt||nt.thangkt)::numeric) <= " + strNam + strThang +
                  "\t                AND (nt.ravien = 0 OR (nt.ravien != 0 AND ((nt.namrv||nt.thangrv)::numeric) >= " + strNam + strThang + "::numeric))" +
                  "                UNION" +
@@ -2775,7 +2781,7 @@ namespace DataAccess.Adapter
                  "\t                LEFT JOIN current.dmphong ph on nt.maphong = ph.maphong" +
                  "                WHERE nt.namvien = 1 " +
                  "\t                AND nt.madv = '" + strMaKhoa + "' " +
-                 "\t                AND ((nt.namkt||nt.thangkt)::numeric) > ((" + strNam + strThang + ")::numeric) - 7 " +
+                 "\t                AND ((nt.namkt||nt.thangkt)::numeric) > " + GetNamThangTruoc(7) + " " +
                  "\t                AND ((nt.namkt||nt.thangkt)::numeric) <= " + strNam + strThang +
                  "\t                AND (nt.ravien = 0 OR (nt.ravien != 0 AND ((nt.namrv||nt.thangrv)::numeric) >= " + strNam + strThang + "::numeric))" +
                  "                UNION" +
@@ -2988,7 +2994,7 @@ namespace DataAccess.Adapter
       strSQL += "\tcase when  COALESCE(pt.kqcdoanps,'') != '' then  pt.kqcdoant || '/ ' || pt.kqcdoanpt  else pt.kqcdoant end as kqcdoant, ";
       strSQL += "\tpt.maicds, case when  COALESCE(pt.kqcdoanps,'') != '' then pt.kqcdoans || '/ ' || pt.kqcdoanps  else pt.kqcdoans end as kqcdoans, ";
       strSQL += "\tvc.diengiai as tenppvc, '' as bsphauthuat, ''  as bsgayme, pt.ghichu ";
-      strSQL += "FROM (SELECT DISTINCT * FROM current.phauthuat) as pt ";
+      strSQL += "FROM (SELECT DISTINCT * FROM " + strPT + ") as pt ";
       strSQL += "\tLEFT JOIN " + strNT + " nt on pt.maba = nt.maba and pt.mabn = nt.mabn and pt.makb = nt.makb ";
       strSQL += "\tLEFT JOIN " + strBN + " bn on nt.mabn = bn.mabn ";
       strSQL += "\tLEFT JOIN " + strDK + " dk on nt.makb = dk.makb and nt.mabn = dk.mabn ";
