@@ -297,6 +297,7 @@ namespace DataAccess.Adapter
                                    sDHDTToaCon +
                                    "     AND ( dt.bhyt NOT IN (1, 2, 3) OR ( ct.bhyt = 0 and cp.khoaduoc = 1) )  " +
                                   "     AND cp.khoaduoc = 1  " +
+                                  "      AND coalesce(ct.kyhieu,'')='TMO' " +
                   " GROUP BY ct.mahh, giaban, ngayhd";
                         break;
                     case 1:
@@ -318,6 +319,7 @@ namespace DataAccess.Adapter
                                               sDHDTToaCon +
                                               "     AND dt.bhyt IN (1, 2, 3) " +
                                               "     AND ct.bhyt = 1 and cp.khoaduoc = 1 " +
+                                              "      AND coalesce(ct.kyhieu,'')='TMO' " +
                                   " GROUP BY ct.mahh, giaban, ngayhd";
                         break;
                     case 2:
@@ -337,6 +339,7 @@ namespace DataAccess.Adapter
                                            "     AND coalesce(toacon, 0) = " + pToaCon +
                                              sDHDTToaCon +
                                              "     AND cp.khoaduoc = 1 " +
+                                             "      AND coalesce(ct.kyhieu,'')='TMO' " +
                      " GROUP BY ct.mahh, giaban, ngayhd";
                         break;
                 }
