@@ -318,7 +318,7 @@ namespace DataAccess.Adapter
                     strThang = "";
                     strThangRV = "";
                     strNamRV = "";
-                    strThang = ThangKTNgayKT(Convert.ToDateTime(r["ngayrv"]));
+                    strThang = ThangKTNgayKT(Convert.ToDateTime(r["ngayvv"]));
                     strThang = strThang.Trim();
                     if (strThang.Length >= 5)
                     {
@@ -1607,11 +1607,11 @@ namespace DataAccess.Adapter
             pThanhTien = pDonGia * pTyLe * pSoLuong;
             strSQL = " update " + oTableName.tbl_c_chidinhcls
                    + " set "
-                   + "    giabh      =  " + (pDonGiaBH * pTyLe).ToString() + " , "
-                   + "    giabhdm      =  " + (pDonGiaBH).ToString() + " , "
-                   + "    dongia     =  " + (pDonGia * pTyLe).ToString() + ","
-                   + "    chenhlech  =  " + pChenhLech.ToString() + ","
-                   + "    thanhtien  =  " + pThanhTien.ToString()
+                   + "    giabh      =  " + (pDonGiaBH * pTyLe).ToString(System.Globalization.CultureInfo.InvariantCulture) + " , "
+                   + "    giabhdm      =  " + (pDonGiaBH).ToString(System.Globalization.CultureInfo.InvariantCulture) + " , "
+                   + "    dongia     =  " + (pDonGia * pTyLe).ToString(System.Globalization.CultureInfo.InvariantCulture) + ","
+                   + "    chenhlech  =  " + pChenhLech.ToString(System.Globalization.CultureInfo.InvariantCulture) + ","
+                   + "    thanhtien  =  " + pThanhTien.ToString(System.Globalization.CultureInfo.InvariantCulture)
                    + "  where macls  = :macls "
                    + "   and mabn  =  :mabn "
                    + "    and maba  =  :maba "
