@@ -91,7 +91,7 @@ namespace DataAccess.Adapter
             catch (Exception ex)
             {
                 Console.WriteLine(ex.ToString());
-                return dt;
+                return null;
             }
             return dt;
         }
