@@ -285,7 +285,7 @@ namespace DataAccess.Adapter
             if (!oCheckLogIn.CheckKetChuyen(strThang))
                 sTable = oTableName.tbl_c_pshdxn;
             else
-                sTable = oTableName.tbl_c_pshdxn;
+                sTable = oTableName.tbl_s_pshdxn;
             string strDMThuoc = oTableName.tbl_dmthuoc;
             string strDMDoiTuong = oTableName.tbl_dmdoituong;
             
