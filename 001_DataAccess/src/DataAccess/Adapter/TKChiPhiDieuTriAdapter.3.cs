@@ -306,7 +306,7 @@ namespace DataAccess.Adapter
                                          "    (sum(case when loaixn='xbb' and COALESCE(ct.kyhieu,'') !='TMO' then thanhtien else 0 end) - sum(case when (loaixn='nkt'  or loaixn='tto' or loaixn='ttt') and COALESCE(ct.kyhieu,'') !='TMO' then thanhtien else 0 end)) as thanhtien, " +
                                          "     COALESCE(dt.bhyt,0) as bhyt " +
                                          " FROM " + strTableCT + " as ct" +
-                                         " LEFT JOIN " + strTableKH + " kh ON ct.mahh = kh.mahh " +
+                                         " LEFT JOIN " + strTableKH + " kh ON ct.mahh = kh.mahh AND ct.khochan = kh.makho " +
                                          " LEFT JOIN " + strTableDT + " dt ON ct.madt = dt.madt " +
                                          " WHERE ct.noitru = 1  AND coalesce(ct.xoa,0) = 0 " +
                                          "     AND mabn = '" + pMaBN + "'" +
@@ -371,7 +371,7 @@ namespace DataAccess.Adapter
                                          "    (sum(case when loaixn='xbb' and COALESCE(ct.kyhieu,'') !='TMO' then thanhtien else 0 end) - sum(case when (loaixn='nkt'  or loaixn='tto' or loaixn='ttt') and COALESCE(ct.kyhieu,'') !='TMO' then thanhtien else 0 end)) as thanhtien, " +
                                          "     COALESCE(dt.bhyt,0) as bhyt " +
                                          " FROM " + strTableCT + " as ct" +
-                                         " LEFT JOIN " + strTableKH + " kh ON ct.mahh = kh.mahh " +
+                                         " LEFT JOIN " + strTableKH + " kh ON ct.mahh = kh.mahh AND ct.khochan = kh.makho " +
                                          " LEFT JOIN " + strTableDT + " dt ON ct.madt = dt.madt " +
                                          " WHERE ct.noitru = 1  AND coalesce(ct.xoa,0) = 0 " +
                                          "     AND mabn = '" + pMaBN + "'" +
