@@ -99,9 +99,9 @@ namespace DataAccess.Adapter
                             else 0 end as bhthanhtoan, 
                       cast(to_char(ct.ngayhd, 'dd/MM/yyyy') as varchar) as ngayhien, 
                      
-                      sum(case when ct.loaixn='nkt' or (ct.loaixn='ttt' and coalesce(ct.kyhieu,'') !='TMO')
+                      sum(case when ct.loaixn='nkt' or (ct.loaixn='ttt' and coalesce(ct.kyhieu,'') ='TMO') or ct.loaixn='tto'
                                then soluong else 0 end) as sltra,
-                     sum(case when ct.loaixn='xbb' and coalesce(ct.kyhieu,'') !='TMO'
+                     sum(case when ct.loaixn='xbb'
                                then soluong else 0 end) as slxuat,
                      (sum(
                                case when ct.loaixn='xbb' then soluong else 0 end)
