@@ -98,6 +98,10 @@ namespace DataAccess.Adapter
                 cmdSQL.Append("       dienbien = :dienbien, ");
                 cmdSQL.Append("       buong = :buong, ");
                 cmdSQL.Append("       sogiuong = :sogiuong, ");
+                cmdSQL.Append("       maicd = :maicd, ");
+                cmdSQL.Append("       kqcdoan = :kqcdoan, ");
+                cmdSQL.Append("       maicdp = :maicdp, ");
+                cmdSQL.Append("       kqcdoanp = :kqcdoanp, ");
                 cmdSQL.Append("       manv = :manv ");
                 cmdSQL.Append(" WHERE maba = :maba ");
                 cmdSQL.Append("         AND mabn = :mabn");
@@ -121,6 +125,10 @@ namespace DataAccess.Adapter
                 cmd.Parameters.Add(":dienbien", NpgsqlTypes.NpgsqlDbType.Varchar).Value = pDienBien;
                 cmd.Parameters.Add(":buong", NpgsqlTypes.NpgsqlDbType.Varchar).Value = pBuong;
                 cmd.Parameters.Add(":sogiuong", NpgsqlTypes.NpgsqlDbType.Varchar).Value = pSoGiuong;
+                cmd.Parameters.Add(":maicd", NpgsqlTypes.NpgsqlDbType.Varchar).Value = pMaICD;
+                cmd.Parameters.Add(":kqcdoan", NpgsqlTypes.NpgsqlDbType.Varchar).Value = pKQCDoan;
+                cmd.Parameters.Add(":maicdp", NpgsqlTypes.NpgsqlDbType.Varchar).Value = pMaICDP;
+                cmd.Parameters.Add(":kqcdoanp", NpgsqlTypes.NpgsqlDbType.Varchar).Value = pKQCDoanP;
                 cmd.Parameters.Add(":idchamsoc", NpgsqlTypes.NpgsqlDbType.Varchar).Value = pIDChamSoc;
                 cmd.ExecuteNonQuery();
                 return true;
