@@ -85,7 +85,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void ToaThuoc_update_warns_of_a_line_whose_lot_is_not_in_stock_and_saves_the_new_lines()
+        public void ToaThuoc_update_with_a_line_whose_lot_is_not_in_stock_shows_a_box_and_keeps_the_prescription()
         {
             SavedPrescription();
             var toa = new ToaThuoc("12", "2026", "K01", "", "bs01", "MAY1", "KC1", "KCC", "K01");
@@ -99,9 +99,9 @@ namespace Program.Tests
 
             Assert.Equal(boxes + 1, Db.Boxes);
             Assert.Equal(1L, Db.Scalar("select count(*) from current.chungtu where sohd = 'SO1' and xoa = 0"));
-            Assert.Equal(new[] { 120m, 999m }, toa.GetChungTuDetail("SO1", "BN1", "BA1", 1).Select().Select(r => (decimal)r["giaban"]).OrderBy(x => x));
+            Assert.Equal(new[] { 120m, 130m }, toa.GetChungTuDetail("SO1", "BN1", "BA1", 1).Select().Select(r => (decimal)r["giaban"]).OrderBy(x => x));
             Assert.Equal(3m, TamXuat("L1"));
-            Assert.Equal(0m, TamXuat("L2"));
+            Assert.Equal(2m, TamXuat("L2"));
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.Data;
 using Npgsql;
 using LibraryApp;
 using System.Windows.Forms;
+using System.Globalization;
 
 namespace DataAccess.Adapter
 {
@@ -35,8 +36,8 @@ namespace DataAccess.Adapter
                             aSql = aSql + "   and thangkt = :thangkt";
                             aSql = aSql + "   and namkt   = :namkt";
                             aSql = aSql + "   and mahh    = :mahh";
-                            aSql = aSql + "   and giavat  = " + oRow["giavat"].ToString();
-                            aSql = aSql + "   and giaxuat =  " + oRow["giaban"].ToString();
+                            aSql = aSql + "   and giavat  = " + Convert.ToString(oRow["giavat"], CultureInfo.InvariantCulture);
+                            aSql = aSql + "   and giaxuat =  " + Convert.ToString(oRow["giaban"], CultureInfo.InvariantCulture);
                             aSql = aSql + "   and coalesce(handung,'')= :handung";
                             aSql += "   and coalesce(madv,'') = ''";
 
@@ -53,13 +54,13 @@ namespace DataAccess.Adapter
                             else dSoLuongTon = dExists;
 
                             strSql = "update " + oTableName.tbl_c_pstonkho;
-                            strSql = strSql + " set tamxuat   = coalesce(tamxuat,0)    - " + dSoLuongTon.ToString();
+                            strSql = strSql + " set tamxuat   = coalesce(tamxuat,0)    - " + dSoLuongTon.ToString(CultureInfo.InvariantCulture);
                             strSql = strSql + " where khocp   = '" + QuoteSafe(pKhoCP) + "'";
                             strSql = strSql + "   and thangkt = '" + QuoteSafe(strThang) + "'";
                             strSql = strSql + "   and namkt   = '" + QuoteSafe(strNam) + "'";
                             strSql = strSql + "   and mahh    = '" + QuoteSafe(oRow["mahh"].ToString()) + "'";
-                            strSql = strSql + "   and giavat  = " + oRow["giavat"].ToString();
-                            strSql = strSql + "   and giaxuat =  " + oRow["giaban"].ToString();
+                            strSql = strSql + "   and giavat  = " + Convert.ToString(oRow["giavat"], CultureInfo.InvariantCulture);
+                            strSql = strSql + "   and giaxuat =  " + Convert.ToString(oRow["giaban"], CultureInfo.InvariantCulture);
                             strSql = strSql + "   and coalesce(handung,'')='" + QuoteSafe(oRow["handung"].ToString()) + "'";
                             strSql = strSql + "   and coalesce(madv,'') = ''";
 
@@ -71,14 +72,14 @@ namespace DataAccess.Adapter
                         foreach (DataRow oRow in oData.Rows)
                         {
                             strSql = "update " + oTableName.tbl_c_pstonkho;
-                            strSql = strSql + " set xuat    = xuat    - " + oRow["soluong"].ToString() + ",";
-                            strSql = strSql + "     toncuoi = toncuoi + " + oRow["soluong"].ToString();
+                            strSql = strSql + " set xuat    = xuat    - " + Convert.ToString(oRow["soluong"], CultureInfo.InvariantCulture) + ",";
+                            strSql = strSql + "     toncuoi = toncuoi + " + Convert.ToString(oRow["soluong"], CultureInfo.InvariantCulture);
                             strSql = strSql + " where madv   = '" + QuoteSafe(pMaKhoTuTruc) + "'";
                             strSql = strSql + "   and thangkt = '" + QuoteSafe(strThang) + "'";
                             strSql = strSql + "   and namkt   = '" + QuoteSafe(strNam) + "'";
                             strSql = strSql + "   and mahh    = '" + QuoteSafe(oRow["mahh"].ToString()) + "'";
-                            strSql = strSql + "   and giavat  = " + oRow["giavat"].ToString();
-                            strSql = strSql + "   and giaxuat =  " + oRow["giaban"].ToString();
+                            strSql = strSql + "   and giavat  = " + Convert.ToString(oRow["giavat"], CultureInfo.InvariantCulture);
+                            strSql = strSql + "   and giaxuat =  " + Convert.ToString(oRow["giaban"], CultureInfo.InvariantCulture);
                             strSql = strSql + "   and coalesce(handung,'')='" + QuoteSafe(oRow["handung"].ToString()) + "'";
 
                             PgUpdate(strSql, pTrans);
@@ -122,8 +123,8 @@ namespace DataAccess.Adapter
                         aSql = aSql + "   and thangkt = :thangkt";
                         aSql = aSql + "   and namkt   = :namkt";
                         aSql = aSql + "   and mahh    = :mahh";
-                        aSql = aSql + "   and giavat  = " + oRow["giavat"].ToString();
-                        aSql = aSql + "   and giaxuat =  " + oRow["giaban"].ToString();
+                        aSql = aSql + "   and giavat  = " + Convert.ToString(oRow["giavat"], CultureInfo.InvariantCulture);
+                        aSql = aSql + "   and giaxuat =  " + Convert.ToString(oRow["giaban"], CultureInfo.InvariantCulture);
                         aSql = aSql + "   and coalesce(handung,'')= :handung";
                         aSql += "   and coalesce(madv,'') = ''";
 
@@ -140,13 +141,13 @@ namespace DataAccess.Adapter
                         else dSoLuongTon = dExists;
 
                         strSql = "update " + clsTableName.T_pstonkho +
-                              " set tamxuat    = coalesce(tamxuat) - " + dSoLuongTon.ToString() +
+                              " set tamxuat    = coalesce(tamxuat) - " + dSoLuongTon.ToString(CultureInfo.InvariantCulture) +
                               " where khocp    = '" + QuoteSafe(pKhoCP) + "'" +
                               "   and thangkt = '" + QuoteSafe(strThang) + "'" +
                               "   and namkt   = '" + QuoteSafe(strNam) + "'" +
                               "   and mahh    = '" + QuoteSafe(oRow["mahh"].ToString()) + "'" +
-                              "   and giavat  = " + oRow["giavat"].ToString() +
-                              "   and giaxuat =  " + oRow["giaban"].ToString() +
+                              "   and giavat  = " + Convert.ToString(oRow["giavat"], CultureInfo.InvariantCulture) +
+                              "   and giaxuat =  " + Convert.ToString(oRow["giaban"], CultureInfo.InvariantCulture) +
                               "   and coalesce(handung,'')='" + QuoteSafe(oRow["handung"].ToString()) + "'" +
                               "   and coalesce(madv,'')= ''" +
                               "    and xoa = 0";
@@ -159,14 +160,14 @@ namespace DataAccess.Adapter
                     foreach (DataRow oRow in pDtChiTiet.Rows)
                     {
                         strSql = "update " + clsTableName.T_pstonkho +
-                                " set xuat    = xuat    - " + oRow["soluong"].ToString() + ", " +
-                                "     toncuoi = toncuoi + " + oRow["soluong"].ToString() +
+                                " set xuat    = xuat    - " + Convert.ToString(oRow["soluong"], CultureInfo.InvariantCulture) + ", " +
+                                "     toncuoi = toncuoi + " + Convert.ToString(oRow["soluong"], CultureInfo.InvariantCulture) +
                                 " where madv    = '" + QuoteSafe(pMaKhoTuTruc) + "'" +
                                 "   and thangkt = '" + QuoteSafe(strThang) + "'" +
                                 "   and namkt   = '" + QuoteSafe(strNam) + "'" +
                                 "   and mahh    = '" + QuoteSafe(oRow["mahh"].ToString()) + "'" +
-                                "   and giavat  = " + oRow["giavat"].ToString() +
-                                "   and giaxuat =  " + oRow["giaban"].ToString() +
+                                "   and giavat  = " + Convert.ToString(oRow["giavat"], CultureInfo.InvariantCulture) +
+                                "   and giaxuat =  " + Convert.ToString(oRow["giaban"], CultureInfo.InvariantCulture) +
                                 "   and coalesce(handung,'')='" + QuoteSafe(oRow["handung"].ToString()) + "'" +
                                 "   and xoa = 0 ";
 
@@ -203,12 +204,16 @@ namespace DataAccess.Adapter
                             if (!KiemTraLoTonKho(strThang, strNam, arr["mahh"]?.ToString() ?? "", arr["giavat"], arr["giaban"], arr["handung"]?.ToString() ?? "",  pKhoCP))
                             {
                                 MsgBoxAdv.Error("Khi điều chỉnh, mặt hàng : " + arr["mahh"]?.ToString() + " không đủ tồn kho !");
+                                oTrans.Rollback();
+                                return;
                             }
                          }
                         else{
                             if (!KiemTraLoTonKhoTuTruc(strThang, strNam, arr["mahh"]?.ToString() ?? "", arr["giavat"], arr["giaban"], arr["handung"]?.ToString() ?? "", pTuTruc))
                             {
                                 MsgBoxAdv.Error("Khi điều chỉnh, mặt hàng : " + arr["mahh"]?.ToString() + " không đủ tồn kho !");
+                                oTrans.Rollback();
+                                return;
                             }
                         }
                     }
@@ -319,9 +324,9 @@ namespace DataAccess.Adapter
                         double soluongCN = -Convert.ToDouble("0" + dr["soluong"]?.ToString());
                         CNTonKhoTuTruc(dr["sohd"]?.ToString() ?? "", dr["mahh"]?.ToString() ?? "", dr["giavat"], dr["giaban"],
                             dr["handung"]?.ToString() ?? "", soluongCN, pMaKhoTuTruc, dr["solo"]?.ToString() ?? "", istutruc, oTrans);
-                        DeleteTemp_CanKho(pTenmay, pMaKhoTuTruc, pThangKT, pNamKT, pDaCanKho, pLoaiXN, oTrans);
                     }
                 }
+                DeleteTemp_CanKho(pTenmay, pMaKhoTuTruc, pThangKT, pNamKT, pDaCanKho, pLoaiXN, oTrans);
                 oTrans.Commit();
             }
             catch (Exception ex)
