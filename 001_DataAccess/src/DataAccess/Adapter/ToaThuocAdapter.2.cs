@@ -583,7 +583,7 @@ namespace DataAccess.Adapter
 			else
 			{
 				sqlUpdateTamXuat += "update " + oTableName.tbl_c_pstonkho + " set xuat   = :soluong" +
-					",      toncuoi = tondau + nhap - xuat " +
+					",      toncuoi = tondau + nhap - :soluong " +
 					" where madv   = :khocp " +
 					"   and thangkt = :thangkt " +
 					"   and namkt   = :namkt " +
