@@ -18,7 +18,7 @@ namespace DataAccess.Adapter
                      + "        cast(0 as varchar) as trangthai, cast(0 as varchar) as change "
                      + "    from " + oTableName.tbl_c_pshdxn + " a "
                      + "    left outer join " + oTableName.tbl_dmthuoc + " b on a.mahh = b.mahh "
-                     + "    where a.sohd ='" + pSoHD + "' "
+                     + "    where a.sohd ='" + SqlText(pSoHD) + "' "
                      + "      and   date_part('day',ngaylap)   = " + pNgayLap.Day.ToString()
                      + "      and   date_part('month',ngaylap) = " + pNgayLap.Month.ToString()
                      + "      and   date_part('year',ngaylap)  = " + pNgayLap.Year.ToString()
@@ -187,7 +187,7 @@ namespace DataAccess.Adapter
         {
             string sQry = " select mahh, giavat, giaxuat, handung, sum(coalesce(tamxuat, 0)) as tamxuat, sum(tondau+nhap-xuat) as toncuoi "
                         + " from " + clsTableName.T_pstonkho
-                        + " where khocp ='" + pKhoCP + "' "
+                        + " where khocp ='" + SqlText(pKhoCP) + "' "
                         + "       and thangkt = '" + this.strThang + "' "
                         + "       and namkt = '" + this.strNam + "' "
                         + "       and xoa = 0 "
@@ -206,7 +206,7 @@ namespace DataAccess.Adapter
         {
             string sQry = " select mahh, giavat, giaxuat, handung, sum(coalesce(tamxuat, 0)) as tamxuat, sum(tondau+nhap-xuat) as toncuoi "
                         + " from " + clsTableName.T_pstonkho
-                        + " where madv = '" + pKhoCP + "' "
+                        + " where madv = '" + SqlText(pKhoCP) + "' "
                         + "       and thangkt = '" + this.strThang + "' "
                         + "       and namkt = '" + this.strNam + "' "
                         + "       and xoa = 0 "
@@ -220,6 +220,11 @@ namespace DataAccess.Adapter
         }
 
         // Cập nhật số lượng cho kho có số hóa đơn
+        private static string SqlText(string pValue)
+        {
+            return (pValue ?? "").Replace("'", "''");
+        }
+
         public void CNTonKho(string pKhoCP, string pSoHD, string pMahh, object pGiaVat, object pGiaXuat, string pHandung, object pSoLuong, string pSoLo, Boolean pTheoSoLo, NpgsqlTransaction pTrans)
         {
             string sQry = "";
@@ -228,29 +233,29 @@ namespace DataAccess.Adapter
             {
                 sQry = " update " + this.oTableName.tbl_c_pstonkho
                      + " set    tamxuat      =  coalesce(tamxuat,0)    + (" + pSoLuong + ")"
-                     + " where mahh  = '" + pMahh + "'"
+                     + " where mahh  = '" + SqlText(pMahh) + "'"
                      + "   and giavat   =  " + pGiaVat
                      + "   and giaxuat  =  " + pGiaXuat
-                     + "   and coalesce(handung,'') = '" + pHandung + "'"
+                     + "   and coalesce(handung,'') = '" + SqlText(pHandung) + "'"
                      + "   and thangkt = '" + this.strThang + "'"
                      + "   and namkt   = '" + this.strNam + "'"
                      + "   and xoa     = 0"
-                     + "   and upper(khocp)   = '" + pKhoCP.ToUpper() + "'"
+                     + "   and upper(khocp)   = '" + SqlText(pKhoCP.ToUpper()) + "'"
                      + "   and coalesce(madv,'') = '' ";
             }
             else
             {
                 sQry = " update " + this.oTableName.tbl_c_pstonkho
                      + " set    tamxuat      =  coalesce(tamxuat,0)    + (" + pSoLuong + ")"
-                     + " where mahh  = '" + pMahh + "'"
+                     + " where mahh  = '" + SqlText(pMahh) + "'"
                      + "   and giavat   =  " + pGiaVat
                      + "   and giaxuat  =  " + pGiaXuat
-                     + "   and coalesce(handung,'') = '" + pHandung + "'"
-                     + "   and coalesce(solo,'') = '" + pSoLo.Trim().ToString() + "'"
+                     + "   and coalesce(handung,'') = '" + SqlText(pHandung) + "'"
+                     + "   and coalesce(solo,'') = '" + SqlText(pSoLo.Trim().ToString()) + "'"
                      + "   and thangkt = '" + this.strThang + "'"
                      + "   and namkt   = '" + this.strNam + "'"
                      + "   and xoa     = 0"
-                     + "   and upper(khocp)   = '" + pKhoCP.ToUpper() + "'"
+                     + "   and upper(khocp)   = '" + SqlText(pKhoCP.ToUpper()) + "'"
                      + "   and coalesce(madv,'') = '' ";
             }
 
@@ -267,29 +272,29 @@ namespace DataAccess.Adapter
                 sQry = " update " + this.oTableName.tbl_c_pstonkho
                      + " set    xuat        =  coalesce(xuat,0)    + (" + pSoLuong + "), "
                      + "        toncuoi     =  coalesce(toncuoi,0) - (" + pSoLuong + ") "
-                     + " where upper(mahh)  = '" + pMahh.ToUpper() + "'"
+                     + " where upper(mahh)  = '" + SqlText(pMahh.ToUpper()) + "'"
                      + "   and giavat       =  " + pGiaVat
                      + "   and giaxuat      =  " + pGiaXuat
-                     + "   and coalesce(handung,'') = '" + pHandung + "'"
+                     + "   and coalesce(handung,'') = '" + SqlText(pHandung) + "'"
                      + "   and thangkt = '" + this.strThang + "'"
                      + "   and namkt   = '" + this.strNam + "'"
                      + "   and xoa = 0 "
-                     + "   and upper(madv)   = '" + pMaKhoTuTruc.ToUpper() + "'";
+                     + "   and upper(madv)   = '" + SqlText(pMaKhoTuTruc.ToUpper()) + "'";
             }
             else
             {
                 sQry = " update " + this.oTableName.tbl_c_pstonkho
                      + " set    xuat        =  coalesce(xuat,0)    + (" + pSoLuong + "), "
                      + "        toncuoi     =  coalesce(toncuoi,0) - (" + pSoLuong + ") "
-                     + " where upper(mahh)  = '" + pMahh.ToUpper() + "'"
+                     + " where upper(mahh)  = '" + SqlText(pMahh.ToUpper()) + "'"
                      + "   and giavat       =  " + pGiaVat
                      + "   and giaxuat      =  " + pGiaXuat
-                     + "   and coalesce(handung,'') = '" + pHandung + "'"
-                     + "   and coalesce(solo,'') = '" + pSoLo + "'"
+                     + "   and coalesce(handung,'') = '" + SqlText(pHandung) + "'"
+                     + "   and coalesce(solo,'') = '" + SqlText(pSoLo) + "'"
                      + "   and thangkt = '" + this.strThang + "'"
                      + "   and namkt   = '" + this.strNam + "'"
                      + "   and xoa = 0 "
-                     + "   and upper(madv)   = '" + pMaKhoTuTruc.ToUpper() + "'";
+                     + "   and upper(madv)   = '" + SqlText(pMaKhoTuTruc.ToUpper()) + "'";
             }
 
             PgUpdate(sQry, pTrans);
