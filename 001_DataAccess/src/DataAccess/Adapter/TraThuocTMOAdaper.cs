@@ -128,14 +128,14 @@ namespace DataAccess.Adapter
                         "                  SELECT mabn, makh, mahh, giavat, giaban, handung, visa, solo, sohd, soctvp \n" +
                         "                  FROM current.pshdxn \n" +
                         "                  WHERE xoa = 0 \n" +
-                        "                      AND makh ='" + pMaBA + "' \n" +
-                        "                      AND mabn ='" + pMaBN + "' \n" +
+                        "                      AND makh ='" + pMaBA.Replace("'", "''") + "' \n" +
+                        "                      AND mabn ='" + pMaBN.Replace("'", "''") + "' \n" +
                         "                     AND COALESCE(toacon, 0) = " + pToaCon.ToString() + pDK + " \n" +
                         " ) c ON a.sohdx = c.sohd AND a.mabn = c.mabn AND a.makh = c.makh AND a.mahh = c.mahh AND a.giavat = c.giavat AND a.handung = c.handung \n" +
 
-                        " where a.sohd ='" + pSoHD + "' \n" +
-                        "     and a.makh ='" + pMaBA + "' \n" +
-                        "     and a.mabn ='" + pMaBN + "' \n" +
+                        " where a.sohd ='" + pSoHD.Replace("'", "''") + "' \n" +
+                        "     and a.makh ='" + pMaBA.Replace("'", "''") + "' \n" +
+                        "     and a.mabn ='" + pMaBN.Replace("'", "''") + "' \n" +
                         "     and a.xoa = 0 \n " +
                         "     and COALESCE(toacon, 0) = " + pToaCon.ToString() + pDK + " \n" +
                         "     and a.loaixn = '" + strLoaiXN + "'";
@@ -150,12 +150,12 @@ namespace DataAccess.Adapter
                         "                  SELECT mabn, makh, mahh, giavat, giaban, handung, visa, solo, sohd, soctvp\n" +
                         "                  FROM current.pshdxn \n" +
                         "                  WHERE xoa = 0 \n" +
-                        "                      AND makh ='" + pMaBA + "' \n" +
-                        "                      AND mabn ='" + pMaBN + "' \n" +
+                        "                      AND makh ='" + pMaBA.Replace("'", "''") + "' \n" +
+                        "                      AND mabn ='" + pMaBN.Replace("'", "''") + "' \n" +
                         "                     AND COALESCE(toacon, 0) = " + pToaCon.ToString() + pDK + " \n" +
                         " ) c ON a.sohdx = c.sohd AND a.mabn = c.mabn AND a.makh = c.makh AND a.mahh = c.mahh AND a.giavat = c.giavat AND a.handung = c.handung \n" +
                         "   where a.xoa = 0 \n" +
-                        "     and a.makh ='" + pMaBA + "' \n" +
+                        "     and a.makh ='" + pMaBA.Replace("'", "''") + "' \n" +
                         "     and COALESCE(toacon, 0) = " + pToaCon.ToString() + pDK + " \n" +
                         "     and a.loaixn = '" + strLoaiXN + "'";
             }
@@ -532,7 +532,7 @@ namespace DataAccess.Adapter
 
                 trans.Commit();
             }
-            catch (NpgsqlException ex)
+            catch (Exception ex)
             {
 
                 trans.Rollback();
@@ -575,7 +575,7 @@ namespace DataAccess.Adapter
 
                 trans.Commit();
             }
-            catch (NpgsqlException ex)
+            catch (Exception ex)
             {
                 trans.Rollback();
                 throw ex;
@@ -922,7 +922,7 @@ namespace DataAccess.Adapter
             }
             String strSQL = " select sohd, makh, giolap as ngayhd, ngaylap, ct.madt, dt.tendt, ct.macls, ct.idchidinh \n" +
                             " from current.chungtu ct, current.dmdoituong dt \n" +
-                            " where sohd = '" + pSoCT + "' \n" +
+                            " where sohd = '" + pSoCT.Replace("'", "''") + "' \n" +
                             "       AND ct.madt = dt.madt \n" +
                             "       AND mabn = '" + pMaBN + "' \n" +
                             "       AND makh = '" + pMaBA + "' \n" +
@@ -982,10 +982,10 @@ namespace DataAccess.Adapter
                         "  from " + oTableName.tbl_c_pshdxn + " where mahh  = '" + pMaHH.Replace("'", "") + "' \n" +
                         "       and giavat = " + pGiaVAT +
                         "       and giaban = " + pGiaXuat +
-                        "       and COALESCE(handung, '') = '" + pHanDung + "' \n" +
-                        "       and makh = '" + pMaKH + "' \n" +
-                        "       and mabn = '" + pMaBN + "' \n" +
-                        "       and madt = '" + pMaDT + "' \n" +
+                        "       and COALESCE(handung, '') = '" + pHanDung.Replace("'", "''") + "' \n" +
+                        "       and makh = '" + pMaKH.Replace("'", "''") + "' \n" +
+                        "       and mabn = '" + pMaBN.Replace("'", "''") + "' \n" +
+                        "       and madt = '" + pMaDT.Replace("'", "''") + "' \n" +
                         "       and (loaixn ='xbb' or loaixn ='ttt' or loaixn ='tto') \n" +
                         "       and noitru = 1 \n" +
                         "       and xoa = 0 \n" +
@@ -1015,7 +1015,7 @@ namespace DataAccess.Adapter
                 strSQL += "       CASE WHEN hd.loaixn != 'xbb' THEN Sum(soluong)::numeric END AS tra ";
                 strSQL += "     FROM CURRENT.pshdxn hd ";
                 strSQL += "         LEFT OUTER JOIN CURRENT.dmthuoc b ON hd.mahh = b.mahh ";
-                strSQL += "         LEFT OUTER JOIN CURRENT.chungtu ct ON hd.sohd = ct.sohd ";
+                strSQL += "         LEFT OUTER JOIN CURRENT.chungtu ct ON hd.sohd = ct.sohd AND ct.loaixn = hd.loaixn AND COALESCE(ct.xoa,0) = 0 ";
                 strSQL += "     WHERE hd.mabn = :mabn ";
                 strSQL += "             AND hd.makh = :makh ";
                 strSQL += "             AND hd.khole = :khole ";
@@ -1051,7 +1051,7 @@ namespace DataAccess.Adapter
                 strSQL1 += "     CASE WHEN hd.loaixn != 'xbb' THEN Sum(soluong)::numeric END AS tra ";
                 strSQL1 += "   FROM CURRENT.pshdxn hd ";
                 strSQL1 += "       LEFT OUTER JOIN CURRENT.dmthuoc b ON hd.mahh = b.mahh ";
-                strSQL1 += "       LEFT OUTER JOIN CURRENT.chungtu ct ON hd.sohd = ct.sohd ";
+                strSQL1 += "       LEFT OUTER JOIN CURRENT.chungtu ct ON hd.sohd = ct.sohd AND ct.loaixn = hd.loaixn AND COALESCE(ct.xoa,0) = 0 ";
                 strSQL1 += "   WHERE hd.mabn = :mabn ";
                 strSQL1 += "           AND hd.makh = :makh ";
                 strSQL1 += "           AND hd.khole = :khole ";
@@ -1098,7 +1098,7 @@ namespace DataAccess.Adapter
             {
                 pDK1 = " AND madv = '" + pMaDV + "'";
             }
-            if (pSoCT_Tra != "")  pDK2 = " AND sohd != '" + pSoCT_Tra + "' ";
+            if (pSoCT_Tra != "")  pDK2 = " AND sohd != '" + pSoCT_Tra.Replace("'", "''") + "' ";
 
             String strSQL = "SELECT Sum(toncuoi) AS toncuoi" +
                                 "  FROM   ( SELECT Sum(soluong) AS toncuoi" +
@@ -1107,7 +1107,7 @@ namespace DataAccess.Adapter
                                 "                  AND makh = '" + pMaKH + "'" +
                                 "                  AND madt = '" + pMaDT + "'" +
                                 "                  AND khole = '" + pKhoLe + "'" +
-                                "                  AND sohd = '" + pSoHDX + "'" +
+                                "                  AND sohd = '" + pSoHDX.Replace("'", "''") + "'" +
                                 "                  AND loaixn = 'xbb'" +
                                 "                  AND toatutruc = 0" +
                                 "                  AND dain = 1" +
@@ -1123,7 +1123,7 @@ namespace DataAccess.Adapter
                                 "                  AND makh = '" + pMaKH + "'" +
                                 "                  AND madt = '" + pMaDT + "'" +
                                 "                  AND khole = '" + pKhoLe + "'" +
-                                "                  AND sohdx = '" + pSoHDX + "'" +pDK2 +
+                                "                  AND sohdx = '" + pSoHDX.Replace("'", "''") + "'" +pDK2 +
                                 "                  AND loaixn = 'tto'" +
                                 "                  AND noitru = 1" +
                                 "                  AND COALESCE(xoa,0) = 0" +
