@@ -538,7 +538,7 @@ namespace DataAccess.Adapter
             }
             catch (Exception ex)
             {
-                trans.Rollback();
+                try { trans?.Rollback(); } catch (InvalidOperationException) { }
                 MsgBoxAdv.Error("Lỗi thêm thuốc, VTTH.", ex);
             }
         }
