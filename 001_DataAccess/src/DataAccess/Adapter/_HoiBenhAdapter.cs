@@ -621,9 +621,12 @@ namespace DataAccess.Adapter
         {
             string table = oTableName.tbl_c_hbsankhoa;
             if (CheckExist(table, pMaBN, pMaBA, pMaHSBA) == false)
+            {
                 AddNew_HBSanKhoa(pMaBN, pMaKB, pMaBA, pLyDoVV, pNgayBenh, pTSBanThan, pTSGiaDinh, pNgayBDK, pNgayKTK, pTuoiThai,
                     pNoiKT, pTiemPUV, pSoLanTiem, pNgayCD, pDauHieu, pChuyenBien, pNamCK, pTuoi, pTCKinh, pChuKy,
                     pSoNgay, pLuongKinh, pNgayLGD, pTuoiLGD, pBenhDDT, pMaNV, pNgayBA, pMaHSBA);
+                AddNew_TSSanKhoa(pMaBN, pMaKB, pMaBA, pTableTS);
+            }
             else
             {
                 Delete_TSSanKhoa(pMaBN, pMaKB, pMaBA);            
@@ -711,8 +714,10 @@ namespace DataAccess.Adapter
                     " tuoithai = :tuoithai, " +
                     " noikt = :noikt, " +
                     " tiempuv = :tiempuv, " +
+                    " solantiem = :solantiem, " +
                     " ngaycd = :ngaycd, " +
                     " dauhieu = :dauhieu, " +
+                    " chuyenbien = :chuyenbien, " +
 					" namck = :namck, " +
                     " tuoi = :tuoi, " +
                     " tckinh = :tckinh, " +
