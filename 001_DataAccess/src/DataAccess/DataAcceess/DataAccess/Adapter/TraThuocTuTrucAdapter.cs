@@ -141,7 +141,7 @@ namespace DataAccess.Adapter
             {
                 if (pToaCon == 1)
                 {
-                    sWhereToaCon = " AND macon ='" + pMaCon + "'";
+                    sWhereToaCon = " AND macon ='" + pMaCon.Replace("'", "''") + "'";
                 }
 
                 sSql += " SELECT mahh,tenhh,dvt, giavat, giaxuat, giabhyt, giakc, ";
@@ -154,15 +154,15 @@ namespace DataAccess.Adapter
                 sSql += " sum(CASE WHEN a.loaixn = 'ttt' THEN a.soluong else 0 end) as tra  ";
                 sSql += " FROM current.pshdxn a  ";
                 sSql += " left join current.dmthuoc b on a.mahh = b.mahh ";
-                sSql += " where a.mahh = '" + pMaHH + "' ";
-                sSql += " and a.makh = '" + pMaKH + "' ";
-                sSql += " and a.mabn = '" + pMaBN + "' ";
-                sSql += " and a.madt = '" + pMaDT + "'  ";
+                sSql += " where a.mahh = '" + pMaHH.Replace("'", "''") + "' ";
+                sSql += " and a.makh = '" + pMaKH.Replace("'", "''") + "' ";
+                sSql += " and a.mabn = '" + pMaBN.Replace("'", "''") + "' ";
+                sSql += " and a.madt = '" + pMaDT.Replace("'", "''") + "'  ";
                 sSql += " and ((loaixn = 'xbb') or loaixn = 'ttt') ";
                 sSql += " and a.xoa = 0 ";
                 sSql += " and COALESCE(toacon, 0) = " + pToaCon + sWhereToaCon;
-                sSql += " and COALESCE(a.kyhieu,'') = '" + pKyHieuTMO + "' ";
-                sSql += " and COALESCE(a.tutruc,'') = '" + pMaTuTruc + "' ";
+                sSql += " and COALESCE(a.kyhieu,'') = '" + pKyHieuTMO.Replace("'", "''") + "' ";
+                sSql += " and COALESCE(a.tutruc,'') = '" + pMaTuTruc.Replace("'", "''") + "' ";
                 sSql += " group by a.mahh,b.tenhh,b.dvt, a.giavat,a.giaban, a.giabhyt, a.giakc, ";
                 sSql += " a.handung, a.sdnguonkhac, a.kyhieu, a.khole, a.bhyt ";
                 sSql += " ) as tam ";
@@ -1187,23 +1187,23 @@ namespace DataAccess.Adapter
             string sWhereKoa = "";
             if (pToaCon == 1)
             {
-                sWhere = " AND coalesce(macon,'') ='" + pMaCon + "'";
+                sWhere = " AND coalesce(macon,'') ='" + pMaCon.Replace("'", "''") + "'";
             }
             if (pTraTheoKhoa == "1")
             {
-                sWhereKoa = " AND madv = '" + pMaDV + "'";
+                sWhereKoa = " AND madv = '" + pMaDV.Replace("'", "''") + "'";
             }
             string sSql = " select sohd, makh,giolap as ngayhd, coalesce(toaxv,0) as toaxv, " // load giờ
                     + " CASE WHEN UPPER(coalesce(kyhieu,'')) IN ('TMO','TVT') THEN coalesce(kyhieu,'') ELSE '' END as kyhieu, ct.madt, dt.tendt, ct.macls, ct.idchidinh "
                     + " from current.chungtu ct, current.dmdoituong dt "
-                    + " where sohd = '" + pSoCT + "'"
+                    + " where sohd = '" + pSoCT.Replace("'", "''") + "'"
                     + "       AND ct.madt = dt.madt "
-                    + "       AND mabn = '" + pMaBN + "'"
-                    + "       AND makh = '" + pMaBA + "'"
+                    + "       AND mabn = '" + pMaBN.Replace("'", "''") + "'"
+                    + "       AND makh = '" + pMaBA.Replace("'", "''") + "'"
                     + "       AND coalesce(toacon,0) = " + pToaCon + sWhere
                     + sWhereKoa + "     "
                     + "      AND coalesce(ct.xoa,0) = 0  "
-                    + "      AND coalesce(tutruc,'') = '" + pMaTuTruc + "'";
+                    + "      AND coalesce(tutruc,'') = '" + pMaTuTruc.Replace("'", "''") + "'";
 
             return GetOneRow(sSql);
         }
@@ -1243,7 +1243,7 @@ namespace DataAccess.Adapter
             string sWhere = "";
             if (pToaCon == 1)
             {
-                sWhere = " AND coalesce(macon,'') ='" + pMaCon + "'";
+                sWhere = " AND coalesce(macon,'') ='" + pMaCon.Replace("'", "''") + "'";
             }
             string sSql = " SELECT a.stt, CASE WHEN UPPER(coalesce(kyhieu,'')) IN ('TMO','TVT') THEN coalesce(kyhieu,'') ELSE '' END as kyhieu, a.sdnguonkhac, "
                 + "    a.sohd, a.mahh, a.giavat, a.giaban, a.giabhyt, a.giakc, a.handung, a.solo, a.cachuong, "
@@ -1251,11 +1251,11 @@ namespace DataAccess.Adapter
                 + "    cast(0 as varchar) as trangthai, cast(0 as varchar) as change, coalesce(a.bhyt,0) as bhyt, coalesce(a.thuock,0) as thuock , a.khole, a.soctvp "
                 + "  FROM current.pshdxn a "
                 + "    LEFT OUTER JOIN current.dmthuoc b on a.mahh = b.mahh"
-                + "  WHERE a.sohd ='" + pSoCT + "'"
-                + "  AND a.mabn ='" + pMaBN + "'"
-                + "   AND a.makh ='" + pMaBA + "'"
+                + "  WHERE a.sohd ='" + pSoCT.Replace("'", "''") + "'"
+                + "  AND a.mabn ='" + pMaBN.Replace("'", "''") + "'"
+                + "   AND a.makh ='" + pMaBA.Replace("'", "''") + "'"
                 + "   AND a.xoa = 0"
-                + "   AND coalesce(kyhieu,'') = '" + pToaMo + "'"
+                + "   AND coalesce(kyhieu,'') = '" + pToaMo.Replace("'", "''") + "'"
                 + "  AND coalesce(a.toacon,0) = " + pToaCon + sWhere
                 + "  AND a.loaixn = 'xbb' ";
             return GetTable("", sSql);
@@ -1646,7 +1646,7 @@ namespace DataAccess.Adapter
             {
                 if (pToaCon == 1)
                 {
-                    sWhere = " AND macon ='" + pMaCon + "'";
+                    sWhere = " AND macon ='" + pMaCon.Replace("'", "''") + "'";
                 }
 
                 sSql += "SELECT a.mahh, ";
@@ -1678,16 +1678,16 @@ namespace DataAccess.Adapter
                 sSql += "               a.sohdx, ";
                 sSql += "               a.soluong ";
                 sSql += "        FROM   CURRENT.pshdxn a ";
-                sSql += "        WHERE  a.mahh = '" + pMaHH + "' ";
-                sSql += "               AND a.mabn = '" + pMaBN + "' ";
-                sSql += "               AND a.makh = '" + pMaKH + "' ";
+                sSql += "        WHERE  a.mahh = '" + pMaHH.Replace("'", "''") + "' ";
+                sSql += "               AND a.mabn = '" + pMaBN.Replace("'", "''") + "' ";
+                sSql += "               AND a.makh = '" + pMaKH.Replace("'", "''") + "' ";
                 sSql += "               AND loaixn = 'xbb' ";
-                sSql += "               AND a.tutruc = '" + pMaTuTruc + "' ";
-                sSql += "               AND a.sohd = '" + pSoHDX + "' ";
+                sSql += "               AND a.tutruc = '" + pMaTuTruc.Replace("'", "''") + "' ";
+                sSql += "               AND a.sohd = '" + pSoHDX.Replace("'", "''") + "' ";
                 sSql += "               AND a.noitru = 1 ";
                 sSql += "               AND a.xoa = 0 ";
                 sSql += "               AND COALESCE(toacon, 0) = " + pToaCon + sWhere;
-                sSql += "               AND COALESCE(a.kyhieu, '') = '" + pKyHieuTMO + "' ";
+                sSql += "               AND COALESCE(a.kyhieu, '') = '" + pKyHieuTMO.Replace("'", "''") + "' ";
                 sSql += "        UNION ";
                 sSql += "        SELECT a.mahh, ";
                 sSql += "               a.giavat, ";
@@ -1748,9 +1748,9 @@ namespace DataAccess.Adapter
                 sSql += " FROM current.chidinhcls ls, ";
                 sSql += " current.dmcls cls ";
                 sSql += " WHERE ls.macls = cls.macls ";
-                sSql += " and ls.mabn = '" + pMaBN + "' ";
-                sSql += " and ls.maba = '" + pMaBA + "' ";
-                sSql += " and ls.madt = '" + pMaDT + "'";
+                sSql += " and ls.mabn = '" + pMaBN.Replace("'", "''") + "' ";
+                sSql += " and ls.maba = '" + pMaBA.Replace("'", "''") + "' ";
+                sSql += " and ls.madt = '" + pMaDT.Replace("'", "''") + "'";
                 sSql += " and COALESCE(cls.vattu,0) = 1 ";
                 sSql += " and ls.xoa = 0 ";
                 sSql += " ORDER BY ls.idchidinh";
