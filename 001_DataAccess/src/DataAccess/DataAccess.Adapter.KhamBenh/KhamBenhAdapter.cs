@@ -636,8 +636,8 @@ namespace DataAccess.Adapter
                   "        c.mathe " +
                   " from " + stable + " a " +
                   " inner join " + stable1 + " b on a.mabn = b.mabn " +
-                  " inner join " + stable2 + " c on a.mabn = c.mabn and a.mkb = c.makb"+
-                  " where ravien = 0 ";
+                  " inner join " + stable2 + " c on a.mabn = c.mabn and a.makb = c.makb"+
+                  " where a.ravien = 0 ";
 
             DataTable dt = GetTable("", sql);
 
