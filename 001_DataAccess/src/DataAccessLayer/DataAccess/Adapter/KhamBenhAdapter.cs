@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 using Npgsql;
@@ -60,7 +61,7 @@ namespace DataAccess.Adapter
                          + " LEFT JOIN " + strDmBenhNhan + " bn on nt.mabn = bn.mabn "
                          + " LEFT JOIN " + strPSDangKy + " dk on nt.makb = dk.makb and nt.mabn = dk.mabn"
                          + " LEFT JOIN " + strNhanVien + " bs on nt.manv = bs.manv "
-                         + " LEFT JOIN "
+                         + " LEFT JOIN LATERAL "
                          + "       (" 
                          + "           select ls.maba, ls.macls, dm.tencls, ls.soluong, ls.dongia, ls.giabh, ls.chenhlech, ls.miengiam, ls.ptmiengiam, ls.thanhtien, ls.dichvu, ls.thanhtienmg " 
                          + "           from " + strChiDinhCLS + " ls " 
@@ -68,6 +69,7 @@ namespace DataAccess.Adapter
                          + "           left outer join " + strNoiTru + " nt1 on ls.maba = nt1.maba" 
                          + "           where "
                          + "   dm.kho = 'GB' and ls.noitru = 1 and ls.xoa = 0 and ls.soluong = 1 "
+                         + "          AND ls.maba = nt.maba "
                          + "          AND nt1.namvien = 1 "
                          + "          AND ls.madv = '" + SqlText(pMaDV) + "'"
                          + "          AND nt1.madv = '" + SqlText(pMaDV) + "'"
@@ -566,7 +568,7 @@ namespace DataAccess.Adapter
                                 decimal pmt= Convert.ToDecimal(GetPTThu(pMaThe.Trim().Substring(0, 2), pMaThe.Trim().Substring(2, 1), 1));
                                 decimal dPTthu = (1 - pPTThuNgoai / 100) * pmt + pPTThuNgoai;
                                 string strSql = "update current.bnnoitru set "
-                                    + "  ptthuxv = " + dPTthu.ToString()
+                                    + "  ptthuxv = " + dPTthu.ToString(CultureInfo.InvariantCulture)
                                     + " where  mabn = '" + SqlText(pMaBN) + "'"
                                     + "        and   maba = '" + SqlText(pMaBA) + "'";
                                 PgUpdate(strSql, trans);
