@@ -314,7 +314,7 @@ namespace DataAccess.Adapter
             try
             {
                 strSql = "";
-                strSql += " SELECT max(so) as so ";
+                strSql += " SELECT COALESCE(max(so), '0') as so ";
                 strSql += " FROM current.ttcon ";
                 strSql += " WHERE COALESCE(xoa, 0) = 0 ";
                 strSql += "    AND COALESCE(quyen,'') = :quyen ";
@@ -568,7 +568,7 @@ namespace DataAccess.Adapter
             try
             {
                 strSql = "";
-                strSql += " SELECT max(so) as so ";
+                strSql += " SELECT COALESCE(max(so), '0') as so ";
                 strSql += " FROM current.bnnoitru ";
                 strSql += " WHERE COALESCE(xoa, 0) = 0 ";
                 strSql += "    AND COALESCE(quyen,'') = :quyen ";
