@@ -209,6 +209,7 @@ namespace DataAccess.Adapter
                 mysql = mysql + "            AND makh = '" + escapeSql(pMaBA) + "' "; 
                 mysql = mysql + mywhere1;
                 mysql = mysql + mywhere3;
+                mysql = mysql + myqry;
                 mysql = mysql + "            " + streTamung; 
                 mysql = mysql + "        ) as hd ";
                 mysql = mysql + "    LEFT JOIN current.dmthuoc hh ON hd.mahh = hh.mahh ";
@@ -316,8 +317,16 @@ namespace DataAccess.Adapter
             {
                 mywhere1 = " AND cast(to_char(ngayhd, 'yyyyMMdd') as numeric) >= " + pNgayBD.ToString() + " AND cast(to_char(ngayhd, 'yyyyMMdd') as numeric) <= " + pNgayKT.ToString();
                 mywhere2 = " AND cast(to_char(ngaykcb, 'yyyyMMdd') as numeric) >= " + pNgayBD.ToString() + " AND cast(to_char(ngaykcb, 'yyyyMMdd') as numeric) <= " + pNgayKT.ToString();
-                mywhere3 = " AND COALESCE(ct.madv,'') = '" + escapeSql(pMaDV) + "' ";
-                mywhere4 = " AND COALESCE(cd.madv,'') = '" + escapeSql(pMaDV) + "' ";
+                if (pTaiKhoa == 2)
+                {
+                    mywhere3 = "";
+                    mywhere4 = "";
+                }
+                else
+                {
+                    mywhere3 = " AND COALESCE(ct.madv,'') = '" + escapeSql(pMaDV) + "' ";
+                    mywhere4 = " AND COALESCE(cd.madv,'') = '" + escapeSql(pMaDV) + "' ";
+                }
             }
 
             if (pToaCon == 1) myqry = " AND coalesce(macon, '') = '" + escapeSql(pMaCon) + "' ";
@@ -340,6 +349,7 @@ namespace DataAccess.Adapter
                 mysql += "     AND makh = '" + escapeSql(pMaBA) + "' " + streTamung;
                 mysql += mywhere1;
                 mysql += mywhere3;
+                mysql += myqry;
                 mysql += " GROUP BY ct.mahh, ct.giaban, ngayhd, COALESCE(ct.kyhieu,''), ct.giabhyt, hh.kho";
 
                 mysql += " UNION ALL ";
