@@ -236,7 +236,7 @@ namespace DataAccess.Adapter
                              "    ngaybd =  :ngaybd," +
                              "    ngaykt =  :ngaykt," +
                              "    mabvdk =  :mabvdk," +
-                             "    mabvkb =  :mabvdk," +
+                             "    mabvkb =  :mabvkb," +
                              "    macc =  :macc," +
                              "    ngaycuoi =  :ngaycuoi," +
                              "    songay =  :songay," +
