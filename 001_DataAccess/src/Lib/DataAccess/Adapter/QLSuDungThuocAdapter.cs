@@ -304,7 +304,7 @@ namespace DataAccess.Adapter
                         "           '" + strThang + "/" + strNam + "' as thangkt, ((" + strNam + strThang + ")::numeric) as stt " +
                         "        FROM " + Pshdxn + " ct " +
                         "        WHERE ct.noitru = 1 " +
-                        "           AND (ct.loaixn ='xbb' OR ct.loaixn ='nkt') " +
+                        "           AND (ct.loaixn ='xbb' OR ct.loaixn ='nkt' OR ct.loaixn = 'ttt' OR ct.loaixn = 'tto') " +
                         "           AND ct.xoa = 0 " +
                         "           AND ct.thangkt = '" + strThang + "' " +
                         "          AND ct.namkt = '" + strNam + "'" + Thang + hothong + "" +
