@@ -324,7 +324,7 @@ namespace DataAccess.Adapter
             }
             catch (Exception Exc)
             {
-                _trans.Rollback();
+                _trans?.Rollback();
                 MsgBoxAdv.Error("Lỗi thêm thuốc, VTTH.", Exc);
             }
         }
@@ -363,7 +363,7 @@ namespace DataAccess.Adapter
                     {
                         foreach (DataRow rCt in pDtChiTiet.Rows)
                         {
-                            if (row["mahh"].Equals(rCt["mahh"]) && row["giavat"].Equals(rCt["giavat"]) && row["giaxuat"].Equals(rCt["giaban"]) && row["handung"].Equals(rCt["handung"]) && (rCt["trangthai"]?.ToString() ?? "") != "2")
+                            if (row["mahh"].Equals(rCt["mahh"]) && row["giavat"].Equals(rCt["giavat"]) && row["giaxuat"].Equals(rCt["giaban"]) && row["handung"].Equals(rCt["handung"]) && row["solo"].Equals(rCt["solo"]) && (rCt["trangthai"]?.ToString() ?? "") != "2")
                             {
                                 row["toncuoi"] = Convert.ToDouble(row["toncuoi"]) + Convert.ToDouble(rCt["soluong"]);
                                 dt.AcceptChanges();
@@ -499,7 +499,7 @@ namespace DataAccess.Adapter
                         double tGiavat = Convert.ToDouble(r1["giavat"]);
                         double tGiaban = Convert.ToDouble(r1["giaxuat"]);
                         string tHandung = r1["handung"]?.ToString() ?? "";
-                        string tSolo = "";
+                        string tSolo = r1["solo"]?.ToString() ?? "";
                         string tVisa = "";
                         double toncuoi = Convert.ToDouble(r1["toncuoi"]);
                         foreach (DataRow r2 in pDtChiTiet.Rows)
@@ -630,7 +630,8 @@ namespace DataAccess.Adapter
             }
             catch (Exception Exc)
             {
-                _trans.Rollback();
+                _trans?.Rollback();
+                MsgBoxAdv.Error("Lỗi thêm thuốc, VTTH.", Exc);
             }
         }
 
