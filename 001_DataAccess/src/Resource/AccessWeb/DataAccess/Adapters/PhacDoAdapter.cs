@@ -33,6 +33,10 @@ namespace DataAccess.Adapters
             {
                 throw ex;
             }
+            finally
+            {
+                if (trans != null) trans.Dispose();
+            }
             return bRes;
         }
     }
