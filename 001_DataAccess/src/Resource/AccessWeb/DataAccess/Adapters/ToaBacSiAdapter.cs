@@ -108,13 +108,11 @@ namespace DataAccess.Adapters
                 double fSTT = GetMaxStt(toabacsi.Manv)+1;
                 PgInsert(arrField, arrType, TableName, new object[]{toabacsi.Manv, toabacsi.Matoa, toabacsi.Ngayuong, 
                                                                      toabacsi.Chedoan, toabacsi.Sinhhoat, toabacsi.Ghichu, fSTT}, trans); 
-                trans.Commit();
 
                 string SQL = " select idtoabs from " + clsTableName.tbl_c_toabacsi + " where manv = '" + EscapeText(toabacsi.Manv) + "' and matoa = '"+ EscapeText(toabacsi.Matoa) + "'";
                 Int32 pIdToaBS = Convert.ToInt32("0"+GetOneValue(SQL, "idtoabs")?.ToString());
                 
 
-                 trans = bsConn.BeginTransaction();
                  TableName = clsTableName.tbl_c_ctthuocbs;
                  string[] arrField2 = new string[] { "mahh", "soluong", "chidinh","idtoabs" };
                  NpgsqlTypes.NpgsqlDbType[] arrType2 = new NpgsqlTypes.NpgsqlDbType[]{
@@ -171,14 +169,12 @@ namespace DataAccess.Adapters
                 };
                 PgUpdate(TableName, new string[]{"manv","matoa"}, arrField, arrType, new object[] { toabacsi.Manv, toabacsi.Matoa, toabacsi.Ngayuong,
                                                                      toabacsi.Chedoan, toabacsi.Sinhhoat, toabacsi.Ghichu}, trans);                                    
-                trans.Commit();
 
 
                 string SQL = " select idtoabs from " + clsTableName.tbl_c_toabacsi + " where manv = '" + EscapeText(toabacsi.Manv) + "' and matoa = '" + EscapeText(toabacsi.Matoa) + "'";
                 Int32 pIdToaBS = Convert.ToInt32("0"+GetOneValue(SQL, "idtoabs")?.ToString());
                 
 
-                 trans = bsConn.BeginTransaction();
                  TableName = clsTableName.tbl_c_ctthuocbs;
                  PgDelete("idtoabs", TableName, pIdToaBS.ToString(), trans);
                  string[] arrField2 = new string[] { "mahh", "soluong", "chidinh", "idtoabs" };
@@ -236,12 +232,10 @@ namespace DataAccess.Adapters
                 double fSTT = GetMaxStt(toabacsi.Manv) + 1;
                 PgInsert(arrField, arrType, TableName, new object[]{toabacsi.Manv, toabacsi.Matoa, toabacsi.Ngayuong, 
                                                                      toabacsi.Chedoan, toabacsi.Sinhhoat, toabacsi.Ghichu, fSTT, toabacsi.Diengiai, pNoitru, pKhoaduoc}, trans); 
-                trans.Commit();
 
                 string SQL = " select idtoabs from " + clsTableName.tbl_c_toabacsi + " where manv = '" + EscapeText(toabacsi.Manv) + "' and stt = "+fSTT.ToString();
                 Int32 pIdToaBS = Convert.ToInt32("0" + GetOneValue(SQL, "idtoabs")?.ToString());
 
-                trans = bsConn.BeginTransaction();
                 TableName = clsTableName.tbl_c_ctthuocbs;
                  string[] arrField2 = new string[] { "mahh", "soluong", "chidinh","idtoabs" };
                  NpgsqlTypes.NpgsqlDbType[] arrType2 = new NpgsqlTypes.NpgsqlDbType[]{
