@@ -255,6 +255,9 @@ namespace DataAccess.Adapter
                 case 5:
                     strTenHH = ssMaHH + " COALESCE(hh.tenhc,'') || ' (' || COALESCE(hh.tenhh,'') || ' ' || COALESCE(hh.hamluong,'') || ') ' ";
                     break;
+                default:
+                    strTenHH = ssMaHH + " COALESCE(hh.tenhc,'') || ' (' || COALESCE(hh.tenhh,'') || ') ' ";
+                    break;
             }
 
             lSQL = " SELECT mabn, makh, hd.mahh, " + strTenHH + " ||' (' || hh.dvt ||')' as tenhh , hh.tenhc, hh.hamluong, " +
@@ -346,6 +349,9 @@ namespace DataAccess.Adapter
                     break;
                 case 5:
                     strTenHH = ssMaHH + " COALESCE(hh.tenhc,'') || ' (' || COALESCE(hh.tenhh,'') || ' ' || COALESCE(hh.hamluong,'') || ') ' ";
+                    break;
+                default:
+                    strTenHH = ssMaHH + " COALESCE(hh.tenhc,'') || ' (' || COALESCE(hh.tenhh,'') || ') ' ";
                     break;
             }
 
@@ -467,6 +473,9 @@ namespace DataAccess.Adapter
                 case 5:
                     strTenHH = ssMaHH + " COALESCE(hh.tenhc,'') || ' (' || COALESCE(hh.tenhh,'') || ' ' || COALESCE(hh.hamluong,'') || ') ' ";
                     break;
+                default:
+                    strTenHH = ssMaHH + " COALESCE(hh.tenhc,'') || ' (' || COALESCE(hh.tenhh,'') || ') ' ";
+                    break;
             }
 
             lSQL = " SELECT mabn, makh, hd.mahh, " + strTenHH + " ||' (' || hh.dvt ||')' as tenhh, hh.tenhc, hh.hamluong, " +
@@ -511,7 +520,8 @@ namespace DataAccess.Adapter
                             {
                                 if ((rowYL["tenhh"]?.ToString() ?? "") == col.ColumnName)
                                 {
-                                    row[col.ColumnName] = rowYL["soluong"];
+                                    row[col.ColumnName] = Convert.ToDouble(row[col.ColumnName] == DBNull.Value ? 0 : row[col.ColumnName]) +
+                                                          Convert.ToDouble(rowYL["soluong"] == DBNull.Value ? 0 : rowYL["soluong"]);
                                     row["tong"] = Convert.ToDouble(row["tong"] == DBNull.Value ? 0 : row["tong"]) +
                                                   Convert.ToDouble(rowYL["soluong"] == DBNull.Value
                                                       ? 0
