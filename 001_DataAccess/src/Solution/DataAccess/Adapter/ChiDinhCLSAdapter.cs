@@ -35,6 +35,11 @@ namespace DataAccess.Adapter
             strThang = pThang;
             bsConn = ClsConnection.conn;
         }
+
+        private static string EscSql(string pValue)
+        {
+            return (pValue ?? "").Replace("'", "''");
+        }
         
         public DataTable GetCLS(string pMaBN, DateTime pNgayKCB)
         {
@@ -159,7 +164,7 @@ namespace DataAccess.Adapter
                 + " LEFT OUTER JOIN " + ClsTableName.tbl_c_chidinhcls + " AS cd ON (kb.mabn = cd.mabn and kb.makb = cd.makb) "
                 + " LEFT OUTER JOIN " + ClsTableName.tbl_dmcls + " AS cls ON cd.macls =  cls.macls"
                 + " LEFT OUTER JOIN " + ClsTableName.tbl_dmnhanvien + " AS nv ON kb.manv = nv.manv "
-                + " WHERE kb.mabn = '" + pMaBN + "'"
+                + " WHERE kb.mabn = '" + EscSql(pMaBN) + "'"
                 + "      AND current.isnull(cd.xoa,0) = 0 "
                 + "      AND current.isnull(cls.macha,'') = ''"
                 + "      AND cast(to_char(cd.ngaykcb, 'yyyyMMdd') as numeric) = " + Ngay.ToString()
@@ -170,7 +175,7 @@ namespace DataAccess.Adapter
                 + " LEFT OUTER JOIN " + ClsTableName.tbl_c_chidinhcls + " AS cd ON (nt.mabn = cd.mabn and nt.maba = cd.maba)"
                 + " LEFT OUTER JOIN " + ClsTableName.tbl_dmcls + " AS cls ON cd.macls =  cls.macls"
                 + " LEFT OUTER JOIN " + ClsTableName.tbl_dmnhanvien + " AS nv ON cd.manv = nv.manv"
-                + " WHERE nt.mabn = '" + pMaBN + "'"
+                + " WHERE nt.mabn = '" + EscSql(pMaBN) + "'"
                 + "      AND current.isnull(cd.xoa,0) = 0 "
                 + "      AND current.isnull(cls.macha,'') = ''"
                 + "      AND cast(to_char(cd.ngaykcb, 'yyyyMMdd') as numeric) = " + Ngay.ToString()
@@ -746,7 +751,7 @@ namespace DataAccess.Adapter
             string strDKToaCon = "";
             if (pToaCon == 1)
             {
-                strDKToaCon = " AND macon = '" + pMaCon + "'";
+                strDKToaCon = " AND macon = '" + EscSql(pMaCon) + "'";
             }
 
             if (oCheckLogIn.CheckKetChuyen(strThang) == false)
@@ -779,7 +784,7 @@ namespace DataAccess.Adapter
                     + "   LEFT JOIN " + strTblNhanVien + " nv on ls.manv = nv.manv "
                     + "  LEFT JOIN " + strTblNhanVien + " nv1 on ls.taikhoan = nv1.taikhoan "
                     + "  INNER JOIN " + strtblDM_CLS + " dm ON ls.macls =  dm.macls "
-                    + " WHERE mabn = '" + pMaBN + "' AND maba = '" + pMaBA + "' AND  coalesce(xoa,0) = 0 AND COALESCE(macha,'') = ''"
+                    + " WHERE mabn = '" + EscSql(pMaBN) + "' AND maba = '" + EscSql(pMaBA) + "' AND  coalesce(xoa,0) = 0 AND COALESCE(macha,'') = ''"
                     + "        AND coalesce(toacon, 0) = " + pToaCon.ToString()
                     + strDKToaCon + " ORDER BY to_char(ls.ngaykcb, 'yyyyMMdd') ");
 
@@ -795,7 +800,7 @@ namespace DataAccess.Adapter
                      + "  LEFT JOIN " + strTblNhanVien + " nv on ls.manv = nv.manv "
                     + "  LEFT JOIN " + strTblNhanVien + " nv1 on ls.taikhoan = nv1.taikhoan "
                     + "  INNER JOIN " + strtblDM_CLS + " dm ON ls.macls =  dm.macls "
-                    + " WHERE mabn = '" + pMaBN + "' AND maba = '" + pMaBA + "' AND  coalesce(xoa,0) = 0 AND COALESCE(macha,'') !=''"
+                    + " WHERE mabn = '" + EscSql(pMaBN) + "' AND maba = '" + EscSql(pMaBA) + "' AND  coalesce(xoa,0) = 0 AND COALESCE(macha,'') !=''"
                     + "        AND coalesce(toacon, 0) = " + pToaCon.ToString()
                     + strDKToaCon
                     + "       AND COALESCE(macha,'') in (SELECT ls.macls "
@@ -803,7 +808,7 @@ namespace DataAccess.Adapter
                      + "  LEFT JOIN " + strTblNhanVien + " nv on ls.manv = nv.manv "
                     + "  LEFT JOIN " + strTblNhanVien + " nv1 on ls.taikhoan = nv1.taikhoan "
                     + "  INNER JOIN " + strtblDM_CLS + " dm ON ls.macls =  dm.macls "
-                    + "                                  WHERE mabn = '" + pMaBN + "' AND maba = '" + pMaBA + "' AND  coalesce(xoa,0) = 0 AND COALESCE(macha,'') = '' "
+                    + "                                  WHERE mabn = '" + EscSql(pMaBN) + "' AND maba = '" + EscSql(pMaBA) + "' AND  coalesce(xoa,0) = 0 AND COALESCE(macha,'') = '' "
                     + "                                       AND coalesce(toacon, 0) = " + pToaCon.ToString()
                     + strDKToaCon
                     + "                                  ORDER BY to_char(ls.ngaykcb, 'yyyyMMdd'))"
@@ -1084,12 +1089,12 @@ namespace DataAccess.Adapter
             
             string strSQL = "";
             strSQL = " update " + strTbl_CHL + " set "
-                + "    maba   = '" + pMaBA + "', "
+                + "    maba   = '" + EscSql(pMaBA) + "', "
                 + "    ngaycd = ngaykcb, "
                 + "    noitru = 1 "
-                + " where macls = '" + pMaCLS + "' "
-                + "    and mabn  = '" + pMaBN + "' "
-                + "    and makb  = '" + pMaKB + "' "
+                + " where macls = '" + EscSql(pMaCLS) + "' "
+                + "    and mabn  = '" + EscSql(pMaBN) + "' "
+                + "    and makb  = '" + EscSql(pMaKB) + "' "
                 + "    and date_part('day', ngaykcb) = " + pNgay.Day.ToString()
                 + "   and date_part('month', ngaykcb) = " + pNgay.Month.ToString()
                 + "   and date_part('year', ngaykcb) = " + pNgay.Year.ToString()
@@ -2594,18 +2599,18 @@ namespace DataAccess.Adapter
             try
             {
                 trans = bsConn.BeginTransaction();
-                string strQuery = " UPDATE current.qtdieutri SET ma_giuong = '" + pMaGiuong + "' ";
-                strQuery += " WHERE mabn = '" + pMaBN + "' ";
-                strQuery += " AND maba = '" + pMaBA + "' ";
+                string strQuery = " UPDATE current.qtdieutri SET ma_giuong = '" + EscSql(pMaGiuong) + "' ";
+                strQuery += " WHERE mabn = '" + EscSql(pMaBN) + "' ";
+                strQuery += " AND maba = '" + EscSql(pMaBA) + "' ";
                 strQuery += " AND COALESCE(ma_giuong,'') = '' ;";
                 
-                strQuery += " UPDATE current.chidinhcls SET ma_giuong = '" + pMaGiuong + "' ";
+                strQuery += " UPDATE current.chidinhcls SET ma_giuong = '" + EscSql(pMaGiuong) + "' ";
                 strQuery += " FROM ( ";
                 strQuery += "        SELECT dm.kho, ls.mabn, ls.maba, ls.macls, dm.tencls, ls.ma_giuong, ls.iddienbien ";
                 strQuery += "        FROM current.chidinhcls ls ";
                 strQuery += "           INNER join current.dmcls dm ON ls.macls = dm.macls and dm.kho = 'GB' ";
-                strQuery += "        WHERE mabn = '" + pMaBN + "' ";
-                strQuery += "           AND maba = '" + pMaBA + "' ";
+                strQuery += "        WHERE mabn = '" + EscSql(pMaBN) + "' ";
+                strQuery += "           AND maba = '" + EscSql(pMaBA) + "' ";
                 strQuery += "           AND COALESCE(ls.ma_giuong, '') = '' ";
                 strQuery += "       ) as tam ";
                 strQuery += " WHERE current.chidinhcls.mabn = tam.mabn ";
@@ -2678,8 +2683,8 @@ namespace DataAccess.Adapter
             {
                 trans = bsConn.BeginTransaction();
                 string strQuery = "";
-                strQuery += " UPDATE current.chungtu SET thanhtoan = '' WHERE sohd = '" + pSoHD + "' AND mabn = '" + pMaBN + "' AND makh = '" + pMaBA + "'; ";
-                strQuery +=" UPDATE current.pshdxn SET thanhtoan = '' WHERE sohd = '" + pSoHD + "' AND mabn = '" + pMaBN + "' AND makh = '" + pMaBA + "'";
+                strQuery += " UPDATE current.chungtu SET thanhtoan = '' WHERE sohd = '" + EscSql(pSoHD) + "' AND mabn = '" + EscSql(pMaBN) + "' AND makh = '" + EscSql(pMaBA) + "'; ";
+                strQuery +=" UPDATE current.pshdxn SET thanhtoan = '' WHERE sohd = '" + EscSql(pSoHD) + "' AND mabn = '" + EscSql(pMaBN) + "' AND makh = '" + EscSql(pMaBA) + "'";
                 PgUpdate(strQuery, trans);
                 LibraryApp.ClsOtherMethods.GhiNhatKy(pTaiKhoan, pTenMay, "Chuyển toa thu phí sang toa thường ", pSoHD, "10", "Chuyển toa thu phí '" + pSoHD + "' --> toa thường : " + pSoHD, trans);
                 trans.Commit();
@@ -2725,11 +2730,11 @@ namespace DataAccess.Adapter
             try
             {
                 trans = bsConn.BeginTransaction();
-                string strQuery = " UPDATE current.chidinhcls SET mathe = '" + pTheMoi + "' ";
-                strQuery += " WHERE mabn = '" + pMaBN + "' ";
-                strQuery += " AND maba = '" + pMaBA + "' ";
-                strQuery += " AND makb = '" + pMaKB + "'";
-                strQuery += " AND mathe = '" + pTheCu + "'";
+                string strQuery = " UPDATE current.chidinhcls SET mathe = '" + EscSql(pTheMoi) + "' ";
+                strQuery += " WHERE mabn = '" + EscSql(pMaBN) + "' ";
+                strQuery += " AND maba = '" + EscSql(pMaBA) + "' ";
+                strQuery += " AND makb = '" + EscSql(pMaKB) + "'";
+                strQuery += " AND mathe = '" + EscSql(pTheCu) + "'";
                 strQuery += " AND COALESCE(noitru,0) = 1 ";
                 strQuery += " AND COALESCE(xoa,0) = 0 ";
                 strQuery = strQuery ?? "";
@@ -3056,7 +3061,8 @@ namespace DataAccess.Adapter
                 strSQL += "     AND COALESCE(noitru,0) = 1 ";
                 htTmp = GetOneRow(strSQL);
 
-                if (Convert.ToDecimal("0" + htTmp["tong"]?.ToString() ?? "") > 0) pResult = true;
+                decimal dTongCLS;
+                if (decimal.TryParse(htTmp["tong"]?.ToString() ?? "", out dTongCLS) && dTongCLS > 0) pResult = true;
 
                 if (pResult == false)
                 {
@@ -3074,7 +3080,8 @@ namespace DataAccess.Adapter
                     strSQL1 += "  GROUP BY loaixn ) as tam";
                     htTmp = GetOneRow(strSQL1);
 
-                    if (Convert.ToDecimal("0" + htTmp["tong"]?.ToString() ?? "") > 0) pResult = true;
+                    decimal dTong;
+                    if (decimal.TryParse(htTmp["tong"]?.ToString() ?? "", out dTong) && dTong > 0) pResult = true;
                 }
             }
             catch (Exception ex)
