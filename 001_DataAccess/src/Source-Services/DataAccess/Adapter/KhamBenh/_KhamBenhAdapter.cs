@@ -11,7 +11,7 @@ namespace DataAccess.Adapter
             string strTableName = oTableName.tbl_c_kbtresosinh;
             try
             {
-                string sql = "update " + strTableName + " set  hotennv = :hotennv,  chucvunv = :chucvunv,  ditat = :ditat,  cohm = :cohm,  ditatct = :ditatct,  maicdvk = :maicdvk,  kqcdoanvk = :kqcdoanvk,  toanthan = :toanthan,  mauda = :mauda,  cannang = :cannang,  chieudai = :chieudai,  vongdau = :vongdau,  nhietdo = :nhietdo,  nhiptho = :nhiptho,  nghephoi = :nghephoi,  silveman = :silveman,  nhiptim = :nhiptim,  cqsdngoai = :cqsdngoai,  xuongkhop = :xuongkhop,  tkphanxa = :tkphanxa,  tktruonglc = :tktruonglc,  canls = :canls,  tomtatba = :tomtatba,  cdtheodoi = :cdtheodoi,  manv = :manv,  ngayba = :ngayba,  mahsba =:mahsba where mabn = :mabn AND maba = :maba and  makb = :makb ";
+                string sql = "update " + strTableName + " set  hotennv = :hotennv,  chucvunv = :chucvunv,  ditat = :ditat,  cohm = :cohm,  ditatct = :ditatct,  maicdvk = :maicdvk,  kqcdoanvk = :kqcdoanvk,  toanthan = :toanthan,  mauda = :mauda,  cannang = :cannang,  chieudai = :chieudai,  vongdau = :vongdau,  nhietdo = :nhietdo,  nhiptho = :nhiptho,  nghephoi = :nghephoi,  silveman = :silveman,  nhiptim = :nhiptim,  bung = :bung,  cqsdngoai = :cqsdngoai,  xuongkhop = :xuongkhop,  tkphanxa = :tkphanxa,  tktruonglc = :tktruonglc,  canls = :canls,  tomtatba = :tomtatba,  cdtheodoi = :cdtheodoi,  manv = :manv,  ngayba = :ngayba,  mahsba =:mahsba where mabn = :mabn AND maba = :maba and  makb = :makb ";
                 NpgsqlCommand comm = new NpgsqlCommand(sql, bsConn);
                 comm.Parameters.Add(":mabn", NpgsqlDbType.Varchar).Value = pMaBN;
                 comm.Parameters.Add(":makb", NpgsqlDbType.Varchar).Value = pMaKB;
@@ -140,7 +140,7 @@ namespace DataAccess.Adapter
             string strTableName = oTableName.tbl_c_kbthankinh;
             try
             {
-                string sql = "update " + strTableName + " set  daytksn = :daytksn,  daymat = :daymat,  truonglc = :truonglc,  camgiac = :camgiac,  trigiac = :trigiac,  tuduyht = :tuduyht,  tuduynd = :tuduynd,  hanhvicyt = :hanhvicyt,  hanhvibn = :hanhvibn,  trinhomm = :trinhomm,  trinhoth = :trinhoth,  trinangpt = :trinangpt,  trinangth = :trinangth,  chuy = :chuy,  canls = :canls,  tomtatba = :tomtatba,  manv = :manv,  ngayba = :ngayba,  mahsba =:mahsba where mabn = :mabn AND maba = :maba and  makb = :makb ";
+                string sql = "update " + strTableName + " set  daytksn = :daytksn,  daymat = :daymat,  vandong = :vandong,  truonglc = :truonglc,  camgiac = :camgiac,  trigiac = :trigiac,  tuduyht = :tuduyht,  tuduynd = :tuduynd,  hanhvicyt = :hanhvicyt,  hanhvibn = :hanhvibn,  trinhomm = :trinhomm,  trinhoth = :trinhoth,  trinangpt = :trinangpt,  trinangth = :trinangth,  chuy = :chuy,  canls = :canls,  tomtatba = :tomtatba,  manv = :manv,  ngayba = :ngayba,  mahsba =:mahsba where mabn = :mabn AND maba = :maba and  makb = :makb ";
                 NpgsqlCommand comm = new NpgsqlCommand(sql, bsConn);
                 comm.Parameters.Add(":mabn", NpgsqlDbType.Varchar).Value = pMaBN;
                 comm.Parameters.Add(":makb", NpgsqlDbType.Varchar).Value = pMaKB;
