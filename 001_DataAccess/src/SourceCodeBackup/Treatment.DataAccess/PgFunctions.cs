@@ -2982,10 +2982,11 @@ namespace DataAccess
             string deleteStatement = "DELETE FROM " + table + " WHERE";
             foreach (Guid primaryKey in primaryKeys) deleteStatement += " (" + key + " = '" + primaryKey.ToString() + "') OR";
             deleteStatement = deleteStatement.Substring(0, deleteStatement.Length - 3);
+            bool opened = this.bsConn.State != ConnectionState.Open;
             try
             {
                 cmd = new NpgsqlCommand(deleteStatement, this.bsConn);
-                this.bsConn.Open();
+                if (opened) this.bsConn.Open();
                 rowsAffected = cmd.ExecuteNonQuery();
             }
             catch (Exception ex)
@@ -2994,8 +2995,11 @@ namespace DataAccess
             }
             finally
             {
-                this.bsConn.Close();
-                this.bsConn.Dispose();
+                if (opened)
+                {
+                    this.bsConn.Close();
+                    this.bsConn.Dispose();
+                }
             }
 
             return rowsAffected;
@@ -3012,10 +3016,11 @@ namespace DataAccess
             NpgsqlCommand cmd;
 
             string deleteStatement = "DELETE FROM " + table + " WHERE " + criteria;
+            bool opened = this.bsConn.State != ConnectionState.Open;
             try
             {
                 cmd = new NpgsqlCommand(deleteStatement, this.bsConn);
-                this.bsConn.Open();
+                if (opened) this.bsConn.Open();
                 rowsAffected = cmd.ExecuteNonQuery();
             }
             catch (Exception ex)
@@ -3024,8 +3029,11 @@ namespace DataAccess
             }
             finally
             {
-                this.bsConn.Close();
-                this.bsConn.Dispose();
+                if (opened)
+                {
+                    this.bsConn.Close();
+                    this.bsConn.Dispose();
+                }
             }
 
             return rowsAffected;
@@ -3360,8 +3368,9 @@ namespace DataAccess
             try
             {
                 NpgsqlCommand cmd = new NpgsqlCommand(commandText, this.bsConn);
-                this.bsConn.Open();
-                NpgsqlDataReader dr = cmd.ExecuteReader(CommandBehavior.CloseConnection);
+                bool opened = this.bsConn.State != ConnectionState.Open;
+                if (opened) this.bsConn.Open();
+                NpgsqlDataReader dr = cmd.ExecuteReader(opened ? CommandBehavior.CloseConnection : CommandBehavior.Default);
                 while (dr.Read())
                 {
                     Dictionary<string, string> drDictionary = new Dictionary<string, string>(dr.FieldCount);
@@ -3382,10 +3391,11 @@ namespace DataAccess
             int rowsAffected = -1;
 
             if (string.IsNullOrEmpty(commandText)) return rowsAffected;
+            bool opened = this.bsConn.State != ConnectionState.Open;
             try
             {
                 NpgsqlCommand cmd = new NpgsqlCommand(commandText, this.bsConn);
-                this.bsConn.Open();
+                if (opened) this.bsConn.Open();
                 rowsAffected = cmd.ExecuteNonQuery();
             }
             catch (Exception exp)
@@ -3394,8 +3404,11 @@ namespace DataAccess
             }
             finally
             {
-                this.bsConn.Close();
-                this.bsConn.Dispose();
+                if (opened)
+                {
+                    this.bsConn.Close();
+                    this.bsConn.Dispose();
+                }
             }
 
             return rowsAffected;
