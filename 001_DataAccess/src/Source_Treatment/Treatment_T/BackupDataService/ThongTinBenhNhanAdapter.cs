@@ -176,12 +176,15 @@ namespace DataAccess.Adapter
 
                 sqlCmd.Parameters.Add(":cdoantd", NpgsqlTypes.NpgsqlDbType.Varchar).Value = pCDTD;
 
+                trans = bsConn.BeginTransaction();
+                sqlCmd.Transaction = trans;
+
 
                 sqlCmd.ExecuteNonQuery();
 
                 if (sqlGHI_DMBHYT != "" && pMaThe != "")
                 {
-                    NpgsqlCommand sqlCmdOUT_DMBHYT = new NpgsqlCommand(sqlGHI_DMBHYT, bsConn);
+                    NpgsqlCommand sqlCmdOUT_DMBHYT = new NpgsqlCommand(sqlGHI_DMBHYT, bsConn, trans);
                     sqlCmdOUT_DMBHYT.Parameters.Add(":mathe", NpgsqlTypes.NpgsqlDbType.Varchar).Value = pMaThe;                    
                     sqlCmdOUT_DMBHYT.Parameters.Add(":ngaybd", NpgsqlTypes.NpgsqlDbType.Date).Value = pNgayBD;
                     sqlCmdOUT_DMBHYT.Parameters.Add(":ngaykt", NpgsqlTypes.NpgsqlDbType.Date).Value = pNgayKT;
@@ -202,7 +205,6 @@ namespace DataAccess.Adapter
                 if (pMaThe == "")
                 {
 
-                    trans = bsConn.BeginTransaction();
                     try
                     {
 
@@ -214,13 +216,10 @@ namespace DataAccess.Adapter
 
                         PgUpdate(strUP, trans);
 
-                        trans.Commit();
-
                     }
                     catch (Exception ex)
                     {
 
-                        trans.Rollback();
                         throw ex;
                     }
 
@@ -237,7 +236,7 @@ namespace DataAccess.Adapter
                     ;
 
 
-                NpgsqlCommand sqlCmdDMBN = new NpgsqlCommand(sqlGHI_DMBN, bsConn);
+                NpgsqlCommand sqlCmdDMBN = new NpgsqlCommand(sqlGHI_DMBN, bsConn, trans);
                 sqlCmdDMBN.Parameters.Add(":mabn", NpgsqlTypes.NpgsqlDbType.Varchar).Value = pMaBN;
                 sqlCmdDMBN.Parameters.Add(":giayks", NpgsqlTypes.NpgsqlDbType.Varchar).Value = pGiayKS;
                 sqlCmdDMBN.Parameters.Add(":madt", NpgsqlTypes.NpgsqlDbType.Varchar).Value = pDoiTuong;
@@ -289,7 +288,7 @@ namespace DataAccess.Adapter
                     + " :thangkt, "
                     + " :namkt, "
                     + " :noitru)";
-                NpgsqlCommand sqlCmdOUT = new NpgsqlCommand(sqlOUT, bsConn);
+                NpgsqlCommand sqlCmdOUT = new NpgsqlCommand(sqlOUT, bsConn, trans);
                 sqlCmdOUT.Parameters.Add(":mabn", NpgsqlTypes.NpgsqlDbType.Varchar).Value = pMaBN;
                 sqlCmdOUT.Parameters.Add(":makb", NpgsqlTypes.NpgsqlDbType.Varchar).Value = pMaKB;
                 sqlCmdOUT.Parameters.Add(":maba", NpgsqlTypes.NpgsqlDbType.Varchar).Value = pMaBA;
@@ -319,7 +318,6 @@ namespace DataAccess.Adapter
 
                 //Ghi nhat ky
                
-                trans = bsConn.BeginTransaction();
                 ClsOtherMethods.GhiNhatKy(pUserName, pTenMay, "Chỉnh đối tượng", "", pModule, pLyDo, trans);
                 trans.Commit();
 
