@@ -266,7 +266,7 @@ namespace DataAccess
             string sql = "select thuock "
                         + " from " + oTableName.tbl_c_pshdxn + " hd "
                         + " where mahh = :mahh and makh = :makh and giavat = :giavat"
-                        + "       and giaban = :giaban and handung = :handung and khole = :khole and toacon = :toacon"
+                        + "       and giaban = :giaban and coalesce(handung,'') = :handung and khole = :khole and toacon = :toacon"
                         + "       and loaixn = 'xbb' and xoa = 0";
             return GetOneValueParam(sql,
                 new Npgsql.NpgsqlParameter("mahh", pHangHoa ?? ""),
