@@ -685,6 +685,8 @@ namespace DataAccess.Adapter
 							if (!KiemTraLoTonKho(thangkt, namkt, row["mahh"]?.ToString() ?? "", row["giavat"], row["giaban"], row["handung"]?.ToString() ?? "", pKhoCP))
 							{
 								MsgBoxAdv.Error("Khi điều chỉnh, mặt hàng : " + row["mahh"]?.ToString() + " không đủ tồn kho !");
+								pTrans.Rollback();
+								return;
 							}
 
 						}
@@ -693,6 +695,8 @@ namespace DataAccess.Adapter
 							if (!KiemTraLoTonKhoTuTruc(thangkt, namkt, row["mahh"]?.ToString() ?? "", row["giavat"], row["giaban"], row["handung"]?.ToString() ?? "", pTuTruc))
 							{
 								MsgBoxAdv.Error("Khi điều chỉnh, mặt hàng : " + row["mahh"]?.ToString() + " không đủ tồn kho !");
+								pTrans.Rollback();
+								return;
 							}
 						}
 					}
