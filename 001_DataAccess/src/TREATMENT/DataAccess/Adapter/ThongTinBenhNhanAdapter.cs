@@ -29,7 +29,7 @@ namespace DataAccess.Adapter
             {
                 //lấy số ct mới
                 _mSql = "";
-                _mSql += " SELECT max(soctnb) ";
+                _mSql += " SELECT lpad((max(soctnb)::numeric + 1)::text, 6, '0') ";
                 _mSql += " FROM current.chungtu ";
                 _mSql += " WHERE loaixn in ('xbb') ";
                 _mSql += "     AND coalesce(soctnb,'') != ''";
@@ -196,7 +196,7 @@ namespace DataAccess.Adapter
                 _mSql += "   LEFT JOIN current.dmbenhnhan bn on nt.mabn = bn.mabn ";
                 _mSql += "   LEFT JOIN current.dmdonvi dv on nt.madv = dv.madv ";
                 _mSql += " WHERE COALESCE(nt.namvien,0) = 1";
-                _mSql += "    AND (('0'|| nt.namkt||nt.thangkt)::numeric) >= " + (namThangKT - pSoThangLui).ToString();
+                _mSql += "    AND (('0'|| nt.namkt||nt.thangkt)::numeric) >= " + new DateTime(namThangKT / 100, namThangKT % 100, 1).AddMonths(-pSoThangLui).ToString("yyyyMM");
                 _mSql += "    AND (('0'|| nt.namkt||nt.thangkt)::numeric) <= " + namThangKT.ToString();
                 _mSql += " ORDER BY nt.madv, nt.ngayvv, nt.maba ";
 
