@@ -159,13 +159,14 @@ namespace DataAccess.Adapter
             {
                 string strSQL = " UPDATE current.chidinhnutrition SET " +
                                 "   xoa = 1," +
-                                "   ngayxoa =  '" + pNgayXoa.ToString() + "'" +
+                                "   ngayxoa = :ngayxoa" +
                                 " WHERE  manv = :manv" +
                                 "  AND macls = :macls" +
                                 "  AND cast(to_char(ngaycd, 'yyyyMMddHH24miss') as numeric) = " + ngaychiden.ToString();
                 NpgsqlCommand cmd = new NpgsqlCommand(strSQL, bsConn);
                 cmd.Parameters.Add("manv", NpgsqlDbType.Varchar).Value = pMaNV ?? "";
                 cmd.Parameters.Add("macls", NpgsqlDbType.Varchar).Value = pMaCLS ?? "";
+                cmd.Parameters.Add("ngayxoa", NpgsqlDbType.Timestamp).Value = pNgayXoa;
                 cmd.Transaction = trans;
                 cmd.ExecuteNonQuery();
                 trans.Commit();
