@@ -400,7 +400,7 @@ namespace DataAccess.Adapter
                         {
                             strSql = " SElECT hd.mahh, " +
                                     strsqlthuoc + " as tenhh, hh.tenhc, hh.hamluong, hh.dvt, " +
-                                    "  hd.dongia, 0 as bhyt " +
+                                    "  hd.dongia, 1 as bhyt " +
                                     " FROM " +
                                     "      (SELECT DISTINCT ct.mahh, giaban as dongia " +
                                     "       FROM " + strHd + " ct " +
@@ -476,7 +476,7 @@ namespace DataAccess.Adapter
                         {
                             strSql = " SElECT hd.mahh, " +
                                     strsqlthuoc + " as tenhh, hh.tenhc, hh.hamluong, hh.dvt, " +
-                                    "  hd.dongia, 0 as bhyt " +
+                                    "  hd.dongia, 1 as bhyt " +
                                     " FROM " +
                                     "      (SELECT DISTINCT ct.mahh, giaban as dongia " +
                                     "       FROM " + strHd + " ct " +
