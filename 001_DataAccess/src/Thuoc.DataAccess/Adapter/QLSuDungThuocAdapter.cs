@@ -173,7 +173,7 @@ namespace DataAccess.Adapter
                     " sum(hd.thanhtien) as thanhtien " +
                     " FROM " + tbl_c_pshdxn + " hd " +
                     " LEFT JOIN " + tbl_dmthuoc + " hh ON hd.mahh = hh.mahh " +
-                    " LEFT JOIN (select mahh, bhyt from current.dmkho kh " +
+                    " LEFT JOIN (select distinct on (mahh) mahh, bhyt from current.dmkho kh " +
                     "              left join current.dmkhocp kcp on kcp.khocp = kh.makho " +
                     "              where kcp.khoaduoc = 1 and kcp.loai = 1 " +
                     "           ) k ON hh.mahh = k.mahh " +
@@ -200,7 +200,7 @@ namespace DataAccess.Adapter
                     " sum(hd.thanhtien) as thanhtien " +
                     " FROM " + tbl_c_pshdxn + " hd " +
                     " LEFT JOIN " + tbl_dmthuoc + " hh ON hd.mahh = hh.mahh " +
-                    " LEFT JOIN (select mahh, bhyt from current.dmkho kh " +
+                    " LEFT JOIN (select distinct on (mahh) mahh, bhyt from current.dmkho kh " +
                     "              left join current.dmkhocp kcp on kcp.khocp = kh.makho " +
                     "              where kcp.khoaduoc = 1 and kcp.loai = 1 " +
                     "             ) k ON hh.mahh = k.mahh " +
