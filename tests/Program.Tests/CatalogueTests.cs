@@ -162,7 +162,7 @@ namespace Program.Tests
 
             Assert.Equal(2, chon.GetNhomICD().Rows.Count);
             Assert.Equal(new[] { "P1", "P2" }, Col(chon.GetDMPLBenh(), "mapl"));
-            Assert.Equal(3, chon.GetDMICD_PLBenh("P1").Rows.Count);
+            Assert.Equal(2, chon.GetDMICD_PLBenh("P1").Rows.Count);
             Assert.True(chon.Update(pick, "K01"));
             Assert.Equal(new[] { "A00" }, Col(chon.GetICDChuyenKhoa("K01"), "maicd"));
             Assert.Equal(new[] { "J18" }, Col(chon.GetDMICD("K01"), "maicd"));

@@ -71,6 +71,7 @@ namespace DataAccess.Adapter
 			{
 				string strSQL = " SELECT maicd, tenviet as tenicd " +
 								" FROM " + oTableName.tbl_dmicd + " AS icd " +
+								" WHERE icd.mapl = '" + EscapeSql(pMaPL) + "'" +
 								" ORDER BY maicd ASC";
 
 				dtResult = GetTable(strSQL);
