@@ -27,8 +27,8 @@ namespace DataAccess.Adapter
             string sDonGiaBHYT = "";
 
             int iThongTu02 = Convert.ToInt16("0" + LibraryApp.ClsThamSo.GetThamSo("thongtu02"));
-            object oNgayTT02 = LibraryApp.ClsThamSo.GetThamSo("ngaytt02"); DateTime Ngay02;
-            string sNgayTT02 = oNgayTT02.ToString(); Ngay02 = DateTime.ParseExact(sNgayTT02, "dd/MM/yyyy", CultureInfo.InvariantCulture);
+            object oNgayTT02 = LibraryApp.ClsThamSo.GetThamSo("ngaytt02"); DateTime Ngay02 = DateTime.MinValue;
+            if (iThongTu02 != 0) { string sNgayTT02 = oNgayTT02.ToString(); Ngay02 = DateTime.ParseExact(sNgayTT02, "dd/MM/yyyy", CultureInfo.InvariantCulture); }
 
             if (iThongTu02 == 0) //chọn tính theo ngày áp dụng thông tư
             {
