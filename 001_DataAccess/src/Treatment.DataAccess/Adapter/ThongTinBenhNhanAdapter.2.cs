@@ -352,7 +352,7 @@ namespace DataAccess.Adapter
         public bool KTDanhSachHoiChan(string pID, string pMaNV)
         {
             bool kq = false;
-            string cmdText = " select * from " + oTableName.tbl_c_dshoichan + " where  id = '" + SqlText(pID) + "' AND manv ='" + SqlText(pMaNV) + "'";
+            string cmdText = " select * from " + (!oCheckLogIn.CheckKetChuyen(strThang) ? oTableName.tbl_c_dshoichan : oTableName.tbl_s_dshoichan) + " where  id = '" + SqlText(pID) + "' AND manv ='" + SqlText(pMaNV) + "'";
             Hashtable rsName = GetOneRow(cmdText);
             if (rsName != null && rsName.Count > 0)
                 kq = true;
