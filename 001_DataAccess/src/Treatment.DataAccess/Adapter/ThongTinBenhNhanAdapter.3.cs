@@ -49,6 +49,7 @@ namespace DataAccess.Adapter
             string strResul = "";
             string strSQL = " SELECT stt FROM current.socs "
                            + " WHERE stt =" + pSTT.ToString()
+                           + "      AND nam='" + (pNamKT ?? "").Replace("'", "''") + "'"
                            + "      AND dacap = true ";
 
             strResul = (GetOneValue(strSQL) ?? "").ToString();
