@@ -442,7 +442,7 @@ namespace DataAccess.Adapter
                 "    mathe = :mathe " +
                 "       and mabn||makb||maba in (select mabn||makb||maba from " + oTableName.tbl_c_bnnoitru +
                 "                              where namvien = 1 and ravien = 0 " +
-                "                                     and mabn != '" + EscapeSql(mabn) + "' and makb != '" + EscapeSql(makb) + "' and maba != '" + EscapeSql(maba) + "'" +
+                "                                     and not (mabn = '" + EscapeSql(mabn) + "' and makb = '" + EscapeSql(makb) + "' and maba = '" + EscapeSql(maba) + "')" +
                 "                              ) ) " ;
 
                 var sqlComm = new NpgsqlCommand(strQuery, bsConn);
