@@ -159,10 +159,12 @@ namespace DataAccess.Adapter
                 sSQL += " \tset thanhtien = ( ";
                 sSQL += " \tselect sum(thanhtien) as thanhtien ";
                 sSQL += "     from current.pshdxn b ";
-                sSQL += "     where sohd = '" + pSoHD + "' and COALESCE(xoa,0) =0) ";
-                sSQL += " where COALESCE(a.sohd,'') = '" + pSoHD + "' ";
+                sSQL += "     where sohd = :sohd and COALESCE(xoa,0) =0) ";
+                sSQL += " where COALESCE(a.sohd,'') = :sohd ";
                 sSQL += " and COALESCE(a.xoa,0) = 0 ";
-                new NpgsqlCommand(sSQL, bsConn).ExecuteNonQuery();
+                NpgsqlCommand cm = new NpgsqlCommand(sSQL, bsConn);
+                cm.Parameters.AddWithValue("sohd", pSoHD ?? "");
+                cm.ExecuteNonQuery();
             }
             catch (Exception ex)
             {
