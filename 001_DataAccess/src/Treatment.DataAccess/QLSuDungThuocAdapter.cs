@@ -688,7 +688,7 @@ namespace DataAccess.Adapter
 
             ds.AcceptChanges();
             //Tạo quan hệ giữa 2 table
-            DataRelation Rel = new DataRelation("ChiTiet", ds.Tables[0].Columns["maba"], ds.Tables[1].Columns["maba"]);
+            DataRelation Rel = new DataRelation("ChiTiet", ds.Tables[0].Columns["maba"], ds.Tables[1].Columns["maba"], false);
             ds.Relations.Add(Rel);
 
             return ds;
