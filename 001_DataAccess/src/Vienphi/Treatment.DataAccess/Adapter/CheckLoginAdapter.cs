@@ -60,7 +60,7 @@ namespace DataAccess.Adapter
 			bool bResult = false;
 
 			string strSQL = "select ndnhom.taikhoan, nhom.tennhom, nhom.admin from " + oTableName.tbl_psndnhom + " as ndnhom , " + oTableName.tbl_dmnhomnd + " as nhom "
-							+ " where nhom.admin = true ";
+							+ " where ndnhom.manhom = nhom.manhom and nhom.admin = true and upper(ndnhom.taikhoan) = '" + EscapeSql(pUserName.ToUpper()) + "' ";
 
 			Hashtable htResult = GetOneRow(strSQL);
 			if (htResult != null && htResult.Count > 0)
