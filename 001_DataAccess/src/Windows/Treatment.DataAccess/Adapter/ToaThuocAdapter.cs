@@ -316,6 +316,21 @@ namespace DataAccess.Adapter
                 temp = temp + "      and a.loaixn = '" + this.strLoaixn + "'";
                 temp += "    order by stt ASC ";
             }
+            else
+            {
+                temp += " select a.kyhieu,a.sohd, a.mahh, a.giavat, a.giaban, a.handung, a.visa, a.solo, a.cachuong, a.lieu_dung,  ";
+                temp += "     a.soluong, a.soluong as theodon , a.sang, a.trua, a.chieu, a.toi, a.thanhtien, ";
+                temp = temp + TenHC + " as tenhh, b.tenhc, b.hamluong, ";
+                temp += "     b.dvt, a.cachuong, a.lieu_dung, a.iddienbien, ";
+                temp += "     cast(0 as varchar) as trangthai, cast(0 as varchar) as change, COALESCE(b.maloai,'') as maloai, a.soluong::text as slchu, a.soluong::text as sltext, COALESCE(b.theodon,'0') as mypham, COALESCE(b.tienich,0) as tienich ";
+                temp = temp + "    from " + this.oTableName.tbl_c_pshdxn + " a ";
+                temp += "    left outer join current.dmthuoc b on a.mahh = b.mahh ";
+                temp = temp + "    where a.mabn ='" + EscapeSqlLiteral(pMaBN) + "'";
+                temp = temp + "      and a.makh ='" + EscapeSqlLiteral(pMaBA) + "'";
+                temp += "      and a.xoa = 0 ";
+                temp = temp + "      and a.loaixn = '" + this.strLoaixn + "'";
+                temp += "    order by stt ASC ";
+            }
             DataTable dt = base.GetTable("", temp);
             return dt;
         }
