@@ -419,7 +419,7 @@ namespace DataAccess.Adapter
                                "      FROM " + sTableHD + " ct" +
                                "      LEFT JOIN " + sTableDT + " dt ON ct.madt = dt.madt" +
                                "      WHERE noitru = 1" +
-                               "  AND ct.xoa = 0" +
+                               "  AND current.isnull(ct.xoa,0) = 0" +
                                "          AND mabn = '" + QuoteSqlText(pMaBN) + "'" +
                                "          AND makh = '" + QuoteSqlText(pMaBA) + "' " + strDKToaMoHD +
                                "         AND coalesce(toacon,0) = " + pToaCon + " " + sDKToaCon1 + "" +
