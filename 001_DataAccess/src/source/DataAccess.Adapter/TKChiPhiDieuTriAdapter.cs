@@ -55,7 +55,7 @@ namespace DataAccess.Adapter
                                      "          Sum(case when loaixn = 'nkt' then ct.soluong else 0 end ) AS soluongt, " +
                                      "         Sum(case when loaixn = 'xbb' then thanhtien else 0 end) AS thanhtienx, " +
                                      "         Sum(case when loaixn = 'nkt' then thanhtien else 0 end) AS thanhtient, " +
-                                     "         sum(thanhtienbhyt) as thanhtienbhyt, " +
+                                     "         Sum(case when loaixn = 'xbb' then thanhtienbhyt else 0 end) - Sum(case when loaixn = 'nkt' then thanhtienbhyt else 0 end) as thanhtienbhyt, " +
                                      "          CASE WHEN dm.kho = '03' THEN  '3' ELSE '1'  END  as phan , " +
                                      "          CASE WHEN dm.kho = '03' THEN  '3. Vật tư tiêu hao'  ELSE '1. Thuốc, hóa chất, máu, dịch truyền'   END  as tenphan     " +
                                      "      FROM " + tbl_c_pshdxn + " ct " +
@@ -88,7 +88,7 @@ namespace DataAccess.Adapter
                                      "          Sum(case when loaixn = 'nkt' then ct.soluong else 0 end ) AS soluongt, " +
                                      "         Sum(case when loaixn = 'xbb' then thanhtien else 0 end) AS thanhtienx, " +
                                      "         Sum(case when loaixn = 'nkt' then thanhtien else 0 end) AS thanhtient, " +
-                                     "         sum(thanhtienbhyt) as thanhtienbhyt, " +
+                                     "         Sum(case when loaixn = 'xbb' then thanhtienbhyt else 0 end) - Sum(case when loaixn = 'nkt' then thanhtienbhyt else 0 end) as thanhtienbhyt, " +
                                      "          CASE WHEN dm.kho = '03' THEN  '3' ELSE '1'  END  as phan , " +
                                      "          CASE WHEN dm.kho = '03' THEN  '3. Vật tư tiêu hao'  ELSE '1. Thuốc, hóa chất, máu, dịch truyền'   END  as tenphan     " +
                                      "      FROM " + tbl_c_pshdxn + " ct " +
@@ -121,7 +121,7 @@ namespace DataAccess.Adapter
                                      "          Sum(case when loaixn = 'nkt' then ct.soluong else 0 end ) AS soluongt, " +
                                      "         Sum(case when loaixn = 'xbb' then thanhtien else 0 end) AS thanhtienx, " +
                                      "         Sum(case when loaixn = 'nkt' then thanhtien else 0 end) AS thanhtient, " +
-                                     "         sum(thanhtienbhyt) as thanhtienbhyt, " +
+                                     "         Sum(case when loaixn = 'xbb' then thanhtienbhyt else 0 end) - Sum(case when loaixn = 'nkt' then thanhtienbhyt else 0 end) as thanhtienbhyt, " +
                                      "          CASE WHEN dm.kho = '03' THEN  '3' ELSE '1'  END  as phan , " +
                                      "          CASE WHEN dm.kho = '03' THEN  '3. Vật tư tiêu hao'  ELSE '1. Thuốc, hóa chất, máu, dịch truyền'   END  as tenphan     " +
                                      "      FROM " + tbl_c_pshdxn + " ct " +
@@ -151,7 +151,7 @@ namespace DataAccess.Adapter
                                      "          Sum(case when loaixn = 'nkt' then ct.soluong else 0 end ) AS soluongt, " +
                                      "         Sum(case when loaixn = 'xbb' then thanhtien else 0 end) AS thanhtienx, " +
                                      "         Sum(case when loaixn = 'nkt' then thanhtien else 0 end) AS thanhtient, " +
-                                     "         sum(thanhtienbhyt) as thanhtienbhyt, " +
+                                     "         Sum(case when loaixn = 'xbb' then thanhtienbhyt else 0 end) - Sum(case when loaixn = 'nkt' then thanhtienbhyt else 0 end) as thanhtienbhyt, " +
                                      "          CASE WHEN dm.kho = '03' THEN  '3' ELSE '1'  END  as phan , " +
                                      "          CASE WHEN dm.kho = '03' THEN  '3. Vật tư tiêu hao'  ELSE '1. Thuốc, hóa chất, máu, dịch truyền'   END  as tenphan     " +
                                      "      FROM " + tbl_c_pshdxn + " ct " +
