@@ -75,7 +75,10 @@ namespace DataAccess.Adapter
             else
                 zTailieuTmp = oTableName.tbl_s_tainan;
             String zSQLCommand = " select * from " + zTailieuTmp + " tn " +
-                " where tn.maba = '" + EscapeSqlText(strMaBA)  + "'";
+                " where tn.maba = '" + EscapeSqlText(strMaBA)  + "'" +
+                " and tn.mabn = '" + EscapeSqlText(strMaBN) + "'" +
+                " and tn.makb = '" + EscapeSqlText(strMaKB) + "'" +
+                " and tn.madv = '" + EscapeSqlText(strMaDV) + "'";
 
             hsResult = GetOneRow(zSQLCommand);
             if (hsResult.Count > 0)
