@@ -26,8 +26,8 @@ namespace DataAccess.Adapter
             string sSQL = "";
             string sTable = "";
             string sCon = "";
-            if (pToaCon == 0)
-                sCon = " AND coalesce(macon,'') = '" + sCon + "'";
+            if (pToaCon == 1)
+                sCon = " AND coalesce(macon,'') = '" + SqlText(pMaCon) + "' ";
             string sTableCls = "", sTablecongsubhyt = "";
             if (!oCheckLogIn.CheckKetChuyen(strThang))
                 sTableCls = oTableName.tbl_c_chidinhcls;
