@@ -288,7 +288,7 @@ public class KhamBenh : IEntity
         }
         public String Lydo
 	{
-	   get { return lydo.TrimEnd(); }
+	   get { return ((lydo != null) ? lydo.TrimEnd() : String.Empty); }
 	   set 
            { 
                isChanged |= (lydo != value);
@@ -306,7 +306,7 @@ public class KhamBenh : IEntity
         }
         public String Mabv
 	{
-	   get { return mabv.TrimEnd(); }
+	   get { return ((mabv != null) ? mabv.TrimEnd() : String.Empty); }
 	   set 
            { 
                isChanged |= (mabv != value);
@@ -315,7 +315,7 @@ public class KhamBenh : IEntity
         }
         public String Sohd
 	{
-	   get { return sohd.TrimEnd(); }
+	   get { return ((sohd != null) ? sohd.TrimEnd() : String.Empty); }
 	   set 
            { 
                isChanged |= (sohd != value);
