@@ -9,9 +9,9 @@ public class ToaPhacDo : IEntity
     private String tentoa = "";
     private String diengiai = "";
     private int ngayuong = 0;
-    private String chedoan;
-    private String sinhhoat;
-    private String ghichu;
+    private String chedoan = "";
+    private String sinhhoat = "";
+    private String ghichu = "";
     private DataTable toathuoc;
 
 	public ToaPhacDo()
