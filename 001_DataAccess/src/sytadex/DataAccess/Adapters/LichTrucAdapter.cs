@@ -290,7 +290,7 @@ namespace DataAccess.Adapters
             try
             {
                 #region Noi Tru
-                bSuccess = InsertSystemParameter("nt.phieu02a5", "Nội trú: in mẫu 02/BV trên giấy A5 (0: In giấy A4 (mặc định), 1: In giấy A5 (đứng))", "0", "1", "9");
+                InsertSystemParameter("nt.phieu02a5", "Nội trú: in mẫu 02/BV trên giấy A5 (0: In giấy A4 (mặc định), 1: In giấy A5 (đứng))", "0", "1", "9");
                 if (bSuccess)
                 {
                     InsertSystemParameter("thongtu7117", "Áp dụng cách tính số ngày điều trị theo thông tư 7117/BYT-KH-TC (0: Không áp dụng, 1: Áp dụng)", "0", "1", "0");
