@@ -20,7 +20,7 @@ namespace BusinessLogic.Classes
         }
         public DataTable GetLSThuoc(string pMaBN, string pMaBA, int pNoiTru)
         {
-            return objHDXNAdapter.GetLSThuoc(pMaBN, pMaBA, 1);
+            return objHDXNAdapter.GetLSThuoc(pMaBN, pMaBA, pNoiTru);
         }
 
         public Object GetTen(string pSQL)
