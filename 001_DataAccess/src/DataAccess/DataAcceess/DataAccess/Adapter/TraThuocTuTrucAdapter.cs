@@ -1334,7 +1334,7 @@ namespace DataAccess.Adapter
                 ssql += "         CASE WHEN hd.loaixn != 'xbb' THEN Sum(soluong)::numeric END AS tra ";
                 ssql += "       FROM CURRENT.pshdxn hd ";
                 ssql += "           LEFT OUTER JOIN CURRENT.dmthuoc b ON hd.mahh = b.mahh ";
-                ssql += "           LEFT OUTER JOIN CURRENT.chungtu ct ON hd.sohd = ct.sohd ";
+                ssql += "           LEFT OUTER JOIN CURRENT.chungtu ct ON hd.sohd = ct.sohd AND ct.loaixn = hd.loaixn AND COALESCE(ct.xoa,0) = 0 ";
                 ssql += "       WHERE hd.mabn = :mabn ";
                 ssql += "               AND hd.makh = :makh ";
                 ssql += "               AND hd.tutruc = :tutruc ";
@@ -1368,7 +1368,7 @@ namespace DataAccess.Adapter
                     ssql += "        CASE WHEN hd.loaixn != 'xbb' THEN Sum(soluong)::numeric END AS tra ";
                     ssql += "       FROM CURRENT.pshdxn hd ";
                     ssql += "           LEFT OUTER JOIN CURRENT.dmthuoc b ON hd.mahh = b.mahh ";
-                    ssql += "           LEFT OUTER JOIN CURRENT.chungtu ct ON hd.sohd = ct.sohd ";
+                    ssql += "           LEFT OUTER JOIN CURRENT.chungtu ct ON hd.sohd = ct.sohd AND ct.loaixn = hd.loaixn AND COALESCE(ct.xoa,0) = 0 ";
                     ssql += "       WHERE hd.mabn = :mabn ";
                     ssql += "               AND hd.makh = :makh ";
                     ssql += "               AND hd.tutruc = :tutruc ";
