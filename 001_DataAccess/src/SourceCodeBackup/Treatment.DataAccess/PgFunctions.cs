@@ -1790,7 +1790,7 @@ namespace DataAccess
             string selectStatement = "select thuock " +
                                 "  from " + oTableName.tbl_c_pshdxn + " hd " +
                                 "  where mahh = '" + pHangHoa + "' and makh = '" + pMaKH + "' and giavat = " + giavat + "" +
-                                "       and giaban = " + giaban + " and handung ='" + handung + "' and khole = '" + pkhocp + "' and toacon = " + toacon + "" +
+                                "       and giaban = " + giaban + " and coalesce(handung,'') ='" + handung + "' and khole = '" + pkhocp + "' and toacon = " + toacon + "" +
                                 "       and loaixn = 'xbb' and xoa = 0";
             return GetOneValue(selectStatement);
         }
