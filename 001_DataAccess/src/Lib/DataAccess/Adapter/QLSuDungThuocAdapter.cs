@@ -66,7 +66,7 @@ namespace DataAccess.Adapter
             " sum(hd.thanhtien) as thanhtien " +
             " FROM " + Pshdxn + " hd " +
             " LEFT JOIN " + DMThuoc + " hh ON hd.mahh = hh.mahh " +
-            " LEFT JOIN (select mahh, bhyt from current.dmkho kh " +
+            " LEFT JOIN (select distinct on (mahh) mahh, bhyt from current.dmkho kh " +
             "               left join current.dmkhocp kcp on kcp.khocp = kh.makho " +
             "               where kcp.khoaduoc = 1 and kcp.loai = 1 " +
             "            ) k ON hh.mahh = k.mahh " +
@@ -136,7 +136,7 @@ namespace DataAccess.Adapter
             " sum(hd.thanhtien) as thanhtien " +
             " FROM " + Pshdxn + " hd " +
             " LEFT JOIN " + DMThuoc + " hh ON hd.mahh = hh.mahh " +
-            " LEFT JOIN (select mahh, bhyt from current.dmkho kh " +
+            " LEFT JOIN (select distinct on (mahh) mahh, bhyt from current.dmkho kh " +
             "               left join current.dmkhocp kcp on kcp.khocp = kh.makho " +
             "               where kcp.khoaduoc = 1 and kcp.loai = 1 " +
             "            ) k ON hh.mahh = k.mahh " +
