@@ -55,7 +55,7 @@ namespace DataAccess.Adapter
             int thongtu02 = Convert.ToInt16("0" + ClsThamSo.GetThamSo("thongtu02"));
             object oNgayTT = ClsThamSo.GetThamSo("ngaytt02");
             string ngaytt02 = oNgayTT.ToString();
-            DateTime NgayTT02 = DateTime.ParseExact(ngaytt02, "dd/MM/yyyy", CultureInfo.InvariantCulture);
+            DateTime NgayTT02 = thongtu02 == 0 ? DateTime.MinValue : DateTime.ParseExact(ngaytt02, "dd/MM/yyyy", CultureInfo.InvariantCulture);
 
             string pThongTu = "";
             if (pThongTu37 == 0)
@@ -248,7 +248,7 @@ namespace DataAccess.Adapter
             string pFields = "";
             int thongtu02 = Convert.ToInt16("0" + ClsThamSo.GetThamSo("thongtu02"));
             object oNgayTT = ClsThamSo.GetThamSo("ngaytt02");
-            DateTime NgayTT02 = Convert.ToDateTime(oNgayTT);
+            DateTime NgayTT02 = thongtu02 == 0 ? DateTime.MinValue : Convert.ToDateTime(oNgayTT);
 
             string pThongTu = "";
             if (pThongTu37 == 0)
