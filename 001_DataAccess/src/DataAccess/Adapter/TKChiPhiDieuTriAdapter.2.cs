@@ -17,7 +17,7 @@ namespace DataAccess.Adapter
             if (!oCheckLogIn.CheckKetChuyen(strThang))
             { strDMHoaDonNoiTru = oTableName.tbl_c_pshdxn; }
             else
-            { strDMHoaDonNoiTru = oTableName.tbl_c_pshdxn; }
+            { strDMHoaDonNoiTru = oTableName.tbl_s_pshdxn; }
             strThuoc = oTableName.tbl_dmthuoc;strDMDoiTuong = oTableName.tbl_dmdoituong;
 
             string strSQLTong = "SELECT hd.mahh, dm.tenhh, dm.tenhc, dm.dvt, dm.phan , dm.tenphan ,  dm.muc, dm.tenmuc , dm.kho, dm.bhthanhtoan, hd.bhyt,  '' as maloai, " +
@@ -93,7 +93,7 @@ namespace DataAccess.Adapter
             if (!oCheckLogIn.CheckKetChuyen(strThang))
             { strDMHoaDonNoiTru = oTableName.tbl_c_pshdxn; }
             else
-            { strDMHoaDonNoiTru = oTableName.tbl_c_pshdxn; }
+            { strDMHoaDonNoiTru = oTableName.tbl_s_pshdxn; }
             strThuoc = oTableName.tbl_dmthuoc; strDMDoiTuong = oTableName.tbl_dmdoituong;
 
             int iKieuThuoc = System.Convert.ToInt16("0" + ClsThamSo.GetThamSo("maubhyt.tenhh"));
@@ -171,7 +171,7 @@ namespace DataAccess.Adapter
             if (!oCheckLogIn.CheckKetChuyen(strThang))
             { strDMHoaDonNoiTru = oTableName.tbl_c_pshdxn; }
             else
-            { strDMHoaDonNoiTru = oTableName.tbl_c_pshdxn; }
+            { strDMHoaDonNoiTru = oTableName.tbl_s_pshdxn; }
             string strDMThuoc = oTableName.tbl_dmthuoc; string strDMDoiTuong = oTableName.tbl_dmdoituong;
 
             strSQL = " SElECT hd.mahh, hh.tenhh, hh.tenhc, hh.dvt, " +
@@ -221,7 +221,7 @@ namespace DataAccess.Adapter
             if (!oCheckLogIn.CheckKetChuyen(strThang))
             { strDMHoaDonNoiTru = oTableName.tbl_c_pshdxn; }
             else
-            { strDMHoaDonNoiTru = oTableName.tbl_c_pshdxn; }
+            { strDMHoaDonNoiTru = oTableName.tbl_s_pshdxn; }
             string strDMThuoc = oTableName.tbl_dmthuoc; string strDMDoiTuong = oTableName.tbl_dmdoituong;
 
             strSQL = " SElECT hd.mahh, hh.tenhh, hh.tenhc, hh.dvt, " +

@@ -18,7 +18,7 @@ namespace DataAccess.Adapter
             if (pToaCon == 1)
                 strMaCon = " AND coalesce(macon, '') = '" + SqlText(pMaCon) + "'";
             String tbl_xbb; if (!oCheckLogIn.CheckKetChuyen(strThang)) tbl_xbb = oTableName.tbl_c_pshdxn;
-            else tbl_xbb = oTableName.tbl_c_pshdxn;
+            else tbl_xbb = oTableName.tbl_s_pshdxn;
             String tbl_mathhluan = oTableName.tbl_dmthuoc;
             String tbl_dmdt = oTableName.tbl_dmdoituong;
             int bhyt_Tenthuoc = System.Convert.ToInt16("0" + ClsThamSo.GetThamSo("maubhyt.tenhh"));
@@ -301,7 +301,7 @@ namespace DataAccess.Adapter
         {
             String mySQL = "";
             String tbl_xbb; if (!oCheckLogIn.CheckKetChuyen(strThang)) tbl_xbb = oTableName.tbl_c_pshdxn;
-            else tbl_xbb = oTableName.tbl_c_pshdxn;
+            else tbl_xbb = oTableName.tbl_s_pshdxn;
             String tbl_mathhluan = oTableName.tbl_dmthuoc;
             String tbl_dmdt = oTableName.tbl_dmdoituong;
 
@@ -345,7 +345,7 @@ namespace DataAccess.Adapter
         {
             String mySQL = "";
             String tbl_xbb; if (!oCheckLogIn.CheckKetChuyen(strThang)) tbl_xbb = oTableName.tbl_c_pshdxn;
-            else tbl_xbb = oTableName.tbl_c_pshdxn;
+            else tbl_xbb = oTableName.tbl_s_pshdxn;
             String tbl_mathhluan = oTableName.tbl_dmthuoc;
             String tbl_dmdt = oTableName.tbl_dmdoituong;
 
@@ -371,7 +371,7 @@ namespace DataAccess.Adapter
         {
             String mySQL = "";
             String tbl_xbb; if (!oCheckLogIn.CheckKetChuyen(strThang)) tbl_xbb = oTableName.tbl_c_pshdxn;
-            else tbl_xbb = oTableName.tbl_c_pshdxn;
+            else tbl_xbb = oTableName.tbl_s_pshdxn;
             String tbl_mathhluan = oTableName.tbl_dmthuoc;
             String tbl_dmdt = oTableName.tbl_dmdoituong;
 

@@ -250,7 +250,7 @@ namespace DataAccess.Adapter
             if (!oCheckLogIn.CheckKetChuyen(strThang))
                 sTableHD = oTableName.tbl_c_pshdxn;
             else
-                sTableHD = oTableName.tbl_c_pshdxn;
+                sTableHD = oTableName.tbl_s_pshdxn;
 
             string sTableDM = oTableName.tbl_dmthuoc;
             string sTableDT = oTableName.tbl_dmdoituong;
