@@ -594,7 +594,7 @@ namespace DataAccess.Adapter
             string sWhere = "";
 
             if (pToaCon == 1)
-                sWhere = " AND macon = '" + pMaCon + "'";
+                sWhere = " AND macon = '" + pMaCon.Replace("'", "''") + "'";
 
             string sSql = "";
             if (pSoHD != "")
@@ -603,8 +603,8 @@ namespace DataAccess.Adapter
                     + "            a.iddienbien, a.sdnguonkhac, cast(0 as varchar) as trangthai,cast(0 as varchar) as change, a.khole, a.bhyt, a.sohdx, COALESCE(a.soctvp,'') as soctvp"
                     + "  from " + clsTableName.T_pshdxn + " a "
                     + "  left outer join current.dmthuoc b on a.mahh = b.mahh "
-                    + "  where a.sohd ='" + pSoHD + "'"
-                    + "      and a.makh ='" + pMaBA + "'"
+                    + "  where a.sohd ='" + pSoHD.Replace("'", "''") + "'"
+                    + "      and a.makh ='" + pMaBA.Replace("'", "''") + "'"
                     + "      and a.xoa = 0 "
                     + "      and coalesce(toacon, 0) = " + pToaCon + sWhere
                     + "      and a.loaixn = '" + strLoaixn + "'";
@@ -616,7 +616,7 @@ namespace DataAccess.Adapter
                     + " from " + clsTableName.T_pshdxn + " a "
                     + " left outer join current.dmthuoc b on a.mahh = b.mahh "
                     + "    where a.xoa = 0 "
-                    + "      and a.makh ='" + pMaBA + "'"
+                    + "      and a.makh ='" + pMaBA.Replace("'", "''") + "'"
                     + "      and coalesce(toacon, 0) = " + pToaCon + sWhere
                     + "      and a.loaixn = '" + strLoaixn + "'";
             }
@@ -634,7 +634,7 @@ namespace DataAccess.Adapter
         {
             string sWhere = "";
             if (pToaCon == 1)
-                sWhere = " AND macon ='" + pMaCon + "'";
+                sWhere = " AND macon ='" + pMaCon.Replace("'", "''") + "'";
 
             string sSql =
                 " select a.madt, d.tendt, a.sohd,a.giolap as ngayhd, a.ngaylap, a.manv, a.mabn, a.ghichu, a.ngayuong, a.thanhtien, a.thanhtienbhyt, b.holot || ' ' || b.ten as hotennv, "
@@ -648,8 +648,8 @@ namespace DataAccess.Adapter
                 + " left join current.dmdoituong d on a.madt = d.madt "
                 + " where a.xoa = 0 "
                 + "    and a.loaixn = '" + strLoaixn + "'"
-                + "    and a.mabn = '" + pMaBN + "'"
-                + "    and a.makh = '" + pMaBA + "'"
+                + "    and a.mabn = '" + pMaBN.Replace("'", "''") + "'"
+                + "    and a.makh = '" + pMaBA.Replace("'", "''") + "'"
                 + "    and coalesce(toacon,0) = " + pToaCon + sWhere;
             DataTable dt = GetTable("", sSql);
             return dt;
@@ -908,8 +908,8 @@ namespace DataAccess.Adapter
         public bool KiemTraChungTuThuocThang(string pMaKH, string pSoHD)
         {
             string sSql = " select sohd from " + clsTableName.T_chungtu
-                    + " where sohd = '" + pSoHD + "'"
-                    + "       and makh ='" + pMaKH + "' "
+                    + " where sohd = '" + pSoHD.Replace("'", "''") + "'"
+                    + "       and makh ='" + pMaKH.Replace("'", "''") + "' "
                     + "       and thangkt = '" + strThang + "'"
                     + "       and namkt   = '" + strNam + "'"
                     + "       and xoa = 0"
