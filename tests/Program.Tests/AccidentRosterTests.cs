@@ -57,6 +57,18 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TaiNanTT_keeps_the_accident_each_department_records_for_the_same_record()
+        {
+            Db.Exec("delete from current.tainan; delete from current.thangkt");
+
+            new TaiNanTT("K01", "12/2026", "BN1", "BA1", "KB1", "bs01", "may1").Insert("BN1", "BA1", "KB1", new DateTime(2026, 12, 1, 8, 0, 0), "BS1", "", "", "", "", "", "BP1", "", "", "", "", "", "", 1, 0, "", "");
+            new TaiNanTT("K02", "12/2026", "BN1", "BA1", "KB1", "bs02", "may2").Insert("BN1", "BA1", "KB1", new DateTime(2026, 12, 2, 8, 0, 0), "BS2", "", "", "", "", "", "BP2", "", "", "", "", "", "", 0, 0, "", "");
+
+            Assert.Equal(2L, Db.Scalar("select count(*) from current.tainan"));
+            Assert.Equal("BP2", new TaiNanTT("K02", "12/2026", "BN1", "BA1", "KB1", "", "").GetTaiNanBN()["mabp"]);
+        }
+
+        [Fact]
         public void TaiNanTT_of_a_closed_month_goes_to_the_store_table()
         {
             Db.Exec("delete from current.tainan; delete from store.tainan; delete from current.thangkt;"

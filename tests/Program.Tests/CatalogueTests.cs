@@ -330,6 +330,19 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ToaPhacDo_saves_a_protocol_without_diet_activity_or_notes()
+        {
+            Db.Exec("delete from current.toaphacdo; delete from current.ctthuoc");
+            var pd = new ToaPhacDo();
+            pd.toaphacdo.Matoa = "PD0001";
+            pd.toaphacdo.Tentoa = "Sốt";
+            pd.toaphacdo.Toathuoc = Lines();
+
+            Assert.True(pd.Insert());
+            Assert.Equal("", Db.Scalar("select chedoan || sinhhoat || ghichu from current.toaphacdo where matoa = 'PD0001'"));
+        }
+
+        [Fact]
         public void ToaBacSi_keeps_a_doctors_templates_in_order_with_their_drugs()
         {
             Drugs();

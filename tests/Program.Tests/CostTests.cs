@@ -44,6 +44,13 @@ namespace Program.Tests
             Assert.Empty(tk.GetChungTuChiTiet("BN9", "BA1", 1, 0, "").Rows);
             Db.Exec("delete from current.system; insert into current.system (tents, giatri) values ('maubhyt.tenhh', '0'), ('nt.mau02tmo', '0'), ('maubhyt.matd37', '0'), ('phieu02.giagoc', '0')");
             Assert.Null(Record.Exception(() => tk.TongKetChiPhi("BN1", "BA1", "KB1", "", 0, 0, "(0)")));
+
+            // a surgery (TMO) slip: 5 issued and 2 returned
+            Db.Exec("insert into current.pshdxn (mabn, makh, mahh, loaixn, kyhieu, giavat, giaban, giabhyt, madt, ngayhd, soluong, thanhtien, thanhtienbhyt, bhyt, noitru, xoa, toacon) values"
+                + " ('BN1', 'BA1', 'T1', 'xbb', 'TMO', 900, 1000, 800, '01', '2026-12-07', 5, 5000, 4000, 1, 1, 0, 0),"
+                + " ('BN1', 'BA1', 'T1', 'tto', 'TMO', 900, 1000, 800, '01', '2026-12-07', 2, 2000, 1600, 1, 1, 0, 0)");
+            var tmo = tk.GetChungTuChiTiet_Mau02TMO("BN1", "BA1", 0, "", 0).Rows.Cast<DataRow>().Single();
+            Assert.Equal(new object[] { 5m, 2m, 3m }, new[] { tmo["slxuat"], tmo["sltra"], tmo["soluong"] });
         }
 
         [Fact]
@@ -86,6 +93,21 @@ namespace Program.Tests
             Assert.Equal(13300m, thuoc.Rows.Cast<DataRow>().Sum(r => (decimal)r["thanhtien"]));
             Assert.Equal("9.2. Vật tư y tế ngoài danh mục BHYT:", thuoc.Select("mahh = 'V1'")[0]["tenmuc"]);
             Assert.Empty(new TongKetChiPhiAdapter().getTongKetChiPhi_Mau02("BN1", "BA9", 0, "", 0, 0).Tables["dtThuoc"].Rows);
+        }
+
+        [Fact]
+        public void BaoCaoNoiTru_sums_a_closed_months_drug_costs_from_store()
+        {
+            Db.Exec("delete from current.thangkt; delete from store.bnnoitru; delete from store.pshdxn; delete from store.chidinhcls; delete from store.chuyenphong; delete from current.dmthuoc;"
+                + "insert into current.thangkt (thang, thangkt, namkt, ketchuyen) values ('12/2026', '12', '2026', true);"
+                + "insert into current.dmthuoc (mahh, tenhh, dvt, kho) values ('T1', 'Paracetamol', 'viên', '01');"
+                + "insert into store.bnnoitru (mabn, maba, makb, madv, namvien, ravien) values ('BN1', 'BA1', 'KB1', 'K01', 1, 0);"
+                + "insert into store.pshdxn (mabn, makh, mahh, loaixn, madt, madv, soluong, thanhtien, noitru, xoa, thangkt, namkt) values"
+                + " ('BN1', 'BA1', 'T1', 'xbb', '01', 'K01', 1, 100, 1, 0, '12', '2026')");
+
+            DataTable chiPhi = new BaoCaoNoiTru("12", "2026", "K01", "bs01", "may1").GetBaoCaoTongHopChiPhi(1, 0, 1);
+
+            Assert.Equal(100m, chiPhi.Rows.Cast<DataRow>().Single()["thuoc"]);
         }
 
         // Accidents of K01: BN1 (traffic, patient category 01) in December, BN2 (02) in December, BN3 in the closed month of November

@@ -348,6 +348,23 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void HoiBenh_obstetric_history_keeps_the_past_pregnancies_on_first_save()
+        {
+            Patient();
+            Db.Exec("delete from current.hbsankhoa; delete from current.tssankhoa");
+            var hb = new _HoiBenh("12", "2026", "K01", "bs01", "may1");
+            var ts = new DataTable();
+            foreach (var c in new[] { "lanthai", "nam", "dedt", "say", "hut", "nao", "covac", "chuantc", "chuatrung", "thaicl", "conhs", "cannang", "ppde", "taibien" })
+                ts.Columns.Add(c, typeof(int));
+            ts.Rows.Add(1, 2020, 1, 0, 0, 0, 0, 0, 0, 0, 1, 3100, 1, 0);
+
+            hb.Insert_HBSanKhoa("BN1", "KB1", "BA1", "Chuyển dạ", 1, "", "", Ngay1, Ngay1, 39, "BV1", 1, 2, Ngay1, "Đau bụng", "", Ngay1, 28, "Đều", 28, 5, "Vừa",
+                Ngay1, 25, "", "NV1", Ngay1, "HS1", ts);
+
+            Assert.Equal(2020m, ((DataRow)Assert.Single(hb.GetHBTSSanKhoa("BN1", "BA1", "HS1").Rows))["nam"]);
+        }
+
+        [Fact]
         public void HoiChan_inserts_a_consultation_and_updates_it_by_id()
         {
             Db.Exec("delete from current.hoichan");
@@ -367,6 +384,21 @@ namespace Program.Tests
             hc.hoichan = new HoiChan { Id = "HC3", Mabn = null };
             Assert.ThrowsAny<Exception>(() => hc.Insert());
             Assert.Equal(2L, Db.Scalar("select count(*) from current.hoichan"));
+        }
+
+        [Fact]
+        public void KhamBenh_reads_the_drug_orders_of_a_closed_month_from_store()
+        {
+            Patient();
+            Db.Exec("delete from store.pshdxn; delete from current.pshdxn; delete from current.dmthuoc;"
+                + "insert into current.thangkt (thang, namkt, ketchuyen) values ('12', '2026', true);"
+                + "insert into current.dmthuoc (mahh, tenhh, dvt) values ('T1', 'Paracetamol', 'viên');"
+                + "insert into store.qtdieutri (mabn, maba, iddienbien, ngaygio) values ('BN1', 'BA1', 'DB1', '2026-12-03 08:00');"
+                + "insert into store.pshdxn (mabn, makh, iddienbien, ngayhd, mahh, loaixn, soluong, noitru, xoa) values ('BN1', 'BA1', 'DB1', '2026-12-03', 'T1', 'xbb', 2, 1, 0)");
+
+            DataTable db = NewKhamBenh().GetDienBienDieuTri("BN1", "BA1");
+
+            Assert.Contains("Paracetamol", (string)((DataRow)Assert.Single(db.Rows))["ylenh"]);
         }
 
         static DataTable Nutrition(params object[][] rows)

@@ -270,6 +270,7 @@ namespace Program.Tests
             Assert.True(gcs.KiemTraSoTrongQuyen("000050", "Q1"));
             Assert.False(gcs.KiemTraSoTrongQuyen("000051", "Q1"));
             Assert.Equal("000004", gcs.getMaxSoCS("Q1"));
+            Assert.Equal("000001", gcs.getMaxSoCS("QX"));
             Assert.False(gcs.KiemTraSuDungQuyenCS("Q2"));
 
             gcs.updateQuyenCS("Q1", "000005");
@@ -304,6 +305,7 @@ namespace Program.Tests
             Assert.True(gcs.KiemTraSoTrongQuyenTV("000020", "T1"));
             Assert.False(gcs.KiemTraSoTrongQuyenTV("000021", "T1"));
             Assert.Equal("000003", gcs.getMaxSoTV("T1"));
+            Assert.Equal("000001", gcs.getMaxSoTV("TX"));
         }
     }
 }

@@ -97,6 +97,10 @@ namespace Program.Tests
             var history = ttbn.GetChinhDoiTuong();
             Assert.Equal("Thu phí>Bảo hiểm", history.Rows[0]["tendt_bd"] + ">" + history.Rows[0]["tendt"]);
             Assert.Equal("BHXH TP HCM/HC", history.Rows[0]["tennoicap"] + "/" + history.Rows[0]["macc"]);
+
+            Db.Exec("insert into current.bnnoitru (mabn, maba, makb, madv, madt, mathe) values ('BN3', 'BA3', 'KB1', 'K01', 'BH', '" + The1 + "');"
+                + "insert into current.psdangky (mabn, maba, makb, madt, mathe) values ('BN3', 'BA3', 'KB1', 'BH', '" + The1 + "')");
+            Assert.True(ttbn.ktTrungMaThe(The1, "BN1", "KB1", "BA1"));
         }
 
         [Fact]
@@ -140,6 +144,23 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ChinhThongTin_UpdateThangVV_files_a_stay_under_its_admission_month()
+        {
+            Patients();
+            Db.Exec("delete from current.ngaylv; insert into current.ngaylv (thang, ngay) values ('11/2026', '2026-11-30'), ('12/2026', '2026-12-05')");
+            var rows = new DataTable();
+            rows.Columns.Add("mabn"); rows.Columns.Add("makb"); rows.Columns.Add("maba");
+            rows.Columns.Add("ngayvv", typeof(DateTime)); rows.Columns.Add("ngayrv", typeof(DateTime));
+            rows.Rows.Add("BN1", "KB1", "BA1", new DateTime(2026, 11, 30, 7, 0, 0), DBNull.Value);
+            var ctt = new ChinhThongTin("12/2026", "12", "2026", "bs01", "may1");
+
+            ctt.UpdateThangVV(rows);
+
+            Assert.Equal("11/2026", Db.Scalar("select thangkt || '/' || namkt from current.bnnoitru where mabn = 'BN1'"));
+            Assert.Equal(DBNull.Value, Db.Scalar("select thangkt from current.bnnoitru where mabn = 'BN2'"));
+        }
+
+        [Fact]
         public void ThongTinBenhNhan_infusion_sheet_replaces_its_lines_on_update_in_an_open_or_a_closed_month()
         {
             Patients();
@@ -172,6 +193,34 @@ namespace Program.Tests
             Assert.Equal("H1", One(ttbn.GetTruyenDichChiTietALL("BN1", "BA1", "KB1"))["mahh"]);
             Assert.Equal(1L, Db.Scalar("select count(*) from store.truyendich"));
             Assert.Equal(2L, Db.Scalar("select count(*) from current.truyendich"));
+        }
+
+        [Fact]
+        public void ThongTinBenhNhan_care_sheet_update_saves_the_changed_diagnosis()
+        {
+            Patients();
+            Db.Exec("delete from current.chamsoc");
+            var ttbn = new ThongTinBenhNhan("12/2026", "BN1", "BA1", "KB1");
+            var day = new DateTime(2026, 12, 2, 8, 0, 0);
+
+            ttbn.InsertDienBien("BN1", "BA1", "KB1", "bs01", day, 80, "120/80", 37, 18, 165, 60, "J00", "Viêm mũi họng", "", "", "Sốt", "K01", "B1", "G1", "CS1", "");
+            ttbn.UpdateDienBien("BN1", "BA1", "KB1", "bs01", day, 80, "120/80", 37, 18, 165, 60, "J18", "Viêm phổi", "R50", "Sốt", "Ho", "K01", "B1", "G1", "CS1", "");
+
+            var cs = One(ttbn.GetChamSoc("BN1", "BA1", "KB1"));
+            Assert.Equal("J18 Viêm phổi R50 Sốt Ho", cs["maicd"] + " " + cs["kqcdoan"] + " " + cs["maicdp"] + " " + cs["kqcdoanp"] + " " + cs["dienbien"]);
+        }
+
+        [Fact]
+        public void ThongTinBenhNhan_CapNhatSoTongHop_moves_unprinted_documents_to_the_next_free_number()
+        {
+            Patients();
+            Db.Exec("delete from current.pshdxn; insert into current.chungtu (sohd, mabn, loaixn, soctnb, dain) values"
+                + " ('HD1', 'BN1', 'xbb', '000005', 1), ('HD2', 'BN1', 'xbb', '000007', 1), ('HD3', 'BN2', 'xbb', '000007', 0)");
+            var ttbn = new ThongTinBenhNhan("12/2026", "BN1", "BA1", "KB1");
+
+            Assert.True(ttbn.CapNhatSoTongHop("000007", "12", "2026", 0, "bs01", "Lý Văn Tâm", "may1"));
+
+            Assert.Equal("000005 000007 000008", Db.Scalar("select string_agg(soctnb, ' ' order by sohd) from current.chungtu"));
         }
 
         [Fact]

@@ -98,6 +98,26 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void NhapBuTuTruc_returns_a_line_without_an_insurance_price()
+        {
+            Seed();
+            Db.Exec("insert into current.chungtu (sohd, makh, loaixn, thangkt, namkt, xoa) values ('X1', 'TT01', 'xtt', '12', '2026', 0);"
+                + "insert into current.pshdxn (sohd, makh, loaixn, thangkt, namkt, mahh, giavat, giaban, giabhyt, handung, solo, soluong, xoa) values"
+                + " ('X1', 'TT01', 'xtt', '12', '2026', 'T1', 100, 120, NULL, '12/2027', 'L1', 10, 0)");
+            var nhapBu = new NhapBuTuTruc("12", "2026", "K01", "bs01", "may1", "TT01");
+            DataTable ct = nhapBu.GetChungTuDetail("X1");
+            Assert.True(nhapBu.NhanChungTu("X1", ct, "bs01", "may1"));
+            Assert.Equal(10m, Db.Scalar("select toncuoi from current.pstonkho where madv = 'TT01' and mahh = 'T1'"));
+
+            int boxes = Db.Boxes;
+            Db.Answer(DialogResult.OK);
+            Assert.True(nhapBu.TraChungTu("X1", ct, "bs01", "may1"));
+            Assert.Equal(boxes, Db.Boxes);
+            MessageBox.Show("");    // takes the unused Db.Answer
+            Assert.Equal(0m, Db.Scalar("select toncuoi from current.pstonkho where madv = 'TT01' and mahh = 'T1'"));
+        }
+
+        [Fact]
         public void NhapBuTuTruc_a_bad_line_shows_an_error_and_keeps_nothing()
         {
             Seed();
@@ -152,6 +172,8 @@ namespace Program.Tests
             DataTable ct = tmo.GetChungTuDetail("", "BN1", "BA1", 0, "");
             tmo.AddHangHoa(false, "N", Ngay, "BA1", "", "T2", 3, lo, ct, "KCP1", "KCPC", "XB2", "");
             tmo.Insert("1", "0", "", soHD, "XB2", Ngay, Ngay, Ngay, "BN1", "BA1", "DT1", "", 1, 180m, "", ct, "KCP1", "KCPC", 0, 165m, 0, 0, "", "", "");
+            // a sale slip numbered like the return, and the issue slip XB2 once more as a deleted copy
+            Db.Exec("insert into current.chungtu (sohd, loaixn, xoa) values ('1', 'xbb', 0), ('XB2', 'xbb', 0), ('XB2', 'xbb', 1)");
 
             Assert.Equal("1", soHD);
             Assert.Single(tmo.GetDsChungTu("BN1", "BA1", 0, "").Rows);

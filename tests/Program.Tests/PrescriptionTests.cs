@@ -126,6 +126,23 @@ namespace Program.Tests
             Assert.False(toa.KiemTraThuocICD("T1", "J01"));
         }
 
+        [Fact]
+        public void ToaThuoc_checking_a_cabinet_prescription_sets_the_lots_issue_and_closing_stock()
+        {
+            Db.Exec("delete from current.pstonkho;"
+                + "insert into current.pstonkho (madv, mahh, giavat, giaxuat, handung, thangkt, namkt, tondau, xuat, toncuoi)"
+                + " values ('TT1', 'T1', 100, 120, '', '12', '2026', 10, 2, 8)");
+            var dt = new DataTable();
+            foreach (string c in new[] { "mahh", "giavat", "giaban", "handung", "soluong" })
+                dt.Columns.Add(c);
+            dt.Rows.Add("T1", 100, 120, "", 5);
+
+            new ToaThuoc("12", "2026", "K01", "", "bs01", "MAY1", "KC1", "KCC", "K01").KiemTraXoa(1, "TT1", dt);
+
+            Assert.Equal(5m, Db.Scalar("select xuat from current.pstonkho"));
+            Assert.Equal(5m, Db.Scalar("select toncuoi from current.pstonkho"));
+        }
+
         // A year's book of prescription codes runs to 999999, then a new book (next sign) is opened
         [Fact]
         public void ToaThuoc_gives_prescription_codes_from_the_years_book_and_opens_the_next_when_full()
@@ -240,9 +257,31 @@ namespace Program.Tests
             Assert.Equal("Giảm đau", n1.Rows[0]["tennhom"]);
             Assert.Equal(4m, n1.Rows[0]["soluong"]);
 
+            // a return from the ward cabinet ('ttt') counts in the filtered group report as in the others
+            Db.Exec("insert into current.pshdxn (sohd, makh, mabn, madv, loaixn, ngayhd, noitru, mahh, giaban, soluong, thanhtien, thangkt, namkt, xoa)"
+                + " values ('TR2', 'BA1', 'BN1', 'K01', 'ttt', '2026-12-08', 1, 'T1', 120, 2, 240, '12', '2026', 0)");
+            Assert.Equal(2m, ql.GetBaoCaoNhom("('N1')", 0, 1, 1).Rows[0]["soluong"]);
+            Assert.Equal(2m, ql.GetBaoCaoNhom("", 0, 1, 1).Select("mahh = 'T1'")[0]["soluong"]);
+            Assert.Equal(2m, ql.GetTongHopThuocVTTH(0, 1, 1).Select("mahh = 'T1'")[0]["soluong"]);
+
             Db.Exec("insert into current.thangkt (thang, namkt, ketchuyen) values ('12/2026', '2026', true)");
             DataTable closed = new QLSuDungThuoc("12", "2026", "12", "2026", "K01", "0", "bs01", "MAY1").GetTongHopThuocVTTH(3, 1, 1);
             Assert.Equal(7m, ((DataRow)Assert.Single(closed.Rows))["soluong"]);
+        }
+
+        // BN1 had fee waivers in two wards (K01, K02), so the patient list holds BA1 twice
+        [Fact]
+        public void QLSuDungThuoc_lists_fee_waivers_of_a_patient_waived_in_two_wards()
+        {
+            Db.Exec("delete from current.chidinhcls; delete from current.thangkt;"
+                + "insert into current.chidinhcls (mabn, maba, madv, macls, noitru, xoa, miengiam, thanhtienmg, thangkt, namkt) values"
+                + " ('BN1', 'BA1', 'K01', 'C1', 1, 0, 1, 50, '12', '2026'), ('BN1', 'BA1', 'K02', 'C2', 1, 0, 1, 30, '12', '2026')");
+
+            DataSet ds = new QLSuDungThuoc("12", "2026", "12", "2026", "K01", "0", "bs01", "MAY1").GetDsMienGiamTaiKhoa(0, 0, "");
+
+            Assert.Equal(2, ds.Tables[0].Rows.Count);
+            Assert.Equal(2, ds.Tables[1].Rows.Count);
+            Assert.Single(ds.Relations);
         }
     }
 }
