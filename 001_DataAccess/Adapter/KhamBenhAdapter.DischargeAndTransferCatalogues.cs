@@ -179,7 +179,7 @@ namespace DataAccess.Adapter
                 pComandCDTL.ExecuteNonQuery();
 
                 #endregion
-                #region cap nhat ngaykq can lam sang #45459 #40491 #44211
+                #region cap nhat ngaykq can lam sang
                 int pNgayKQ = Convert.ToInt16("0" + ClsThamSo.GetThamSo("nt.capnhat_ngaykq"));
                 if (pNgayKQ.Equals(2))
                 {

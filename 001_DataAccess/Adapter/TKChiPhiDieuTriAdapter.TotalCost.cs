@@ -569,16 +569,16 @@ namespace DataAccess.Adapter
                     dt09 = dt_final.DefaultView.ToTable();
                 #endregion
 
-                #region aackkvv
-                DataTable da1 = new DataTable();
-                    DataTable da2 = new DataTable();
-                    DataTable da3 = new DataTable();
-                    da1.Merge(dt06_08_09);
-                    da1.Merge(dt04_03_06);
-                    da2.Merge(dt08);
-                    da2.Merge(dt09);
-                    da3.Merge(dt06);
-                    da3.Merge(dt10);
+                #region cong tien tung ben
+                DataTable daNguoiBenh = new DataTable();
+                    DataTable daQuy = new DataTable();
+                    DataTable daQuyBHYT = new DataTable();
+                    daNguoiBenh.Merge(dt06_08_09);
+                    daNguoiBenh.Merge(dt04_03_06);
+                    daQuy.Merge(dt08);
+                    daQuy.Merge(dt09);
+                    daQuyBHYT.Merge(dt06);
+                    daQuyBHYT.Merge(dt10);
 
                     double a1 = 0;
                     double a2 = 0;
@@ -632,26 +632,26 @@ namespace DataAccess.Adapter
                     object o;
 
                     #region ben nguoi benh
-                    o = da1.Compute("SUM(thanhtien)", " phan = '01' ");
+                    o = daNguoiBenh.Compute("SUM(thanhtien)", " phan = '01' ");
                     a1 = convertDouble(o == DBNull.Value ? 0 : o);
-                    o = da1.Compute("SUM(thanhtien)", " phan = '02' ");
+                    o = daNguoiBenh.Compute("SUM(thanhtien)", " phan = '02' ");
                     a2 = convertDouble(o == DBNull.Value ? 0 : o);
-                    o = da1.Compute("SUM(thanhtien)", " phan = '03' or phan = '04' ");
+                    o = daNguoiBenh.Compute("SUM(thanhtien)", " phan = '03' or phan = '04' ");
                     a3 = convertDouble(o == DBNull.Value ? 0 : o);
                     a4 = 0;
-                    o = da1.Compute("SUM(thanhtien)", " phan = '05' ");
+                    o = daNguoiBenh.Compute("SUM(thanhtien)", " phan = '05' ");
                     a5 = convertDouble(o == DBNull.Value ? 0 : o);
-                    o = da1.Compute("SUM(thanhtien)", " phan = '07' ");
+                    o = daNguoiBenh.Compute("SUM(thanhtien)", " phan = '07' ");
                     a6 = convertDouble(o == DBNull.Value ? 0 : o);
                     a7 = 0;
-                    o = da1.Compute("SUM(thanhtien)", " phan = '08' ");
+                    o = daNguoiBenh.Compute("SUM(thanhtien)", " phan = '08' ");
                     a8 = convertDouble(o == DBNull.Value ? 0 : o);
-                    o = da1.Compute("SUM(thanhtien)", " phan = '09' ");
+                    o = daNguoiBenh.Compute("SUM(thanhtien)", " phan = '09' ");
                     a9 = convertDouble(o == DBNull.Value ? 0 : o);
                     a10 = 0;
-                    o = da1.Compute("SUM(thanhtien)", "phan = '06' ");
+                    o = daNguoiBenh.Compute("SUM(thanhtien)", "phan = '06' ");
                     a11 = convertDouble(o == DBNull.Value ? 0 : o);
-                    o = da1.Compute("SUM(thanhtien)", " phan = '10'");
+                    o = daNguoiBenh.Compute("SUM(thanhtien)", " phan = '10'");
                     a12 = convertDouble(o == DBNull.Value ? 0 : o);
                     a13 = 0;
                     thanhtien1 = a1 + a2 + a3 + a5 + a6 + a8 + a9 + a12 + a11;
@@ -659,26 +659,26 @@ namespace DataAccess.Adapter
                     #endregion
 
                     #region ben Quỹ
-                    o = da2.Compute("SUM(thanhtien)", " phan = '01' ");
+                    o = daQuy.Compute("SUM(thanhtien)", " phan = '01' ");
                     a14 = convertDouble(o == DBNull.Value ? 0 : o);
-                    o = da2.Compute("SUM(thanhtien)", " phan = '02' ");
+                    o = daQuy.Compute("SUM(thanhtien)", " phan = '02' ");
                     a15 = convertDouble(o == DBNull.Value ? 0 : o);
-                    o = da2.Compute("SUM(thanhtien)", " phan = '03' or phan = '04' ");
+                    o = daQuy.Compute("SUM(thanhtien)", " phan = '03' or phan = '04' ");
                     a16 = convertDouble(o == DBNull.Value ? 0 : o);
                     a17 = 0;
-                    o = da2.Compute("SUM(thanhtien)", " phan = '05' ");
+                    o = daQuy.Compute("SUM(thanhtien)", " phan = '05' ");
                     a18 = convertDouble(o == DBNull.Value ? 0 : o);
-                    o = da2.Compute("SUM(thanhtien)", " phan = '07' ");
+                    o = daQuy.Compute("SUM(thanhtien)", " phan = '07' ");
                     a19 = convertDouble(o == DBNull.Value ? 0 : o);
                     a20 = 0;
-                    o = da2.Compute("SUM(thanhtien)", " phan = '08' ");
+                    o = daQuy.Compute("SUM(thanhtien)", " phan = '08' ");
                     a21 = convertDouble(o == DBNull.Value ? 0 : o);
-                    o = da2.Compute("SUM(thanhtien)", " phan = '09' ");
+                    o = daQuy.Compute("SUM(thanhtien)", " phan = '09' ");
                     a23 = convertDouble(o == DBNull.Value ? 0 : o);
                     a24 = 0;
-                    o = da2.Compute("SUM(thanhtien)", " phan = '06' ");
+                    o = daQuy.Compute("SUM(thanhtien)", " phan = '06' ");
                     a25 = convertDouble(o == DBNull.Value ? 0 : o);
-                    o = da2.Compute("SUM(thanhtien)", " phan = '10'");
+                    o = daQuy.Compute("SUM(thanhtien)", " phan = '10'");
                     a26 = convertDouble(o == DBNull.Value ? 0 : o);
                     a27 = 0;
 
@@ -688,26 +688,26 @@ namespace DataAccess.Adapter
                     #endregion
 
                     #region ben qb tbhyt
-                    o = da3.Compute("SUM(thanhtien)", " phan = '01' ");
+                    o = daQuyBHYT.Compute("SUM(thanhtien)", " phan = '01' ");
                     a29 = convertDouble(o == DBNull.Value ? 0 : o);
-                    o = da3.Compute("SUM(thanhtien)", " phan = '02' ");
+                    o = daQuyBHYT.Compute("SUM(thanhtien)", " phan = '02' ");
                     a30 = convertDouble(o == DBNull.Value ? 0 : o);
-                    o = da3.Compute("SUM(thanhtien)", " phan = '03' or phan = '04' ");
+                    o = daQuyBHYT.Compute("SUM(thanhtien)", " phan = '03' or phan = '04' ");
                     a31 = convertDouble(o == DBNull.Value ? 0 : o);
                     a32 = 0;
-                    o = da3.Compute("SUM(thanhtien)", " phan = '05' ");
+                    o = daQuyBHYT.Compute("SUM(thanhtien)", " phan = '05' ");
                     a33 = convertDouble(o == DBNull.Value ? 0 : o);
-                    o = da3.Compute("SUM(thanhtien)", " phan = '07' ");
+                    o = daQuyBHYT.Compute("SUM(thanhtien)", " phan = '07' ");
                     a34 = convertDouble(o == DBNull.Value ? 0 : o);
                     a35 = 0;
-                    o = da3.Compute("SUM(thanhtien)", " phan = '08' ");
+                    o = daQuyBHYT.Compute("SUM(thanhtien)", " phan = '08' ");
                     a36 = convertDouble(o == DBNull.Value ? 0 : o);
-                    o = da3.Compute("SUM(thanhtien)", " phan = '09' ");
+                    o = daQuyBHYT.Compute("SUM(thanhtien)", " phan = '09' ");
                     a37 = convertDouble(o == DBNull.Value ? 0 : o);
                     a38 = 0;
-                    o = da3.Compute("SUM(thanhtien)", " phan = '06'");
+                    o = daQuyBHYT.Compute("SUM(thanhtien)", " phan = '06'");
                     a39 = convertDouble(o == DBNull.Value ? 0 : o);
-                    o = da3.Compute("SUM(thanhtien)", " phan = '10' ");
+                    o = daQuyBHYT.Compute("SUM(thanhtien)", " phan = '10' ");
                     a40 = convertDouble(o == DBNull.Value ? 0 : o);
                     a41 = 0;
                     a42 = a29 + a30 + a31 + a33 + a34 + a36 + a37 + a39 + a40;
