@@ -12,7 +12,7 @@ namespace DataAccess.Adapter
 {
     public partial class ThongTinBenhNhanAdapter : PgFunctions
     {
-        #region Số Hồ sơ nội trú phát sinh trong ngày
+        #region Số chứng sinh
         public object GetSoCS(string pNamKT)
         {
 
