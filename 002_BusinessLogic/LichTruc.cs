@@ -39,11 +39,11 @@ namespace BusinessLogic
 		/// <returns>DataTable danh sach bac si truc</returns>
 		public DataTable DsBsTruc()
 		{
-			return (DataTable)objLichTrucAdapter.DsBsTruc(objLichTruc);
+			return objLichTrucAdapter.DsBsTruc(objLichTruc);
 		}
 		public DataTable DsBsChuaTruc(string pMaDV, string pTenMay, string pModule)
 		{
-			return (DataTable)objLichTrucAdapter.DsBacSiChuaTruc(pMaDV, pTenMay, pModule);
+			return objLichTrucAdapter.DsBacSiChuaTruc(pMaDV, pTenMay, pModule);
 		}
 		public bool InsBacSiTruc()
 		{
@@ -172,7 +172,7 @@ namespace BusinessLogic
 		/// </summary>
 		public DataTable getDSBacSi(string pmadv)
 		{
-			return (DataTable) objLichTrucAdapter.getDSBacSi(pmadv);
+			return objLichTrucAdapter.getDSBacSi(pmadv);
 		}
 		#endregion
 	}

@@ -472,7 +472,7 @@ namespace DataAccess.Adapter
             + " WHERE maba='" + SqlText(pMaBA) + "' "
             + "     AND COALESCE(noitru,0) = 2";
             val = GetOneValue(sqlSelect);
-            pSoCVT = Convert.ToDouble(val == DBNull.Value ? 0 : (object)val)  + 1 ;
+            pSoCVT = Convert.ToDouble(val == DBNull.Value ? 0 : val)  + 1 ;
             return pSoCVT;
         }
         #endregion 

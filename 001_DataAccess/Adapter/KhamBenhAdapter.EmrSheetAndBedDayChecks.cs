@@ -153,7 +153,7 @@ namespace DataAccess.Adapter
             DataTable dt = new DataTable();
             try
             {
-                switch (msg.ToLower().ToString())
+                switch (msg.ToLower())
                 {
                     case "taotodieutri":
                         vSql = "";

@@ -86,7 +86,7 @@ namespace DataAccess.Adapter
                     + "    AND trim(maql) = trim('" + (pMaQL ?? "").Replace("'", "''") + "') "
                     + "   AND COALESCE(moi,0) = 1 ";
 
-            return System.Convert.ToInt16("0" + GetOneValue(strSQL)??"");
+            return System.Convert.ToInt16("0" + GetOneValue(strSQL));
         }
 
         public string KTMaCCQL(string pMaCC, string pMaQL)

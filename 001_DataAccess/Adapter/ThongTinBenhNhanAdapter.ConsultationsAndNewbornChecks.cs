@@ -568,8 +568,8 @@ namespace DataAccess.Adapter
                 string query = " UPDATE current.ttcon SET solanin = solanin + 1 "+
                 " WHERE mabnme = :mabnme   AND maba = :maba";
                 NpgsqlCommand cmd = new NpgsqlCommand(query, bsConn);
-                cmd.Parameters.Add(":mabnme", NpgsqlDbType.Varchar).Value = (object)pMaBNMe ?? "";
-                cmd.Parameters.Add(":maba", NpgsqlDbType.Varchar).Value = (object)pMaBACon ?? "";
+                cmd.Parameters.Add(":mabnme", NpgsqlDbType.Varchar).Value = pMaBNMe ?? "";
+                cmd.Parameters.Add(":maba", NpgsqlDbType.Varchar).Value = pMaBACon ?? "";
 
                 cmd.ExecuteNonQuery();
             }
@@ -586,8 +586,8 @@ namespace DataAccess.Adapter
                 string query = " UPDATE current.ttcon SET solanin = :solanin WHERE mabnme = :mabnme   AND maba = :maba";
                 NpgsqlCommand cmd = new NpgsqlCommand(query, bsConn);
                 cmd.Parameters.Add(":solanin", NpgsqlDbType.Integer).Value = pSoLan;
-                cmd.Parameters.Add(":mabnme", NpgsqlDbType.Varchar).Value = (object)pMaBNMe ?? "";
-                cmd.Parameters.Add(":maba", NpgsqlDbType.Varchar).Value = (object)pMaBACon ?? "";
+                cmd.Parameters.Add(":mabnme", NpgsqlDbType.Varchar).Value = pMaBNMe ?? "";
+                cmd.Parameters.Add(":maba", NpgsqlDbType.Varchar).Value = pMaBACon ?? "";
 
                 cmd.ExecuteNonQuery();
             }

@@ -251,7 +251,7 @@ namespace DataAccess.Adapter
                      + "   and giavat   =  " + pGiaVat
                      + "   and giaxuat  =  " + pGiaXuat
                      + "   and coalesce(handung,'') = '" + SqlText(pHandung) + "'"
-                     + "   and coalesce(solo,'') = '" + SqlText(pSoLo.Trim().ToString()) + "'"
+                     + "   and coalesce(solo,'') = '" + SqlText(pSoLo.Trim()) + "'"
                      + "   and thangkt = '" + this.strThang + "'"
                      + "   and namkt   = '" + this.strNam + "'"
                      + "   and xoa     = 0"

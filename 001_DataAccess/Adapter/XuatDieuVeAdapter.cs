@@ -100,11 +100,11 @@ namespace DataAccess.Adapter
             DataTable dt;
 
             if (!oCheckLogIn.CheckKetChuyen(strThangLV))
-                s = (string)oTableName.tbl_c_chungtu;
+                s = oTableName.tbl_c_chungtu;
             else
-                s = (string)oTableName.tbl_s_chungtu;
+                s = oTableName.tbl_s_chungtu;
 
-            string strTableKhoCP = (string)oTableName.tbl_dmkhocp;
+            string strTableKhoCP = oTableName.tbl_dmkhocp;
 
             s = " select a.*, a.sohd || coalesce(a.kyhieu,'') as kyhieutt, kcp.diengiai as tenkh "
               + " from " + s + " a "
@@ -290,7 +290,7 @@ namespace DataAccess.Adapter
         public void CNTonKhoTuTruc(string pSoHD, string pMahh, object pGiaVat, object pGiaXuat, string pHandung, string pSolo, double pSoLuong, string pMaKhoTuTruc, NpgsqlTransaction pTrans)
         {
             string s = "";
-            s = " update  " + (string)oTableName.tbl_c_pstonkho + " set "
+            s = " update  " + oTableName.tbl_c_pstonkho + " set "
               + "    xuat        =  coalesce(xuat,0)    + (:soluong), "
               + "    toncuoi     =  coalesce(toncuoi,0) - (:soluong) "
               + " where upper(mahh)  = :mahh "
@@ -613,7 +613,7 @@ namespace DataAccess.Adapter
             {
                 var oValue = new object[] { pSoHD, pNgayHD, pNgayLap, strLoaixn, pMakh, strMaKhoa, 1, strKhoChan, strKhoLe, strTuTruc, pThanhTien, strTaiKhoan,
                                             strTenMay, strThang,strNam, pGhiChu, pGioLap};
-                PgInsert(aField, aFieldType, (string)oTableName.tbl_c_chungtu, oValue, pTrans);
+                PgInsert(aField, aFieldType, oTableName.tbl_c_chungtu, oValue, pTrans);
 
                 if (pStatus)
                 {
@@ -652,7 +652,7 @@ namespace DataAccess.Adapter
 
                     var oValueCTNoiTru = new object[] { pSoHD, pNgayHD, pNgayLap, strLoaixn, pMakh, strKhoChan, strKhoLe, strTuTruc, 1, strMaKhoa, dr["mahh"], Convert.ToDouble("0" + dr["giavat"]?.ToString()), Convert.ToDouble("0" + dr["giaban"]?.ToString()),
                                                      dr["solo"], dr["handung"], dr["visa"], soluong, thanhtien, strTaiKhoan, strTenMay, strThang, strNam, soluong, pGioLap};
-                    PgInsert(aFieldCTNoiTru, aFieldTypeCTNoiTru, (string)oTableName.tbl_c_pshdxn, oValueCTNoiTru, pTrans);
+                    PgInsert(aFieldCTNoiTru, aFieldTypeCTNoiTru, oTableName.tbl_c_pshdxn, oValueCTNoiTru, pTrans);
 
                     if (!pStatus)
                     {

@@ -17,17 +17,17 @@ namespace BusinessLogic.Classes
 
         public object GetNgayHienTaiServer()
         {
-            return ((PgFunctions)this.objChuyenVienAdapter).GetNgayHienTaiServer();
+            return this.objChuyenVienAdapter.GetNgayHienTaiServer();
         }
 
         public object GetTen(string pSQL)
         {
-            return ((PgFunctions)this.objChuyenVienAdapter).GetTen(pSQL);
+            return this.objChuyenVienAdapter.GetTen(pSQL);
         }
 
         public bool CheckBVChuyenVien()
         {
-            return ((PgFunctions)this.objChuyenVienAdapter).CheckBVChuyenVien();
+            return this.objChuyenVienAdapter.CheckBVChuyenVien();
         }
 
         public Hashtable GetInfo(int ploaicv, int pCV)
@@ -198,27 +198,27 @@ namespace BusinessLogic.Classes
 
         public DataTable getGioiTinh()
         {
-            return ((PgFunctions)this.objChuyenVienAdapter).getGioiTinh();
+            return this.objChuyenVienAdapter.getGioiTinh();
         }
 
         public DataTable getBanSao()
         {
-            return ((PgFunctions)this.objChuyenVienAdapter).getBanSao();
+            return this.objChuyenVienAdapter.getBanSao();
         }
 
         public DataTable getBanSao_TheBHYT()
         {
-            return ((PgFunctions)this.objChuyenVienAdapter).getBanSao_TheBHYT();
+            return this.objChuyenVienAdapter.getBanSao_TheBHYT();
         }
 
         public DataTable getTinhTrangPhauThuat()
         {
-            return ((PgFunctions)this.objChuyenVienAdapter).getTinhTrangPhauThuat();
+            return this.objChuyenVienAdapter.getTinhTrangPhauThuat();
         }
 
         public DataTable getPhuongPhapPT()
         {
-            return ((PgFunctions)this.objChuyenVienAdapter).getPhuongPhapPT();
+            return this.objChuyenVienAdapter.getPhuongPhapPT();
         }
 
         /// <summary>
@@ -248,17 +248,17 @@ namespace BusinessLogic.Classes
 
         public int[] stringToArray(string input, char separator)
         {
-            return ((PgFunctions)this.objChuyenVienAdapter).stringToArray(input, separator);
+            return this.objChuyenVienAdapter.stringToArray(input, separator);
         }
 
         public string arrayToString(int[] input, char separator)
         {
-            return ((PgFunctions)this.objChuyenVienAdapter).arrayToString(input, separator);
+            return this.objChuyenVienAdapter.arrayToString(input, separator);
         }
 
         public int[] createArrayFromInput(string input, int elementCount, char separator)
         {
-            return ((PgFunctions)this.objChuyenVienAdapter).createArrayFromInput(input, elementCount, separator);
+            return this.objChuyenVienAdapter.createArrayFromInput(input, elementCount, separator);
         }
        
 

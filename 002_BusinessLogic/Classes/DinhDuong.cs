@@ -60,12 +60,12 @@ namespace BusinessLogic.Classes
 
         public object GetLocalTimeServer()
         {
-            return ((PgFunctions)this.objDinhDuongApdapter).GetLocalTimeServer();
+            return this.objDinhDuongApdapter.GetLocalTimeServer();
         }
 
         public Hashtable GetNgayThangKT(string pThangNam)
         {
-            return ((PgFunctions)this.objDinhDuongApdapter).GetNgayThangKT(pThangNam);
+            return this.objDinhDuongApdapter.GetNgayThangKT(pThangNam);
         }
 
         public DataTable GetChiDinhNuTritionChiTiet(string pThangKT, string pNamKT, string pMaDV, string pMaBN, string pMaBA, string pMaCLS, string pDate)

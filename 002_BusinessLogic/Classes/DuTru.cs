@@ -17,12 +17,12 @@ namespace BusinessLogic.Classes
 
         public Hashtable GetHangHoa(string pHangHoa, string pDieuKien)
         {
-            return ((PgFunctions)this.objDuTruThuocAdapter).GetHangHoa(pHangHoa, pDieuKien);
+            return this.objDuTruThuocAdapter.GetHangHoa(pHangHoa, pDieuKien);
         }
 
         public double GetHangHoaTonCuoi(string pThangkt, string pNamkt, string pMaHH, string pKhoCP)
         {
-            return ((PgFunctions)this.objDuTruThuocAdapter).GetHangHoaTonCuoi(pThangkt, pNamkt, pMaHH, pKhoCP);
+            return this.objDuTruThuocAdapter.GetHangHoaTonCuoi(pThangkt, pNamkt, pMaHH, pKhoCP);
         }
 
         public bool KiemTraDaCoDuTru(string pMaDV, string pLoaidt, int pNoiTru, DateTime pNgayLap)
@@ -74,7 +74,7 @@ namespace BusinessLogic.Classes
 
         public object GetTen(string pSQL)
         {
-            return ((PgFunctions)this.objDuTruThuocAdapter).GetTen(pSQL);
+            return this.objDuTruThuocAdapter.GetTen(pSQL);
         }
 
         public void UpdateDaIn(string pSoHD, string pLoaidt, DateTime pNgayLap)
@@ -143,21 +143,21 @@ namespace BusinessLogic.Classes
         /// </summary>
 		public DataTable GetDMKhoQL()
 		{
-            return ((PgFunctions)this.objDuTruThuocAdapter).GetDMKhoQL();
+            return this.objDuTruThuocAdapter.GetDMKhoQL();
 		}
 
 		public Hashtable getHashKhoCP(string pkhocp)
 		{
-            return ((PgFunctions)this.objDuTruThuocAdapter).getHashKhoCP(pkhocp);
+            return this.objDuTruThuocAdapter.getHashKhoCP(pkhocp);
 		}
 
 		public DataTable GetKhoQL(string mabvbh, string pkhole)
 		{
-           return ((PgFunctions)this.objDuTruThuocAdapter).GetKhoQL(mabvbh, pkhole);
+           return this.objDuTruThuocAdapter.GetKhoQL(mabvbh, pkhole);
 		}
 		public Hashtable GetKhoCP(string pMatutruc)
 		{
-            return ((PgFunctions)this.objDuTruThuocAdapter).GetKhoCP(pMatutruc);
+            return this.objDuTruThuocAdapter.GetKhoCP(pMatutruc);
 		}
 
     }
