@@ -18,7 +18,7 @@ namespace DataAccess.Adapter
                      + "        cast(0 as varchar) as trangthai, cast(0 as varchar) as change "
                      + "    from " + oTableName.tbl_c_pshdxn + " a "
                      + "    left outer join " + oTableName.tbl_dmthuoc + " b on a.mahh = b.mahh "
-                     + "    where a.sohd ='" + SqlText(pSoHD) + "' "
+                     + "    where a.sohd ='" + QuoteSafe(pSoHD) + "' "
                      + "      and   date_part('day',ngaylap)   = " + pNgayLap.Day.ToString()
                      + "      and   date_part('month',ngaylap) = " + pNgayLap.Month.ToString()
                      + "      and   date_part('year',ngaylap)  = " + pNgayLap.Year.ToString()
@@ -187,7 +187,7 @@ namespace DataAccess.Adapter
         {
             string sQry = " select mahh, giavat, giaxuat, handung, sum(coalesce(tamxuat, 0)) as tamxuat, sum(tondau+nhap-xuat) as toncuoi "
                         + " from " + clsTableName.T_pstonkho
-                        + " where khocp ='" + SqlText(pKhoCP) + "' "
+                        + " where khocp ='" + QuoteSafe(pKhoCP) + "' "
                         + "       and thangkt = '" + this.strThang + "' "
                         + "       and namkt = '" + this.strNam + "' "
                         + "       and xoa = 0 "
@@ -206,7 +206,7 @@ namespace DataAccess.Adapter
         {
             string sQry = " select mahh, giavat, giaxuat, handung, sum(coalesce(tamxuat, 0)) as tamxuat, sum(tondau+nhap-xuat) as toncuoi "
                         + " from " + clsTableName.T_pstonkho
-                        + " where madv = '" + SqlText(pKhoCP) + "' "
+                        + " where madv = '" + QuoteSafe(pKhoCP) + "' "
                         + "       and thangkt = '" + this.strThang + "' "
                         + "       and namkt = '" + this.strNam + "' "
                         + "       and xoa = 0 "
@@ -220,11 +220,6 @@ namespace DataAccess.Adapter
         }
 
         // Cập nhật số lượng cho kho có số hóa đơn
-        private static string SqlText(string pValue)
-        {
-            return (pValue ?? "").Replace("'", "''");
-        }
-
         public void CNTonKho(string pKhoCP, string pSoHD, string pMahh, object pGiaVat, object pGiaXuat, string pHandung, object pSoLuong, string pSoLo, Boolean pTheoSoLo, NpgsqlTransaction pTrans)
         {
             string sQry = "";
@@ -233,29 +228,29 @@ namespace DataAccess.Adapter
             {
                 sQry = " update " + this.oTableName.tbl_c_pstonkho
                      + " set    tamxuat      =  coalesce(tamxuat,0)    + (" + pSoLuong + ")"
-                     + " where mahh  = '" + SqlText(pMahh) + "'"
+                     + " where mahh  = '" + QuoteSafe(pMahh) + "'"
                      + "   and giavat   =  " + pGiaVat
                      + "   and giaxuat  =  " + pGiaXuat
-                     + "   and coalesce(handung,'') = '" + SqlText(pHandung) + "'"
+                     + "   and coalesce(handung,'') = '" + QuoteSafe(pHandung) + "'"
                      + "   and thangkt = '" + this.strThang + "'"
                      + "   and namkt   = '" + this.strNam + "'"
                      + "   and xoa     = 0"
-                     + "   and upper(khocp)   = '" + SqlText(pKhoCP.ToUpper()) + "'"
+                     + "   and upper(khocp)   = '" + QuoteSafe(pKhoCP.ToUpper()) + "'"
                      + "   and coalesce(madv,'') = '' ";
             }
             else
             {
                 sQry = " update " + this.oTableName.tbl_c_pstonkho
                      + " set    tamxuat      =  coalesce(tamxuat,0)    + (" + pSoLuong + ")"
-                     + " where mahh  = '" + SqlText(pMahh) + "'"
+                     + " where mahh  = '" + QuoteSafe(pMahh) + "'"
                      + "   and giavat   =  " + pGiaVat
                      + "   and giaxuat  =  " + pGiaXuat
-                     + "   and coalesce(handung,'') = '" + SqlText(pHandung) + "'"
-                     + "   and coalesce(solo,'') = '" + SqlText(pSoLo.Trim()) + "'"
+                     + "   and coalesce(handung,'') = '" + QuoteSafe(pHandung) + "'"
+                     + "   and coalesce(solo,'') = '" + QuoteSafe(pSoLo.Trim()) + "'"
                      + "   and thangkt = '" + this.strThang + "'"
                      + "   and namkt   = '" + this.strNam + "'"
                      + "   and xoa     = 0"
-                     + "   and upper(khocp)   = '" + SqlText(pKhoCP.ToUpper()) + "'"
+                     + "   and upper(khocp)   = '" + QuoteSafe(pKhoCP.ToUpper()) + "'"
                      + "   and coalesce(madv,'') = '' ";
             }
 
@@ -272,29 +267,29 @@ namespace DataAccess.Adapter
                 sQry = " update " + this.oTableName.tbl_c_pstonkho
                      + " set    xuat        =  coalesce(xuat,0)    + (" + pSoLuong + "), "
                      + "        toncuoi     =  coalesce(toncuoi,0) - (" + pSoLuong + ") "
-                     + " where upper(mahh)  = '" + SqlText(pMahh.ToUpper()) + "'"
+                     + " where upper(mahh)  = '" + QuoteSafe(pMahh.ToUpper()) + "'"
                      + "   and giavat       =  " + pGiaVat
                      + "   and giaxuat      =  " + pGiaXuat
-                     + "   and coalesce(handung,'') = '" + SqlText(pHandung) + "'"
+                     + "   and coalesce(handung,'') = '" + QuoteSafe(pHandung) + "'"
                      + "   and thangkt = '" + this.strThang + "'"
                      + "   and namkt   = '" + this.strNam + "'"
                      + "   and xoa = 0 "
-                     + "   and upper(madv)   = '" + SqlText(pMaKhoTuTruc.ToUpper()) + "'";
+                     + "   and upper(madv)   = '" + QuoteSafe(pMaKhoTuTruc.ToUpper()) + "'";
             }
             else
             {
                 sQry = " update " + this.oTableName.tbl_c_pstonkho
                      + " set    xuat        =  coalesce(xuat,0)    + (" + pSoLuong + "), "
                      + "        toncuoi     =  coalesce(toncuoi,0) - (" + pSoLuong + ") "
-                     + " where upper(mahh)  = '" + SqlText(pMahh.ToUpper()) + "'"
+                     + " where upper(mahh)  = '" + QuoteSafe(pMahh.ToUpper()) + "'"
                      + "   and giavat       =  " + pGiaVat
                      + "   and giaxuat      =  " + pGiaXuat
-                     + "   and coalesce(handung,'') = '" + SqlText(pHandung) + "'"
-                     + "   and coalesce(solo,'') = '" + SqlText(pSoLo) + "'"
+                     + "   and coalesce(handung,'') = '" + QuoteSafe(pHandung) + "'"
+                     + "   and coalesce(solo,'') = '" + QuoteSafe(pSoLo) + "'"
                      + "   and thangkt = '" + this.strThang + "'"
                      + "   and namkt   = '" + this.strNam + "'"
                      + "   and xoa = 0 "
-                     + "   and upper(madv)   = '" + SqlText(pMaKhoTuTruc.ToUpper()) + "'";
+                     + "   and upper(madv)   = '" + QuoteSafe(pMaKhoTuTruc.ToUpper()) + "'";
             }
 
             PgUpdate(sQry, pTrans);
