@@ -2784,7 +2784,8 @@ CREATE TABLE current.pssinhthiet (
     quatrinhdieutri text,
     nhanxetdaithelaysinhthiet text,
     ketqualantruoc text,
-    chandoanlamsang text
+    chandoanlamsang text,
+    chandoangiaiphaubenh text
 );
 
 CREATE TABLE current.psspkemtheo (

@@ -771,7 +771,7 @@ namespace DataAccess.Adapter
             cmd = new NpgsqlCommand(pSQL, bsConn);
             cmd.Parameters.Add(new NpgsqlParameter("madv", NpgsqlTypes.NpgsqlDbType.Varchar)).Value = pMaDV ?? "";
             cmd.Parameters.Add(new NpgsqlParameter("thang02", NpgsqlTypes.NpgsqlDbType.Varchar)).Value = lThang02 ?? "";
-            cmd.Parameters.Add(new NpgsqlParameter("nam", NpgsqlTypes.NpgsqlDbType.Varchar)).Value = strNam ?? "";
+            cmd.Parameters.Add(new NpgsqlParameter("nam", NpgsqlTypes.NpgsqlDbType.Varchar)).Value = lNam02 ?? "";
             da = new NpgsqlDataAdapter();
             da.SelectCommand = cmd;
             da.Fill(dtKetQua);

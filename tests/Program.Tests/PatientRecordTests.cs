@@ -301,6 +301,10 @@ namespace Program.Tests
             Assert.Equal("Khoa Ngoại", vao.Rows[0]["tendv"]);
             Assert.Equal("Khoa Nội", vao.Rows[0]["tendvn"]);
             Assert.Equal(2, bn.GetXuatVien("K01", 6, 1).Rows.Count);
+
+            Db.Exec("update current.bnnoitru set ravien = 1, ngayrv = '2026-12-06', thangrv = '12', namrv = '2026' where mabn = 'BN1'");
+            var january = new BenhNhan("01", "2027", "12", "2026", "K01", "", "bs01", "may1");
+            Assert.Equal("BA1", ((System.Data.DataRow)Assert.Single(january.GetXuatVien("K01", 1, 0).Rows))["maba"]);
         }
 
         [Fact]
