@@ -42,6 +42,10 @@ namespace Program.Tests
             Assert.Equal("V1", ngoaiBH.Rows.Cast<DataRow>().Single()["mahh"]);
             Assert.Equal(5000m, ngoaiBH.Rows[0]["thanhtien"]);
             Assert.Empty(tk.GetChungTuChiTiet("BN9", "BA1", 1, 0, "").Rows);
+            // form 02 counts a line whose deleted flag was never set
+            Db.Exec("insert into current.pshdxn (mabn, makh, mahh, loaixn, giavat, giaban, giabhyt, madt, ngayhd, soluong, thanhtien, thanhtienbhyt, bhyt, noitru, madv, toacon, xoa) values"
+                + " ('BN1', 'BA3', 'T1', 'xbb', 900, 1000, 800, '01', '2026-12-08', 3, 3000, 2400, 1, 1, 'K01', 0, null)");
+            Assert.Equal(3m, tk.GetChungTuChiTiet_Mau02("BN1", "BA3", "K01", 0, "", 0).Rows.Cast<DataRow>().Single()["soluong"]);
             Db.Exec("delete from current.system; insert into current.system (tents, giatri) values ('maubhyt.tenhh', '0'), ('nt.mau02tmo', '0'), ('maubhyt.matd37', '0'), ('phieu02.giagoc', '0')");
             Assert.Null(Record.Exception(() => tk.TongKetChiPhi("BN1", "BA1", "KB1", "", 0, 0, "(0)")));
 
