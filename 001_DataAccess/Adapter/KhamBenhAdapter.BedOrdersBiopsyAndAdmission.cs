@@ -148,7 +148,7 @@ namespace DataAccess.Adapter
                                 + " ( mabn, makb,maba, noitru, macls, ngaykcb,  "
                                 + "   duoclaytu, dungdichcodinh, ngaycodinh, tomtat, quatrinhdieutri, nhanxetdaithelaysinhthiet, ketqualantruoc,  "
                                 + "   chandoanlamsang ) "
-                                + "  VALUES (:mabn,:maba, :maba, :noitru, :macls, :ngaykcb, :duoclaytu, :dungdichcodinh, "
+                                + "  VALUES (:mabn, (SELECT makb FROM current.bnnoitru WHERE mabn = :mabn AND maba = :maba LIMIT 1), :maba, :noitru, :macls, :ngaykcb, :duoclaytu, :dungdichcodinh, "
                                 + "  :ngaycodinh, :tomtat, :quatrinhdieutri, :nhanxetdaithelaysinhthiet, "
                                 + "  :ketqualantruoc, :chandoanlamsang )";
                 NpgsqlCommand cmdInsert = new NpgsqlCommand(sqlInsert, bsConn);

@@ -225,6 +225,7 @@ namespace Program.Tests
         [Fact]
         public void KhamBenh_biopsy_sheet_is_written_once_then_updated()
         {
+            Patient();
             Db.Exec("delete from current.pssinhthiet; delete from current.chidinhcls;"
                 + "insert into current.chidinhcls (mabn, maba, makb, macls, ngaykcb) values ('BN1', 'BA1', 'KB1', 'XN1', '2026-12-03 08:00'), ('BN1', 'BA1', 'KB1', 'XN1', '2026-12-04 09:30')");
             var kb = NewKhamBenh();
@@ -235,6 +236,7 @@ namespace Program.Tests
             Hashtable st = kb.GetSinhThiet("BN1", "BA1", "XN1", Ngay1);
 
             Assert.Equal(1L, Db.Scalar("select count(*) from current.pssinhthiet"));
+            Assert.Equal("KB1", Db.Scalar("select makb from current.pssinhthiet"));
             Assert.Equal("Formol 10%", st["dungdichcodinh"]);
             Assert.Equal("Loét", st["chandoanlamsang"]);
             Assert.Empty(kb.GetSinhThiet("BN1", "BA1", "XN1", Ngay2));
