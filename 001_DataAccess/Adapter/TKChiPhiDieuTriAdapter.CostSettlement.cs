@@ -295,7 +295,7 @@ namespace DataAccess.Adapter
 
         #region  Thanh quyết toán
         //# thanh quyết toán
-        public void TongKetChiPhi(string pMaBN, string PMaBA, string pMaKB, string pMaCon, int pToaCon, int pThuocK, string pChiPhiNT)
+        public DataTable TongKetChiPhi(string pMaBN, string PMaBA, string pMaKB, string pMaCon, int pToaCon, int pThuocK, string pChiPhiNT)
         {
 
             DataTable tbl_Detail = new DataTable();
@@ -489,6 +489,7 @@ namespace DataAccess.Adapter
             {
                 throw ex;
             }
+            return tbl_TongQuyetToan;
         }
         #endregion
     }

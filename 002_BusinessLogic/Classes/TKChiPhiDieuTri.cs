@@ -350,9 +350,9 @@ namespace BusinessLogic.Classes
         {
             return objTKChiPhiDieuTriAdapter.KiemTraPTThu(pPtthu, pTraiTuyen, pChuCai, pQuyenLoi, pMaBN, pMaBA, pTienBH, pTienThu, pToaCon);
         }
-        public void TongKetChiPhi(string pMaBN, string PMaBA, string pMaKB, string pMaCon, int pToaCon, int pThuocK, string pChiPhiNT)
+        public DataTable TongKetChiPhi(string pMaBN, string PMaBA, string pMaKB, string pMaCon, int pToaCon, int pThuocK, string pChiPhiNT)
         {
-            objTKChiPhiDieuTriAdapter.TongKetChiPhi(pMaBN, PMaBA, pMaKB, pMaCon, pToaCon, pThuocK, pChiPhiNT);
+            return objTKChiPhiDieuTriAdapter.TongKetChiPhi(pMaBN, PMaBA, pMaKB, pMaCon, pToaCon, pThuocK, pChiPhiNT);
         }
         public double getTongCP(string pMaBN, string pMaBA, string pMaKB, string pMaCon, int pToaCon, int pThuocK, string pChiPhiNT, int pLoaiTraVe)
         {

@@ -47,7 +47,8 @@ namespace Program.Tests
                 + " ('BN1', 'BA3', 'T1', 'xbb', 900, 1000, 800, '01', '2026-12-08', 3, 3000, 2400, 1, 1, 'K01', 0, null)");
             Assert.Equal(3m, tk.GetChungTuChiTiet_Mau02("BN1", "BA3", "K01", 0, "", 0).Rows.Cast<DataRow>().Single()["soluong"]);
             Db.Exec("delete from current.system; insert into current.system (tents, giatri) values ('maubhyt.tenhh', '0'), ('nt.mau02tmo', '0'), ('maubhyt.matd37', '0'), ('phieu02.giagoc', '0')");
-            Assert.Null(Record.Exception(() => tk.TongKetChiPhi("BN1", "BA1", "KB1", "", 0, 0, "(0)")));
+            DataTable tong = tk.TongKetChiPhi("BN1", "BA1", "KB1", "", 0, 0, "(0)");
+            Assert.Equal(new[] { "T1 8000", "V1 0", "M1 300" }, tong.Rows.Cast<DataRow>().Select(r => r["mahh"] + " " + r["tongbhyt"]));
 
             // a surgery (TMO) slip: 5 issued and 2 returned
             Db.Exec("insert into current.pshdxn (mabn, makh, mahh, loaixn, kyhieu, giavat, giaban, giabhyt, madt, ngayhd, soluong, thanhtien, thanhtienbhyt, bhyt, noitru, xoa, toacon) values"
