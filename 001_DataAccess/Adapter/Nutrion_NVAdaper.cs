@@ -193,12 +193,13 @@ namespace DataAccess.Adapter
             {
                 string strSQL = " SELECT DISTINCT dath " +
                                 "   FROM current.chidinhnutrition" +
-                                "  where macls ='DV058'" +
+                                "  where macls = :macls" +
                                 "       AND cast(to_char(ngaycd, 'yyyyMMddHH24miss') as numeric) = " + ngaychiden.ToString() +
                                 "       AND manv = :manv " +
                                 "       AND xoa != 1";
                 NpgsqlCommand cmd = new NpgsqlCommand(strSQL, bsConn);
                 cmd.Parameters.Add("manv", NpgsqlDbType.Varchar).Value = pMaNV ?? "";
+                cmd.Parameters.Add("macls", NpgsqlDbType.Varchar).Value = pMaCLS ?? "";
                 flag = Convert.ToInt16(cmd.ExecuteScalar());
             }
             catch (Exception ex)

@@ -481,6 +481,7 @@ namespace Program.Tests
             Assert.Equal(2, nv.GetNutrition_DaCD("NV1").Rows.Count);
             Assert.Equal(1, nv.KiemTraTH("NV1", "DV058", Ngay1));
             Assert.Equal(0, nv.KiemTraTH("NV1", "DV058", Ngay2));
+            Assert.Equal(0, nv.KiemTraTH("NV1", "DD2", Ngay1));
             Assert.True(nv.Delete("NV1", "DD2", Ngay2, Ngay1));
             DataTable left = nv.GetNutrition_DaCD("NV1");
             Assert.Single(left.Rows);
