@@ -237,7 +237,7 @@ namespace DataAccess.Adapter
         }
 
         public void UpdateTomTatDieuTri(string pMaBN, string pMaBA, string pDienBienCLS, string pXetNghiem, string pQtdtri, string pDanhGia, string pHuongdt,
-         int pNoitru, DateTime pNgayLap, string pMaNV)
+         int pNoitru, DateTime pNgayLap, string pMaNV, int pID)
         {
             #region query
             String sqlString =
@@ -249,6 +249,7 @@ namespace DataAccess.Adapter
               huongdt = :huongdt
          WHERE  mabn = :mabn
                AND maba = :maba
+               AND id = :id
                AND noitru = :noitru ";
             #endregion
             try
@@ -264,6 +265,7 @@ namespace DataAccess.Adapter
                 cmd.Parameters.Add("noitru", NpgsqlTypes.NpgsqlDbType.Integer).Value = pNoitru;
                 cmd.Parameters.Add("manv", NpgsqlTypes.NpgsqlDbType.Varchar).Value = pMaNV;
                 cmd.Parameters.Add("ngaylap", NpgsqlTypes.NpgsqlDbType.Date).Value = pNgayLap;
+                cmd.Parameters.Add("id", NpgsqlTypes.NpgsqlDbType.Integer).Value = pID;
                 cmd.ExecuteNonQuery();
             }
             catch (Exception ex)

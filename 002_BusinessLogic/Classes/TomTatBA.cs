@@ -133,7 +133,8 @@ namespace BusinessLogic.Classes
             string pHuongdt,
             int pNoitru,
             DateTime pNgayLap,
-            string pMaNV
+            string pMaNV,
+            int pID
             )
         {
             objTomTatBAAdaper.UpdateTomTatDieuTri(
@@ -146,7 +147,8 @@ namespace BusinessLogic.Classes
                 pHuongdt,
                 pNoitru,
                 pNgayLap,
-                pMaNV
+                pMaNV,
+                pID
                 );
         }
 

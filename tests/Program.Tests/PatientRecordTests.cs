@@ -433,6 +433,13 @@ namespace Program.Tests
             tt.DeleteTomTatBA("BN1", "BA1", 1);
             Assert.Empty(tt.GetTomTatBA("BN1", "BA1"));
             Assert.False(tt.checkEXIST_BN("BN1", "BA1"));
+
+            // an edit of one treatment summary entry leaves the record's other entries
+            foreach (var n in new[] { "1", "2" })
+                tt.InsertTomTatDieuTri("BN1", "BA1", "CLS" + n, "XN", "QT", "DG", "HD", 2, D2, "NV1", "B1", "G1", "K01", "J18", "Viêm phổi", "", "");
+            int id = Convert.ToInt32(tt.getDanhsach("BN1", "BA1", "KB1").Select("dienbiencls = 'CLS1'")[0]["id"]);
+            tt.UpdateTomTatDieuTri("BN1", "BA1", "CLS1 sửa", "XN", "QT", "DG", "HD", 2, D2, "NV1", id);
+            Assert.Equal("CLS1 sửa CLS2", Db.Scalar("select string_agg(dienbiencls, ' ' order by id) from current.tomtatba where noitru = 2"));
         }
 
         [Fact]
