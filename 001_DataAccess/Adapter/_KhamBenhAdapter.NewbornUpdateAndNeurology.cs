@@ -88,7 +88,7 @@ namespace DataAccess.Adapter
             string strTableName = oTableName.tbl_c_kbthankinh;
             try
             {
-                string sql = "insert into " + strTableName + "(mabn, makb, maba, daytksn, daymat,vandong, truonglc, camgiac, trigiac, tuduyht, tuduynd, hanhvicyt, hanhvibn, trinhomm, trinhoth, trinangpt, trinangth, chuy, canls, tomtatba, manv, ngayba, mahsba, thangkt, namkt)  values (:mabn, :makb, :maba, :daytksn, :daymat,:vandong, :truonglc, :camgiac, :trigiac, :tuduyht, :tuduynd, :hanhvicyt, :hanhvibn, :trinhomm, :trinhoth, :trinangpt, :trinangth, :chuy, :canls, :tomtatba, :manv, :ngayba, :mahsba, :thangkt, :namkt)";
+                string sql = "insert into " + strTableName + "(mabn, makb, maba, daytksn, daymat,vandong, truonglc, camgiac, phanxa, bieuhien, ythuckg, ythuctg, ythucbt, camxuc, trigiac, tuduyht, tuduynd, hanhvicyt, hanhvibn, trinhomm, trinhoth, trinangpt, trinangth, chuy, canls, tomtatba, manv, ngayba, mahsba, thangkt, namkt)  values (:mabn, :makb, :maba, :daytksn, :daymat,:vandong, :truonglc, :camgiac, :phanxa, :bieuhien, :ythuckg, :ythuctg, :ythucbt, :camxuc, :trigiac, :tuduyht, :tuduynd, :hanhvicyt, :hanhvibn, :trinhomm, :trinhoth, :trinangpt, :trinangth, :chuy, :canls, :tomtatba, :manv, :ngayba, :mahsba, :thangkt, :namkt)";
                 NpgsqlCommand comm = new NpgsqlCommand(sql, bsConn);
                 comm.Parameters.Add(":mabn", NpgsqlDbType.Varchar).Value = pMaBN;
                 comm.Parameters.Add(":makb", NpgsqlDbType.Varchar).Value = pMaKB;
@@ -98,6 +98,12 @@ namespace DataAccess.Adapter
                 comm.Parameters.Add(":vandong", NpgsqlDbType.Varchar).Value = pVanDong;
                 comm.Parameters.Add(":truonglc", NpgsqlDbType.Varchar).Value = pTruongLC;
                 comm.Parameters.Add(":camgiac", NpgsqlDbType.Varchar).Value = pCamGiac;
+                comm.Parameters.Add(":phanxa", NpgsqlDbType.Varchar).Value = pPhanXa;
+                comm.Parameters.Add(":bieuhien", NpgsqlDbType.Varchar).Value = pBieuHien;
+                comm.Parameters.Add(":ythuckg", NpgsqlDbType.Varchar).Value = pYthucKG;
+                comm.Parameters.Add(":ythuctg", NpgsqlDbType.Varchar).Value = pYthucTG;
+                comm.Parameters.Add(":ythucbt", NpgsqlDbType.Varchar).Value = pYthucBT;
+                comm.Parameters.Add(":camxuc", NpgsqlDbType.Varchar).Value = pCamXuc;
                 comm.Parameters.Add(":trigiac", NpgsqlDbType.Varchar).Value = pTriGiac;
                 comm.Parameters.Add(":tuduyht", NpgsqlDbType.Varchar).Value = pTuDuyHT;
 
@@ -140,7 +146,7 @@ namespace DataAccess.Adapter
             string strTableName = oTableName.tbl_c_kbthankinh;
             try
             {
-                string sql = "update " + strTableName + " set  daytksn = :daytksn,  daymat = :daymat,  vandong = :vandong,  truonglc = :truonglc,  camgiac = :camgiac,  trigiac = :trigiac,  tuduyht = :tuduyht,  tuduynd = :tuduynd,  hanhvicyt = :hanhvicyt,  hanhvibn = :hanhvibn,  trinhomm = :trinhomm,  trinhoth = :trinhoth,  trinangpt = :trinangpt,  trinangth = :trinangth,  chuy = :chuy,  canls = :canls,  tomtatba = :tomtatba,  manv = :manv,  ngayba = :ngayba,  mahsba =:mahsba where mabn = :mabn AND maba = :maba and  makb = :makb ";
+                string sql = "update " + strTableName + " set  daytksn = :daytksn,  daymat = :daymat,  vandong = :vandong,  truonglc = :truonglc,  camgiac = :camgiac,  phanxa = :phanxa,  bieuhien = :bieuhien,  ythuckg = :ythuckg,  ythuctg = :ythuctg,  ythucbt = :ythucbt,  camxuc = :camxuc,  trigiac = :trigiac,  tuduyht = :tuduyht,  tuduynd = :tuduynd,  hanhvicyt = :hanhvicyt,  hanhvibn = :hanhvibn,  trinhomm = :trinhomm,  trinhoth = :trinhoth,  trinangpt = :trinangpt,  trinangth = :trinangth,  chuy = :chuy,  canls = :canls,  tomtatba = :tomtatba,  manv = :manv,  ngayba = :ngayba,  mahsba =:mahsba where mabn = :mabn AND maba = :maba and  makb = :makb ";
                 NpgsqlCommand comm = new NpgsqlCommand(sql, bsConn);
                 comm.Parameters.Add(":mabn", NpgsqlDbType.Varchar).Value = pMaBN;
                 comm.Parameters.Add(":makb", NpgsqlDbType.Varchar).Value = pMaKB;
@@ -150,6 +156,12 @@ namespace DataAccess.Adapter
                 comm.Parameters.Add(":vandong", NpgsqlDbType.Varchar).Value = pVanDong;
                 comm.Parameters.Add(":truonglc", NpgsqlDbType.Varchar).Value = pTruongLC;
                 comm.Parameters.Add(":camgiac", NpgsqlDbType.Varchar).Value = pCamGiac;
+                comm.Parameters.Add(":phanxa", NpgsqlDbType.Varchar).Value = pPhanXa;
+                comm.Parameters.Add(":bieuhien", NpgsqlDbType.Varchar).Value = pBieuHien;
+                comm.Parameters.Add(":ythuckg", NpgsqlDbType.Varchar).Value = pYthucKG;
+                comm.Parameters.Add(":ythuctg", NpgsqlDbType.Varchar).Value = pYthucTG;
+                comm.Parameters.Add(":ythucbt", NpgsqlDbType.Varchar).Value = pYthucBT;
+                comm.Parameters.Add(":camxuc", NpgsqlDbType.Varchar).Value = pCamXuc;
                 comm.Parameters.Add(":trigiac", NpgsqlDbType.Varchar).Value = pTriGiac;
                 comm.Parameters.Add(":tuduyht", NpgsqlDbType.Varchar).Value = pTuDuyHT;
 

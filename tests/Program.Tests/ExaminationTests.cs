@@ -282,6 +282,13 @@ namespace Program.Tests
             Assert.Equal("Phạm Dung", ls.Rows[1]["tennv"]);
             Assert.Empty(kb.GetKBPhuKhoa("BN1", "BA9", "HS1"));
 
+            Db.Exec("delete from current.kbthankinh");
+            foreach (var phanXa in new[] { "Giảm", "Tăng" })
+                kb.Insert_KBThanKinh("BN1", "KB1", "BA1", "", "", "", "", "", phanXa, "Run tay", "Tỉnh", "Rõ", "Đúng", "Lo âu",
+                    "", "", "", "", "", "", "", "", "", "", "", "", "NV1", Ngay1, "HS1");
+            var tk = kb.GetKBThanKinh("BN1", "BA1", "HS1");
+            Assert.Equal(new object[] { "Tăng", "Run tay", "Tỉnh", "Rõ", "Đúng", "Lo âu" }, new[] { tk["phanxa"], tk["bieuhien"], tk["ythuckg"], tk["ythuctg"], tk["ythucbt"], tk["camxuc"] });
+
             Db.Exec("delete from current.bntruyenmau; delete from current.dmloaitm; insert into current.dmloaitm (loaitm, tenloai) values (1, 'Hồng cầu')");
             var tm = new DataTable();
             foreach (var c in new[] { "loaitm", "solan", "phanung" })
