@@ -42,11 +42,13 @@ namespace DataAccess.Adapter
                 _mSql += " UPDATE current.chungtu ";
                 _mSql += " set soctnb = :soctnb_new ";
                 _mSql += " WHERE coalesce(soctnb,'') = :soctnb ";
+                _mSql += " AND thangkt = :thangkt AND namkt = :namkt ";
                 _mSql += " AND coalesce(dain,0) = 0; ";
 
                 _mSql += " UPDATE current.pshdxn ";
                 _mSql += " set soctnb = :soctnb_new ";
                 _mSql += " WHERE coalesce(soctnb,'') = :soctnb ";
+                _mSql += " AND thangkt = :thangkt AND namkt = :namkt ";
                 _mSql += " AND coalesce(dain,0) = 0;";
 
 
@@ -54,6 +56,8 @@ namespace DataAccess.Adapter
                 NpgsqlCommand cmd = new NpgsqlCommand(_mSql, bsConn);
                 cmd.Parameters.Add(":soctnb_new", NpgsqlDbType.Varchar).Value = _mSoBD;
                 cmd.Parameters.Add(":soctnb", NpgsqlDbType.Varchar).Value = pSoCTNB;
+                cmd.Parameters.Add(":thangkt", NpgsqlDbType.Varchar).Value = pThangKT;
+                cmd.Parameters.Add(":namkt", NpgsqlDbType.Varchar).Value = pNamKT;
                 cmd.ExecuteNonQuery();
 
                 //Ghi nhật ký cập nhật số tổng hợp

@@ -214,13 +214,14 @@ namespace Program.Tests
         public void ThongTinBenhNhan_CapNhatSoTongHop_moves_unprinted_documents_to_the_next_free_number()
         {
             Patients();
-            Db.Exec("delete from current.pshdxn; insert into current.chungtu (sohd, mabn, loaixn, soctnb, dain) values"
-                + " ('HD1', 'BN1', 'xbb', '000005', 1), ('HD2', 'BN1', 'xbb', '000007', 1), ('HD3', 'BN2', 'xbb', '000007', 0)");
+            Db.Exec("delete from current.pshdxn; insert into current.chungtu (sohd, mabn, loaixn, soctnb, dain, thangkt, namkt) values"
+                + " ('HD1', 'BN1', 'xbb', '000005', 1, '12', '2026'), ('HD2', 'BN1', 'xbb', '000007', 1, '12', '2026'), ('HD3', 'BN2', 'xbb', '000007', 0, '12', '2026'),"
+                + " ('HD4', 'BN2', 'xbb', '000007', 0, '11', '2026')");
             var ttbn = new ThongTinBenhNhan("12/2026", "BN1", "BA1", "KB1");
 
             Assert.True(ttbn.CapNhatSoTongHop("000007", "12", "2026", 0, "bs01", "Lý Văn Tâm", "may1"));
 
-            Assert.Equal("000005 000007 000008", Db.Scalar("select string_agg(soctnb, ' ' order by sohd) from current.chungtu"));
+            Assert.Equal("000005 000007 000008 000007", Db.Scalar("select string_agg(soctnb, ' ' order by sohd) from current.chungtu"));
         }
 
         [Fact]
