@@ -786,7 +786,7 @@ namespace DataAccess.Adapter
         foreach (DataRow dr in pTable.Rows)
         {
           AddNew_SANPT(pMaBN, pMaKB, pMaBA,
-            dr["id"]?.ToString() ?? "", Convert.ToDateTime(dr["ngaypt"]),
+            dr["id"]?.ToString() ?? "", "" + dr["ngaypt"] == "" ? (DateTime?)null : Convert.ToDateTime(dr["ngaypt"]),
             dr["mappvc"]?.ToString() ?? "", dr["mabspt"]?.ToString() ?? "", dr["mabsgm"]?.ToString() ?? "");
         }
       }
@@ -796,7 +796,7 @@ namespace DataAccess.Adapter
       }
     }
 
-    public void AddNew_SANPT(string pMaBN, string pMaKB, string pMaBA, string pID, DateTime pNgayPT, string pMaPPVC,
+    public void AddNew_SANPT(string pMaBN, string pMaKB, string pMaBA, string pID, DateTime? pNgayPT, string pMaPPVC,
       string pMaBSPT, string pMaBSGM)
     {
       string strTable = oTableName.tbl_c_tksanbdphauthuat;
@@ -811,7 +811,7 @@ namespace DataAccess.Adapter
         pCmd.Parameters.Add(":makb", NpgsqlDbType.Varchar).Value = pMaKB;
         pCmd.Parameters.Add(":maba", NpgsqlDbType.Varchar).Value = pMaBA;
         pCmd.Parameters.Add(":id", NpgsqlDbType.Varchar).Value = pID;
-        pCmd.Parameters.Add(":ngaypt", NpgsqlDbType.Timestamp).Value = pNgayPT;
+        pCmd.Parameters.Add(":ngaypt", NpgsqlDbType.Timestamp).Value = (object)pNgayPT ?? DBNull.Value;
         pCmd.Parameters.Add(":mappvc", NpgsqlDbType.Varchar).Value = pMaPPVC;
         pCmd.Parameters.Add(":mabspt", NpgsqlDbType.Varchar).Value = pMaBSPT;
         pCmd.Parameters.Add(":mabsgm", NpgsqlDbType.Varchar).Value = pMaBSGM;

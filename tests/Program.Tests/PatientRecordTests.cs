@@ -462,6 +462,16 @@ namespace Program.Tests
             var ls = tk.GetLichSuTongKetBA("BN1", "BA1");
             Assert.Equal(2, ls.Rows.Count);
             Assert.Single(ls.Select("hientai = 1"));
+
+            // the surgery rows are replaced, a row without a date included
+            Db.Exec("delete from current.tksanbdphauthuat; insert into current.tksanbdphauthuat (mabn, makb, maba, id) values ('BN1', 'KB1', 'BA1', 'cũ')");
+            var pt = new System.Data.DataTable();
+            foreach (var c in new[] { "id", "ngaypt", "mappvc", "mabspt", "mabsgm" })
+                pt.Columns.Add(c, c == "ngaypt" ? typeof(DateTime) : typeof(string));
+            pt.Rows.Add("1", D2, "01", "NV1", "NV1");
+            pt.Rows.Add("2", DBNull.Value, "02", "NV1", "NV1");
+            tk.Insert_SANPT("BN1", "KB1", "BA1", pt);
+            Assert.Equal("1 2", Db.Scalar("select string_agg(id, ' ' order by id) from current.tksanbdphauthuat"));
         }
     }
 }
