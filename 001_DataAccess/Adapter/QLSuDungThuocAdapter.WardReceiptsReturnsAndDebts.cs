@@ -303,7 +303,8 @@ namespace DataAccess.Adapter
                         "           CASE WHEN ct.loaixn = 'nkt' OR ct.loaixn = 'ttt' OR ct.loaixn = 'tto' THEN sum(ct.thanhtien) ELSE 0 END as thanhtienn, " +
                         "           '" + strThang + "/" + strNam + "' as thangkt, ((" + strNam + strThang + ")::numeric) as stt " +
                         "        FROM " + Pshdxn + " ct " +
-                        "        WHERE ct.noitru = 1 " +
+                        "        LEFT OUTER JOIN " + BN + " nt ON ct.mabn = nt.mabn AND ct.makh = nt.maba " +
+                        "        WHERE ct.noitru = 1 " + strMADT + " AND nt.ravien " + pRaVien + " " +
                         "           AND (ct.loaixn ='xbb' OR ct.loaixn ='nkt' OR ct.loaixn = 'ttt' OR ct.loaixn = 'tto') " +
                         "           AND ct.xoa = 0 " +
                         "           AND ct.thangkt = '" + strThang + "' " +
@@ -318,7 +319,7 @@ namespace DataAccess.Adapter
                         "           (ct1.thangkt || '/' || ct1.namkt) as thangkt, (ct1.namkt||ct1.thangkt)::numeric as stt " +
                         "       FROM " + Pshdxn + " ct1 " +
                         "        LEFT OUTER JOIN " + BN + " nt1 ON ct1.mabn = nt1.mabn AND ct1.makh = nt1.maba " +
-                        "        WHERE ct1.noitru = 1 " +
+                        "        WHERE ct1.noitru = 1 " + (pMaDT == "" ? "" : " AND ct1.madt IN (" + pMaDT + ")") + " AND nt1.ravien " + pRaVien + " " +
                         "           AND (ct1.loaixn ='xbb' OR ct1.loaixn ='nkt' OR ct1.loaixn = 'ttt' OR ct1.loaixn = 'tto' ) " +
                         "           AND ct1.xoa = 0 " + Thang + Thang3 + "" +
                         "          AND ((ct1.namkt||ct1.thangkt)::numeric) < ((" + strNam + strThang + ")::numeric) " +

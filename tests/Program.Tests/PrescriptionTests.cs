@@ -264,6 +264,13 @@ namespace Program.Tests
             Assert.Equal(2m, ql.GetBaoCaoNhom("", 0, 1, 1).Select("mahh = 'T1'")[0]["soluong"]);
             Assert.Equal(2m, ql.GetTongHopThuocVTTH(0, 1, 1).Select("mahh = 'T1'")[0]["soluong"]);
 
+            // the all-wards debt summary keeps to the discharge state and the patient type asked for
+            Db.Exec("update current.pshdxn set madt = '01'; insert into current.bnnoitru (mabn, maba, madv, ravien) values ('BN2', 'BA2', 'K01', 1);"
+                + "insert into current.pshdxn (sohd, makh, mabn, madv, madt, loaixn, ngayhd, noitru, mahh, giaban, soluong, thanhtien, thangkt, namkt, xoa)"
+                + " values ('HD7', 'BA2', 'BN2', 'K01', '02', 'xbb', '2026-12-06', 1, 'T2', 60, 3, 180, '12', '2026', 0)");
+            Assert.Equal("T1 11, T2 2", string.Join(", ", ql.GetBaoCaoCongNoTongHop("", 1, 0, "= 0", "").Select("", "mahh").Select(r => r["mahh"] + " " + Convert.ToInt32(r["soluong"]))));
+            Assert.Equal("T2 3", string.Join(", ", ql.GetBaoCaoCongNoTongHop("", 1, 0, ">= 0", "'02'").Select("", "mahh").Select(r => r["mahh"] + " " + Convert.ToInt32(r["soluong"]))));
+
             Db.Exec("insert into current.thangkt (thang, namkt, ketchuyen) values ('12/2026', '2026', true)");
             DataTable closed = new QLSuDungThuoc("12", "2026", "12", "2026", "K01", "0", "bs01", "MAY1").GetTongHopThuocVTTH(3, 1, 1);
             Assert.Equal(7m, ((DataRow)Assert.Single(closed.Rows))["soluong"]);
