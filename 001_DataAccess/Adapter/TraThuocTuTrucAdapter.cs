@@ -1121,11 +1121,13 @@ namespace DataAccess.Adapter
         #region Update
         public void Update(int pLoaiToa, string pIDDienBien, string pSoHD, DateTime pNgayHD, DateTime pNgayLap, DateTime pGioLap, string pMaBN, string pMakh, string pMaDT, string pMaThe, int pNoiTru, object pThanhTien, string pLyDo, DataTable pDtChiTiet, string pKhoCP, string pKhoCPCha, int pTraVeDieuTri, object pThanhTienBHYT, string pSoHDX, object pTraToa, int pToaCon, string pMaCon, string pMaCLS, string pIDChiDinh, string pMaBS)
         {
+            Hashtable htCu = GetOneRow("SELECT CASE WHEN coalesce(kyhieu,'') = 'TMO' THEN 1 ELSE 0 END AS toamo, coalesce(toaxv,0) AS toaxv FROM " + clsTableName.T_chungtu + " WHERE sohd = :sohd AND loaixn = :loaixn AND coalesce(xoa,0) = 0",
+                new string[] { "sohd", "loaixn" }, new NpgsqlDbType[] { NpgsqlDbType.Varchar, NpgsqlDbType.Varchar }, new object[] { pSoHD, strLoaixn });
             NpgsqlTransaction trans = bsConn.BeginTransaction();
             try
             {
                 Delete(true, pSoHD, pNgayHD, pNgayLap, pDtChiTiet, pKhoCP, pKhoCPCha, trans);
-                Insert(false, "", pLoaiToa, pIDDienBien, pSoHD, pSoHDX, pNgayHD, pNgayLap, pGioLap, pMaBN, pMakh, pMaDT, pMaThe, pNoiTru, pThanhTien, pLyDo, pDtChiTiet, pKhoCP, pKhoCPCha, pTraVeDieuTri, pThanhTienBHYT, pTraToa, pToaCon, pMaCon, 0, pMaCLS, pIDChiDinh, pMaBS, strMaKhoTuTruc, 0, trans);
+                Insert(false, "", pLoaiToa, pIDDienBien, pSoHD, pSoHDX, pNgayHD, pNgayLap, pGioLap, pMaBN, pMakh, pMaDT, pMaThe, pNoiTru, pThanhTien, pLyDo, pDtChiTiet, pKhoCP, pKhoCPCha, pTraVeDieuTri, pThanhTienBHYT, pTraToa, pToaCon, pMaCon, Convert.ToDecimal(htCu["toamo"] ?? 0), pMaCLS, pIDChiDinh, pMaBS, strMaKhoTuTruc, Convert.ToDecimal(htCu["toaxv"] ?? 0), trans);
                 trans.Commit();
             }
             catch (Exception ex)

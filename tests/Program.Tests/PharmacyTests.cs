@@ -204,7 +204,7 @@ namespace Program.Tests
             DataTable lo = tuTruc.GetHoangHoaDaXuat("T1", "BA1", "BN1", "DT1", 0, "", "", "TT01");
             DataTable ct = tuTruc.GetChungTuDetail("", "BA1", 0, "");
             tuTruc.AddHangHoa(false, "N", Ngay, soHD, "BA1", "", "T1", 2, lo, ct, "KCP1", "KCPC", "XB1", "");
-            tuTruc.Insert("1", 0, "", soHD, "XB1", Ngay, Ngay, Ngay, "BN1", "BA1", "DT1", "", 1, 240m, "", ct, "KCP1", "KCPC", 0, 220m, 0, 0, "", "TT01", 0, "", "", "NV1", 0);
+            tuTruc.Insert("1", 0, "", soHD, "XB1", Ngay, Ngay, Ngay, "BN1", "BA1", "DT1", "", 1, 240m, "", ct, "KCP1", "KCPC", 0, 220m, 0, 0, "", "TT01", 0, "", "", "NV1", 1);
 
             Assert.Equal("1", soHD);
             Assert.Single(tuTruc.GetDsChungTu("BN1", "BA1", 0, "").Rows);
@@ -213,6 +213,7 @@ namespace Program.Tests
 
             DataTable saved = tuTruc.GetChungTuDetail(soHD, "BA1", 0, "");
             saved.Rows[0]["soluong"] = 1m;
+            Db.Exec("update current.chungtu set kyhieu = 'TMO' where sohd = '" + soHD + "'");
             int boxes = Db.Boxes;
             Db.Answer(DialogResult.OK);
             tuTruc.Update(0, "", soHD, Ngay, Ngay, Ngay, "BN1", "BA1", "DT1", "", 1, 120m, "", saved, "KCP1", "KCPC", 0, 110m, "XB1", 0, 0, "", "", "", "NV1");
@@ -222,6 +223,7 @@ namespace Program.Tests
             Assert.Equal(2m, Db.Scalar("select sum(soluong) from current.pshdxn where sohd = '" + soHD + "' and xoa = 1"));
             Assert.Single(tuTruc.GetDsChungTu("BN1", "BA1", 0, "").Rows);
             Assert.Equal("1 1", Db.Scalar("select nhap::float8 || ' ' || toncuoi::float8 from current.pstonkho where madv = 'TT01' and mahh = 'T1'"));
+            Assert.Equal("TMO 1", Db.Scalar("select kyhieu || ' ' || toaxv from current.chungtu where sohd = '" + soHD + "' and xoa = 0"));
 
             tuTruc.Delete(soHD, Ngay, Ngay, tuTruc.GetChungTuDetail(soHD, "BA1", 0, ""), "KCP1", "KCPC");
             Assert.Empty(tuTruc.GetDsChungTu("BN1", "BA1", 0, "").Rows);
