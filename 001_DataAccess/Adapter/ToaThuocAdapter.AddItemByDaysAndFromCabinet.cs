@@ -38,6 +38,7 @@ namespace DataAccess.Adapter
         public void AddHangHoaSoNgayUong(bool pSuaHang, string pStatus, DateTime pNgayLV, string pSoHD, string pMakh, string pMaHangUpdate, double pSoLuongUpDate, string pMaHang, double pSoLuong, double pSang, double pTrua, double pChieu, double pToi, string pCachUong, DataTable pDtLoHH, DataTable pDtChiTiet, string pKhoCP, int pSTTThuoc, string pLieu_dung, bool pTheoSoLo, string madt)
         {
             NpgsqlTransaction _trans = null;
+            DataTable dtChiTietCu = pDtChiTiet.Copy();
             try
             {
                 if (pSuaHang) //Neu la sua thuoc
@@ -325,6 +326,8 @@ namespace DataAccess.Adapter
             catch (Exception Exc)
             {
                 _trans?.Rollback();
+                pDtChiTiet.Clear();
+                pDtChiTiet.Merge(dtChiTietCu);
                 MsgBoxAdv.Error("Lỗi thêm thuốc, VTTH.", Exc);
             }
         }
@@ -354,6 +357,7 @@ namespace DataAccess.Adapter
         public void AddHangHoaTuTruc(bool pSuaHang, string pStatus, DateTime pNgayLV, string pSoHD, string pMakh, string pMaHangUpdate, double pSoLuongUpDate, string pMaHang, double pSoLuong, double pSang, double pTrua, double pChieu, double pToi, string pCachUong, DataTable pDtLoHH, DataTable pDtChiTiet, string pMaKhoTuTruc, int pSTTThhuoc, string pLieu_dung, bool pTheoSoLo, string madt)
         {
             NpgsqlTransaction _trans = null;
+            DataTable dtChiTietCu = pDtChiTiet.Copy();
             try
             {
                 if (pSuaHang) //Neu la sua thuoc
@@ -631,6 +635,8 @@ namespace DataAccess.Adapter
             catch (Exception Exc)
             {
                 _trans?.Rollback();
+                pDtChiTiet.Clear();
+                pDtChiTiet.Merge(dtChiTietCu);
                 MsgBoxAdv.Error("Lỗi thêm thuốc, VTTH.", Exc);
             }
         }

@@ -311,6 +311,7 @@ namespace DataAccess.Adapter
                 , string pKhoCP, int pSTTThuoc, bool pTheoSoLo)
         {
             NpgsqlTransaction prsTrans = null;
+            DataTable dtChiTietCu = pDtChiTiet.Copy();
             try
             {
                 if (pSuaHang == true)
@@ -598,6 +599,8 @@ namespace DataAccess.Adapter
             {
                 if (prsTrans != null)
                     prsTrans.Rollback();
+                pDtChiTiet.Clear();
+                pDtChiTiet.Merge(dtChiTietCu);
                 MsgBoxAdv.Error("Lỗi thêm thuốc, VTTH.", ex);
             }
         }
