@@ -3856,7 +3856,7 @@ namespace DataAccess
             string table = oTableName.tbl_c_pstonkho;
             selectStatement = " update " + table + " set " +
                               "    xuat        =  " + pSoLuong + "," +
-                              "    toncuoi     =  tondau + nhap - xuat -  " + pSoLuong +
+                              "    toncuoi     =  tondau + nhap -  " + pSoLuong +
                               " where mahh  = '" + pMahh + "' " +
                               "   and giavat       =  " + pGiaVat + "" +
                               "   and giaxuat      =  " + pGiaXuat + "" +

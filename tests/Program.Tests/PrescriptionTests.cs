@@ -141,6 +141,15 @@ namespace Program.Tests
 
             Assert.Equal(5m, Db.Scalar("select xuat from current.pstonkho"));
             Assert.Equal(5m, Db.Scalar("select toncuoi from current.pstonkho"));
+
+            // the cabinet's counted issue, set by CapNhatNhapXuat
+            Db.Exec("update current.pstonkho set xuat = 2, toncuoi = 8");
+            var dem = new DataTable();
+            foreach (string c in new[] { "mahh", "giavat", "giaxuat", "handung", "thucxuat" })
+                dem.Columns.Add(c);
+            dem.Rows.Add("T1", 100, 120, "", 5);
+            Assert.True(new ToaThuoc("12", "2026", "K01", "", "bs01", "MAY1", "KC1", "KCC", "K01").CapNhatNhapXuat("TT1", "12", "2026", dem, 2));
+            Assert.Equal("5 5", Db.Scalar("select xuat::float8 || ' ' || toncuoi::float8 from current.pstonkho"));
         }
 
         // A year's book of prescription codes runs to 999999, then a new book (next sign) is opened
