@@ -1122,12 +1122,12 @@ namespace DataAccess
                                 "		WHEN length(COALESCE(a.handung, '')) BETWEEN 4     " +
                                 "		AND 7 THEN     " +
                                 "			(  " +
-                                "				current.reverse ( lpad (split_part (a.handung, '/', 2),4,'0'))  " +
+                                "				lpad (split_part (a.handung, '/', 2),4,'0')  " +
                                 "					|| lpad (split_part (a.handung, '/', 1),2,'0')  " +
                                 "			)   " +
                                 "		ELSE     " +
                                 "			(  " +
-                                "				current.reverse ( lpad (split_part (a.handung, '/', 3),4,'0'))  " +
+                                "				lpad (split_part (a.handung, '/', 3),4,'0')  " +
                                 "					|| lpad (split_part (a.handung, '/', 2),2,'0')  " +
                                 "		|| lpad (split_part (a.handung, '/', 1),2,'0')  " +
                                 "			)     " +
@@ -1402,12 +1402,12 @@ namespace DataAccess
                                 "		WHEN length(COALESCE(a.handung, '')) BETWEEN 4     " +
                                 "		AND 7 THEN     " +
                                 "			(  " +
-                                "				current.reverse ( lpad (split_part (a.handung, '/', 2),4,'0'))  " +
+                                "				lpad (split_part (a.handung, '/', 2),4,'0')  " +
                                 "					|| lpad (split_part (a.handung, '/', 1),2,'0')  " +
                                 "			)   " +
                                 "		ELSE     " +
                                 "			(  " +
-                                "				current.reverse ( lpad (split_part (a.handung, '/', 3),4,'0'))  " +
+                                "				lpad (split_part (a.handung, '/', 3),4,'0')  " +
                                 "					|| lpad (split_part (a.handung, '/', 2),2,'0')  " +
                                 "		|| lpad (split_part (a.handung, '/', 1),2,'0')  " +
                                 "			)     " +
@@ -1480,12 +1480,12 @@ namespace DataAccess
                                 "		WHEN length(COALESCE(a.handung, '')) BETWEEN 4     " +
                                 "		AND 7 THEN     " +
                                 "			(  " +
-                                "				current.reverse ( lpad (split_part (a.handung, '/', 2),4,'0'))  " +
+                                "				lpad (split_part (a.handung, '/', 2),4,'0')  " +
                                 "					|| lpad (split_part (a.handung, '/', 1),2,'0')  " +
                                 "			)   " +
                                 "		ELSE     " +
                                 "			(  " +
-                                "				current.reverse ( lpad (split_part (a.handung, '/', 3),4,'0'))  " +
+                                "				lpad (split_part (a.handung, '/', 3),4,'0')  " +
                                 "					|| lpad (split_part (a.handung, '/', 2),2,'0')  " +
                                 "		|| lpad (split_part (a.handung, '/', 1),2,'0')  " +
                                 "			)     " +

@@ -4379,9 +4379,6 @@ BEGIN
 END
 $$ LANGUAGE plpgsql;
 
--- current.reverse(text), as the lot ordering calls it
-CREATE OR REPLACE FUNCTION current.reverse(text) RETURNS text AS 'SELECT pg_catalog.reverse($1)' LANGUAGE sql IMMUTABLE;
-
 -- next number of a code made of a prefix and a fixed count of digits (ToaPhacDoAdapter.GetMaToa)
 CREATE OR REPLACE FUNCTION current.getmax(pfield varchar, ptable varchar, ptiento varchar, plength numeric) RETURNS numeric AS $$
 DECLARE r numeric;

@@ -54,6 +54,13 @@ namespace Program.Tests
             DataTable detail = toa.GetChungTuDetail(so, "BN1", "BA1", 1);
             Assert.Equal(5m, detail.Select().Sum(r => (decimal)r["soluong"]));
             Assert.Equal("Paracetamol", detail.Rows[0]["tenhh"]);
+
+            // issued by expiry, the lot that runs out first comes first, in any decade
+            Stock();
+            Db.Exec("delete from current.system where tents = 'xuattheohandung'; insert into current.system (tents, giatri) values ('xuattheohandung', '1');"
+                + "update current.pstonkho set handung = '01/2030' where solo = 'L1'; update current.pstonkho set handung = '12/2029' where solo = 'L2'");
+            Assert.Equal("L2 L1", string.Join(" ", toa.GetCacLoHangHoa("12", "2026", "T1", "KC1").Select().Select(r => r["solo"])));
+            Db.Exec("delete from current.system where tents = 'xuattheohandung'");
         }
     
 
