@@ -3685,7 +3685,7 @@ namespace DataAccess
             double flg = 0;
             try
             {
-                string strSQL = " select luongtt " +
+                string strSQL = " select coalesce(luongtt,0) " +
                                 " from current.psdangky " +
                                 " where mabn ='" + pMaBN + "' " +
                                 "     and maba ='" + pMaBA + "'";

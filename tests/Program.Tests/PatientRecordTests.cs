@@ -42,6 +42,7 @@ namespace Program.Tests
             Assert.Equal("Bảo hiểm", ht["tendt"]);
             Assert.Equal("Năm", ht["tendvtuoi"]);
             Assert.Empty(ttbn.GetThongTinBenhNhan("BN1", "BA2", "KB1"));
+            Assert.Equal(0d, ttbn.GetLuongTT("BN1", "BA1"));
 
             ttbn.UpdateThongTinBenhNhan("BN1", "BA1", "KB1", "Nguyễn Văn", "Anh", 1, new DateTime(1980, 5, 1), 46, 1, "VN", "Q5", "0909", "", "", "01",
                 "", "", "", "", "BH", The1, D1, D2, "79001", "Con", "Nguyễn Văn Bé", "Q5", "0908", "", 1, new DateTime(2010, 1, 1), 16);
