@@ -539,10 +539,11 @@ namespace DataAccess
             try
             {
                 string selectStatement = " SELECT   EXISTS( SELECT * FROM " + this.oTableName.tbl_dmchucai + " WHERE macc = :macc" +
-                                         "       and moi = :moi" +
+                                         "       and maql = :maql and moi = :moi" +
                                          "       and vanchuyen = 1  ) ";
                 NpgsqlCommand dbCommand = new NpgsqlCommand(selectStatement, this.bsConn);
                 dbCommand.Parameters.AddWithValue("macc", macc);
+                dbCommand.Parameters.AddWithValue("maql", maql);
                 dbCommand.Parameters.AddWithValue("moi", themoi);
                 flg = Convert.ToBoolean(dbCommand.ExecuteScalar());
             }

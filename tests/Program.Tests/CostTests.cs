@@ -56,6 +56,11 @@ namespace Program.Tests
                 + " ('BN1', 'BA1', 'T1', 'tto', 'TMO', 900, 1000, 800, '01', '2026-12-07', 2, 2000, 1600, 1, 1, 0, 0)");
             var tmo = tk.GetChungTuChiTiet_Mau02TMO("BN1", "BA1", 0, "", 0).Rows.Cast<DataRow>().Single();
             Assert.Equal(new object[] { 5m, 2m, 3m }, new[] { tmo["slxuat"], tmo["sltra"], tmo["soluong"] });
+
+            // the transport fee goes with the benefit level of the card's letter code
+            Db.Exec("delete from current.dmchucai; insert into current.dmchucai (macc, maql, moi, vanchuyen) values ('DN', '1', 1, 1), ('DN', '4', 1, 0)");
+            Assert.True(tk.ThanhPhiVanChuyen("DN", "1", 1));
+            Assert.False(tk.ThanhPhiVanChuyen("DN", "4", 1));
         }
 
         [Fact]
