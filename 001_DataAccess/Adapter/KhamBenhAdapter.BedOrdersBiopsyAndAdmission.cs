@@ -116,8 +116,10 @@ namespace DataAccess.Adapter
                 string sqlSelect = " SELECT EXISTS( SELECT maba FROM current.pssinhthiet "
                          + " WHERE mabn = '" + SqlText(pMaBN) + "' "
                          + "     and maba = '" + SqlText(pMaBA) + "' "
-                         + "     and macls = '" + SqlText(pMaCLS) + "') ";
+                         + "     and macls = '" + SqlText(pMaCLS) + "' "
+                         + "     and ngaykcb = :ngaykcb) ";
                 NpgsqlCommand dbCommand = new NpgsqlCommand(sqlSelect, bsConn);
+                dbCommand.Parameters.AddWithValue("ngaykcb", pNgayKCB);
                 dbCommand.Transaction = trans;
                 ktSinhThiet = Convert.ToBoolean(dbCommand.ExecuteScalar());
                 trans.Commit();
@@ -191,7 +193,7 @@ namespace DataAccess.Adapter
                         + "         nhanxetdaithelaysinhthiet =:nhanxetdaithelaysinhthiet, "
                         + "         ketqualantruoc =:ketqualantruoc, "
                         + "         chandoanlamsang =:chandoanlamsang "
-                        + "   WHERE mabn =:mabn AND maba = :maba AND macls =:macls";
+                        + "   WHERE mabn =:mabn AND maba = :maba AND macls =:macls AND ngaykcb = :ngaykcb";
                 NpgsqlCommand cmdUpdate = new NpgsqlCommand(sqlUpdate, bsConn);
                 cmdUpdate.Parameters.Add(new NpgsqlParameter("mabn", pMaBN)); ;
                 cmdUpdate.Parameters.Add(new NpgsqlParameter("maba", pMaBA));

@@ -242,6 +242,11 @@ namespace Program.Tests
             Assert.Empty(kb.GetSinhThiet("BN1", "BA1", "XN1", Ngay2));
             Assert.Equal("Mảnh 1cm", Db.Scalar("select divat from current.chidinhcls where ngaykcb = '2026-12-04 09:30'"));
             Assert.Equal(DBNull.Value, Db.Scalar("select divat from current.chidinhcls where ngaykcb = '2026-12-03 08:00'"));
+
+            // the sheet of a second order of the same service keeps the first one's
+            kb.InsertSinhThiet("BN1", "BA1", "XN1", Ngay2, "Đại tràng", "Formol", Ngay2, "Tóm tắt", "", "", "", "Polyp");
+            Assert.Equal("Loét", kb.GetSinhThiet("BN1", "BA1", "XN1", Ngay1)["chandoanlamsang"]);
+            Assert.Equal("Polyp", kb.GetSinhThiet("BN1", "BA1", "XN1", Ngay2)["chandoanlamsang"]);
         }
 
         [Fact]
