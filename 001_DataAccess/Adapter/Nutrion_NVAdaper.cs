@@ -126,7 +126,7 @@ namespace DataAccess.Adapter
                             "   giadv = :giadv, " +
                             "   thanhtien = :thanhtien, " +
                             "   soluong = :soluong" +
-                            "  WHERE  id = :id";
+                            "  WHERE  id = :id AND macls = :macls";
             NpgsqlCommand cmd = new NpgsqlCommand(strSQL, bsConn);
             cmd.Parameters.Add("id", NpgsqlDbType.Varchar).Value = pID;
             cmd.Parameters.Add("manv", NpgsqlDbType.Varchar).Value = pMaNV;

@@ -494,6 +494,8 @@ namespace Program.Tests
             Assert.Equal(1, nv.KiemTraTH("NV1", "DV058", Ngay1));
             Assert.Equal(0, nv.KiemTraTH("NV1", "DV058", Ngay2));
             Assert.Equal(0, nv.KiemTraTH("NV1", "DD2", Ngay1));
+            nv.Update("N1", "NV1", "12", "2026", Ngay1, "DD2", "K01", 0, 25000, 25000, 75000, 3);
+            Assert.Equal("DD2 3, DV058 2", Db.Scalar("select string_agg(macls || ' ' || soluong::float8, ', ' order by macls) from current.chidinhnutrition"));
             Assert.True(nv.Delete("NV1", "DD2", Ngay2, Ngay1));
             DataTable left = nv.GetNutrition_DaCD("NV1");
             Assert.Single(left.Rows);
