@@ -310,7 +310,7 @@ namespace DataAccess.Adapter
                         "           AND ct.thangkt = '" + strThang + "' " +
                         "          AND ct.namkt = '" + strNam + "'" + Thang + hothong + "" +
                         "       GROUP BY ct.mahh, ct.loaixn, ct.giaban " +
-                        "        UNION " +
+                        "        UNION ALL " +
                         "        SELECT ct1.mahh, ct1.giaban as dongia, " +
                         "           CASE WHEN ct1.loaixn = 'xbb' THEN sum(ct1.soluong) ELSE 0.0 END as slxuat , " +
                         "           CASE WHEN ct1.loaixn = 'xbb' THEN sum(ct1.thanhtien) ELSE 0 END as thanhtienx, " +

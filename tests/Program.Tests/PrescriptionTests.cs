@@ -283,8 +283,9 @@ namespace Program.Tests
             // the all-wards debt summary keeps to the discharge state and the patient type asked for
             Db.Exec("update current.pshdxn set madt = '01'; insert into current.bnnoitru (mabn, maba, madv, ravien) values ('BN2', 'BA2', 'K01', 1);"
                 + "insert into current.pshdxn (sohd, makh, mabn, madv, madt, loaixn, ngayhd, noitru, mahh, giaban, soluong, thanhtien, thangkt, namkt, xoa)"
-                + " values ('HD7', 'BA2', 'BN2', 'K01', '02', 'xbb', '2026-12-06', 1, 'T2', 60, 3, 180, '12', '2026', 0)");
-            Assert.Equal("T1 11, T2 2", string.Join(", ", ql.GetBaoCaoCongNoTongHop("", 1, 0, "= 0", "").Select("", "mahh").Select(r => r["mahh"] + " " + Convert.ToInt32(r["soluong"]))));
+                + " values ('HD7', 'BA2', 'BN2', 'K01', '02', 'xbb', '2026-12-06', 1, 'T2', 60, 3, 180, '12', '2026', 0),"
+                + " ('TR3', 'BA1', 'BN1', 'K01', '01', 'nkt', '2026-12-09', 1, 'T1', 120, 1, 120, '12', '2026', 0)");
+            Assert.Equal("T1 10, T2 2", string.Join(", ", ql.GetBaoCaoCongNoTongHop("", 1, 0, "= 0", "").Select("", "mahh").Select(r => r["mahh"] + " " + Convert.ToInt32(r["soluong"]))));
             Assert.Equal("T2 3", string.Join(", ", ql.GetBaoCaoCongNoTongHop("", 1, 0, ">= 0", "'02'").Select("", "mahh").Select(r => r["mahh"] + " " + Convert.ToInt32(r["soluong"]))));
 
             Db.Exec("insert into current.thangkt (thang, namkt, ketchuyen) values ('12/2026', '2026', true)");
