@@ -1709,7 +1709,7 @@ namespace DataAccess.Adapter
                 sSql += "        WHERE  a.mahh = '" + pMaHH + "' ";
                 sSql += "               AND a.mabn = '" + pMaBN + "' ";
                 sSql += "               AND a.makh = '" + pMaKH + "' ";
-                sSql += "               AND loaixn = 'nkt' ";
+                sSql += "               AND loaixn = 'ttt' ";
                 sSql += "               AND a.tutruc = '" + pMaTuTruc + "' ";
                 sSql += "               AND a.sohdx = '" + pSoHDX + "' ";
                 sSql += "               AND a.noitru = 1 ";

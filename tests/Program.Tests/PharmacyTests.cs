@@ -210,6 +210,7 @@ namespace Program.Tests
             Assert.Single(tuTruc.GetDsChungTu("BN1", "BA1", 0, "").Rows);
             Assert.Equal(2m, Db.Scalar("select toncuoi from current.pstonkho where madv = 'TT01' and mahh = 'T1'"));
             Assert.Equal(8, tuTruc.GetTongXuatTruTra("T1", "BA1", "DT1", 0, "", 0));
+            Assert.Equal(8m, (decimal)tuTruc.GetHoangHoaDaXuat_THEO_SOHD("T1", "BA1", "BN1", "DT1", 0, "", "", "TT01", "XB1").Compute("sum(toncuoi)", ""));
 
             DataTable saved = tuTruc.GetChungTuDetail(soHD, "BA1", 0, "");
             saved.Rows[0]["soluong"] = 1m;
